@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace Solvenex
+{
+    /// <summary>
+    /// Empty variant that inherits Anim_PenetratingArrow_Hotfix_Base.
+    /// </summary>
+    public class Anim_PenetratingArrow_Hotfix_3 : Anim_PenetratingArrow_Hotfix_Base
+    {
+    }
+}

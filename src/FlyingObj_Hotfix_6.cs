@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace Solvenex
+{
+    /// <summary>
+    /// Empty variant that inherits all of FlyingObj_Hotfix_Base.
+    /// </summary>
+    public class FlyingObj_Hotfix_6 : FlyingObj_Hotfix_Base
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Solvenex
+{
+    /// <summary>
+    /// Marker component with no behaviour of its own.
+    /// </summary>
+    public class IceDropCollider : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Solvenex
+{
+	/// <summary>
+	/// Network extra object with no behaviour of its own.
+	/// </summary>
+	public class TransBowDB :ExtraObjInNet
+    {
+    }
+}
