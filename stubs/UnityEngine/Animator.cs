@@ -1,0 +1,248 @@
+// Stand-in for the Unity engine (UnityEngine): Animator (parameters, the state each layer plays, its time, and the clip events it passes).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public partial class Animator : Behaviour
+    {
+        /// <summary>What one layer plays.</summary>
+        internal class LayerState
+        {
+            public int fullHash, shortHash;
+            public string shortName;
+            public float time;            // seconds into the state
+            public bool fireFromStart;    // events at exactly the start time are still due
+            public int serial;            // grows at each state change
+        }
+
+        static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
+
+        Dictionary<int, object> m_Parameters;
+        Dictionary<int, LayerState> m_Layers;
+        Dictionary<int, object> parameters => m_Parameters ??= new Dictionary<int, object>();
+        Dictionary<int, LayerState> layers => m_Layers ??= new Dictionary<int, LayerState>();
+
+        public RuntimeAnimatorController runtimeAnimatorController;
+        public float speed = 1f;
+        public AnimatorUpdateMode updateMode;
+
+        /// <summary>Unity hashes names with CRC32; any stable hash serves here.</summary>
+        public static int StringToHash(string name)
+        {
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
+            {
+                crc ^= b;
+                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320u : crc >> 1;
+            }
+            int h = (int)~crc;
+            lock (hashNames) hashNames[h] = name;
+            return h;
+        }
+
+        static string LayerName(int layer) => layer <= 0 ? "Base Layer" : "Layer " + layer;
+
+        LayerState Layer(int layer)
+        {
+            if (layer < 0) layer = 0;
+            if (!layers.TryGetValue(layer, out LayerState s)) layers[layer] = s = new LayerState();
+            return s;
+        }
+
+        // ---- parameters ----
+        public void SetBool(string name, bool value) => parameters[StringToHash(name)] = value;
+        public void SetBool(int id, bool value) => parameters[id] = value;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => parameters.TryGetValue(id, out object v) && v is bool b && b;
+        public void SetFloat(string name, float value) => parameters[StringToHash(name)] = value;
+        public void SetFloat(int id, float value) => parameters[id] = value;
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => parameters.TryGetValue(id, out object v) && v is float f ? f : 0f;
+        public void SetInteger(string name, int value) => parameters[StringToHash(name)] = value;
+        public void SetInteger(int id, int value) => parameters[id] = value;
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => parameters.TryGetValue(id, out object v) && v is int i ? i : 0;
+        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
+        public void SetTrigger(int id) => parameters[id] = true;
+        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
+        public void ResetTrigger(int id) => parameters[id] = false;
+
+        // ---- states ----
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
+            Enter(layer, stateName, 0, normalizedTime);
+
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
+            Enter(layer, null, stateNameHash, normalizedTime);
+
+        /// <summary>No blending here: the state is entered at once.</summary>
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
+            Enter(layer, stateName, 0, normalizedTimeOffset);
+
+        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
+            Enter(layer, null, stateHashName, normalizedTimeOffset);
+
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1, float fixedTimeOffset = 0f)
+        {
+            Enter(layer, stateName, 0, 0f);
+            Layer(layer).time = fixedTimeOffset;
+        }
+
+        /// <summary>Enters a state by name or hash. With no time given, a state already playing goes on.</summary>
+        void Enter(int layer, string name, int hash, float normalizedTime)
+        {
+            LayerState s = Layer(layer);
+            string full, shortName;
+            if (name == null && hashNames.TryGetValue(hash, out string known)) name = known;
+            if (name != null)
+            {
+                int dot = name.LastIndexOf('.');
+                shortName = dot >= 0 ? name.Substring(dot + 1) : name;
+                full = dot >= 0 ? name : LayerName(layer) + "." + name;
+                hash = StringToHash(full);
+            }
+            else { full = null; shortName = null; }
+            int shortHash = shortName != null ? StringToHash(shortName) : hash;
+            bool same = s.fullHash == hash && s.serial > 0;
+            if (same && float.IsNegativeInfinity(normalizedTime)) return;
+            s.fullHash = hash;
+            s.shortHash = shortHash;
+            s.shortName = shortName;
+            s.time = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime * ClipLength(s);
+            s.fireFromStart = true;
+            s.serial++;
+        }
+
+        AnimationClip Clip(LayerState s) => runtimeAnimatorController != null ? runtimeAnimatorController.ClipForState(s.shortName) : null;
+
+        float ClipLength(LayerState s)
+        {
+            AnimationClip c = Clip(s);
+            return c != null && c.length > 0f ? c.length : 1f;
+        }
+
+        public bool HasState(int layerIndex, int stateID)
+        {
+            if (runtimeAnimatorController == null) return false;
+            foreach (AnimationClip c in runtimeAnimatorController.animationClips)
+                if (c != null && (StringToHash(c.name) == stateID || StringToHash(LayerName(layerIndex) + "." + c.name) == stateID)) return true;
+            return false;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            if (!layers.TryGetValue(layerIndex < 0 ? 0 : layerIndex, out LayerState s) || s.serial == 0) return default;
+            AnimationClip c = Clip(s);
+            float len = ClipLength(s);
+            return new AnimatorStateInfo
+            {
+                m_FullPath = s.fullHash,
+                m_Name = s.shortHash,
+                m_NormalizedTime = s.time / len,
+                m_Length = len,
+                m_Speed = 1f,
+                m_Loop = c != null && c.isLooping,
+            };
+        }
+
+        /// <summary>No transitions here, so there is never a next state.</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
+
+        public bool IsInTransition(int layerIndex) => false;
+
+        public void Rebind()
+        {
+            layers.Clear();
+            parameters.Clear();
+        }
+
+        /// <summary>Advances every layer by deltaTime·speed and sends the clip events passed.</summary>
+        public void Update(float deltaTime)
+        {
+            foreach (int key in new List<int>(layers.Keys))
+                Advance(layers[key], deltaTime * speed);
+        }
+
+        void Advance(LayerState s, float dt)
+        {
+            if (s.serial == 0 || dt < 0f) return;
+            float from = s.time, to = s.time + dt;
+            bool inclusive = s.fireFromStart;
+            s.fireFromStart = false;
+            s.time = to;
+            AnimationClip clip = Clip(s);
+            if (clip == null || clip.EventList.Count == 0) return;
+            float len = clip.length > 0f ? clip.length : 1f;
+            int serial = s.serial;
+            int firstCycle = clip.isLooping ? (int)Math.Floor(from / len) : 0;
+            int lastCycle = clip.isLooping ? (int)Math.Floor(to / len) : 0;
+            for (int cycle = firstCycle; cycle <= lastCycle; cycle++)
+            {
+                foreach (AnimationEvent e in clip.EventList.ToArray())
+                {
+                    float t = e.time + cycle * len;
+                    bool due = (t > from || (inclusive && t == from)) && t <= to;
+                    if (!due) continue;
+                    Fire(e);
+                    if (this == null || s.serial != serial) return;   // the event changed the state
+                }
+            }
+        }
+
+        /// <summary>Calls the event's method on each script of this object, with the parameter its signature takes.</summary>
+        void Fire(AnimationEvent e)
+        {
+            bool received = false;
+            foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
+            {
+                if (mb == null) continue;
+                MethodInfo m = FindMethod(mb.GetType(), e.functionName);
+                if (m == null) continue;
+                received = true;
+                ParameterInfo[] ps = m.GetParameters();
+                object[] args;
+                if (ps.Length == 0) args = null;
+                else
+                {
+                    Type t = ps[0].ParameterType;
+                    object arg = t == typeof(AnimationEvent) ? e
+                        : t == typeof(string) ? e.stringParameter
+                        : t == typeof(float) ? e.floatParameter
+                        : t == typeof(int) ? e.intParameter
+                        : t.IsEnum ? Enum.ToObject(t, e.intParameter)
+                        : (object)e.objectReferenceParameter;
+                    args = new[] { arg };
+                }
+                try { m.Invoke(mb, args); }
+                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+            }
+            if (!received)
+                Debug.LogError("'" + name + "' AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");
+        }
+
+        static MethodInfo FindMethod(Type type, string name)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name == name && m.GetParameters().Length <= 1) return m;
+            return null;
+        }
+
+        /// <summary>After Update each frame: every enabled Animator on an active object advances.</summary>
+        internal static void StepAll()
+        {
+            var all = new List<Animator>();
+            foreach (GameObject go in EngineLinks.LiveObjects())
+            {
+                if (go == null || !go.activeInHierarchy) continue;
+                all.AddRange(go.GetComponents<Animator>());
+            }
+            foreach (Animator a in all)
+            {
+                if (a == null || !a.enabled || !a.gameObject.activeInHierarchy) continue;
+                a.Update(a.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
+            }
+        }
+    }
+}

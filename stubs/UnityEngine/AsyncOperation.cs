@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine (UnityEngine): AsyncOperation (a load that completes on a later frame).
+using System;
+
+namespace UnityEngine
+{
+    public partial class AsyncOperation : YieldInstruction
+    {
+        internal bool m_Done;
+        internal float m_Progress;
+
+        public bool isDone => m_Done;
+        public float progress => m_Progress;
+        public bool allowSceneActivation { get; set; } = true;
+        public int priority { get; set; }
+
+        public event Action<AsyncOperation> completed;
+
+        internal void Complete()
+        {
+            m_Done = true;
+            m_Progress = 1f;
+            Action<AsyncOperation> c = completed;
+            c?.Invoke(this);
+        }
+    }
+}
