@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine (UnityEngine): WaitUntil.
+using System;
+
+namespace UnityEngine
+{
+    public sealed partial class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> m_Predicate;
+
+        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
+
+        public override bool keepWaiting => !m_Predicate();
+    }
+}
