@@ -15,6 +15,9 @@ namespace UnityEngine
 
         public event Action<AsyncOperation> completed;
 
+        /// <summary>A coroutine that yields this waits until it is done.</summary>
+        internal override bool KeepWaiting => !m_Done;
+
         internal void Complete()
         {
             m_Done = true;

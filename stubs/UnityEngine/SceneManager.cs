@@ -70,7 +70,7 @@ namespace UnityEngine.SceneManagement
                 loaded.Clear();
             }
             if (!loaded.Contains(name)) loaded.Add(name);
-            if (mode == LoadSceneMode.Single || active == null) active = name;
+            if (mode == LoadSceneMode.Single || active == null) Engine.activeSceneName = active = name;
             if (builders.TryGetValue(name, out Action build))
             {
                 string before = Engine.loadingScene;
