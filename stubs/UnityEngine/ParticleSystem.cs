@@ -14,6 +14,9 @@ namespace UnityEngine
 
         public bool isPlaying => m_Playing;
 
+        /// <summary>No particles are simulated: while playing there is said to be one, once stopped none.</summary>
+        public int particleCount => m_Playing ? 1 : 0;
+
         public EmissionModule emission => m_Emission ??= new EmissionModule();
 
         public void Play() => Play(true);
