@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Photon.Pun;
-using Photon.Realtime;
 
 namespace Solvenex {
     /// <summary>

@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Photon.Pun;
-using Photon.Realtime;
 using OPS.Obfuscator.Attribute;
 
 namespace Solvenex

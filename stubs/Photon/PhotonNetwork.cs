@@ -1,0 +1,807 @@
+// Stand-in for Photon (PUN classic, as this game modified it): PhotonNetwork against a Photon server on this
+// machine that holds just this program's player; offlineMode works as PUN's offline mode.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Hashtable = ExitGames.Client.Photon.Hashtable;
+
+public static partial class PhotonNetwork
+{
+    public const string versionPUN = "1.90";
+    public static readonly NetworkingPeer networkingPeer = new NetworkingPeer();
+    public static ServerSettings PhotonServerSettings = new ServerSettings();
+
+    public static int sendRate = 20;
+    public static int sendRateOnSerialize = 10;
+    /// <summary>This game's addition: the serialize rate of views marked isQuickSerialize.</summary>
+    public static int sendRateOnQuickSerialize = 20;
+    public static bool isMessageQueueRunning = true;
+    /// <summary>This game's addition: the coming connection is only to the name server (to ping regions).</summary>
+    public static bool IsJustConnectToNameServer;
+    public static bool autoJoinLobby;
+    public static int MaxResendsBeforeDisconnect = 5;
+    public static int PacketLossByCrcCheck { get { return 0; } }
+    public static int ResentReliableCommands { get { return 0; } }
+
+    private static bool isOfflineMode;
+    private static bool peerConnected;
+    private static bool peerConnecting;
+    private static ClientState state = ClientState.PeerCreated;
+    private static bool inLobby;
+    private static Room currentRoom;
+    private static string gameVersion;
+    private static int lastUsedViewSubId;
+    private static int lastUsedInstantiationId;
+    private static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, string.Empty);
+    private static readonly Dictionary<string, int> nextActorNr = new Dictionary<string, int>();
+
+    /// <summary>The rooms on the local server (all made by this program).</summary>
+    private static readonly List<Room> serverRooms = new List<Room>();
+    private static readonly Queue<Action> queued = new Queue<Action>();
+    private static HashSet<GameObject> SendMonoMessageTargets;
+    private static Type SendMonoMessageTargetType = typeof(UnityEngine.MonoBehaviour);
+
+    #region state
+
+    public static bool offlineMode
+    {
+        get { return isOfflineMode; }
+        set
+        {
+            if (value == isOfflineMode) return;
+            if (value && connected)
+            {
+                Debug.LogError("Can't start OFFLINE mode while connected!");
+                return;
+            }
+            EnsureHandler();
+            isOfflineMode = value;
+            currentRoom = null;
+            ChangeLocalID(-1);
+            if (isOfflineMode)
+            {
+                SendMonoMessage("OnConnectedToMaster");
+            }
+        }
+    }
+
+    public static bool connected
+    {
+        get { return isOfflineMode || peerConnected; }
+    }
+
+    public static bool connecting { get { return peerConnecting && !isOfflineMode; } }
+
+    public static ConnectionState connectionState
+    {
+        get
+        {
+            if (isOfflineMode) return ConnectionState.Connected;
+            if (peerConnecting) return ConnectionState.Connecting;
+            if (peerConnected) return state == ClientState.Disconnecting ? ConnectionState.Disconnecting : ConnectionState.Connected;
+            return ConnectionState.Disconnected;
+        }
+    }
+
+    public static ClientState connectionStateDetailed
+    {
+        get
+        {
+            if (isOfflineMode) return currentRoom != null ? ClientState.Joined : ClientState.ConnectedToMaster;
+            return state;
+        }
+    }
+
+    public static ServerConnection Server { get; private set; }
+
+    public static CloudRegionCode CloudRegion { get { return networkingPeer.CloudRegion; } }
+
+    public static bool insideLobby { get { return inLobby; } }
+
+    public static bool inRoom { get { return connectionStateDetailed == ClientState.Joined && currentRoom != null; } }
+
+    public static Room room { get { return inRoom ? currentRoom : null; } }
+
+    public static PhotonPlayer player { get { return localPlayer; } }
+
+    public static PhotonPlayer masterClient
+    {
+        get
+        {
+            if (isOfflineMode) return localPlayer;
+            if (currentRoom == null) return null;
+            PhotonPlayer p;
+            networkingPeer.mActors.TryGetValue(currentRoom.MasterClientId, out p);
+            return p;
+        }
+    }
+
+    public static bool isMasterClient
+    {
+        get { return isOfflineMode || (currentRoom != null && currentRoom.MasterClientId == localPlayer.ID); }
+    }
+
+    public static PhotonPlayer[] playerList
+    {
+        get { return currentRoom == null ? new PhotonPlayer[0] : networkingPeer.mActors.Values.OrderBy(p => p.ID).ToArray(); }
+    }
+
+    public static int countOfPlayersInRooms
+    {
+        get { int n = 0; foreach (Room r in serverRooms) n += r.PlayerCount; return n; }
+    }
+
+    public static double time { get { return Time.time; } }
+
+    public static int ServerTimestamp { get { return (int)(Time.time * 1000); } }
+
+    /// <summary>The round trip to the local server.</summary>
+    public static int GetPing() { return isOfflineMode ? 0 : 1; }
+
+    public static PhotonHandler photonMono { get { return EnsureHandler(); } }
+
+    #endregion
+
+    #region connection
+
+    public static bool ConnectUsingSettings(string gameVersion)
+    {
+        return Connect(gameVersion, false, CloudRegionCode.none);
+    }
+
+    public static bool ConnectToNameServer(string gameVersion)
+    {
+        return Connect(gameVersion, true, CloudRegionCode.none);
+    }
+
+    /// <summary>Connects again to the master server of the last region.</summary>
+    public static bool Reconnect()
+    {
+        if (peerConnected || peerConnecting) { Debug.LogWarning("Reconnect() failed. It seems the client wasn't connected before?! Current state: " + connectionStateDetailed); return false; }
+        return Connect(gameVersion, false, networkingPeer.CloudRegion);
+    }
+
+    private static bool Connect(string version, bool nameServerOnly, CloudRegionCode region)
+    {
+        if (isOfflineMode) { Debug.LogWarning("ConnectUsingSettings() disabled the offline mode. No longer offline."); offlineMode = false; }
+        if (peerConnected || peerConnecting)
+        {
+            Debug.LogWarning("ConnectUsingSettings() failed. Can only connect while in state 'Disconnected'. Current state: " + connectionStateDetailed);
+            return false;
+        }
+        EnsureHandler();
+        gameVersion = version;
+        peerConnecting = true;
+        state = ClientState.ConnectingToNameServer;
+        Enqueue(() =>
+        {
+            peerConnecting = false;
+            peerConnected = true;
+            Server = ServerConnection.NameServer;
+            state = ClientState.ConnectedToNameServer;
+            networkingPeer.AvailableRegions = RegionsOf(networkingPeer.NameServerHost);
+            SendMonoMessage("OnConnectedToPhoton");
+            if (nameServerOnly) return;
+            CloudRegionCode target = region;
+            if (target == CloudRegionCode.none) target = PhotonHandler.BestRegionCodeInPreferences;
+            if (target == CloudRegionCode.none) target = networkingPeer.AvailableRegions[0].Code;
+            EnterMaster(target);
+        });
+        return true;
+    }
+
+    internal static bool ConnectToMaster(CloudRegionCode region)
+    {
+        if (!peerConnected || Server != ServerConnection.NameServer) return false;
+        Enqueue(() => { if (peerConnected) EnterMaster(region); });
+        return true;
+    }
+
+    private static void EnterMaster(CloudRegionCode region)
+    {
+        networkingPeer.CloudRegion = region;
+        Server = ServerConnection.MasterServer;
+        state = ClientState.ConnectedToMaster;
+        PhotonHandler.BestRegionCodeCurrently = region;
+        if (autoJoinLobby) { JoinLobbyNow(); }
+        else SendMonoMessage("OnConnectedToMaster");
+    }
+
+    /// <summary>The name server of the cn host lists the cn region; the other lists the rest.</summary>
+    private static List<Region> RegionsOf(string nameServerHost)
+    {
+        var codes = nameServerHost == networkingPeer.NameServerHost_cn
+            ? new[] { CloudRegionCode.cn }
+            : new[] { CloudRegionCode.asia, CloudRegionCode.au, CloudRegionCode.cae, CloudRegionCode.eu, CloudRegionCode.jp, CloudRegionCode.kr, CloudRegionCode.sa, CloudRegionCode.us, CloudRegionCode.usw };
+        return codes.Select(c => new Region { Code = c, HostAndPort = nameServerHost + "/" + c }).ToList();
+    }
+
+    public static void OverrideBestCloudServer(CloudRegionCode region)
+    {
+        PhotonHandler.BestRegionCodeInPreferences = region;
+    }
+
+    public static void Disconnect()
+    {
+        if (isOfflineMode)
+        {
+            isOfflineMode = false;
+            currentRoom = null;
+            ChangeLocalID(-1);
+            state = ClientState.Disconnected;
+            SendMonoMessage("OnDisconnectedFromPhoton");
+            return;
+        }
+        if (!peerConnected && !peerConnecting) return;
+        state = ClientState.Disconnecting;
+        Enqueue(() =>
+        {
+            LeaveServerRoom();
+            inLobby = false;
+            peerConnected = false;
+            peerConnecting = false;
+            state = ClientState.Disconnected;
+            SendMonoMessage("OnDisconnectedFromPhoton");
+        });
+    }
+
+    public static bool SendOutgoingCommands() { return false; }
+
+    #endregion
+
+    #region lobby and rooms
+
+    public static bool JoinLobby()
+    {
+        if (isOfflineMode || !peerConnected || Server != ServerConnection.MasterServer || currentRoom != null) return false;
+        Enqueue(JoinLobbyNow);
+        return true;
+    }
+
+    private static void JoinLobbyNow()
+    {
+        inLobby = true;
+        state = ClientState.JoinedLobby;
+        SendMonoMessage("OnJoinedLobby");
+        SendMonoMessage("OnReceivedRoomListUpdate");
+    }
+
+    public static bool LeaveLobby()
+    {
+        if (!inLobby) return false;
+        Enqueue(() =>
+        {
+            inLobby = false;
+            state = ClientState.ConnectedToMaster;
+            SendMonoMessage("OnLeftLobby");
+        });
+        return true;
+    }
+
+    public static RoomInfo[] GetRoomList()
+    {
+        if (isOfflineMode || !inLobby) return new RoomInfo[0];
+        return serverRooms.Where(r => r.IsVisible).Cast<RoomInfo>().ToArray();
+    }
+
+    public static bool CreateRoom(string roomName)
+    {
+        return CreateRoom(roomName, null, null);
+    }
+
+    public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        if (isOfflineMode)
+        {
+            if (currentRoom != null) { Debug.LogError("CreateRoom failed. In offline mode you still have to leave a room to enter another."); return false; }
+            EnterOfflineRoom(roomName, roomOptions, true);
+            return true;
+        }
+        if (!CanEnterRoom("CreateRoom")) return false;
+        Enqueue(() => CreateRoomNow(roomName, roomOptions));
+        return true;
+    }
+
+    public static bool JoinRoom(string roomName)
+    {
+        if (isOfflineMode)
+        {
+            if (currentRoom != null) { Debug.LogError("JoinRoom failed. In offline mode you still have to leave a room to enter another."); return false; }
+            EnterOfflineRoom(roomName, null, true);
+            return true;
+        }
+        if (!CanEnterRoom("JoinRoom")) return false;
+        if (string.IsNullOrEmpty(roomName)) { Debug.LogError("JoinRoom failed. A roomname is required. If you don't know one, how will you join?"); return false; }
+        Enqueue(() =>
+        {
+            Room r = serverRooms.FirstOrDefault(x => x.Name == roomName);
+            if (r == null) { RoomFailed("OnPhotonJoinRoomFailed", 32758, "Game does not exist"); return; }
+            JoinServerRoom(r, false);
+        });
+        return true;
+    }
+
+    public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
+    {
+        if (isOfflineMode)
+        {
+            if (currentRoom != null) { Debug.LogError("JoinOrCreateRoom failed. In offline mode you still have to leave a room to enter another."); return false; }
+            EnterOfflineRoom(roomName, roomOptions, true);
+            return true;
+        }
+        if (!CanEnterRoom("JoinOrCreateRoom")) return false;
+        if (string.IsNullOrEmpty(roomName)) { Debug.LogError("JoinOrCreateRoom failed. A roomname is required. If you don't know one, how will you join?"); return false; }
+        Enqueue(() =>
+        {
+            Room r = serverRooms.FirstOrDefault(x => x.Name == roomName);
+            if (r == null) CreateRoomNow(roomName, roomOptions);
+            else JoinServerRoom(r, false);
+        });
+        return true;
+    }
+
+    public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
+    {
+        if (isOfflineMode)
+        {
+            if (currentRoom != null) { Debug.LogError("JoinRandomRoom failed. In offline mode you still have to leave a room to enter another."); return false; }
+            EnterOfflineRoom("offline room", null, true);
+            return true;
+        }
+        if (!CanEnterRoom("JoinRandomRoom")) return false;
+        Enqueue(() =>
+        {
+            Room r = serverRooms.FirstOrDefault(x => x.IsOpen && x.IsVisible && x.PlayerCount < (x.MaxPlayers == 0 ? int.MaxValue : x.MaxPlayers)
+                && (expectedMaxPlayers == 0 || x.MaxPlayers == expectedMaxPlayers)
+                && (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(kv => Equals(x.CustomProperties[kv.Key], kv.Value))));
+            if (r == null) { RoomFailed("OnPhotonRandomJoinFailed", 32760, "No match found"); return; }
+            JoinServerRoom(r, false);
+        });
+        return true;
+    }
+
+    public static bool LeaveRoom(bool becomeInactive = true)
+    {
+        if (isOfflineMode)
+        {
+            currentRoom = null;
+            SendMonoMessage("OnLeftRoom");
+            return true;
+        }
+        if (currentRoom == null) { Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one. State: " + connectionStateDetailed); return false; }
+        state = ClientState.Leaving;
+        Enqueue(() =>
+        {
+            if (!peerConnected) return;
+            LeaveServerRoom();
+            SendMonoMessage("OnLeftRoom");
+            Server = ServerConnection.MasterServer;
+            state = ClientState.ConnectedToMaster;
+            if (autoJoinLobby) JoinLobbyNow();
+            else SendMonoMessage("OnConnectedToMaster");
+        });
+        return true;
+    }
+
+    public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
+    {
+        if (!inRoom || !isMasterClient || masterClientPlayer == null) return false;
+        SwitchMasterClient(masterClientPlayer.ID);
+        return true;
+    }
+
+    internal static void SwitchMasterClient(int playerId)
+    {
+        if (currentRoom == null || currentRoom.MasterClientId == playerId) return;
+        PhotonPlayer p;
+        if (!networkingPeer.mActors.TryGetValue(playerId, out p)) return;
+        currentRoom.MasterClientId = playerId;
+        SendMonoMessage("OnMasterClientSwitched", p);
+    }
+
+    public static PhotonPlayer GetPlayer(int ID) { return PhotonPlayer.Find(ID); }
+
+    public static bool SetPlayerCustomProperties(Hashtable customProperties)
+    {
+        if (customProperties == null) { customProperties = new Hashtable(); foreach (object k in localPlayer.CustomProperties.Keys) customProperties[k] = null; }
+        localPlayer.SetCustomProperties(customProperties);
+        return true;
+    }
+
+    private static bool CanEnterRoom(string what)
+    {
+        if (!peerConnected || Server != ServerConnection.MasterServer || currentRoom != null || state == ClientState.Joining || state == ClientState.Leaving)
+        {
+            Debug.LogError(what + " failed. Client is not on Master Server or not yet ready to call operations. Wait for callback: OnJoinedLobby or OnConnectedToMaster.");
+            return false;
+        }
+        state = ClientState.Joining;
+        return true;
+    }
+
+    private static void CreateRoomNow(string roomName, RoomOptions options)
+    {
+        if (!peerConnected) return;
+        if (string.IsNullOrEmpty(roomName)) roomName = Guid.NewGuid().ToString();
+        if (serverRooms.Any(x => x.Name == roomName)) { RoomFailed("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist."); return; }
+        Room r = new Room(roomName, options);
+        serverRooms.Add(r);
+        JoinServerRoom(r, true);
+    }
+
+    private static void JoinServerRoom(Room r, bool created)
+    {
+        if (!r.IsOpen) { RoomFailed("OnPhotonJoinRoomFailed", 32764, "Game closed"); return; }
+        if (r.MaxPlayers > 0 && r.PlayerCount >= r.MaxPlayers) { RoomFailed("OnPhotonJoinRoomFailed", 32765, "Game full"); return; }
+        int nr;
+        nextActorNr.TryGetValue(r.Name, out nr);
+        nr++;
+        nextActorNr[r.Name] = nr;
+        ChangeLocalID(nr);
+        r.players.Add(localPlayer);
+        if (r.PlayerCount == 1) r.MasterClientId = nr;
+        currentRoom = r;
+        inLobby = false;
+        Server = ServerConnection.GameServer;
+        state = ClientState.Joined;
+        if (created) SendMonoMessage("OnCreatedRoom");
+        SendMonoMessage("OnJoinedRoom");
+    }
+
+    private static void RoomFailed(string callback, short code, string message)
+    {
+        state = inLobby ? ClientState.JoinedLobby : ClientState.ConnectedToMaster;
+        SendMonoMessage(callback, code, message);
+    }
+
+    /// <summary>Takes the local player out of the server room (an empty room is closed) and cleans up what
+    /// the player instantiated, as PUN does when the room's AutoCleanUp is on.</summary>
+    private static void LeaveServerRoom()
+    {
+        Room r = currentRoom;
+        if (r == null) return;
+        currentRoom = null;
+        r.players.Remove(localPlayer);
+        if (r.PlayerCount == 0) { serverRooms.Remove(r); nextActorNr.Remove(r.Name); }
+        ChangeLocalID(-1);
+        if (r.AutoCleanUp) LocalCleanupAnythingInstantiated();
+    }
+
+    private static void EnterOfflineRoom(string roomName, RoomOptions roomOptions, bool createdRoom)
+    {
+        currentRoom = new Room(roomName, roomOptions);
+        ChangeLocalID(1);
+        currentRoom.players.Add(localPlayer);
+        currentRoom.MasterClientId = 1;
+        if (createdRoom) SendMonoMessage("OnCreatedRoom");
+        SendMonoMessage("OnJoinedRoom");
+    }
+
+    private static void ChangeLocalID(int newID)
+    {
+        networkingPeer.mActors.Clear();
+        localPlayer.actorID = newID;
+        if (newID > 0) networkingPeer.mActors[newID] = localPlayer;
+    }
+
+    #endregion
+
+    #region instantiate, destroy, scenes
+
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group)
+    {
+        return Instantiate(prefabName, position, rotation, group, null);
+    }
+
+    /// <summary>Loads the prefab with Resources.Load, gives its views new ids, and makes the copy as PUN does:
+    /// the copy's views are registered with the instantiationData, then it gets OnPhotonInstantiate.</summary>
+    public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
+    {
+        if (!connected || !inRoom)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Client should be in a room. Current connectionStateDetailed: " + connectionStateDetailed);
+            return null;
+        }
+        GameObject prefabGo = Resources.Load(prefabName) as GameObject;
+        if (prefabGo == null)
+        {
+            Debug.LogError("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
+            return null;
+        }
+        if (prefabGo.GetComponent<PhotonView>() == null)
+        {
+            Debug.LogError("Failed to Instantiate prefab:" + prefabName + ". Prefab must have a PhotonView component.");
+            return null;
+        }
+        PhotonView[] views = prefabGo.GetComponentsInChildren<PhotonView>(true);
+        int instantiationId = ++lastUsedInstantiationId;
+        for (int i = 0; i < views.Length; i++)
+        {
+            views[i].viewIdField = AllocateViewID(localPlayer.ID);
+            views[i].ownerId = localPlayer.ID;
+            views[i].instantiationId = instantiationId;
+            views[i].isRuntimeInstantiated = true;
+            views[i].instantiationDataField = data;
+        }
+        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefabGo, position, rotation);
+        for (int i = 0; i < views.Length; i++)
+        {
+            views[i].viewIdField = 0;
+            views[i].ownerId = 0;
+            views[i].instantiationId = 0;
+            views[i].isRuntimeInstantiated = false;
+            views[i].instantiationDataField = null;
+        }
+        SendMessageTo(go, "OnPhotonInstantiate", new object[] { new PhotonMessageInfo(localPlayer, ServerTimestamp, null) }, false);
+        return go;
+    }
+
+    private static int AllocateViewID(int ownerId)
+    {
+        int owner = ownerId < 0 ? 0 : ownerId;
+        while (true)
+        {
+            lastUsedViewSubId = lastUsedViewSubId % (PhotonView.MAX_VIEW_IDS - 1) + 1;
+            int id = owner * PhotonView.MAX_VIEW_IDS + lastUsedViewSubId;
+            if (!networkingPeer.photonViewList.ContainsKey(id)) return id;
+        }
+    }
+
+    public static void Destroy(PhotonView targetView)
+    {
+        if (targetView != null) Destroy(targetView.gameObject);
+        else Debug.LogError("Destroy(targetPhotonView) failed, cause targetPhotonView is null.");
+    }
+
+    public static void Destroy(GameObject targetGo)
+    {
+        if (targetGo == null) { Debug.LogError("Destroy(targetGo) failed, cause targetGo is null."); return; }
+        PhotonView view = targetGo.GetComponent<PhotonView>();
+        if (view == null) { Debug.LogError("Failed to 'network-remove' GameObject because has no PhotonView components: " + targetGo); return; }
+        if (!(view.isMine || isMasterClient) && !isOfflineMode)
+        {
+            Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient taking over for owner who left: " + view);
+            return;
+        }
+        networkingPeer.RemoveInstantiatedGO(targetGo, false);
+    }
+
+    public static void DestroyAll()
+    {
+        if (!isMasterClient) { Debug.LogError("Couldn't call DestroyAll() as only the master client is allowed to call this."); return; }
+        LocalCleanupAnythingInstantiated();
+    }
+
+    private static void LocalCleanupAnythingInstantiated()
+    {
+        var instantiated = new HashSet<GameObject>();
+        foreach (PhotonView view in networkingPeer.photonViewList.Values.ToList())
+        {
+            if (view != null && view.isRuntimeInstantiated) instantiated.Add(view.gameObject);
+        }
+        foreach (GameObject go in instantiated) networkingPeer.RemoveInstantiatedGO(go, true);
+        lastUsedViewSubId = 0;
+    }
+
+    /// <summary>Nothing is buffered on the server for others: there are none.</summary>
+    public static void RemoveRPCs(PhotonView targetPhotonView) { }
+    public static void RemoveRPCs(PhotonPlayer targetPlayer) { }
+
+    public static void LoadLevel(string levelName)
+    {
+        SceneManager.LoadScene(levelName);
+    }
+
+    public static void LoadLevel(int levelNumber)
+    {
+        SceneManager.LoadScene(levelNumber);
+    }
+
+    #endregion
+
+    #region RPC and messages
+
+    internal static void RPC(PhotonView view, string methodName, PhotonTargets target, object[] parameters)
+    {
+        if (!VerifyCanUseNetwork()) return;
+        if (currentRoom == null) Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
+        if (view.viewID < 1) Debug.LogError("Illegal view ID:" + view.viewID + " method: " + methodName + " GO:" + view.gameObject.name);
+        switch (target)
+        {
+            case PhotonTargets.Others:
+            case PhotonTargets.OthersBuffered:
+                return; // no other player is on the server
+            case PhotonTargets.MasterClient:
+                if (!isMasterClient) return;
+                break;
+        }
+        ExecuteRpc(view, methodName, parameters);
+    }
+
+    internal static void RPC(PhotonView view, string methodName, PhotonPlayer targetPlayer, object[] parameters)
+    {
+        if (!VerifyCanUseNetwork()) return;
+        if (targetPlayer == null) { Debug.LogError("RPC - targetPlayer is null"); return; }
+        if (targetPlayer != localPlayer) return;
+        ExecuteRpc(view, methodName, parameters);
+    }
+
+    private static bool VerifyCanUseNetwork()
+    {
+        if (connected) return true;
+        Debug.LogError("Cannot send messages when not connected. Either connect to Photon OR use offline mode!");
+        return false;
+    }
+
+    /// <summary>Calls the [PunRPC] method of that name on each MonoBehaviour of the view's object, with the
+    /// arguments and, where the method asks for it as its last parameter, a PhotonMessageInfo.</summary>
+    private static void ExecuteRpc(PhotonView view, string methodName, object[] args)
+    {
+        if (args == null) args = new object[0];
+        var info = new PhotonMessageInfo(localPlayer, ServerTimestamp, view);
+        int receivers = 0;
+        foreach (UnityEngine.MonoBehaviour mb in view.GetComponents<UnityEngine.MonoBehaviour>())
+        {
+            if (mb == null) continue;
+            foreach (MethodInfo mi in RpcMethods(mb.GetType()))
+            {
+                if (mi.Name != methodName) continue;
+                ParameterInfo[] ps = mi.GetParameters();
+                object[] callArgs = null;
+                if (ps.Length == args.Length && TypesMatch(ps, args, args.Length)) callArgs = args;
+                else if (ps.Length == args.Length + 1 && ps[ps.Length - 1].ParameterType == typeof(PhotonMessageInfo) && TypesMatch(ps, args, args.Length))
+                {
+                    callArgs = new object[args.Length + 1];
+                    Array.Copy(args, callArgs, args.Length);
+                    callArgs[args.Length] = info;
+                }
+                if (callArgs == null) continue;
+                receivers++;
+                object result = mi.Invoke(mb, callArgs);
+                if (result is IEnumerator) mb.StartCoroutine((IEnumerator)result);
+                break;
+            }
+        }
+        if (receivers == 0)
+        {
+            Debug.LogError("PhotonView with ID " + view.viewID + " has no method \"" + methodName + "\" marked with the [PunRPC](C#) or @PunRPC(JS) property! Args: " + string.Join(", ", args.Select(a => a == null ? "null" : a.GetType().Name)));
+        }
+    }
+
+    private static bool TypesMatch(ParameterInfo[] ps, object[] args, int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            if (args[i] == null) continue;
+            Type want = ps[i].ParameterType, have = args[i].GetType();
+            if (want.IsAssignableFrom(have)) continue;
+            if (want.IsEnum && Enum.GetUnderlyingType(want) == have) continue;
+            return false;
+        }
+        return true;
+    }
+
+    private static readonly Dictionary<Type, List<MethodInfo>> rpcMethodCache = new Dictionary<Type, List<MethodInfo>>();
+
+    private static List<MethodInfo> RpcMethods(Type type)
+    {
+        List<MethodInfo> list;
+        if (rpcMethodCache.TryGetValue(type, out list)) return list;
+        list = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .Where(m => m.IsDefined(typeof(PunRPC), true)).ToList();
+        rpcMethodCache[type] = list;
+        return list;
+    }
+
+    /// <summary>From now on PUN's callbacks go only to the objects that hold a component of this type now.</summary>
+    public static void CacheSendMonoMessageTargets(Type type)
+    {
+        if (type == null) type = SendMonoMessageTargetType;
+        SendMonoMessageTargets = FindGameObjectsWithComponent(type);
+    }
+
+    private static HashSet<GameObject> FindGameObjectsWithComponent(Type type)
+    {
+        var set = new HashSet<GameObject>();
+        foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(type))
+        {
+            var c = o as Component;
+            if (c != null) set.Add(c.gameObject);
+        }
+        return set;
+    }
+
+    /// <summary>Sends a PUN callback by name to the game's objects, as PUN's SendMonoMessage does.</summary>
+    internal static void SendMonoMessage(string methodName, params object[] parameters)
+    {
+        var targets = SendMonoMessageTargets != null ? SendMonoMessageTargets.ToList() : FindGameObjectsWithComponent(SendMonoMessageTargetType).ToList();
+        object[] args = parameters != null && parameters.Length > 1 ? new object[] { parameters } : parameters;
+        foreach (GameObject go in targets)
+        {
+            if (go != null) SendMessageTo(go, methodName, args ?? new object[0], true);
+        }
+    }
+
+    /// <summary>GameObject.SendMessage with DontRequireReceiver: every component of the object that has a method
+    /// of that name (taking the argument, or nothing) gets it.</summary>
+    private static void SendMessageTo(GameObject go, string methodName, object[] args, bool dontRequireReceiver)
+    {
+        foreach (UnityEngine.MonoBehaviour mb in go.GetComponents<UnityEngine.MonoBehaviour>())
+        {
+            if (mb == null) continue;
+            for (Type t = mb.GetType(); t != null && t != typeof(UnityEngine.MonoBehaviour); t = t.BaseType)
+            {
+                MethodInfo mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == methodName && (m.GetParameters().Length == args.Length || m.GetParameters().Length == 0));
+                if (mi == null) continue;
+                object result;
+                try { result = mi.Invoke(mb, mi.GetParameters().Length == 0 ? null : args); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); break; }
+                if (result is IEnumerator) mb.StartCoroutine((IEnumerator)result);
+                break;
+            }
+        }
+    }
+
+    #endregion
+
+    #region the local server's frame
+
+    internal static PhotonHandler EnsureHandler()
+    {
+        if (PhotonHandler.SP == null)
+        {
+            var go = new GameObject("PhotonMono");
+            PhotonHandler.SP = go.AddComponent<PhotonHandler>();
+            UnityEngine.Object.DontDestroyOnLoad(go);
+        }
+        return PhotonHandler.SP;
+    }
+
+    internal static void Enqueue(Action reply)
+    {
+        EnsureHandler();
+        queued.Enqueue(reply);
+    }
+
+    /// <summary>Runs the server's replies that were due by this frame (replies made while running wait a frame).</summary>
+    internal static void RunQueued()
+    {
+        int n = queued.Count;
+        for (int i = 0; i < n && queued.Count > 0; i++) queued.Dequeue()();
+    }
+
+    /// <summary>Back to the state at program start (when the world is torn down).</summary>
+    internal static void ResetLocalServer()
+    {
+        queued.Clear();
+        isOfflineMode = false;
+        peerConnected = peerConnecting = false;
+        state = ClientState.PeerCreated;
+        inLobby = false;
+        currentRoom = null;
+        serverRooms.Clear();
+        nextActorNr.Clear();
+        ChangeLocalID(-1);
+        localPlayer.CustomProperties = new Hashtable();
+        localPlayer.TagObject = null;
+        localPlayer.NickName = string.Empty;
+        networkingPeer.photonViewList.Clear();
+        networkingPeer.CloudRegion = CloudRegionCode.none;
+        networkingPeer.AvailableRegions = null;
+        networkingPeer.NameServerHost = networkingPeer.NameServerHost_abroad;
+        SendMonoMessageTargets = null;
+        lastUsedViewSubId = 0;
+        lastUsedInstantiationId = 0;
+        isMessageQueueRunning = true;
+        IsJustConnectToNameServer = false;
+        PhotonHandler.BestRegionCodeCurrently = CloudRegionCode.none;
+        PhotonHandler.BestRegionCodeInPreferences = CloudRegionCode.none;
+    }
+
+    #endregion
+}

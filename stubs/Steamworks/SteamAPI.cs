@@ -1,0 +1,207 @@
+// Stand-in for Steamworks.NET: the Steam client API on this machine, one local user (id and name from the
+// environment variables STEAM_USER_ID and STEAM_USER_NAME), lobbies, stats and remote files kept here; DLC not owned.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+
+namespace Steamworks
+{
+    public static partial class SteamAPI
+    {
+        private static readonly Queue<Action> queued = new Queue<Action>();
+        private static ulong lastCall;
+        internal static readonly List<Action> onShutdown = new List<Action>();
+
+        public static bool Init() { return true; }
+
+        /// <summary>Delivers the callbacks and call results due by now (ones raised while delivering wait a frame).</summary>
+        public static void RunCallbacks()
+        {
+            int n = queued.Count;
+            for (int i = 0; i < n && queued.Count > 0; i++) queued.Dequeue()();
+        }
+
+        /// <summary>Ends the session: the lobbies, stats, registered callbacks and pending replies of this run are gone.</summary>
+        public static void Shutdown()
+        {
+            queued.Clear();
+            foreach (Action clear in onShutdown) clear();
+            SteamMatchmaking.Clear();
+            SteamUserStats.Clear();
+        }
+
+        internal static void Post<T>(T callback)
+        {
+            queued.Enqueue(() => Callback<T>.Dispatch(callback));
+        }
+
+        internal static SteamAPICall_t Call<T>(Func<T> result)
+        {
+            var call = new SteamAPICall_t(++lastCall);
+            queued.Enqueue(() => CallResult<T>.Dispatch(call, result()));
+            return call;
+        }
+    }
+
+    public static partial class SteamUser
+    {
+        internal static uint AccountId
+        {
+            get
+            {
+                uint id;
+                return uint.TryParse(Environment.GetEnvironmentVariable("STEAM_USER_ID"), out id) && id != 0 ? id : 1u;
+            }
+        }
+
+        internal static string PersonaName
+        {
+            get
+            {
+                string name = Environment.GetEnvironmentVariable("STEAM_USER_NAME");
+                return string.IsNullOrEmpty(name) ? "Player" : name;
+            }
+        }
+
+        public static CSteamID GetSteamID()
+        {
+            return new CSteamID(new AccountID_t(AccountId), 1, EUniverse.k_EUniversePublic, EAccountType.k_EAccountTypeIndividual);
+        }
+
+        // No microphone here: recording gives no samples.
+        public static void StartVoiceRecording() { }
+        public static void StopVoiceRecording() { }
+        public static EVoiceResult GetAvailableVoice(out uint pcbCompressed) { pcbCompressed = 0; return EVoiceResult.k_EVoiceResultNoData; }
+        public static EVoiceResult GetVoice(bool bWantCompressed, byte[] pDestBuffer, uint cbDestBufferSize, out uint nBytesWritten) { nBytesWritten = 0; return EVoiceResult.k_EVoiceResultNoData; }
+        public static EVoiceResult DecompressVoice(byte[] pCompressed, uint cbCompressed, byte[] pDestBuffer, uint cbDestBufferSize, out uint nBytesWritten, uint nDesiredSampleRate) { nBytesWritten = 0; return EVoiceResult.k_EVoiceResultNoData; }
+        public static uint GetVoiceOptimalSampleRate() { return 11025; }
+    }
+
+    public static partial class SteamApps
+    {
+        /// <summary>DLC is not owned here.</summary>
+        public static bool BIsDlcInstalled(AppId_t appID) { return false; }
+        public static string GetCurrentGameLanguage() { return "english"; }
+    }
+
+    public static partial class SteamUtils
+    {
+        public static string GetSteamUILanguage() { return "english"; }
+        public static string GetIPCountry() { return "US"; }
+        // No avatar images are set for anyone.
+        public static bool GetImageSize(int iImage, out uint pnWidth, out uint pnHeight) { pnWidth = 0; pnHeight = 0; return false; }
+        public static bool GetImageRGBA(int iImage, byte[] pubDest, int nDestBufferSize) { return false; }
+    }
+
+    public static partial class SteamFriends
+    {
+        public static string GetFriendPersonaName(CSteamID steamIDFriend)
+        {
+            return steamIDFriend == SteamUser.GetSteamID() ? SteamUser.PersonaName : "[unknown]";
+        }
+
+        public static int GetLargeFriendAvatar(CSteamID steamIDFriend) { return 0; }
+
+        // The overlay is not shown here.
+        public static void ActivateGameOverlay(string pchDialog) { }
+        public static void ActivateGameOverlayToUser(string pchDialog, CSteamID steamID) { }
+    }
+
+    public static partial class SteamUserStats
+    {
+        private static readonly Dictionary<string, bool> achievements = new Dictionary<string, bool>();
+        private static readonly Dictionary<string, int> stats = new Dictionary<string, int>();
+        private static readonly List<string> unlockedSinceStore = new List<string>();
+
+        public static bool RequestCurrentStats()
+        {
+            SteamAPI.Post(new UserStatsReceived_t { m_eResult = EResult.k_EResultOK, m_steamIDUser = SteamUser.GetSteamID() });
+            return true;
+        }
+
+        public static bool GetAchievement(string pchName, out bool pbAchieved)
+        {
+            achievements.TryGetValue(pchName, out pbAchieved);
+            return true;
+        }
+
+        public static bool SetAchievement(string pchName)
+        {
+            bool had;
+            if (!achievements.TryGetValue(pchName, out had) || !had) unlockedSinceStore.Add(pchName);
+            achievements[pchName] = true;
+            return true;
+        }
+
+        public static bool GetStat(string pchName, out int pData)
+        {
+            stats.TryGetValue(pchName, out pData);
+            return true;
+        }
+
+        public static bool SetStat(string pchName, int nData)
+        {
+            stats[pchName] = nData;
+            return true;
+        }
+
+        public static bool StoreStats()
+        {
+            SteamAPI.Post(new UserStatsStored_t { m_eResult = EResult.k_EResultOK });
+            foreach (string name in unlockedSinceStore)
+            {
+                SteamAPI.Post(new UserAchievementStored_t { m_rgchAchievementName = name });
+            }
+            unlockedSinceStore.Clear();
+            return true;
+        }
+
+        internal static void Clear() { achievements.Clear(); stats.Clear(); unlockedSinceStore.Clear(); }
+    }
+
+    /// <summary>Steam Cloud files, kept in a folder under the game's data folder.</summary>
+    public static partial class SteamRemoteStorage
+    {
+        private static string PathOf(string file)
+        {
+            string dir = Path.Combine(Application.persistentDataPath, "SteamRemoteStorage");
+            Directory.CreateDirectory(dir);
+            return Path.Combine(dir, file);
+        }
+
+        public static bool FileWrite(string pchFile, byte[] pvData, int cubData)
+        {
+            if (pvData == null || cubData < 0 || cubData > pvData.Length) return false;
+            byte[] data = new byte[cubData];
+            Array.Copy(pvData, data, cubData);
+            File.WriteAllBytes(PathOf(pchFile), data);
+            return true;
+        }
+
+        public static int FileRead(string pchFile, byte[] pvData, int cubDataToRead)
+        {
+            string path = PathOf(pchFile);
+            if (!File.Exists(path)) return 0;
+            byte[] data = File.ReadAllBytes(path);
+            int n = Math.Min(Math.Min(data.Length, cubDataToRead), pvData.Length);
+            Array.Copy(data, pvData, n);
+            return n;
+        }
+    }
+
+    /// <summary>The in-game browser: nothing is shown and no page is fetched; no browser ever becomes ready.</summary>
+    public static partial class SteamHTMLSurface
+    {
+        public static bool Init() { return true; }
+        public static SteamAPICall_t CreateBrowser(string pchUserAgent, string pchUserCSS) { return SteamAPICall_t.Invalid; }
+        public static void RemoveBrowser(HHTMLBrowser unBrowserHandle) { }
+        public static void SetSize(HHTMLBrowser unBrowserHandle, uint unWidth, uint unHeight) { }
+        public static void LoadURL(HHTMLBrowser unBrowserHandle, string pchURL, string pchPostData) { }
+        public static void MouseMove(HHTMLBrowser unBrowserHandle, int x, int y) { }
+        public static void MouseWheel(HHTMLBrowser unBrowserHandle, int nDelta) { }
+        public static void MouseDown(HHTMLBrowser unBrowserHandle, Enum eMouseButton) { }
+        public static void MouseUp(HHTMLBrowser unBrowserHandle, Enum eMouseButton) { }
+        public static void MouseDoubleClick(HHTMLBrowser unBrowserHandle, Enum eMouseButton) { }
+    }
+}
