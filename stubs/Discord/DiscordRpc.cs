@@ -35,6 +35,8 @@ public partial class DiscordRpc
         public string joinSecret;
         public string spectateSecret;
         public bool instance;
+
+        internal RichPresence Copy() { return (RichPresence)MemberwiseClone(); }
     }
 
     public struct DiscordUser
@@ -58,7 +60,7 @@ public partial class DiscordRpc
 
     public static void UpdatePresence(RichPresence presence)
     {
-        CurrentPresence = (RichPresence)presence.MemberwiseClone();
+        CurrentPresence = presence.Copy();
     }
 
     public static void ClearPresence() { CurrentPresence = null; }

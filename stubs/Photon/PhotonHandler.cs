@@ -56,3 +56,10 @@ public partial class PhotonHandler : UnityEngine.MonoBehaviour
         }
     }
 }
+
+/// <summary>PUN's helper for the active scene's name and build index.</summary>
+public partial class SceneManagerHelper
+{
+    public static string ActiveSceneName { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name; } }
+    public static int ActiveSceneBuildIndex { get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex; } }
+}
