@@ -3,7 +3,6 @@ using System.Collections;
 using Solvenex;
 using Solvenex.Debuff;
 using OPS.Obfuscator.Attribute;
-using Solvenex.sdk;
 using System.Collections.Generic;
 
 

@@ -1,4 +1,3 @@
-using GameFramework;
 using OPS.Obfuscator.Attribute;
 using TMPro;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Solvenex;
-using Solvenex.behaviac;
 
 namespace Solvenex
 {

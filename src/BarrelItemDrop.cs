@@ -1,4 +1,3 @@
-using Solvenex.Sys;
 using UnityEngine;
 
 namespace Solvenex {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DDTank;
 using OPS.Obfuscator.Attribute;
 
 namespace Solvenex {

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using GameFramework;
 using OPS.Obfuscator.Attribute;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using STD;
 using UnityEngine;
 
 namespace Solvenex

@@ -1,4 +1,3 @@
-using Surfaced;
 using UnityEngine;
 
 namespace Solvenex

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using OPS.Obfuscator.Attribute;
-using AniNool;
 
 namespace Solvenex
 {

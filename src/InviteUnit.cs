@@ -1,4 +1,3 @@
-using pb;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using OPS.Obfuscator.Attribute;
-using Bomber;
 
 namespace Solvenex
 {

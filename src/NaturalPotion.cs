@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using OPS.Obfuscator.Attribute;
-using Bomber;
 
 namespace Solvenex
 {

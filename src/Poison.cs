@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using OPS.Obfuscator.Attribute;
-using Bomber;
 
 namespace Solvenex
 {

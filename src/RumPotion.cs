@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using OPS.Obfuscator.Attribute;
-using Bomber;
 
 namespace Solvenex
 {

@@ -1,4 +1,3 @@
-using Overstar;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Overstar;
 /// <summary>
 /// 怒狗鱼技能
 /// </summary>

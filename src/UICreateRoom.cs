@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
-using PUNSolvenex;
 using Hunter.UI;
 using UnityEngine.UI;
 using Solvenex;

@@ -1,7 +1,5 @@
-using Common;
 using ExitGames.Client.Photon;
 using MiniJSON;
-using Oelm;
 using OPS.Obfuscator.Attribute;
 using System;
 using System.Collections;

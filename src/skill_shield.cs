@@ -1,4 +1,3 @@
-using Overstar;
 using UnityEngine;
 
 namespace Solvenex
