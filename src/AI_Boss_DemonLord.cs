@@ -1157,7 +1157,7 @@ namespace Solvenex
             else if (GameDifficultyMode.getSingleton().Mode == GameDifficultyMode.DifficultyMode.Nightmare)
             {
                 // Nightmare uses the same 147-cell grid, with a 66% roll (values 0..65 of 0..99)
-                // and a wider 8-unit radius. Difficulty modes other than Expert and Nightmare
+                // and a wider 8-unit radius. Difficulty modes other than Expert (Normal) and Nightmare
                 // spawn nothing.
                 int col = 21;
                 int row = 7;

@@ -332,7 +332,7 @@ namespace Solvenex {
             public int GetMVPScore() {
                 //增加对作弊的防范
                 total_time = StatisticsData.Instance.total_time;
-                if (DDSystem.Instance.gameDataMgr.GetGameMode() == GameMode.NormalMode) {
+                if (DDSystem.Instance.gameDataMgr.GetGameMode() == GameDifficultyMode.DifficultyMode.Normal) {
                     // Normal mode needs more than 720 s (12 min) and other modes more than 900 s
                     // (15 min). A shorter run gets a random score of 1000–1999 or 2000–2999.
                     // total_time is also set to 7200, which is what a later GetRealScore(true) on

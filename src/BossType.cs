@@ -1,0 +1,9 @@
+namespace Solvenex
+{
+    /// <summary>
+    /// The boss of a boss stage (BossStageCtrl.boss_type).
+    /// </summary>
+    public enum BossType
+    {
+    }
+}

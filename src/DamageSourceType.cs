@@ -1,0 +1,10 @@
+namespace Solvenex
+{
+    /// <summary>
+    /// What caused a damage (DamageSourceInfo.source).
+    /// </summary>
+    public enum DamageSourceType
+    {
+        Skill,
+    }
+}

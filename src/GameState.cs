@@ -1,0 +1,10 @@
+namespace Solvenex
+{
+    /// <summary>
+    /// State held by GameStateController; isPlaying() is true for Play.
+    /// </summary>
+    public enum GameState
+    {
+        Play,
+    }
+}
