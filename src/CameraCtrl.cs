@@ -628,7 +628,7 @@ namespace Solvenex
                 return;
             }
             float cam_size = Camera.main.orthographicSize;
-            if (ddSystem.inputCtrl.inputLayer == InputLayer.LOCAL_INPUT)
+            if (ddSystem.inputCtrl.inputLayer == InputController.InputLayer.LOCAL_INPUT)
             {
 
                 float minX;

@@ -25,7 +25,9 @@ namespace Solvenex
             RecordUI,
             GeniusUI,
             ManualUI,
-            IGNORE
+            IGNORE,
+            NORMAL = GAME,
+            LOCAL_INPUT = GAME
         }
 
         /// <summary>
