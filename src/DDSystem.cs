@@ -146,7 +146,7 @@ namespace Solvenex
 
         public int syncLoadEnd_count { get; protected set; }
 
-        public bool IsSyncLoadEnd => ((syncLoadEnd_count >= 7));
+        public bool IsSyncLoadEnd => ((syncLoadEnd_count >= 8));
 
         private static int gameDifficulty = 0;
 
@@ -1203,6 +1203,10 @@ namespace Solvenex
             if (null != base.transform.Find("CoinMgr"))
             {
                 coinMgr = base.transform.Find("CoinMgr").GetComponent<CoinMgr>();
+            }
+            if (null != base.transform.Find("KeyMgr"))
+            {
+                keyMgr = base.transform.Find("KeyMgr").GetComponent<KeyMgr>();
             }
             if (null != base.transform.Find( "PropsMgr"))
             {
