@@ -1,0 +1,9 @@
+namespace Solvenex
+{
+	/// <summary>
+	/// The boss AI of the red pig king; its own behaviour is not among these files, so it acts as the boss base does.
+	/// </summary>
+	public class AI_Boss_PigKingRed : BossAI
+	{
+	}
+}
