@@ -155,6 +155,11 @@ namespace Solvenex
 			return isIn("beKnockedDown");
 		}
 
+		public bool IsInDeadAnim()
+		{
+			return isIn("die");
+		}
+
 		#endregion
 
 		#region moving
