@@ -1,4 +1,3 @@
-using Photon;
 using System;
 using System.Collections.Generic;
 using System.Linq;

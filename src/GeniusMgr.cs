@@ -1,5 +1,4 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using Photon;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using ExitGames.Client.Photon;
-using ExitGames.UtilityScripts;
 using UnityEngine.SceneManagement;
 using MiniJSON;
 
