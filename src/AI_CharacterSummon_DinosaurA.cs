@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using Solvenex;
-using Solvenex.Debuff;
+using static Solvenex.Debuff;
 using OPS.Obfuscator.Attribute;
 using Solvenex.sdk;
 using System.Collections.Generic;

@@ -1,9 +1,9 @@
 using System.Collections;
-using Debuff;
+using static Solvenex.Debuff;
 using ExitGames.Client.Photon;
 using OPS.Obfuscator.Attribute;
 using UnityEngine;
-using DebuffInfo = Debuff.DebuffInfo;
+using DebuffInfo = Solvenex.Debuff.DebuffInfo;
 
 namespace Solvenex
 {

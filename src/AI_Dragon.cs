@@ -1,4 +1,4 @@
-using Debuff;
+using static Solvenex.Debuff;
 using UnityEngine;
 
 namespace Solvenex

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Equipment;
+using static Solvenex.Equipment;
 
 namespace Solvenex
 {

@@ -1,4 +1,4 @@
-using GameData;
+using static Solvenex.GameDataPersistance;
 using UnityEngine;
 using System.Collections;
 

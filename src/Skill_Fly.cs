@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Solvenex;
-using Solvenex.Debuff;
+using static Solvenex.Debuff;
 
 
 

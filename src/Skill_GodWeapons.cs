@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Equipment;
-using Debuff;
+using static Solvenex.Equipment;
+using static Solvenex.Debuff;
 
 namespace Solvenex
 {

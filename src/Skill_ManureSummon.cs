@@ -1,5 +1,5 @@
 using UnityEngine;
-using Solvenex.Debuff;
+using static Solvenex.Debuff;
 
 
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Solvenex;
-using Solvenex.Debuff;
+using static Solvenex.Debuff;
 
 
 

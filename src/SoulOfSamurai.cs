@@ -1,5 +1,5 @@
 using UnityEngine;
-using Equipment;
+using static Solvenex.Equipment;
 
 namespace Solvenex
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameData;
+using static Solvenex.GameDataPersistance;
 using UnityEngine;
 namespace Solvenex
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameData;
+using static Solvenex.GameDataPersistance;
 using System.Collections.Generic;
 
 namespace Solvenex

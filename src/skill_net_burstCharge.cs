@@ -4,7 +4,7 @@ using UnityEngine;
 /// Sets the owner's weapon alight for durationTime, leaves burning ground under the owner every
 /// groundFrameTime, and explodes on any target hit by the spear burst-charge action.
 /// </summary>
-public class skill_net_burstCharge : ExtraObjInNet,Solvenex.Observer
+public class skill_net_burstCharge : Solvenex.ExtraObjInNet,Solvenex.Observer
 {
 	public float explodeTime = 0.2f;
 	public float durationTime = 1f;
