@@ -49,9 +49,10 @@ public static partial class PhotonNetwork
 
     public static bool offlineMode
     {
-        get { return isOfflineMode; }
+        get { Sync(); return isOfflineMode; }
         set
         {
+            Sync();
             if (value == isOfflineMode) return;
             if (value && connected)
             {
@@ -71,15 +72,16 @@ public static partial class PhotonNetwork
 
     public static bool connected
     {
-        get { return isOfflineMode || peerConnected; }
+        get { Sync(); return isOfflineMode || peerConnected; }
     }
 
-    public static bool connecting { get { return peerConnecting && !isOfflineMode; } }
+    public static bool connecting { get { Sync(); return peerConnecting && !isOfflineMode; } }
 
     public static ConnectionState connectionState
     {
         get
         {
+            Sync();
             if (isOfflineMode) return ConnectionState.Connected;
             if (peerConnecting) return ConnectionState.Connecting;
             if (peerConnected) return state == ClientState.Disconnecting ? ConnectionState.Disconnecting : ConnectionState.Connected;
@@ -91,6 +93,7 @@ public static partial class PhotonNetwork
     {
         get
         {
+            Sync();
             if (isOfflineMode) return currentRoom != null ? ClientState.Joined : ClientState.ConnectedToMaster;
             return state;
         }
@@ -100,18 +103,19 @@ public static partial class PhotonNetwork
 
     public static CloudRegionCode CloudRegion { get { return networkingPeer.CloudRegion; } }
 
-    public static bool insideLobby { get { return inLobby; } }
+    public static bool insideLobby { get { Sync(); return inLobby; } }
 
     public static bool inRoom { get { return connectionStateDetailed == ClientState.Joined && currentRoom != null; } }
 
     public static Room room { get { return inRoom ? currentRoom : null; } }
 
-    public static PhotonPlayer player { get { return localPlayer; } }
+    public static PhotonPlayer player { get { Sync(); return localPlayer; } }
 
     public static PhotonPlayer masterClient
     {
         get
         {
+            Sync();
             if (isOfflineMode) return localPlayer;
             if (currentRoom == null) return null;
             PhotonPlayer p;
@@ -122,12 +126,12 @@ public static partial class PhotonNetwork
 
     public static bool isMasterClient
     {
-        get { return isOfflineMode || (currentRoom != null && currentRoom.MasterClientId == localPlayer.ID); }
+        get { Sync(); return isOfflineMode || (currentRoom != null && currentRoom.MasterClientId == localPlayer.ID); }
     }
 
     public static PhotonPlayer[] playerList
     {
-        get { return currentRoom == null ? new PhotonPlayer[0] : networkingPeer.mActors.Values.OrderBy(p => p.ID).ToArray(); }
+        get { Sync(); return currentRoom == null ? new PhotonPlayer[0] : networkingPeer.mActors.Values.OrderBy(p => p.ID).ToArray(); }
     }
 
     public static int countOfPlayersInRooms
@@ -751,8 +755,20 @@ public static partial class PhotonNetwork
 
     #region the local server's frame
 
+    /// <summary>When the engine has torn the world down (tests), the handler object is gone without a message:
+    /// the local server starts afresh.</summary>
+    private static void Sync()
+    {
+        if (!ReferenceEquals(PhotonHandler.SP, null) && PhotonHandler.SP == null)
+        {
+            PhotonHandler.SP = null;
+            ResetLocalServer();
+        }
+    }
+
     internal static PhotonHandler EnsureHandler()
     {
+        Sync();
         if (PhotonHandler.SP == null)
         {
             var go = new GameObject("PhotonMono");

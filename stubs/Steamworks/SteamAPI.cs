@@ -13,7 +13,12 @@ namespace Steamworks
         private static ulong lastCall;
         internal static readonly List<Action> onShutdown = new List<Action>();
 
-        public static bool Init() { return true; }
+        /// <summary>Starts a session with nothing in it yet.</summary>
+        public static bool Init()
+        {
+            Shutdown();
+            return true;
+        }
 
         /// <summary>Delivers the callbacks and call results due by now (ones raised while delivering wait a frame).</summary>
         public static void RunCallbacks()
