@@ -1,8 +1,7 @@
 namespace Hunter.Pun
 {
     /// <summary>
-    /// The kind of a value a CompressInfo describes: it picks the bit size and how DataStream
-    /// writes and reads the value. Null and PhotonSteamQueue take no bits.
+    /// 数据类型：CompressInfo 按写入的值选出，DataStream 按它读写。
     /// </summary>
     public enum DataType
     {
