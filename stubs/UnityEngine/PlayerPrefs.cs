@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         /// <summary>Values are int, float or string; a key holds one of them.</summary>
         static Dictionary<string, object> store;
+        static bool dirty, hooked;
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
@@ -19,6 +20,12 @@ namespace UnityEngine
             {
                 if (store != null) return store;
                 store = new Dictionary<string, object>();
+                if (!hooked)
+                {
+                    // Unity writes the store when the program ends.
+                    hooked = true;
+                    System.AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (dirty && store != null) Save(); };
+                }
                 string file = FilePath;
                 if (!File.Exists(file)) return store;
                 try
@@ -35,15 +42,15 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value) => Store[key] = value;
-        public static void SetFloat(string key, float value) => Store[key] = value;
-        public static void SetString(string key, string value) => Store[key] = value ?? "";
+        public static void SetInt(string key, int value) { Store[key] = value; dirty = true; }
+        public static void SetFloat(string key, float value) { Store[key] = value; dirty = true; }
+        public static void SetString(string key, string value) { Store[key] = value ?? ""; dirty = true; }
 
         public static int GetInt(string key, int defaultValue = 0) => Store.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Store.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Store.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 
-        public static void DeleteAll() => Store.Clear();
+        public static void DeleteAll() { Store.Clear(); dirty = true; }
 
         /// <summary>Writes the store to its file.</summary>
         public static void Save()
@@ -57,9 +64,10 @@ namespace UnityEngine
             foreach (var kv in Store)
                 kinds[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
             File.WriteAllText(FilePath, JsonSerializer.Serialize(kinds));
+            dirty = false;
         }
 
         /// <summary>Stand-in: forgets what is in memory, so the next use reads the file again (as a new run would).</summary>
-        public static void Reload() => store = null;
+        public static void Reload() { store = null; dirty = false; }
     }
 }
