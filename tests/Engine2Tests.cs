@@ -138,5 +138,25 @@ namespace Game.Tests
             Engine.Step(1);
             Assert.Equal(42f, second.AverageFPS);
         }
+        [Fact]
+        public void ClipEventFiresOnlyOnceDelayStartAnimationLetsTheStateRun()
+        {
+            FreshWorld();
+            var clip = new AnimationClip { name = "flicker", length = 0.5f, isLooping = true };
+            clip.AddEvent(new AnimationEvent { functionName = "ExecuteLight", time = 0.25f });
+            var lamp = new GameObject("lamp");
+            var light = lamp.AddComponent<Light>();
+            lamp.AddComponent<LightCtrl>();
+            var animator = lamp.AddComponent<Animator>();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController("lamp", clip);
+            animator.Play("flicker");
+            lamp.AddComponent<DelayStartAnimation>().delay_time = 1f;
+            light.enabled = false;
+
+            Engine.Step(66);   // 1.1 s: held at speed 0 for the first second
+            Assert.False(light.enabled);
+            Engine.Step(12);   // 0.3 s into the state: the event at 0.25 s has run
+            Assert.True(light.enabled);
+        }
     }
 }

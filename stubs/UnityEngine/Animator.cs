@@ -190,43 +190,33 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Calls the event's method on each script of this object, with the parameter its signature takes.</summary>
+        /// <summary>Calls the event's method on each script of this object, with the parameter its signature takes
+        /// (Unity picks it the same way: the event itself, or its string, float, int or object parameter).</summary>
         void Fire(AnimationEvent e)
         {
             bool received = false;
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {
                 if (mb == null) continue;
-                MethodInfo m = FindMethod(mb.GetType(), e.functionName);
+                MethodInfo m = Messages.Find(mb.GetType(), e.functionName);
                 if (m == null) continue;
                 received = true;
                 ParameterInfo[] ps = m.GetParameters();
-                object[] args;
-                if (ps.Length == 0) args = null;
-                else
+                object arg = null;
+                if (ps.Length == 1)
                 {
                     Type t = ps[0].ParameterType;
-                    object arg = t == typeof(AnimationEvent) ? e
+                    arg = t == typeof(AnimationEvent) ? e
                         : t == typeof(string) ? e.stringParameter
                         : t == typeof(float) ? e.floatParameter
                         : t == typeof(int) ? e.intParameter
                         : t.IsEnum ? Enum.ToObject(t, e.intParameter)
                         : (object)e.objectReferenceParameter;
-                    args = new[] { arg };
                 }
-                try { m.Invoke(mb, args); }
-                catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException ?? ex); }
+                Messages.Call(mb, m, arg);
             }
             if (!received)
                 Debug.LogError("'" + name + "' AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");
-        }
-
-        static MethodInfo FindMethod(Type type, string name)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name == name && m.GetParameters().Length <= 1) return m;
-            return null;
         }
 
         /// <summary>After Update each frame: every enabled Animator on an active object advances.</summary>
