@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static readonly List<string> loaded = new List<string>();
         static readonly List<Pending> pending = new List<Pending>();
-        static string active;
 
         /// <summary>Stand-in: what building the scene of this name does (its build index is the order registered).</summary>
         public static void Register(string name, Action build)
@@ -31,7 +30,8 @@ namespace UnityEngine.SceneManagement
         internal static int BuildIndexOf(string name) => name == null ? -1 : order.IndexOf(name);
         internal static bool IsLoaded(string name) => loaded.Contains(name);
 
-        public static Scene GetActiveScene() => new Scene { m_Name = active };
+        /// <summary>Before any load the engine's first scene is unnamed (""), so a name is always there.</summary>
+        public static Scene GetActiveScene() => new Scene { m_Name = Engine.activeSceneName ?? "" };
 
         /// <summary>As in Unity, the load happens at the start of the next frame.</summary>
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
@@ -70,7 +70,7 @@ namespace UnityEngine.SceneManagement
                 loaded.Clear();
             }
             if (!loaded.Contains(name)) loaded.Add(name);
-            if (mode == LoadSceneMode.Single || active == null) Engine.activeSceneName = active = name;
+            if (mode == LoadSceneMode.Single || string.IsNullOrEmpty(Engine.activeSceneName)) Engine.activeSceneName = name;
             if (builders.TryGetValue(name, out Action build))
             {
                 string before = Engine.loadingScene;
@@ -87,7 +87,6 @@ namespace UnityEngine.SceneManagement
             builders.Clear();
             loaded.Clear();
             pending.Clear();
-            active = null;
         }
     }
 }
