@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
-using DCanceling;
 using System;
 using OPS.Obfuscator.Attribute;
 
@@ -628,7 +627,7 @@ namespace Solvenex
                 return;
             }
             float cam_size = Camera.main.orthographicSize;
-            if (ddSystem.inputCtrl.inputLayer == InputLayer.LOCAL_INPUT)
+            if (ddSystem.inputCtrl.inputLayer == InputController.InputLayer.LOCAL_INPUT)
             {
 
                 float minX;
