@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Hunter.Pun;
 using Solvenex;
 using UnityEngine;
 using Xunit;
@@ -54,6 +56,41 @@ namespace Game.Tests
             Assert.Equal(30, ran);
             Engine.Step(1);
             Assert.Equal(45, ran);
+        }
+
+        [Fact]
+        public void PackedPlayerStateReadsBackThroughDataStream()
+        {
+            var alive = new CompressInfo(true);
+            var hp = new CompressInfo(0, 0, 100);
+            var pos = new CompressInfo(Vector3.zero, -50, 50, 0.1f);
+            var name = new CompressInfo("Hunter");
+            var layout = new List<CompressInfo> { alive, hp, pos, name };
+            int bits = DataStream.GetBitSize(layout);
+            Assert.Equal(1 + 7 + 30 + 56, bits);
+
+            // What DataStream's writer does for each kind: ints as offsets from min, floats as
+            // accuracy steps from min (rounded up), strings with a length byte.
+            var writer = new BitWriter();
+            writer.ReInit(bits);
+            writer.Write(true);
+            writer.Write(73 - hp.min, hp.bitSize);
+            foreach (float axis in new[] { 12.34f, -3.3f, 0f })
+                writer.Write(Mathf.CeilToInt((axis - pos.min) / pos.accuracy), pos.bitSize / 3);
+            writer.Write("Hunter".Length, 8);
+            writer.Write("Hunter", name);
+            byte[] packet = writer.GetData(bits);
+            Assert.Equal(12, packet.Length);
+
+            var stream = new DataStream();
+            stream.ReSetReader(packet);
+            Assert.Equal(true, stream.Read(alive));
+            Assert.Equal(73, stream.Read(hp));
+            var p = (Vector3)stream.Read(pos);
+            Assert.InRange(p.x, 12.34f, 12.34f + 0.1f);
+            Assert.InRange(p.y, -3.3f, -3.3f + 0.1f);
+            Assert.InRange(p.z, 0f, 0.1f);
+            Assert.Equal("Hunter", stream.Read(name));
         }
     }
 }

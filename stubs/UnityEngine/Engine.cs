@@ -125,7 +125,7 @@ namespace UnityEngine
             }
         }
 
-        private static void CallAll(Func<Messages, System.Reflection.MethodInfo> which)
+        private static void CallAll(Func<Messages, Messages.Method> which)
         {
             var list = behaviours.ToArray();
             foreach (var mb in list)

@@ -9,13 +9,27 @@ namespace UnityEngine
 {
     internal sealed partial class Messages
     {
+        /// <summary>One message method: at most one parameter.</summary>
+        internal sealed class Method
+        {
+            internal readonly MethodInfo info;
+            internal readonly Type parameter;
+
+            internal Method(MethodInfo info)
+            {
+                this.info = info;
+                var ps = info.GetParameters();
+                parameter = ps.Length == 1 ? ps[0].ParameterType : null;
+            }
+        }
+
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         private static readonly Dictionary<Type, Messages> s_ByType = new Dictionary<Type, Messages>();
 
-        internal MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
+        internal readonly Method Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationQuit;
         private readonly Type m_Type;
-        private readonly Dictionary<string, MethodInfo> m_ByName = new Dictionary<string, MethodInfo>();
+        private readonly Dictionary<string, Method> m_ByName = new Dictionary<string, Method>();
 
         private Messages(Type type)
         {
@@ -42,9 +56,9 @@ namespace UnityEngine
         }
 
         /// <summary>The method of that name with at most one parameter, from the class up to MonoBehaviour.</summary>
-        internal static MethodInfo Find(Type type, string name) => Of(type).Lookup(name);
+        internal static Method Find(Type type, string name) => Of(type).Lookup(name);
 
-        private MethodInfo Lookup(string name)
+        private Method Lookup(string name)
         {
             if (m_ByName.TryGetValue(name, out var found)) return found;
             MethodInfo best = null;
@@ -60,28 +74,28 @@ namespace UnityEngine
                 }
                 if (best != null) break;
             }
-            m_ByName[name] = best;
-            return best;
+            found = best == null ? null : new Method(best);
+            m_ByName[name] = found;
+            return found;
         }
 
         /// <summary>Calls a message; an exception is printed and the engine goes on. A message returning IEnumerator starts as a coroutine.</summary>
-        internal static void Call(MonoBehaviour target, MethodInfo method, object arg = null)
+        internal static void Call(MonoBehaviour target, Method method, object arg = null)
         {
             if (method == null) return;
             object result;
             try
             {
-                var ps = method.GetParameters();
                 object[] args = null;
-                if (ps.Length == 1)
+                Type pt = method.parameter;
+                if (pt != null)
                 {
-                    Type pt = ps[0].ParameterType;
                     if (arg == null && pt.IsValueType) arg = Activator.CreateInstance(pt);
                     else if (arg != null && !pt.IsInstanceOfType(arg) && arg is IConvertible && typeof(IConvertible).IsAssignableFrom(pt) && !pt.IsEnum)
                         arg = Convert.ChangeType(arg, pt);
                     args = new[] { arg };
                 }
-                result = method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+                result = method.info.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
             }
             catch (Exception e)
             {

@@ -26,14 +26,14 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var method = Messages.Find(GetType(), methodName);
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
+            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.info.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var args = method.GetParameters().Length == 0 ? null : new[] { value };
+            var args = method.parameter == null ? null : new[] { value };
             IEnumerator routine;
-            try { routine = (IEnumerator)method.Invoke(this, args); }
+            try { routine = (IEnumerator)method.info.Invoke(this, System.Reflection.BindingFlags.DoNotWrapExceptions, null, args, null); }
             catch (Exception e) { Debug.WriteException(e); return null; }
             return StartCoroutineNamed(routine, methodName);
         }
