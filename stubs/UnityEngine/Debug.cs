@@ -50,8 +50,8 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
         public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
-        public static void LogException(Exception exception) => WriteException(exception);
-        public static void LogException(Exception exception, Object context) => WriteException(exception);
+        public static void LogException(Exception exception) { if (s_Logger.logEnabled) WriteException(exception); }
+        public static void LogException(Exception exception, Object context) => LogException(exception);
 
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message ?? "Assertion failed"); }

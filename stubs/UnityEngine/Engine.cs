@@ -82,12 +82,14 @@ namespace UnityEngine
                 s_FixedTime += Time.fixedDeltaTime;
                 Time.fixedTime = (float)s_FixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
+                Time.time = Time.fixedTime;
                 phase++;
                 CallAll(m => m.FixedUpdate);
                 try { FixedStepped(); } catch (Exception e) { Debug.WriteException(e); }
                 ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             }
             Time.deltaTime = frameDelta;
+            Time.time = (float)s_Time;
 
             phase++;
             CallAll(m => m.Update);
