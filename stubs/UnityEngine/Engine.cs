@@ -82,12 +82,14 @@ namespace UnityEngine
                 s_FixedTime += Time.fixedDeltaTime;
                 Time.fixedTime = (float)s_FixedTime;
                 Time.deltaTime = Time.fixedDeltaTime;
+                Time.time = Time.fixedTime;
                 phase++;
                 CallAll(m => m.FixedUpdate);
                 try { FixedStepped(); } catch (Exception e) { Debug.WriteException(e); }
                 ResumeCoroutines(Coroutine.Wait.FixedUpdate);
             }
             Time.deltaTime = frameDelta;
+            Time.time = (float)s_Time;
 
             phase++;
             CallAll(m => m.Update);
@@ -125,7 +127,7 @@ namespace UnityEngine
             }
         }
 
-        private static void CallAll(Func<Messages, System.Reflection.MethodInfo> which)
+        private static void CallAll(Func<Messages, Messages.Method> which)
         {
             var list = behaviours.ToArray();
             foreach (var mb in list)
