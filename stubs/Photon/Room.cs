@@ -45,7 +45,7 @@ public partial class Room : RoomInfo
     }
 
     public int MasterClientId { get; internal set; }
-    public bool AutoCleanUp { get; internal set; }
+    public bool AutoCleanUp { get; set; }
 
     /// <summary>Merges the given properties into the room's and fires OnPhotonCustomRoomPropertiesChanged.</summary>
     public void SetCustomProperties(Hashtable propertiesToSet)
