@@ -3,42 +3,48 @@ using UnityEngine;
 namespace Solvenex
 {
     /// <summary>
-    /// Arena mode where a special status, drawn by the master at the start of the match and sent
-    /// to everyone (RpcPVPSpecialSetStatusType), holds for every hero; scored by the last hero
-    /// standing.
+    /// Arena mode where every hero fights in a special status, drawn by the master at the start of
+    /// the match and sent to everyone (RpcPVPSpecialSetStatusType): as a werewolf (Wolf), which
+    /// then lasts the whole match. Scored by the last hero standing.
     /// </summary>
     public class PVPSpecialStatusMode : PVPMode
     {
-        /// <summary>
-        /// The statuses a match may draw: the debuffs a hero can carry.
-        /// </summary>
-        public Debuff.DebuffType[] status_list = { Debuff.DebuffType.Burned, Debuff.DebuffType.Freezing, Debuff.DebuffType.Poisoned, Debuff.DebuffType.Electrical, Debuff.DebuffType.Confused, Debuff.DebuffType.Slippery };
+        public enum StatusType
+        {
+            None,
+            Wolf,
+        }
 
-        public int status_damage = 1;
-        public float status_duration = 99999f;
-        public float status_interval = 3f;
+        private StatusType status_type = StatusType.None;
 
-        public int StatusType { get; private set; }
+        public StatusType GetStatusType()
+        {
+            return status_type;
+        }
 
         public override void StartGameMode()
         {
             base.StartGameMode();
-            if (PhotonNetwork.isMasterClient && status_list.Length > 0)
+            if (PhotonNetwork.isMasterClient)
             {
-                int status_type = (int)status_list[Random.Range(0, status_list.Length)];
-                SetStatusType(status_type);
-                ddSystem.photonView.RPC("RpcPVPSpecialSetStatusType", PhotonTargets.Others, status_type);
+                int type = Random.Range((int)StatusType.Wolf, (int)StatusType.Wolf + 1);
+                SetStatusType(type);
+                ddSystem.photonView.RPC("RpcPVPSpecialSetStatusType", PhotonTargets.Others, type);
             }
         }
 
-        public void SetStatusType(int status_type)
+        public void SetStatusType(int type)
         {
-            StatusType = status_type;
+            status_type = (StatusType)type;
+            if (status_type != StatusType.Wolf)
+            {
+                return;
+            }
             foreach (Hero hero in ddSystem.heros)
             {
-                if (hero != null && hero.IsOwner)
+                if (hero != null && hero.IsOwner && !hero.isBecomeWolf())
                 {
-                    hero.GetDebuff((Debuff.DebuffType)status_type, status_damage, status_duration, status_interval);
+                    hero.becomeWerewolf();
                 }
             }
         }
