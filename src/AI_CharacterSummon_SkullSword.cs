@@ -36,7 +36,7 @@ namespace Solvenex
 			{
 				// Targets the monster layer by default; a summon whose master is an enemy attacks
 				// the hero layer instead.
-				if (master.MyCreateureType == global::Creature.CreatureType.Enemy)
+				if (master.MyCreateureType == Creature.CreatureType.Enemy)
 				{
 					target_layer = ddSystem.stageCtrl.cur_stage.hero_layer;
 				}

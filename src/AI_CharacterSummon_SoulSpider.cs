@@ -30,7 +30,7 @@ namespace Solvenex
 			if (master != null)
 			{
 				
-				if (master.MyCreateureType == global::Creature.CreatureType.Enemy)
+				if (master.MyCreateureType == Creature.CreatureType.Enemy)
 				{
 					target_layer = ddSystem.stageCtrl.cur_stage.hero_layer;
 				}

@@ -10,6 +10,11 @@ namespace Solvenex
 	/// </summary>
 	public static class MyAI
 	{
+		/// <summary>
+		/// The move type of a monster that has no routine running.
+		/// </summary>
+		public const MonsterAI.MonsterMoveType MoveNothing = MonsterAI.MonsterMoveType.None;
+
 		static bool isCandidate(Transform child)
 		{
 			if (child == null || !child.gameObject.activeInHierarchy)
@@ -277,6 +282,31 @@ namespace Solvenex
 		{
 			int y_sign = self.position.y >= target.position.y ? -1 : 1;
 			return pointAround(target, sideOf(target, self), away_dist, angle, y_sign);
+		}
+
+		/// <summary>
+		/// Speed of a dash along x at time t (0 to 1) of it: it swells and dies away as sin(t pi).
+		/// </summary>
+		public static Vector3 dashX_sin_0_pi(int dir, float speed, float t)
+		{
+			return new Vector3(dir * speed * Mathf.Sin(Mathf.Clamp01(t) * Mathf.PI), 0f, 0f);
+		}
+
+		/// <summary>
+		/// Speed of a dash along dir at time t (0 to 1) of it, swelling and dying away as sin(t pi).
+		/// </summary>
+		public static Vector3 dashDir_sin_0_pi(Vector2 dir, float speed, float t)
+		{
+			return (Vector3)(dir.normalized * speed * Mathf.Sin(Mathf.Clamp01(t) * Mathf.PI));
+		}
+
+		/// <summary>
+		/// Speed of a lunge along x at time t (0 to 1) of it: full at once, dying away as
+		/// cos(t pi / 2).
+		/// </summary>
+		public static Vector3 dashX_cos_0_0x5pi(int dir, float speed, float t)
+		{
+			return new Vector3(dir * speed * Mathf.Cos(Mathf.Clamp01(t) * Mathf.PI * 0.5f), 0f, 0f);
 		}
 	}
 }
