@@ -266,9 +266,17 @@ namespace Solvenex
 			play("attack3");
 		}
 
-		public void skill()
+		/// <summary>
+		/// Starts the skill; true when it started (false while it already plays).
+		/// </summary>
+		public bool skill()
 		{
+			if (!isNotInState("skill"))
+			{
+				return false;
+			}
 			play("skill");
+			return true;
 		}
 
 		public void skillA()
