@@ -15,6 +15,15 @@ namespace Solvenex
 			MOVING,
 		}
 
+		/// <summary>
+		/// The move types by the summons' other names: the free state, in which the summon is not
+		/// moving after its target and chooses its next move.
+		/// </summary>
+		protected static class kMoveType
+		{
+			public const MOVE_TYPE kLoverTargetDistance = MOVE_TYPE.NONE;
+		}
+
 		[System.NonSerialized]
 		public Creature master;
 		public float exist_duration = 20f;
