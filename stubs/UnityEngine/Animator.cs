@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Animator (parameters, the state each layer plays, its time, and the clip events it passes).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -198,14 +197,13 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {
                 if (mb == null) continue;
-                MethodInfo m = Messages.Find(mb.GetType(), e.functionName);
+                Messages.Method m = Messages.Find(mb.GetType(), e.functionName);
                 if (m == null) continue;
                 received = true;
-                ParameterInfo[] ps = m.GetParameters();
                 object arg = null;
-                if (ps.Length == 1)
+                Type t = m.parameter;
+                if (t != null)
                 {
-                    Type t = ps[0].ParameterType;
                     arg = t == typeof(AnimationEvent) ? e
                         : t == typeof(string) ? e.stringParameter
                         : t == typeof(float) ? e.floatParameter
