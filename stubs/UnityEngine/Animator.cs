@@ -18,8 +18,9 @@ namespace UnityEngine
 
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 
-        Dictionary<int, object> m_Parameters;
-        Dictionary<int, LayerState> m_Layers;
+        // A copy made by Instantiate starts afresh, as in Unity.
+        [NonSerialized] Dictionary<int, object> m_Parameters;
+        [NonSerialized] Dictionary<int, LayerState> m_Layers;
         Dictionary<int, object> parameters => m_Parameters ??= new Dictionary<int, object>();
         Dictionary<int, LayerState> layers => m_Layers ??= new Dictionary<int, LayerState>();
 

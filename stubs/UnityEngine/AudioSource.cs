@@ -11,9 +11,10 @@ namespace UnityEngine
         public bool ignoreListenerPause;
         public Audio.AudioMixerGroup outputAudioMixerGroup;
 
-        bool m_Playing, m_Paused;
-        float m_StartedAt;   // Time.realtimeSinceStartup at the clip's time 0
-        float m_PausedTime;
+        // A copy made by Instantiate is not playing.
+        [System.NonSerialized] bool m_Playing, m_Paused;
+        [System.NonSerialized] float m_StartedAt;   // Time.realtimeSinceStartup at the clip's time 0
+        [System.NonSerialized] float m_PausedTime;
 
         float Now => Time.realtimeSinceStartup;
 

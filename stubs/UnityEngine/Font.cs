@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         public int fontSize = 16;
         public Material material;
+        public CharacterInfo[] characterInfo;
 
         public static event Action<Font> textureRebuilt;
 
