@@ -99,7 +99,8 @@ namespace UnityEngine
             {
                 int dot = name.LastIndexOf('.');
                 shortName = dot >= 0 ? name.Substring(dot + 1) : name;
-                full = dot >= 0 ? name : LayerName(layer) + "." + name;
+                full = dot >= 0 ? name
+                    : (layer <= 0 ? runtimeAnimatorController?.StatePath(name) : null) ?? LayerName(layer) + "." + name;
                 hash = StringToHash(full);
             }
             else { full = null; shortName = null; }

@@ -58,6 +58,9 @@ namespace UnityEngine
             }
         }
 
+        internal override string StatePath(string shortName) =>
+            runtimeAnimatorController != null ? runtimeAnimatorController.StatePath(shortName) : base.StatePath(shortName);
+
         internal override AnimationClip ClipForState(string shortName)
         {
             if (shortName == null) return null;

@@ -10,7 +10,8 @@ namespace UnityEngine
 
         public RuntimeAnimatorController() { }
 
-        /// <summary>Stand-in: a controller whose states are named after these clips.</summary>
+        /// <summary>Stand-in: a controller whose states are named after these clips. A clip named with a path
+        /// ("attack.attackA") puts its state in that sub-state machine of the base layer.</summary>
         public RuntimeAnimatorController(string name, params AnimationClip[] clips)
         {
             this.name = name;
@@ -24,7 +25,16 @@ namespace UnityEngine
         {
             if (shortName == null) return null;
             foreach (AnimationClip c in clips)
-                if (c != null && c.name == shortName) return c;
+                if (c != null && (c.name == shortName || c.name.EndsWith("." + shortName))) return c;
+            return null;
+        }
+
+        /// <summary>The full path of the state of this short name when its clip names one ("Base Layer.attack.attackA"), else null.</summary>
+        internal virtual string StatePath(string shortName)
+        {
+            foreach (AnimationClip c in clips)
+                if (c != null && c.name.EndsWith("." + shortName))
+                    return c.name.StartsWith("Base Layer.") ? c.name : "Base Layer." + c.name;
             return null;
         }
     }
