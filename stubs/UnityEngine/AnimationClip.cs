@@ -26,6 +26,9 @@ namespace UnityEngine
             eventList.Sort((a, b) => a.time.CompareTo(b.time));
         }
 
+        /// <summary>Poses the object as the clip is at that time: there are no curves here, so nothing moves.</summary>
+        public void SampleAnimation(GameObject go, float time) { }
+
         internal List<AnimationEvent> EventList => eventList;
     }
 }

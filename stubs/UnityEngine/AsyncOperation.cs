@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): AsyncOperation (a load that completes on a later frame).
-using System;
 
 namespace UnityEngine
 {
@@ -11,9 +10,6 @@ namespace UnityEngine
         public bool isDone => m_Done;
         public float progress => m_Progress;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed;
 
         /// <summary>A coroutine that yields this waits until it is done.</summary>
         internal override bool KeepWaiting => !m_Done;
@@ -22,8 +18,6 @@ namespace UnityEngine
         {
             m_Done = true;
             m_Progress = 1f;
-            Action<AsyncOperation> c = completed;
-            c?.Invoke(this);
         }
     }
 }

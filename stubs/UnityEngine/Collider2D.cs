@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public PhysicsMaterial2D sharedMaterial;
 
         /// <summary>The body this collider moves with: a Rigidbody2D on its object or on a parent.</summary>
         public Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
@@ -31,7 +30,5 @@ namespace UnityEngine
             Bounds b = bounds;
             return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
         }
-
-        public bool IsTouching(Collider2D collider) => Physics2D.IsTouching(this, collider);
     }
 }

@@ -18,20 +18,9 @@ namespace UnityEngine
             m_Props = new Dictionary<string, object>(source.m_Props);
         }
 
-        public Color color
-        {
-            get => GetColor("_Color");
-            set => SetColor("_Color", value);
-        }
-
         public void SetFloat(string name, float value) => m_Props[name] = value;
         public void SetInt(string name, int value) => m_Props[name] = (float)value;
         public void SetColor(string name, Color value) => m_Props[name] = value;
         public void SetVector(string name, Vector4 value) => m_Props[name] = value;
-
-        public float GetFloat(string name) => m_Props.TryGetValue(name, out object v) && v is float f ? f : 0f;
-        public int GetInt(string name) => (int)GetFloat(name);
-        public Color GetColor(string name) => m_Props.TryGetValue(name, out object v) && v is Color c ? c : Color.white;
-        public Vector4 GetVector(string name) => m_Props.TryGetValue(name, out object v) && v is Vector4 c ? c : Vector4.zero;
     }
 }

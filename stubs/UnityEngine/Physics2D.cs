@@ -28,8 +28,6 @@ namespace UnityEngine
 
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers[layer1, layer2];
 
-        internal static bool IsTouching(Collider2D a, Collider2D b) => touchingSet.Contains(new Pair(a, b));
-
         /// <summary>Every enabled collider on an active object in a scene, with its body.</summary>
         static List<Collider2D> LiveColliders()
         {

@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => level = index;
 
-        public static int GetQualityLevel() => level;
-
         internal static void Reset() { level = 0; vSyncCount = 1; }
     }
 }

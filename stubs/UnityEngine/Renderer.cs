@@ -42,10 +42,5 @@ namespace UnityEngine
             }
             set { m_Material = value; m_OwnMaterial = true; }
         }
-
-        /// <summary>Nothing is drawn, so nothing is seen.</summary>
-        public bool isVisible => false;
-
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 }

@@ -69,11 +69,10 @@ namespace UnityEngine
             return made;
         }
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-
-        public static ResourceRequest LoadAsync(string path, Type type)
+        /// <summary>Done at once (a coroutine that yields it goes on in the next frame).</summary>
+        public static ResourceRequest LoadAsync(string path)
         {
-            var r = new ResourceRequest { m_Asset = Load(path, type) };
+            var r = new ResourceRequest { m_Asset = Load(path, typeof(Object)) };
             r.Complete();
             return r;
         }

@@ -28,7 +28,6 @@ namespace UnityEngine.SceneManagement
         }
 
         internal static int BuildIndexOf(string name) => name == null ? -1 : order.IndexOf(name);
-        internal static bool IsLoaded(string name) => loaded.Contains(name);
 
         /// <summary>Before any load the engine's first scene is unnamed (""), so a name is always there.</summary>
         public static Scene GetActiveScene() => new Scene { m_Name = Engine.activeSceneName ?? "" };

@@ -3,6 +3,5 @@ namespace UnityEngine
 {
     public partial class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
     }
 }

@@ -3,15 +3,16 @@ namespace UnityEngine
 {
     public partial class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
+        Texture2D m_Texture;
+        Vector2 m_Pivot;
+
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = pivot };
+            new Sprite { m_Texture = texture, rect = rect, m_Pivot = pivot };
 
         /// <summary>A blank placeholder for art that is not here.</summary>
         internal static Sprite Blank(string name) =>
-            new Sprite { name = name, texture = new Texture2D(4, 4) { name = name }, rect = new Rect(0, 0, 4, 4), pivot = new Vector2(2, 2) };
+            new Sprite { name = name, m_Texture = new Texture2D(4, 4) { name = name }, rect = new Rect(0, 0, 4, 4), m_Pivot = new Vector2(2, 2) };
     }
 }
