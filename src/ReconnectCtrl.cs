@@ -510,7 +510,7 @@ namespace Solvenex
 			Debug.LogWarning ("RpcLoadReconnectSceneOver " + m_loadReconnectSceneOver_num);
 
 			if (m_loadReconnectSceneOver_num >= PhotonNetwork.room.PlayerCount) {
-				if (GameSettingMgr.singleton.gameType == MatchType.OfflineGame) {
+				if (GameSettingMgr.singleton.gameType == GameType.OfflineSinglePlayer) {
 					StartCoroutine ("ReconnectProcess");	
 				} else {
 					string data = OffLineDataMgr.singleton.ToDataString ();

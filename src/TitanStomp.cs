@@ -1,5 +1,4 @@
 using UnityEngine;
-using Photon;
 using System.Collections.Generic;
 using System.Collections;
 

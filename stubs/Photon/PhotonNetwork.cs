@@ -220,7 +220,7 @@ public static partial class PhotonNetwork
     {
         var codes = nameServerHost == networkingPeer.NameServerHost_cn
             ? new[] { CloudRegionCode.cn }
-            : new[] { CloudRegionCode.asia, CloudRegionCode.au, CloudRegionCode.cae, CloudRegionCode.eu, CloudRegionCode.jp, CloudRegionCode.kr, CloudRegionCode.sa, CloudRegionCode.us, CloudRegionCode.usw };
+            : new[] { CloudRegionCode.asia, CloudRegionCode.au, CloudRegionCode.cae, CloudRegionCode.eu, CloudRegionCode.@in, CloudRegionCode.jp, CloudRegionCode.kr, CloudRegionCode.sa, CloudRegionCode.us, CloudRegionCode.usw };
         return codes.Select(c => new Region { Code = c, HostAndPort = nameServerHost + "/" + c }).ToList();
     }
 
