@@ -571,6 +571,11 @@ public static partial class PhotonNetwork
             Debug.LogError("Failed to 'network-remove' GameObject. Client is neither owner nor masterClient taking over for owner who left: " + view);
             return;
         }
+        if (view.instantiationId < 1)
+        {
+            Debug.LogError("Failed to 'network-remove' GameObject because it is missing a valid InstantiationId on view: " + view + ". Not Destroying GameObject or PhotonViews!");
+            return;
+        }
         networkingPeer.RemoveInstantiatedGO(targetGo, false);
     }
 
