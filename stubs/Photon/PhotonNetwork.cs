@@ -189,7 +189,12 @@ public static partial class PhotonNetwork
             state = ClientState.ConnectedToNameServer;
             networkingPeer.AvailableRegions = RegionsOf(networkingPeer.NameServerHost);
             SendMonoMessage("OnConnectedToPhoton");
-            if (nameServerOnly) return;
+            if (nameServerOnly)
+            {
+                // This game's PUN pings the listed regions when it connects only to ping them.
+                if (IsJustConnectToNameServer) PhotonHandler.PingAvailableRegions();
+                return;
+            }
             CloudRegionCode target = region;
             if (target == CloudRegionCode.none) target = PhotonHandler.BestRegionCodeInPreferences;
             if (target == CloudRegionCode.none) target = networkingPeer.AvailableRegions[0].Code;
@@ -198,8 +203,11 @@ public static partial class PhotonNetwork
         return true;
     }
 
+    /// <summary>From the name server on to the region's master server; when not connected, it connects first.</summary>
     internal static bool ConnectToMaster(CloudRegionCode region)
     {
+        networkingPeer.CloudRegion = region;
+        if (!peerConnected && !peerConnecting) return Connect(gameVersion, false, region);
         if (!peerConnected || Server != ServerConnection.NameServer) return false;
         Enqueue(() => { if (peerConnected) EnterMaster(region); });
         return true;
