@@ -4,26 +4,28 @@ using UnityEngine;
 namespace Solvenex
 {
     /// <summary>
-    /// Base of the arena modes (a component of the match scene). When it starts it becomes
-    /// PVPMgr.pvpMode; PVP_InitPara_Ctrl then copies the room's rules into its public fields.
-    /// StartGameMode starts the match clock and the death rule (HeroBeKiller, on every hero's
-    /// death); GameOver ends the match and shows the result. Drops in the arena come from here
-    /// instead of the adventure's managers: the same tables without the names a mode lists in its
-    /// filters, and equipment of the mode's level (curStageLevel).
+    /// Base of the arena modes, one in each match scene; it registers itself as pvpMgr.pvpMode.
+    /// It holds the match rules (set by the room's PVP_InitPara_Ctrl), the drops of the match
+    /// (the adventure's drops less the names in the mode's filters), the team scores and the match
+    /// clock: the match ends when its time runs out or a mode's rule calls GameOver.
     /// </summary>
     public class PVPMode : MonoBehaviour, Observer
     {
-        /// <summary>
-        /// The armour class every hero is given (PVP_InitPara_Ctrl.armor_rule).
-        /// </summary>
         public enum EquipmentRulePVP
         {
+            Random,
             Light,
             Normal,
             Heavy,
         }
 
-        // Rules of the room (PVP_InitPara_Ctrl.InitPara).
+        /// <summary>
+        /// Seconds a match lasts.
+        /// </summary>
+        public float game_time = 180f;
+
+        public StageLevel curStageLevel = StageLevel.level_1;
+
         public int initCurHp;
         public int initMinHp = 50;
         public int initMaxHp = 120;
@@ -36,95 +38,83 @@ namespace Solvenex
         public bool oneMonsterPerTime;
         public float create_monster_interval = 30f;
         public float firstCreateMonsterTime = 10f;
+        public List<GameObject> monsterList;
         public bool isCanCreateTreasure;
         public bool isCanDeleteItemOnGround = true;
         public List<GameObject> treasureList;
         public float create_treature_interval = 30f;
-
-        /// <summary>
-        /// The level whose equipment the arena hands out and drops.
-        /// </summary>
-        public StageLevel curStageLevel = StageLevel.level_3;
-
-        /// <summary>
-        /// Length of a match in seconds; after it the match is in over time.
-        /// </summary>
-        public float game_time = 180f;
-
-        // Names the arena never drops, filled by each mode's InitDropSys.
-        protected List<string> potionFilter = new List<string>();
-        protected List<string> activePropsFilter = new List<string>();
-        protected List<string> passivePropsFilter = new List<string>();
-        protected List<string> weaponFilter = new List<string>();
 
         protected DDSystem ddSystem;
         protected PVP_PositionDataMgr positionDataMgr;
         protected bool isStartMode;
         protected bool isEndMode;
 
-        private EquipmentRulePVP armor_rule = EquipmentRulePVP.Normal;
-        private float current_game_time;
-        private float create_treasure_timer;
-        private readonly Dictionary<Creature.TeamType, int> team_score = new Dictionary<Creature.TeamType, int>();
-        private readonly List<string> delay_unlock_weapons = new List<string>();
+        protected List<string> potionFilter = new List<string>();
+        protected List<string> weaponFilter = new List<string>();
+        protected List<string> passivePropsFilter = new List<string>();
+        protected List<string> activePropsFilter = new List<string>();
+
+        private EquipmentRulePVP equipment_rule = EquipmentRulePVP.Random;
+        private Dictionary<Creature.TeamType, int> team_score = new Dictionary<Creature.TeamType, int>();
+        private List<string> delay_unlock_weapon_list = new List<string>();
+        private float cur_game_time;
+        private float monster_timer;
+        private float treasure_timer;
 
         public PVPMode()
         {
         }
 
-        public bool IsInit { get; private set; }
+        public bool IsInit { get; protected set; }
 
         public bool IsEndMode
         {
             get { return isEndMode; }
         }
 
-        public bool IsOverTime
-        {
-            get { return isStartMode && current_game_time <= 0; }
-        }
-
-        /// <summary>
-        /// Seconds left in the match, 0 in over time.
-        /// </summary>
         public float CurrentGameTime
         {
-            get { return current_game_time > 0 ? current_game_time : 0; }
+            get { return cur_game_time; }
+        }
+
+        public bool IsOverTime
+        {
+            get { return isStartMode && cur_game_time <= 0f; }
         }
 
         protected virtual void Start()
         {
-            ddSystem = DDSystem.Instance;
-            ddSystem.pvpMgr.pvpMode = this;
-            positionDataMgr = GetComponent<PVP_PositionDataMgr>();
-            if (positionDataMgr == null)
-            {
-                positionDataMgr = gameObject.AddComponent<PVP_PositionDataMgr>();
-            }
+            ddSystem = GameObject.Find("system").GetComponent<DDSystem>();
+            positionDataMgr = GameObject.FindObjectOfType<PVP_PositionDataMgr>();
             InitModePara();
             InitDropSys();
+            ddSystem.pvpMgr.pvpMode = this;
+            CharacterDeadSub.GetInstance().addObserver(this);
             IsInit = true;
-        }
-
-        protected virtual void OnDestroy()
-        {
-            CharacterDeadSub.GetInstance().removeObserver(this);
         }
 
         protected virtual void InitModePara()
         {
-            current_game_time = game_time;
+            cur_game_time = game_time;
+            team_score.Clear();
             isStartMode = false;
             isEndMode = false;
-            team_score.Clear();
         }
 
         protected virtual void InitDropSys()
         {
             potionFilter.Clear();
-            activePropsFilter.Clear();
-            passivePropsFilter.Clear();
             weaponFilter.Clear();
+            passivePropsFilter.Clear();
+            activePropsFilter.Clear();
+        }
+
+        public virtual void StartGameMode()
+        {
+            isStartMode = true;
+            cur_game_time = game_time;
+            monster_timer = firstCreateMonsterTime;
+            treasure_timer = create_treature_interval;
         }
 
         protected virtual void Update()
@@ -133,28 +123,61 @@ namespace Solvenex
             {
                 return;
             }
-            current_game_time -= Time.deltaTime;
-            CreateTreasure();
+            cur_game_time -= Time.deltaTime;
+            if (!PhotonNetwork.isMasterClient)
+            {
+                return;
+            }
+            if (cur_game_time <= 0f)
+            {
+                cur_game_time = 0f;
+                GameOver();
+                return;
+            }
+            if (isCanCreateMonster && monsterList != null && monsterList.Count > 0)
+            {
+                monster_timer -= Time.deltaTime;
+                if (monster_timer <= 0f)
+                {
+                    monster_timer = create_monster_interval;
+                    CreateByPosition(monsterList, oneMonsterPerTime ? 1 : GameSettingMgr.singleton.player_num, PVP_PositionDataMgr.PVPPositionType.Treasure);
+                }
+            }
+            if (isCanCreateTreasure && treasureList != null && treasureList.Count > 0)
+            {
+                treasure_timer -= Time.deltaTime;
+                if (treasure_timer <= 0f)
+                {
+                    treasure_timer = create_treature_interval;
+                    CreateByPosition(treasureList, 1, PVP_PositionDataMgr.PVPPositionType.Treasure);
+                }
+            }
         }
 
-        /// <summary>
-        /// Starts the match: the clock runs, the equipment tables are those of the mode's level
-        /// without its filtered weapons, and every hero's death goes to HeroBeKiller.
-        /// </summary>
-        public virtual void StartGameMode()
+        private void CreateByPosition(List<GameObject> prefab_list, int num, PVP_PositionDataMgr.PVPPositionType pos_type)
         {
-            ddSystem.equipMgr.PVPChangeDropEquipmentList(Equipment.EquipType.WEAPON, curStageLevel, weaponFilter);
-            ddSystem.equipMgr.PVPChangeDropEquipmentList(Equipment.EquipType.ARMOR, curStageLevel, new List<string>());
-            current_game_time = game_time;
-            create_treasure_timer = create_treature_interval;
-            isStartMode = true;
-            isEndMode = false;
-            CharacterDeadSub.GetInstance().addObserver(this);
+            if (positionDataMgr == null)
+            {
+                return;
+            }
+            List<Vector3> positions = positionDataMgr.GetPositonGeneral(num, pos_type);
+            if (positions == null)
+            {
+                return;
+            }
+            foreach (Vector3 pos in positions)
+            {
+                GameObject prefab = prefab_list[Random.Range(0, prefab_list.Count)];
+                GameObject obj = PhotonNetwork.Instantiate(prefab.name, pos, Quaternion.identity, 0);
+                if (obj != null && ddSystem.stageCtrl.cur_stage != null)
+                {
+                    obj.transform.SetParent(ddSystem.stageCtrl.cur_stage.monster_layer, true);
+                }
+            }
         }
 
         /// <summary>
-        /// Ends the match once, unlocks the weapons handed out before they were unlocked, and
-        /// shows the result screen.
+        /// The match is over: the game-over screen shows the winner.
         /// </summary>
         protected virtual void GameOver()
         {
@@ -163,69 +186,66 @@ namespace Solvenex
                 return;
             }
             isEndMode = true;
-            CharacterDeadSub.GetInstance().removeObserver(this);
-            if (delay_unlock_weapons.Count > 0)
+            UI_PVPGameOver gameOverUI = GameObject.FindObjectOfType<UI_PVPGameOver>();
+            if (gameOverUI != null)
             {
-                ddSystem.RpcUnlockWeapons(string.Join("|", delay_unlock_weapons));
-                delay_unlock_weapons.Clear();
-            }
-            GameObject over_menu = GameObject.Find("UI_Root/Menu_Canvas/PVPGameOverMenu");
-            if (over_menu != null)
-            {
-                over_menu.GetComponent<UI_PVPGameOver>().GameOver();
-            }
-        }
-
-        public void onNotify(ObEvent obEvent)
-        {
-            if (obEvent.type == ObEventType.CharacterDead)
-            {
-                HeroBeKiller((CharacterDeadInfo)obEvent.obj);
+                gameOverUI.GameOver();
             }
         }
 
         /// <summary>
-        /// True when the death counts for the match: a hero died while the match runs. The modes
-        /// add their scoring after this.
+        /// A hero died in the match. False when the death does not count (not a hero, or the
+        /// match is not running).
         /// </summary>
         protected virtual bool HeroBeKiller(CharacterDeadInfo dead_info)
         {
-            if (!isStartMode || isEndMode)
-            {
-                return false;
-            }
-            if (dead_info == null || dead_info.theDead == null)
+            if (!isStartMode || isEndMode || dead_info == null || dead_info.theDead == null)
             {
                 return false;
             }
             return dead_info.theDead.GetComponent<Hero>() != null;
         }
 
-        #region score
-
-        public void SetTeamScore(Creature.TeamType team_type, int score)
+        public void onNotify(ObEvent obEvent)
         {
-            int old_score;
-            team_score.TryGetValue(team_type, out old_score);
-            team_score[team_type] = old_score + score;
+            if (obEvent.type == ObEventType.CharacterDead)
+            {
+                HeroBeKiller(obEvent.obj as CharacterDeadInfo);
+            }
         }
 
-        /// <summary>
-        /// The master's score for a team, sent to the other clients (DDSystem.RpcPVPSetTeamScore).
-        /// </summary>
+        public void ClearSelfFromSub()
+        {
+            CharacterDeadSub.GetInstance().removeObserver(this);
+        }
+
+        protected virtual void OnDestroy()
+        {
+            ClearSelfFromSub();
+            if (ddSystem != null && ddSystem.pvpMgr != null && ddSystem.pvpMgr.pvpMode == this)
+            {
+                ddSystem.pvpMgr.pvpMode = null;
+            }
+        }
+
+        #region score
+        protected void SetTeamScore(Creature.TeamType team, int score)
+        {
+            int cur;
+            team_score.TryGetValue(team, out cur);
+            team_score[team] = cur + score;
+        }
+
         public void RpcPVPSetTeamScore(int team_type, int score)
         {
             SetTeamScore((Creature.TeamType)team_type, score);
         }
 
-        /// <summary>
-        /// The team with the highest score; Enemy when nobody scored.
-        /// </summary>
         public Creature.TeamType GetWinnerTeam()
         {
             Creature.TeamType winner = Creature.TeamType.Enemy;
             int best = 0;
-            foreach (var pair in team_score)
+            foreach (KeyValuePair<Creature.TeamType, int> pair in team_score)
             {
                 if (pair.Value > best)
                 {
@@ -235,82 +255,129 @@ namespace Solvenex
             }
             return winner;
         }
-
         #endregion
 
-        /// <summary>
-        /// A mortar's warning at pos, delayTime seconds before it lands. The warning is only art,
-        /// which is not here.
-        /// </summary>
-        public void RpcPVPShowMortar(Vector3 pos, int delayTime)
-        {
-        }
-
-        #region equipment
-
+        #region rules
         public void SetEquipmentRule(EquipmentRulePVP rule)
         {
-            armor_rule = rule;
+            equipment_rule = rule;
         }
 
         /// <summary>
-        /// A (re)born hero's equipment: a random weapon of the mode's level, none in empty-hand
-        /// rooms, and an armour of the room's class.
-        /// </summary>
-        public Equipment CreateCharacterInitEquipment(Equipment.EquipType type)
-        {
-            if (type == Equipment.EquipType.WEAPON)
-            {
-                if (isEmptyHand)
-                {
-                    return null;
-                }
-                return ddSystem.equipMgr.GetEquipmentByConditionRandom(Equipment.EquipType.WEAPON, ConditionLevel.PVPLevel);
-            }
-            return ddSystem.equipMgr.PVPGetRuleArmorByRandom(armor_rule, curStageLevel);
-        }
-
-        /// <summary>
-        /// The arena is faster than the adventure: melee weapons add melee_weapon_speed_add to the
-        /// hero's speed, guns and bows range_weapon_speed_add.
+        /// Melee and ranged weapons move their hero faster by their own amount.
         /// </summary>
         public void SetSpeedWithWeaponType(HeroBase hero)
         {
-            if (hero.CheckWeaponCategory(Equipment.EquipCategory.GUN) || hero.CheckWeaponCategory(Equipment.EquipCategory.Bow))
+            if (hero.Weapon == null)
             {
-                hero.MoveSpeed += range_weapon_speed_add;
+                return;
             }
-            else
+            Equipment.EquipCategory category = hero.Weapon.category;
+            bool isRange = category == Equipment.EquipCategory.GUN || category == Equipment.EquipCategory.Bow || category == Equipment.EquipCategory.STAFF;
+            hero.MoveSpeed += isRange ? range_weapon_speed_add : melee_weapon_speed_add;
+        }
+
+        /// <summary>
+        /// The equipment a hero starts the match with; no weapon when the match is empty-handed.
+        /// </summary>
+        public Equipment CreateCharacterInitEquipment(Equipment.EquipType type)
+        {
+            if (type == Equipment.EquipType.WEAPON && isEmptyHand)
             {
-                hero.MoveSpeed += melee_weapon_speed_add;
+                return null;
+            }
+            if (type == Equipment.EquipType.ARMOR && equipment_rule != EquipmentRulePVP.Random)
+            {
+                return ddSystem.equipMgr.PVPGetRuleArmorByRandom(equipment_rule, curStageLevel);
+            }
+            return GetEquipmentByConditionRandom(type);
+        }
+
+        /// <summary>
+        /// Weapons won in the match, unlocked for good when the run ends.
+        /// </summary>
+        public void AddDelayUnlockWeapon(string weapon_name)
+        {
+            if (!delay_unlock_weapon_list.Contains(weapon_name))
+            {
+                delay_unlock_weapon_list.Add(weapon_name);
             }
         }
 
         /// <summary>
-        /// A weapon the arena hands out before the player has unlocked it; it is unlocked when the
-        /// match ends.
+        /// DDSystem forwards RpcPVPShowMortarWarning here; no mode in the game sends it, so
+        /// there is no warning art to show: the landing is only logged.
         /// </summary>
-        public void AddDelayUnlockWeapon(string weapon_name)
+        public void RpcPVPShowMortar(Vector3 pos, int delayTime)
         {
-            if (!delay_unlock_weapons.Contains(weapon_name))
+            Debug.Log("PVP mortar lands at " + pos + " in " + delayTime + " s");
+        }
+        #endregion
+
+        #region drops
+        /// <summary>
+        /// Draws until the item is not in the filter; a filtered draw is destroyed.
+        /// </summary>
+        private T DrawFiltered<T>(System.Func<T> draw, List<string> filter) where T : Item
+        {
+            for (int i = 0; i < 10; i++)
             {
-                delay_unlock_weapons.Add(weapon_name);
+                T item = draw();
+                if (item == null || !filter.Contains(item.itemName))
+                {
+                    return item;
+                }
+                DestroyItem(item);
             }
+            return null;
+        }
+
+        private void DestroyItem(Item item)
+        {
+            PhotonView view = item.GetComponent<PhotonView>();
+            if (view != null && view.isMine)
+            {
+                PhotonNetwork.Destroy(item.gameObject);
+            }
+            else
+            {
+                Destroy(item.gameObject);
+            }
+        }
+
+        public Potion GetPotionByRandom()
+        {
+            return DrawFiltered(() => ddSystem.potionMgr.GetAllPotionByRandom(), potionFilter);
         }
 
         public Equipment GetEquipmentByConditionRandom()
         {
-            return ddSystem.equipMgr.GetEquipmentByConditionRandom(ConditionLevel.PVPLevel);
+            return GetEquipmentByConditionRandom(Random.Range(0, 2) == 0 ? Equipment.EquipType.WEAPON : Equipment.EquipType.ARMOR);
         }
 
         public Equipment GetEquipmentByConditionRandom(Equipment.EquipType type)
         {
-            return ddSystem.equipMgr.GetEquipmentByConditionRandom(type, ConditionLevel.PVPLevel);
+            return ddSystem.equipMgr.GetEquipmentByFilter(type, e => e.dropConditions.stageLevel <= curStageLevel && !weaponFilter.Contains(e.itemName));
         }
 
-        #endregion
+        public List<Props> GetActivePropsByRandom()
+        {
+            List<Props> list = ddSystem.propsMgr.GetActivePropsByRandom();
+            for (int i = list.Count - 1; i >= 0; i--)
+            {
+                if (list[i] != null && activePropsFilter.Contains(list[i].itemName))
+                {
+                    DestroyItem(list[i]);
+                    list.RemoveAt(i);
+                }
+            }
+            return list;
+        }
 
-        #region drops
+        public Props GetPassPropsByConditonRandom(Props.PassiveType pass_type)
+        {
+            return DrawFiltered(() => ddSystem.propsMgr.GetPassPropsByConditonRandom(pass_type), passivePropsFilter);
+        }
 
         public Supply getSupplyColneByRandom()
         {
@@ -319,102 +386,8 @@ namespace Solvenex
 
         public Coin GetCoinCloneByRandom()
         {
-            return ddSystem.coinMgr.getCoinCloneByRandomProb();
+            return ddSystem.coinMgr.getCoinCloneByRandom();
         }
-
-        public Potion GetPotionByRandom()
-        {
-            List<PotionInfo> list = new List<PotionInfo>();
-            foreach (PotionInfo info in ddSystem.potionMgr.potion_prefab_list)
-            {
-                if (!potionFilter.Contains(info.itemName))
-                {
-                    list.Add(info);
-                }
-            }
-            if (list.Count == 0)
-            {
-                return null;
-            }
-            return ddSystem.potionMgr.GetPotionCloneByType(list[Random.Range(0, list.Count)].type);
-        }
-
-        public Props GetPassPropsByConditonRandom(Props.PassiveType pass_type)
-        {
-            List<PropsInfo> source;
-            if (pass_type == Props.PassiveType.Elf)
-            {
-                source = ddSystem.propsMgr.passive_elf_list;
-            }
-            else if (pass_type == Props.PassiveType.Treasure)
-            {
-                source = ddSystem.propsMgr.passive_treasure_list;
-            }
-            else
-            {
-                source = ddSystem.propsMgr.passive_common_list;
-            }
-            List<string> names = new List<string>();
-            foreach (PropsInfo info in source)
-            {
-                if (!passivePropsFilter.Contains(info.itemName))
-                {
-                    names.Add(info.itemName);
-                }
-            }
-            if (names.Count == 0)
-            {
-                return null;
-            }
-            return ddSystem.propsMgr.GetPassPropsByName(pass_type, names[Random.Range(0, names.Count)]);
-        }
-
-        public List<Props> GetActivePropsByRandom()
-        {
-            List<string> names = new List<string>();
-            foreach (PropsInfo info in ddSystem.propsMgr.active_props_list)
-            {
-                if (!activePropsFilter.Contains(info.itemName))
-                {
-                    names.Add(info.itemName);
-                }
-            }
-            if (names.Count == 0)
-            {
-                return new List<Props>();
-            }
-            return ddSystem.propsMgr.GetActivePropsByName(names[Random.Range(0, names.Count)]);
-        }
-
-        /// <summary>
-        /// In rooms that allow it, the master spawns one of the room's treasures at a treasure
-        /// point every create_treature_interval seconds.
-        /// </summary>
-        private void CreateTreasure()
-        {
-            if (!isCanCreateTreasure || treasureList == null || treasureList.Count == 0)
-            {
-                return;
-            }
-            if (!PhotonNetwork.isMasterClient)
-            {
-                return;
-            }
-            create_treasure_timer -= Time.deltaTime;
-            if (create_treasure_timer > 0)
-            {
-                return;
-            }
-            create_treasure_timer = create_treature_interval;
-            List<Vector3> positions = positionDataMgr.GetPositonGeneral(1, PVP_PositionDataMgr.PVPPositionType.Treasure);
-            if (positions == null || positions.Count == 0)
-            {
-                return;
-            }
-            GameObject treasure = treasureList[Random.Range(0, treasureList.Count)];
-            PhotonNetwork.Instantiate(treasure.name, positions[0], Quaternion.identity, 0);
-        }
-
         #endregion
     }
 }
