@@ -67,6 +67,11 @@ namespace Solvenex
 
         public bool IsInit { get; protected set; }
 
+        public bool IsStartMode
+        {
+            get { return isStartMode; }
+        }
+
         public bool IsEndMode
         {
             get { return isEndMode; }

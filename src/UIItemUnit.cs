@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 using Object = System.Object;
 using TMPro;
 

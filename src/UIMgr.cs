@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Solvenex
 {
@@ -102,6 +103,25 @@ namespace Solvenex
         void OnApplicationFocus(bool hasFocus)
         {
             isFocuse = hasFocus;
+        }
+
+        /// <summary>
+        /// Sizes the image to the sprite's proportions with its longer side maxSize.
+        /// </summary>
+        public static void SpriteScale(Image image, Sprite sprite, float maxSize)
+        {
+            if (image == null || sprite == null || image.rectTransform == null)
+            {
+                return;
+            }
+            float width = sprite.rect.width;
+            float height = sprite.rect.height;
+            float longer = Mathf.Max(width, height);
+            if (longer <= 0f)
+            {
+                return;
+            }
+            image.rectTransform.sizeDelta = new Vector2(width / longer * maxSize, height / longer * maxSize);
         }
 
         public void SetLoadingIcon(bool isShow)

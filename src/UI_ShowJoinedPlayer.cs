@@ -16,6 +16,7 @@ namespace Solvenex
         public GameObject controller_tips;
         public GameObject change_face_tips;
         public GameObject selected_obj;
+        public GameObject join_tips;
 
         private bool isHadPlayer;
         private string nick_name = string.Empty;
@@ -115,6 +116,17 @@ namespace Solvenex
             if (change_face_tips != null)
             {
                 change_face_tips.SetActive(false);
+            }
+        }
+
+        /// <summary>
+        /// The "press to join" tip of an empty seat.
+        /// </summary>
+        public void HideJoinTips()
+        {
+            if (join_tips != null)
+            {
+                join_tips.SetActive(false);
             }
         }
 
