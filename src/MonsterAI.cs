@@ -99,7 +99,7 @@ namespace Solvenex
 		private float stop_ai_timer;
 		private bool isAnimalChanged;
 		private bool wasBeAttacked;
-		private MonsterMoveType lastFrame_moveType = MonsterMoveType.None;
+		private MonsterMoveType lastFrame_moveType = MonsterMoveType.NotFoundTarget;
 
 		// routine state
 		private float move_timer;
@@ -193,6 +193,10 @@ namespace Solvenex
 			{
 				IsDiscover = true;
 				discoverTarget();
+			}
+			if (m_moveType == MonsterMoveType.NotFoundTarget)
+			{
+				m_moveType = MonsterMoveType.None;
 			}
 
 			measureTarget();
@@ -514,7 +518,7 @@ namespace Solvenex
 		}
 
 		/// <summary>
-		/// Faces the target.
+		/// Faces the target; a turn the walk asked for this frame gives way to it.
 		/// </summary>
 		protected void turnToTarget()
 		{
@@ -523,10 +527,7 @@ namespace Solvenex
 				return;
 			}
 			float dx = attack_target.position.x - transform.position.x;
-			if (dx * monster.getDir() < 0f)
-			{
-				monster.moveHandler.needTurn = true;
-			}
+			monster.moveHandler.needTurn = dx * monster.getDir() < 0f;
 		}
 
 		/// <summary>
