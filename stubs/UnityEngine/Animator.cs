@@ -198,10 +198,10 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {
                 if (mb == null) continue;
-                MethodInfo m = Messages.Find(mb.GetType(), e.functionName);
+                Messages.Method m = Messages.Find(mb.GetType(), e.functionName);
                 if (m == null) continue;
                 received = true;
-                ParameterInfo[] ps = m.GetParameters();
+                ParameterInfo[] ps = m.info.GetParameters();
                 object arg = null;
                 if (ps.Length == 1)
                 {
