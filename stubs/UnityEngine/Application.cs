@@ -9,7 +9,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback logMessageReceived;
-        public static event LogCallback logMessageReceivedThreaded;
 
         /// <summary>Set by Quit; the loop stops at the end of the frame.</summary>
         public static bool isQuitting { get; internal set; }
@@ -19,13 +18,11 @@ namespace UnityEngine
         public static RuntimePlatform platform =>
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
-        public static string productName => "Solvenex";
         public static int targetFrameRate { get; set; } = -1;
         public static bool runInBackground { get; set; } = true;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
 
         public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Data");
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 
         public static string persistentDataPath
         {
@@ -50,21 +47,18 @@ namespace UnityEngine
         }
 
         public static void Quit() { isQuitting = true; }
-        public static void Quit(int exitCode) { isQuitting = true; }
 
         public static void OpenURL(string url) { Console.Out.WriteLine("[OpenURL] " + url); }
 
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             var handler = logMessageReceived;
-            var threaded = logMessageReceivedThreaded;
-            if (handler == null && threaded == null) return;
+            if (handler == null) return;
             if (s_InLogCallback) return;
             s_InLogCallback = true;
             try
             {
-                handler?.Invoke(condition, stackTrace, type);
-                threaded?.Invoke(condition, stackTrace, type);
+                handler(condition, stackTrace, type);
             }
             catch (Exception e) { Console.Out.WriteLine("[Exception] " + e); }
             finally { s_InLogCallback = false; }
@@ -78,7 +72,6 @@ namespace UnityEngine
             targetFrameRate = -1;
             runInBackground = true;
             logMessageReceived = null;
-            logMessageReceivedThreaded = null;
         }
     }
 }

@@ -68,7 +68,6 @@ namespace UnityEngine
             s_Time += Time.deltaTime;
             s_Unscaled += dt;
             Time.time = (float)s_Time;
-            Time.unscaledTime = (float)s_Unscaled;
             Time.realtimeSinceStartup = (float)s_Unscaled;
 
             phase++;

@@ -4,7 +4,5 @@ namespace UnityEngine
     public partial class Logger
     {
         public bool logEnabled { get; set; } = true;
-        public LogType filterLogType { get; set; } = LogType.Log;
-
     }
 }

@@ -13,8 +13,6 @@ namespace UnityEngine
         /// <summary>OnEnable has run and OnDisable not since: the behaviour takes part in the loop.</summary>
         internal bool m_Live;
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message) => Debug.Log(message);
 
         // ---- Coroutines ----
@@ -93,20 +91,6 @@ namespace UnityEngine
         {
             foreach (var inv in Engine.invokes)
                 if (inv.owner == this && inv.methodName == methodName) inv.cancelled = true;
-        }
-
-        public bool IsInvoking()
-        {
-            foreach (var inv in Engine.invokes)
-                if (inv.owner == this && !inv.cancelled) return true;
-            return false;
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            foreach (var inv in Engine.invokes)
-                if (inv.owner == this && inv.methodName == methodName && !inv.cancelled) return true;
-            return false;
         }
     }
 }

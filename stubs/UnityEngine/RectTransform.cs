@@ -4,8 +4,6 @@ namespace UnityEngine
     public partial class RectTransform : Transform
     {
         private Vector2 m_SizeDelta = new Vector2(100f, 100f);
-        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
         private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 anchoredPosition
@@ -14,28 +12,10 @@ namespace UnityEngine
             set => localPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get => m_LocalPosition;
-            set => localPosition = value;
-        }
-
         public Vector2 sizeDelta
         {
             get => m_SizeDelta;
             set => m_SizeDelta = value;
-        }
-
-        public Vector2 anchorMin
-        {
-            get => m_AnchorMin;
-            set => m_AnchorMin = value;
-        }
-
-        public Vector2 anchorMax
-        {
-            get => m_AnchorMax;
-            set => m_AnchorMax = value;
         }
 
         public Vector2 pivot
@@ -44,19 +24,7 @@ namespace UnityEngine
             set => m_Pivot = value;
         }
 
-        /// <summary>The rectangle in local space; with stretching anchors it takes the parent's size into account.</summary>
-        public Rect rect
-        {
-            get
-            {
-                Vector2 size = m_SizeDelta;
-                if (m_Parent is RectTransform p && m_AnchorMin != m_AnchorMax)
-                {
-                    Rect pr = p.rect;
-                    size += Vector2.Scale(m_AnchorMax - m_AnchorMin, pr.size);
-                }
-                return new Rect(-m_Pivot.x * size.x, -m_Pivot.y * size.y, size.x, size.y);
-            }
-        }
+        /// <summary>The rectangle in local space, around the pivot.</summary>
+        public Rect rect => new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y);
     }
 }

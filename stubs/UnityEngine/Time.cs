@@ -12,14 +12,9 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; internal set; }
         public static float smoothDeltaTime => deltaTime;
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time - levelLoadTime;
         public static int frameCount { get; internal set; }
-
-        /// <summary>Scaled time at the last scene load (engine-2 sets it when it builds a scene).</summary>
-        internal static float levelLoadTime;
 
         public static float timeScale
         {
@@ -40,11 +35,9 @@ namespace UnityEngine
             deltaTime = 0f;
             unscaledDeltaTime = 0f;
             time = 0f;
-            unscaledTime = 0f;
             fixedTime = 0f;
             realtimeSinceStartup = 0f;
             frameCount = 0;
-            levelLoadTime = 0f;
         }
     }
 }
