@@ -7,8 +7,65 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
-        /// <summary>The scene being built (engine-2 sets it while a scene builder runs); new objects go into it.</summary>
-        internal static string loadingScene;
+        /// <summary>The scene being built: engine-2 sets it while a scene's builder runs and sets it back after.
+        /// Objects made meanwhile go into that scene and, as when Unity loads a scene, get Awake/OnEnable only once
+        /// the whole scene is built (when it is set back).</summary>
+        internal static string loadingScene
+        {
+            get => s_LoadingScene;
+            set
+            {
+                if (s_SceneBuilds.Count > 0 && value == s_SceneBuilds[s_SceneBuilds.Count - 1].previous)
+                {
+                    var build = s_SceneBuilds[s_SceneBuilds.Count - 1];
+                    s_SceneBuilds.RemoveAt(s_SceneBuilds.Count - 1);
+                    s_LoadingScene = value;
+                    SceneBuilt(build.objects);
+                }
+                else
+                {
+                    s_SceneBuilds.Add(new SceneBuild { previous = s_LoadingScene });
+                    s_LoadingScene = value;
+                }
+            }
+        }
+
+        private sealed class SceneBuild
+        {
+            internal string previous;
+            internal readonly List<GameObject> objects = new List<GameObject>();
+        }
+
+        private static string s_LoadingScene;
+        private static readonly List<SceneBuild> s_SceneBuilds = new List<SceneBuild>();
+
+        /// <summary>A new live object: while a scene builds it waits, without messages, for the scene to be whole.</summary>
+        internal static void Created(GameObject go)
+        {
+            if (s_SceneBuilds.Count == 0) return;
+            go.suspended = true;
+            s_SceneBuilds[s_SceneBuilds.Count - 1].objects.Add(go);
+        }
+
+        internal static bool SceneBuilding => s_SceneBuilds.Count > 0;
+
+        private static void SceneBuilt(List<GameObject> objects)
+        {
+            if (s_SceneBuilds.Count > 0)
+            {
+                // Built inside an outer scene build: they wait for that one.
+                s_SceneBuilds[s_SceneBuilds.Count - 1].objects.AddRange(objects);
+                return;
+            }
+            var set = new HashSet<GameObject>(objects);
+            foreach (var go in objects) go.suspended = false;
+            foreach (var go in objects)
+            {
+                var parent = go.m_Transform.m_Parent;
+                if (go.m_Destroyed || (parent != null && set.Contains(parent.m_GameObject))) continue;
+                if (go.activeInHierarchy) ActivationChanged(go, true);
+            }
+        }
         /// <summary>The active scene's name: objects created outside a scene build go into it.</summary>
         internal static string activeSceneName = "";
         /// <summary>More than 0 while Engine.BuildAsset runs.</summary>
@@ -356,7 +413,8 @@ namespace UnityEngine
             s_Time = s_Unscaled = s_FixedTime = 0;
             s_QuitSent = false;
             phase = 0;
-            loadingScene = null;
+            s_LoadingScene = null;
+            s_SceneBuilds.Clear();
             activeSceneName = "";
             buildingAsset = 0;
             Time.ResetAll();

@@ -33,6 +33,7 @@ namespace UnityEngine
             {
                 sceneName = Engine.loadingScene ?? Engine.activeSceneName;
                 live.Add(this);
+                Engine.Created(this);
             }
             m_Transform = new Transform();
             m_Transform.m_GameObject = this;
@@ -50,6 +51,7 @@ namespace UnityEngine
             {
                 sceneName = Engine.loadingScene ?? Engine.activeSceneName;
                 live.Add(this);
+                Engine.Created(this);
             }
             m_Transform = (Transform)Activator.CreateInstance(transformType, true);
             m_Transform.m_GameObject = this;

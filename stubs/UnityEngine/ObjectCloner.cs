@@ -61,8 +61,9 @@ namespace UnityEngine
             if (position.HasValue) rt.position = position.Value;
             if (rotation.HasValue) rt.rotation = rotation.Value;
 
+            if (!asset && Engine.SceneBuilding) return (Object)map[original]; // woken when the scene is whole
             foreach (var n in nodes) n.suspended = false;
-            if (!root.isAsset && root.activeInHierarchy) Engine.ActivationChanged(root, true);
+            if (!asset && root.activeInHierarchy) Engine.ActivationChanged(root, true);
             return (Object)map[original];
         }
 
@@ -73,7 +74,6 @@ namespace UnityEngine
             go.tag = src.tag;
             go.layer = src.layer;
             go.m_ActiveSelf = src.m_ActiveSelf;
-            go.sceneName = asset ? null : (Engine.loadingScene ?? Engine.activeSceneName);
             Transform t = go.m_Transform, st = src.m_Transform;
             t.m_LocalPosition = st.m_LocalPosition;
             t.m_LocalRotation = st.m_LocalRotation;
