@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Animator (parameters, the state each layer plays, its time, and the clip events it passes).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -19,8 +18,9 @@ namespace UnityEngine
 
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 
-        Dictionary<int, object> m_Parameters;
-        Dictionary<int, LayerState> m_Layers;
+        // A copy made by Instantiate starts afresh, as in Unity.
+        [NonSerialized] Dictionary<int, object> m_Parameters;
+        [NonSerialized] Dictionary<int, LayerState> m_Layers;
         Dictionary<int, object> parameters => m_Parameters ??= new Dictionary<int, object>();
         Dictionary<int, LayerState> layers => m_Layers ??= new Dictionary<int, LayerState>();
 
@@ -201,11 +201,10 @@ namespace UnityEngine
                 Messages.Method m = Messages.Find(mb.GetType(), e.functionName);
                 if (m == null) continue;
                 received = true;
-                ParameterInfo[] ps = m.info.GetParameters();
                 object arg = null;
-                if (ps.Length == 1)
+                Type t = m.parameter;
+                if (t != null)
                 {
-                    Type t = ps[0].ParameterType;
                     arg = t == typeof(AnimationEvent) ? e
                         : t == typeof(string) ? e.stringParameter
                         : t == typeof(float) ? e.floatParameter
