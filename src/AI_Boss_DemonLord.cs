@@ -1652,7 +1652,7 @@ namespace Solvenex
                                 dir.x = -1;
                             else
                                 dir.x = 1;
-                            monster.HardValueHandle((int)Entity.HardType.HURT, 0.0f, dir);
+                            monster.HardValueHandle((int)Entity.HardType.HURT, 0.0f, dir, 0.0f);
                         }
                     }
                 }

@@ -317,7 +317,7 @@ namespace Solvenex
 
             if (m_state == GoblinFortress_State.Ready)
             {
-                for (int i = 0; i < ddSystem.heros.Length; ++i)
+                for (int i = 0; i < ddSystem.heros.Count; ++i)
                 {
                     if (Mathf.Abs(ddSystem.heros[i].transform.position.x - transform.position.x) < 8.0f)
                     {

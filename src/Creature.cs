@@ -886,7 +886,7 @@ namespace Solvenex
             return m_isCanBeAttacked && BodyCollider.enabled;
         }
 
-        public virtual int BeAttackedByDebuff(int damage, Debuff.DebuffType debuffType, Transform attacker = null)
+        public virtual int BeAttackedByDebuff(int damage, Debuff.DebuffType debuffType = Debuff.DebuffType.None, Transform attacker = null)
         {
             if (!IsAlive)
             {
@@ -2438,7 +2438,7 @@ namespace Solvenex
             return true;
         }
 
-        public Debuff GetDebuff(Debuff.DebuffType debuffType, int damage, float duration, float interval, Transform attacker = null)
+        public Debuff GetDebuff(Debuff.DebuffType debuffType, int damage, float duration, float interval = 1f, Transform attacker = null)
         {
             if (debuffType == Debuff.DebuffType.Slippery && GetComponent<HeroBase>() == null)
             {
@@ -2760,6 +2760,7 @@ namespace Solvenex
             Player = 0,
             Enemy = 1,
             Neutral = 2,
+            Hero = Player,
         }
 
         private enum FlyType

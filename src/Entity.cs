@@ -1160,6 +1160,15 @@ namespace Solvenex
         {
             moveHandler.needResetDir = true;
         }
+        /// <summary>
+        /// Hard values by name, for hits given in code rather than by an attack's data.
+        /// </summary>
+        public enum HardType
+        {
+            NONE = 0,
+            HURT = 1,
+        }
+
         public class MoveHandler
         {
             public float offset_x = 0;
