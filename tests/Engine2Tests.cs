@@ -131,9 +131,10 @@ namespace Game.Tests
             first.SetDefaultFps(42f);
             Object.Destroy(first.gameObject);      // OnDestroy stores the average
             Engine.Step(1);
-            PlayerPrefs.Save();
+            Application.Quit();                    // quitting writes the store, as Unity does
+            Engine.Step(1);
 
-            PlayerPrefs.Reload();                  // as a new run would read it
+            Engine.Reset();                        // a new run: the store is read from its file again
             var second = new GameObject("FPSChecker").AddComponent<FPSChecker>();
             Engine.Step(1);
             Assert.Equal(42f, second.AverageFPS);

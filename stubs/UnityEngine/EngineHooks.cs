@@ -12,7 +12,12 @@ namespace UnityEngine
 
         static partial void FixedStepped() => Physics2D.Step(Time.fixedDeltaTime);
 
-        static partial void AnimatorsStepped() => Animator.StepAll();
+        /// <summary>Animators advance; a quit asked by this frame's scripts writes PlayerPrefs, as Unity does on quitting.</summary>
+        static partial void AnimatorsStepped()
+        {
+            Animator.StepAll();
+            if (Application.isQuitting) PlayerPrefs.SaveIfChanged();
+        }
 
         static partial void Resetting()
         {

@@ -22,9 +22,9 @@ namespace UnityEngine
                 store = new Dictionary<string, object>();
                 if (!hooked)
                 {
-                    // Unity writes the store when the program ends.
+                    // The program ends after the loop stopped on Application.Quit: the OnApplicationQuit writes land too.
                     hooked = true;
-                    System.AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (dirty && store != null) Save(); };
+                    System.AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Application.isQuitting) SaveIfChanged(); };
                 }
                 string file = FilePath;
                 if (!File.Exists(file)) return store;
@@ -65,6 +65,13 @@ namespace UnityEngine
                 kinds[kv.Value is int ? "int" : kv.Value is float ? "float" : "string"][kv.Key] = kv.Value;
             File.WriteAllText(FilePath, JsonSerializer.Serialize(kinds));
             dirty = false;
+        }
+
+        /// <summary>Unity writes the store when the application quits: the loop calls this once Application.Quit was asked,
+        /// and again when the program ends after quitting.</summary>
+        internal static void SaveIfChanged()
+        {
+            if (dirty && store != null) Save();
         }
 
         /// <summary>Stand-in: forgets what is in memory, so the next use reads the file again (as a new run would).</summary>
