@@ -26,8 +26,6 @@ namespace UnityEngine
             ignoredLayers[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers[layer1, layer2];
-
         /// <summary>Every enabled collider on an active object in a scene, with its body.</summary>
         static List<Collider2D> LiveColliders()
         {

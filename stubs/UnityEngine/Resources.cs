@@ -22,10 +22,9 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type type)
         {
             if (path == null) return null;
-            Type type = systemTypeInstance ?? typeof(Object);
             if (type.IsAssignableFrom(typeof(GameObject)) && builders.TryGetValue(path, out Func<GameObject> build))
             {
                 string key = "GameObject:" + path;
