@@ -154,10 +154,8 @@ namespace UnityEngine
             {
                 if (part.Length == 0) continue;
                 Transform next = null;
-                if (part == "..") next = cur.m_Parent;
-                else
-                    foreach (var c in cur.m_Children)
-                        if (c.m_GameObject.m_Name == part) { next = c; break; }
+                foreach (var c in cur.m_Children)
+                    if (c.m_GameObject.m_Name == part) { next = c; break; }
                 if (next == null) return null;
                 cur = next;
             }
