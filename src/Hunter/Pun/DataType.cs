@@ -1,7 +1,8 @@
 namespace Hunter.Pun
 {
     /// <summary>
-    /// 数据类型：CompressInfo 按写入的值选出，DataStream 按它读写。
+    /// The kind of a value a CompressInfo describes: it picks the bit size and how DataStream
+    /// writes and reads the value. Null and PhotonSteamQueue take no bits.
     /// </summary>
     public enum DataType
     {
