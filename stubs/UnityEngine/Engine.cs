@@ -66,6 +66,7 @@ namespace UnityEngine
                 if (go.activeInHierarchy) ActivationChanged(go, true);
             }
         }
+
         /// <summary>The active scene's name: objects created outside a scene build go into it.</summary>
         internal static string activeSceneName = "";
         /// <summary>More than 0 while Engine.BuildAsset runs.</summary>

@@ -103,7 +103,7 @@ namespace UnityEngine
         {
             if (s_Fields.TryGetValue(type, out var fields)) return fields;
             var list = new List<FieldInfo>();
-            for (Type t = type; t != null && t != typeof(object) && t != typeof(MonoBehaviour) && t != typeof(Behaviour)
+            for (Type t = type; t != null && t.Assembly != typeof(object).Assembly && t != typeof(MonoBehaviour) && t != typeof(Behaviour)
                  && t != typeof(Component) && t != typeof(Object) && t != typeof(Transform); t = t.BaseType)
             {
                 bool stub = t.Assembly == s_Engine;
@@ -135,7 +135,8 @@ namespace UnityEngine
                 return !e.IsArray && !(e.IsGenericType && e.GetGenericTypeDefinition() == typeof(List<>)) && Serializable(e);
             }
             if (t.Assembly == s_Engine) return !typeof(Delegate).IsAssignableFrom(t);
-            if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t)) return false;
+            // The runtime's own collections (Dictionary, HashSet, ...) are not the engine's to serialize.
+            if (t.Assembly == typeof(object).Assembly || t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t)) return false;
             return t.IsDefined(typeof(SerializableAttribute), false);
         }
 
@@ -168,19 +169,17 @@ namespace UnityEngine
                 for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (value is IList || value is IDictionary)
             {
-                var list = (IList)Activator.CreateInstance(t);
-                map[value] = list;
-                foreach (var e in (IList)value) list.Add(CopyValue(e, map, depth + 1));
-                return list;
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(Dictionary<,>))
-            {
-                var dict = (IDictionary)Activator.CreateInstance(t);
-                map[value] = dict;
-                foreach (DictionaryEntry e in (IDictionary)value) dict[CopyValue(e.Key, map, depth + 1)] = CopyValue(e.Value, map, depth + 1);
-                return dict;
+                // A List, or a Dictionary or a game dictionary type built on one: a new one with the items copied.
+                if (t.GetConstructor(Type.EmptyTypes) == null) return value;
+                object copy = Activator.CreateInstance(t);
+                map[value] = copy;
+                if (copy is IDictionary dict)
+                    foreach (DictionaryEntry e in (IDictionary)value) dict[CopyValue(e.Key, map, depth + 1)] = CopyValue(e.Value, map, depth + 1);
+                else
+                    foreach (var e in (IList)value) ((IList)copy).Add(CopyValue(e, map, depth + 1));
+                return copy;
             }
             if (t.IsDefined(typeof(SerializableAttribute), false) || t.Assembly == s_Engine)
             {
