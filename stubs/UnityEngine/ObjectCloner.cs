@@ -109,7 +109,7 @@ namespace UnityEngine
                 bool stub = t.Assembly == s_Engine;
                 foreach (var f in t.GetFields(Flags))
                 {
-                    if (f.IsLiteral || f.IsNotSerialized) continue;
+                    if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (f.IsDefined(typeof(CompilerGeneratedAttribute)) && !stub) continue;
                     if (!stub)
                     {
