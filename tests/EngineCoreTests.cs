@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Hunter.Pun;
 using Solvenex;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityStandardAssets.ImageEffects;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -91,6 +93,38 @@ namespace Game.Tests
             Assert.InRange(p.y, -3.3f, -3.3f + 0.1f);
             Assert.InRange(p.z, 0f, 0.1f);
             Assert.Equal("Hunter", stream.Read(name));
+        }
+
+        [Fact]
+        public void CameraBuiltInASceneFindsItsImageEffectsInAwakeAndSettlesAfterAShake()
+        {
+            Engine.Reset();
+            SceneManager.Register("Stage", () =>
+            {
+                // As in a scene file: the effects come after CameraEffectCtrl, whose Awake looks them up.
+                var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+                cam.AddComponent<Camera>().orthographicSize = 6f;
+                cam.AddComponent<CameraEffectCtrl>();
+                cam.AddComponent<BlurOptimized>().enabled = false;
+                cam.transform.localPosition = new Vector3(0f, 0f, -10f);
+            });
+            SceneManager.LoadScene("Stage");
+            Engine.Step(1);
+            var ctrl = Object.FindObjectOfType<CameraEffectCtrl>();
+            var blur = ctrl.GetComponent<BlurOptimized>();
+
+            ctrl.blurCamera(true);
+            Assert.True(blur.enabled);
+            Engine.Step(60);
+            Assert.InRange(blur.blurSize, 0.79f, 0.81f);
+
+            ctrl.shakeCam(0.15f, 0.1f);
+            Engine.Step(3);
+            Assert.True(ctrl.IsShaking);
+            Assert.InRange((ctrl.transform.localPosition - new Vector3(0f, 0f, -10f)).magnitude, 0f, 0.1f);
+            Engine.Step(10);
+            Assert.False(ctrl.IsShaking);
+            Assert.Equal(new Vector3(0f, 0f, -10f), ctrl.transform.localPosition);
         }
     }
 }
