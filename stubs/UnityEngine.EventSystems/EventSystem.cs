@@ -9,7 +9,12 @@ namespace UnityEngine.EventSystems
 
         public static EventSystem current
         {
-            get => systems.Count > 0 ? systems[0] : null;
+            get
+            {
+                // Systems destroyed without OnDisable (a world reset) drop out here.
+                systems.RemoveAll(s => s == null);
+                return systems.Count > 0 ? systems[0] : null;
+            }
             set
             {
                 systems.Remove(value);

@@ -12,7 +12,17 @@ namespace UnityEngine.UI
         protected bool isPointerDown { get; set; }
         protected bool hasSelection { get; set; }
 
-        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+        // As in Unity, a control made not interactable loses the selection.
+        public bool interactable
+        {
+            get => m_Interactable;
+            set
+            {
+                m_Interactable = value;
+                if (!value && EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject)
+                    EventSystem.current.SetSelectedGameObject(null);
+            }
+        }
 
         public virtual bool IsInteractable() => m_Interactable;
 
