@@ -676,6 +676,10 @@ public static partial class PhotonNetwork
                     Array.Copy(args, callArgs, args.Length);
                     callArgs[args.Length] = info;
                 }
+                else if (ps.Length == 1 && ps[0].ParameterType.IsArray && ps[0].ParameterType.IsAssignableFrom(args.GetType()))
+                {
+                    callArgs = new object[] { args }; // a method taking (params) object[] gets all the arguments
+                }
                 if (callArgs == null) continue;
                 receivers++;
                 object result = mi.Invoke(mb, callArgs);
