@@ -385,12 +385,13 @@ public static partial class PhotonNetwork
             return true;
         }
         if (currentRoom == null) { Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one. State: " + connectionStateDetailed); return false; }
-        state = ClientState.Leaving;
+        if (state != ClientState.Disconnecting) state = ClientState.Leaving;
         Enqueue(() =>
         {
             if (!peerConnected) return;
             LeaveServerRoom();
             SendMonoMessage("OnLeftRoom");
+            if (state == ClientState.Disconnecting) return; // disconnecting: no way back to the master server
             Server = ServerConnection.MasterServer;
             state = ClientState.ConnectedToMaster;
             if (autoJoinLobby) JoinLobbyNow();
