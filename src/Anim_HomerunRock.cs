@@ -45,7 +45,7 @@ namespace Solvenex
                             isRolling = true;
                         }
                     }
-                    else if (weapon_type == Equipment.EquipCategory.DOUBLE_HAND_SWORD)
+                    else if (weapon_type == Equipment.EquipCategory.TWO_HANDED_MELEE)
                     {
                         if (rate > 0.75f / owner_anim.speed)
                         {

@@ -100,7 +100,7 @@ namespace Solvenex {
 				string[] categorys = category.Split('_');
 				HumanAppearance appearance = this.GetComponent<HumanAppearance>();
 				if (appearance != null && categorys.Length > 1) {
-					if (appearance.sex == HumanAppearance.HumanSex.男) {
+					if (appearance.sex == Sex.MALE) {
 						ddSystem.audioMgr.playSoundEffect(categorys[0], false, false, true);
 					} else {
 						ddSystem.audioMgr.playSoundEffect(categorys[1], false, false, true);

@@ -934,7 +934,7 @@ namespace Solvenex
 						}
 					}
 				}
-				if (equip.type == Equipment.EquipmentType.Weapon) {
+				if (equip.type == Equipment.EquipType.WEAPON) {
 					if(DailyTaskMgr.Instance.CheckDailyTask(DailyTaskMgr.DailyTaskType.SuperBomber)){
 						DropItem(item, false);//道具应该静置不动
 						return;//超级炸弹人丢弃武器

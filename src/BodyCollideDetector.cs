@@ -650,7 +650,7 @@ namespace Solvenex
                         Hero hero = other.attachedRigidbody.GetComponent<Hero>();
                         if (hero != null && hero.Weapon != null)
                         {
-                            if (hero.Weapon.category == Equipment.EquipCategory.SINGLE_HANDED_MELEE || hero.Weapon.category == Equipment.EquipCategory.DOUBLE_HANDED_MELEE || hero.Weapon.category == Equipment.EquipCategory.SPEAR)
+                            if (hero.Weapon.category == Equipment.EquipCategory.SINGLE_HANDED_MELEE || hero.Weapon.category == Equipment.EquipCategory.TWO_HANDED_MELEE || hero.Weapon.category == Equipment.EquipCategory.SPEAR)
                             {
                                 int atk_effect_type = Random.Range(0, 100);
                                 if (atk_effect_type < 15)

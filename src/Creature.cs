@@ -2760,6 +2760,7 @@ namespace Solvenex
             Player = 0,
             Enemy = 1,
             Neutral = 2,
+            Hero = Player,
         }
 
         private enum FlyType

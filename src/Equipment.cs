@@ -543,7 +543,8 @@ namespace Solvenex
 			GUN,
 			SPEAR,
 			Dual_Sword,
-			Bow
+			Bow,
+			Music
 		}
 
 		[Serializable]

@@ -169,7 +169,7 @@ public class Gate : MonoBehaviour {
 
 		// Single-player checks local content access. Networked games check the lobby's flag.
 		if (GameSettingMgr.singleton.gameType == GameType.SingleGame  ) {
-			if(global::ContentUnlockCtrl.Instance.isCanPlayDLC)
+			if(ContentUnlockCtrl.Instance.isCanPlayDLC)
 			{
 				ret = true;
 			}

@@ -90,7 +90,7 @@ namespace Solvenex
             else
             {
                 // 火焰 Debuff
-                if (damageInfo.debuff_obj != null && damageInfo.debuff_obj.debuffType == Debuff.DebuffType.FIRE)
+                if (damageInfo.debuff_obj != null && damageInfo.debuff_obj.debuffType == Debuff.DebuffType.Burned)
                 {
                     _powderNetObj.BeHit(damageInfo.damage);
                 }

@@ -101,7 +101,7 @@ namespace Solvenex
 			// already in the list this never ends.
 			while (true)
 			{
-				item = ddsystem.propsMgr.GetPassPropsByConditonRandom(global::Props.PassiveType.Treasure, ConditionLevel.GameRound) as Props;
+				item = ddsystem.propsMgr.GetPassPropsByConditonRandom(Props.PassiveType.Treasure, ConditionLevel.GameRound) as Props;
 				if (_treasureCategoryIndexDropList.Contains((int)item.treasure_category))
 					continue;
 				_treasureCategoryIndexDropList.Add((int)item.treasure_category);
@@ -128,13 +128,13 @@ namespace Solvenex
 			// Range(0, 4) gives 0 to 3, one value for each of the four scabbard elements.
 			int rand = Random.Range(0, 4);
 			if (rand == 0)
-				item = ddsystem.propsMgr.getTreasureCloneByType(global::Props.TreasureCategory.Small_Magic_Scabbard_Electric);
+				item = ddsystem.propsMgr.getTreasureCloneByType(Props.TreasureCategory.Small_Magic_Scabbard_Electric);
 			else if (rand == 1)
-				item = ddsystem.propsMgr.getTreasureCloneByType(global::Props.TreasureCategory.Small_Magic_Scabbard_Fire);
+				item = ddsystem.propsMgr.getTreasureCloneByType(Props.TreasureCategory.Small_Magic_Scabbard_Fire);
 			else if (rand == 2)
-				item = ddsystem.propsMgr.getTreasureCloneByType(global::Props.TreasureCategory.Small_Magic_Scabbard_Ice);
+				item = ddsystem.propsMgr.getTreasureCloneByType(Props.TreasureCategory.Small_Magic_Scabbard_Ice);
 			else
-				item = ddsystem.propsMgr.getTreasureCloneByType(global::Props.TreasureCategory.Small_Magic_Scabbard_Poison);
+				item = ddsystem.propsMgr.getTreasureCloneByType(Props.TreasureCategory.Small_Magic_Scabbard_Poison);
 
 			item.gameObject.SetActive(true);
 			item.transform.parent = transform.Find("noumenon");
@@ -149,7 +149,7 @@ namespace Solvenex
 		public void BornBigEgg()
 		{
 			Item item;
-			item = ddsystem.propsMgr.getTreasureCloneByType(global::Props.TreasureCategory.BigEgg);
+			item = ddsystem.propsMgr.getTreasureCloneByType(Props.TreasureCategory.BigEgg);
 			item.gameObject.SetActive(true);
 			item.transform.parent = transform.Find("noumenon");
 			item.transform.localPosition = new Vector3(0, 0.05f, 0);

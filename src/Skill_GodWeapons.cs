@@ -78,7 +78,7 @@ public class Skill_GodWeapons : ExtraObjInNet {
 
 	    // Only spear guardians move; timer is refilled by the spear coroutine to give the two
 	    // later short dashes.
-	    if (this.timer >= 0f && this.OwnerHero.Weapon.category == global::Equipment.Equipment.EquipCategory.SPEAR) 
+	    if (this.timer >= 0f && this.OwnerHero.Weapon.category == Equipment.EquipCategory.SPEAR) 
         {
 		    this.timer -= Time.deltaTime;
 		    if (this.god_entity != null) 
@@ -98,25 +98,25 @@ public class Skill_GodWeapons : ExtraObjInNet {
 	    }
 
 	    switch (this.OwnerHero.Weapon.category) {
-	    case global::Equipment.Equipment.EquipCategory.Bow:
+	    case Equipment.EquipCategory.Bow:
 		    this.Cast_Summon_Bow();
 		    break;
-	    case global::Equipment.Equipment.EquipCategory.Dual_Sword:
+	    case Equipment.EquipCategory.Dual_Sword:
 		    this.Cast_Summon_DB();
 		    break;
-	    case global::Equipment.Equipment.EquipCategory.GUN:
+	    case Equipment.EquipCategory.GUN:
 		    this.Cast_Summon_Gun();
 		    break;
-	    case global::Equipment.Equipment.EquipCategory.SINGLE_HANDED_MELEE:
+	    case Equipment.EquipCategory.SINGLE_HANDED_MELEE:
 		    this.Cast_Summon_SHW();
 		    break;
-	    case global::Equipment.Equipment.EquipCategory.SPEAR:
+	    case Equipment.EquipCategory.SPEAR:
 		    this.Cast_Summon_Spear();
 		    break;
-	    case global::Equipment.Equipment.EquipCategory.TWO_HANDED_MELEE:
+	    case Equipment.EquipCategory.TWO_HANDED_MELEE:
 		    this.Cast_Summon_THW();
 		    break;
-	    case global::Equipment.Equipment.EquipCategory.STAFF:
+	    case Equipment.EquipCategory.STAFF:
 		    this.Cast_Summon_Staff();
 		    break;
 	    // Other weapon categories summon nothing and leave destroy_timer as it was.

@@ -62,7 +62,7 @@ namespace Solvenex
 			}
 			switch (obEvent.type)
 			{
-				case ObEvent.Type.MONSTER_KILLED:
+				case ObEventType.MonsterKilled:
 					{
 
 						MonsterValue mv = (MonsterValue)obEvent.obj;

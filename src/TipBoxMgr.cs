@@ -166,7 +166,7 @@ namespace Solvenex{
 						Props p = (Props)item;
 						// Only passive props with a non-default passive type show the owned
 						// marker.
-						if (p.props_type == Props.PropsType.Passive && p.passive_type != default(Props.PassType)) {
+						if (p.props_type == Props.PropsType.Passive && p.passive_type != default(Props.PassiveType)) {
 							tipBox.ShowHad(ddSystem.bagMgr.GetBagSystem(h.NetId).IsHasPassProps(p));	
 						}
 					}
