@@ -31,7 +31,7 @@ namespace Solvenex {
         /// The menu variant asks for menu bindings; ShowInGame asks for gameplay bindings. Passing
         /// false does not reset alpha, so the prompt stays at whatever alpha the last frame set.
         /// </summary>
-        public void ShowInMenu(bool isUseJoystick, bool isShowEffect) {
+        public void ShowInMenu(bool isUseJoystick, bool isShowEffect = false) {
             if(ddSystem == null) {
                 ddSystem = GameObject.Find("system").GetComponent<DDSystem>();
             }
@@ -50,7 +50,7 @@ namespace Solvenex {
             }
         }
 
-        public void ShowInGame(bool isUseJoystick, bool isShowEffect) {
+        public void ShowInGame(bool isUseJoystick, bool isShowEffect = false) {
             if(ddSystem == null) {
                 ddSystem = GameObject.Find("system").GetComponent<DDSystem>();
             }
