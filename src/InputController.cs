@@ -68,7 +68,19 @@ namespace Solvenex
             Dialog_8,
             Dialog_9,
             Dialog_0,
-            NULL
+            NULL,
+            // Keys the room menu (UIGameRoom) names; after NULL, so the offsets above stay.
+            Width_Normal,
+            Width_Black,
+            Width_White,
+            Width_Tall,
+            Music_turn_up,
+            Music_turn_down,
+            Sound_effect_turn_up,
+            Sound_effect_turn_down,
+            Music_turn_off,
+            BGSelect_up,
+            BGSelect_down
         }
 
         /// <summary>
