@@ -13,8 +13,6 @@ namespace UnityEngine
         /// <summary>OnEnable has run and OnDisable not since: the behaviour takes part in the loop.</summary>
         internal bool m_Live;
 
-        public bool useGUILayout { get; set; } = true;
-
         public static void print(object message) => Debug.Log(message);
 
         // ---- Coroutines ----
@@ -26,14 +24,14 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName, object value)
         {
             var method = Messages.Find(GetType(), methodName);
-            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
+            if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.info.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var args = method.GetParameters().Length == 0 ? null : new[] { value };
+            var args = method.parameter == null ? null : new[] { value };
             IEnumerator routine;
-            try { routine = (IEnumerator)method.Invoke(this, args); }
+            try { routine = (IEnumerator)method.info.Invoke(this, System.Reflection.BindingFlags.DoNotWrapExceptions, null, args, null); }
             catch (Exception e) { Debug.WriteException(e); return null; }
             return StartCoroutineNamed(routine, methodName);
         }
@@ -93,20 +91,6 @@ namespace UnityEngine
         {
             foreach (var inv in Engine.invokes)
                 if (inv.owner == this && inv.methodName == methodName) inv.cancelled = true;
-        }
-
-        public bool IsInvoking()
-        {
-            foreach (var inv in Engine.invokes)
-                if (inv.owner == this && !inv.cancelled) return true;
-            return false;
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            foreach (var inv in Engine.invokes)
-                if (inv.owner == this && inv.methodName == methodName && !inv.cancelled) return true;
-            return false;
         }
     }
 }
