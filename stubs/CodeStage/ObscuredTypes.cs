@@ -8,6 +8,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		private int value;
 
+		/// <summary>The values are kept plain here, so a new key changes nothing.</summary>
+		public static void SetNewCryptoKey(int newKey) { }
+
 		public ObscuredInt(int value) { this.value = value; }
 
 		public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
@@ -28,6 +31,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		private float value;
 
+		/// <summary>The values are kept plain here, so a new key changes nothing.</summary>
+		public static void SetNewCryptoKey(int newKey) { }
+
 		public ObscuredFloat(float value) { this.value = value; }
 
 		public static implicit operator ObscuredFloat(float value) => new ObscuredFloat(value);
@@ -47,6 +53,9 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	public partial struct ObscuredBool : IEquatable<ObscuredBool>
 	{
 		private bool value;
+
+		/// <summary>The values are kept plain here, so a new key changes nothing.</summary>
+		public static void SetNewCryptoKey(byte newKey) { }
 
 		public ObscuredBool(bool value) { this.value = value; }
 
