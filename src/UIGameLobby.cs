@@ -1509,6 +1509,14 @@ namespace Solvenex
             menu_list[current_index].GetComponentInParent<TextColorTransition>().HideSelected();
         }
 
+        /// <summary>
+        /// Menu entries another control can hand the input to: the room list is entry 4.
+        /// </summary>
+        public enum ListMode
+        {
+            ROOM_LIST = 4,
+        }
+
         public void SetToOtherControl(int index)
         {
             if (index == 4)

@@ -39,7 +39,7 @@ namespace Solvenex
 				// the index stays put but the highlight is still hidden and shown again.
 				case InputController.KeyType.Left:
 					ddSystem.audioMgr.playSoundEffect(AudioCategory.change_button.ToString(), 
-						isLoop: false, background: false, forceSound: true);
+						loop: false, ignorePause: false, isCover: true);
 						
 					HideSelected();
 					if(current_index == 1)
@@ -51,7 +51,7 @@ namespace Solvenex
 					break;
 				case InputController.KeyType.Right:
 					ddSystem.audioMgr.playSoundEffect(AudioCategory.change_button.ToString(), 
-						isLoop: false, background: false, forceSound: true);
+						loop: false, ignorePause: false, isCover: true);
 						
 					HideSelected();
 					if(current_index == 1)
@@ -62,7 +62,7 @@ namespace Solvenex
 					break;
 				case InputController.KeyType.Up:
 					ddSystem.audioMgr.playSoundEffect(AudioCategory.change_button.ToString(), 
-						isLoop: false, background: false, forceSound: true);
+						loop: false, ignorePause: false, isCover: true);
 						
 					if(current_index != 0)
 					{
@@ -73,7 +73,7 @@ namespace Solvenex
 					break;
 				case InputController.KeyType.Down:
 					ddSystem.audioMgr.playSoundEffect(AudioCategory.change_button.ToString(), 
-						isLoop: false, background: false, forceSound: true);
+						loop: false, ignorePause: false, isCover: true);
 						
 					if(current_index == 0)
 					{
@@ -84,7 +84,7 @@ namespace Solvenex
 					break;
 				case InputController.KeyType.PickUp:
 					ddSystem.audioMgr.playSoundEffect(AudioCategory.click_button.ToString(), 
-						isLoop: false, background: false, forceSound: true);
+						loop: false, ignorePause: false, isCover: true);
 						
 					Confirm();
 					break;
@@ -92,7 +92,7 @@ namespace Solvenex
 				// leaving the prompt.
 				case InputController.KeyType.EXIT:
 					ddSystem.audioMgr.playSoundEffect(AudioCategory.click_button.ToString(), 
-						isLoop: false, background: false, forceSound: true);
+						loop: false, ignorePause: false, isCover: true);
 						
 					current_index = 0;
 					Confirm();
@@ -214,7 +214,7 @@ namespace Solvenex
 			if(!isCanInput)return;
 			
 			ddSystem.audioMgr.playSoundEffect(AudioCategory.change_button.ToString(), 
-				isLoop: false, background: false, forceSound: true);
+				loop: false, ignorePause: false, isCover: true);
 				
 			HideSelected();
 			current_index = index;
@@ -226,7 +226,7 @@ namespace Solvenex
 			if(!isCanInput)return;
 			
 			ddSystem.audioMgr.playSoundEffect(AudioCategory.click_button.ToString(), 
-				isLoop: false, background: false, forceSound: true);
+				loop: false, ignorePause: false, isCover: true);
 				
 			// The first ShowSelected re-highlights the old index, so unlike MouseOver the old
 			// entry stays lit.
