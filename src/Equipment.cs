@@ -528,7 +528,8 @@ namespace Solvenex
 		public enum EquipType
 		{
 			WEAPON,
-			ARMOR
+			ARMOR,
+			SPECIAL
 		}
 
 		public enum EquipCategory

@@ -69,7 +69,7 @@ namespace Solvenex
                 cover_image.enabled = false;
                 // SPECIAL gear is drawn from its prefab instead of the sprite, scaled by the
                 // sprite's proportions.
-                if (equip.type == EquipmentInfo.EquipmentType.SPECIAL)  // 用SpriteEditor時框及圖並不等比， 因此需要用Prefab的方式顯示manual
+                if (equip.type == Equipment.EquipType.SPECIAL)  // 用SpriteEditor時框及圖並不等比， 因此需要用Prefab的方式顯示manual
                 {
                     icon_image.enabled = false;
                     Rect rect = equip.icon.rect;
