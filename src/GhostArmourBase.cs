@@ -223,7 +223,7 @@ namespace Solvenex
 				if (owner.IsOwner)
 				{
 					BagSystem bagSystem = ddSystem.bagMgr.GetBagSystem(owner.NetId);
-					PassivePropsTriggerSub.GetInstance().PassivePropsTrigger(bagSystem.GetTreasureByType(Props.TreasureCategory.GhostArmour));
+					PassivePropsTriggerSub.GetInstance().PassivePropsTrigger((Props)bagSystem.GetTreasureByType(Props.TreasureCategory.GhostArmour));
 				}
 			}
 		}
