@@ -395,7 +395,10 @@ namespace Solvenex
             if (!isInRoom)
             {
                 RoomIndex = room_index;
-                ddSystem.profileMgr.RoomIndex = room_index;
+                if (ddSystem.profileMgr != null)
+                {
+                    ddSystem.profileMgr.RoomIndex = room_index;
+                }
             }
             for (int i = 0; i < cur_stage.exit_ways.Count; i++)
             {
