@@ -1,14 +1,77 @@
 using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Start
 {
-    /// <summary>The console start: does the engine's part of starting the game.</summary>
+    /// <summary>
+    /// The console start: registers the scene and prefab builders, loads the first scene and runs
+    /// the frame loop, reading one command a line from standard input:
+    /// frames N | press KEY [frames] | click PATH | quit.
+    /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            Console.WriteLine("Solvenex start: started");
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            string line;
+            while (!Application.isQuitting && (line = Console.ReadLine()) != null)
+            {
+                if (!Run(line.Trim()))
+                    break;
+                Console.WriteLine("[scene] " + SceneManager.GetActiveScene().name);
+            }
+            if (!Application.isQuitting)
+                Application.Quit();
+            Engine.Step();
             return 0;
+        }
+
+        /// <summary>Runs one command; false for quit.</summary>
+        public static bool Run(string command)
+        {
+            string[] words = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                return true;
+            string rest = words.Length > 1 ? words[1].Trim() : "";
+            switch (words[0])
+            {
+                case "frames":
+                    Engine.Step(int.Parse(rest));
+                    return true;
+                case "press":
+                    string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), parts[0], true);
+                    Input.Press(key);
+                    Engine.Step(parts.Length > 1 ? int.Parse(parts[1]) : 1);
+                    Input.Release(key);
+                    Engine.Step();
+                    return true;
+                case "click":
+                    Click(rest);
+                    Engine.Step();
+                    return true;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine("[start] unknown command: " + command);
+                    return true;
+            }
+        }
+
+        static void Click(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            if (target == null)
+                Console.WriteLine("[start] no object at " + path);
+            else if (target.GetComponent<Button>() != null)
+                target.GetComponent<Button>().onClick.Invoke();
+            else if (target.GetComponent<Toggle>() != null)
+                target.GetComponent<Toggle>().isOn = !target.GetComponent<Toggle>().isOn;
+            else
+                Console.WriteLine("[start] no Button or Toggle at " + path);
         }
     }
 }

@@ -1,0 +1,133 @@
+using System.Collections.Generic;
+using Photon;
+using Solvenex;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// The scenes of the game as their files would hold them, registered by name with the
+    /// engine stand-in, which builds one when it is loaded.
+    /// </summary>
+    public static class Scenes
+    {
+        public const string First = "Loading";
+
+        static bool registered;
+
+        public static void Register()
+        {
+            if (registered)
+                return;
+            registered = true;
+            SceneManager.Register("Loading", Loading);
+            SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
+            SceneManager.Register("MainMenu", MainMenu);
+            Prefabs.Register();
+        }
+
+        /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>
+        static void Loading()
+        {
+            GameObject cam = Obj("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>().orthographic = true;
+            cam.SetActive(true);
+
+            GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
+            lobby.SetActive(true);
+            GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
+            discord.SetActive(true);
+            GameObject cheat = Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
+            cheat.SetActive(true);
+            GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
+            play.SetActive(true);
+
+            GameObject canvas = Obj("Canvas");
+            VersionData version = canvas.AddComponent<VersionData>();
+            Set(version, "m_version", "1.0.0");
+            Set(version, "m_profile_version", "1.0");
+            Set(version, "m_pun_version", "1.0");
+            // The studio logo plays the clip whose end event starts the loading bar.
+            GameObject logo = Obj("studio_logo", canvas.transform);
+            Anim(logo, "studioLogo@LoadAnimEnd");
+            GameObject loading = Obj("loading", canvas.transform);
+            Anim(loading, "loading");
+            loading.SetActive(false);
+            GameObject progress = Obj("progress", canvas.transform);
+            SyncSceneLoad load = logo.AddComponent<SyncSceneLoad>();
+            load.versionData = version;
+            load.loading = loading;
+            load.loading_anim = logo;
+            load.progress_obj = progress;
+            load.progress_text = Obj("progress_text", progress.transform).AddComponent<TextMeshProUGUI>();
+            load.progress_iamge = Obj("progress_image", progress.transform).AddComponent<Image>();
+            canvas.SetActive(true);
+        }
+
+        /// <summary>Loaded on top of the loading screen: the persistent system object and the UI texts.</summary>
+        static void Loading2MainMenu()
+        {
+            GameObject ui = Obj("UI_Ctrl", null, typeof(NpcDialogCtrl), typeof(UITextCtrl), typeof(UIChangeLanguageCtrl));
+            NpcDialogCtrl dialogs = ui.GetComponent<NpcDialogCtrl>();
+            dialogs.start_player_dialog = Lines("Where am I?");
+            dialogs.not_enough_money_dialog = Lines("I don't have enough money.");
+            UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
+            language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
+            language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
+            ui.SetActive(true);
+
+            GameObject rpc = Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            rpc.SetActive(true);
+
+            System();
+        }
+
+        /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
+        static void System()
+        {
+            GameObject system = Obj("system", null, typeof(PhotonView));
+            Transform t = system.transform;
+            Obj("AttributesMgr", t, typeof(AttributesMgr));
+            Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr));
+            Obj("CoinMgr", t, typeof(CoinMgr));
+            Obj("SuppliesMgr", t, typeof(SuppliesMgr));
+            Obj("SoulMgr", t, typeof(SoulMgr));
+            Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Prefabs.BagSystem();
+            ItemDropSys drop = Obj("ItemDropSys", t, typeof(ItemDropSys)).GetComponent<ItemDropSys>();
+            drop.equip_dropSys = Obj("EquipmentDropSys", t, typeof(EquipmentDropSys)).GetComponent<EquipmentDropSys>();
+            drop.potion_dropSys = Obj("PotionDropSys", t, typeof(PotionDropSys)).GetComponent<PotionDropSys>();
+            drop.coin_dropSys = Obj("CoinDropSys", t, typeof(CoinDropSys)).GetComponent<CoinDropSys>();
+            drop.props_dropSys = Obj("PropsDropSys", t, typeof(PropsDropSys)).GetComponent<PropsDropSys>();
+            drop.supply_dropSys = Obj("SuppliesDropSys", t, typeof(SuppliesDropSys)).GetComponent<SuppliesDropSys>();
+            drop.key_DropSys = Obj("KeyDropSys", t, typeof(KeyDropSys)).GetComponent<KeyDropSys>();
+            GameObject data = Obj("GameDataMgr", t, typeof(GameDataMgr));
+            GameDataMgr gameData = data.GetComponent<GameDataMgr>();
+            gameData.recordMgr_prefab = Prefabs.RecordMgr();
+            gameData.versionData = Object.FindObjectOfType<VersionData>();
+            Obj("ProfileMgr", data.transform, typeof(ProfileMgr));
+            Obj("AchievementMgr", t, typeof(AchievementMgr));
+            Obj("DamageValueMgr", t, typeof(DamageValueMgr));
+            Obj("SceneItemMgr", t, typeof(SceneItemMgr));
+            Obj("PVPMgr", t, typeof(PVPMgr));
+            system.AddComponent<DDSystem>();
+            system.AddComponent<DontDestroyChangedScene>();
+            system.SetActive(true);
+        }
+
+        /// <summary>The main menu: its controller spawns the menu's UI root.</summary>
+        static void MainMenu()
+        {
+            GameObject cam = Obj("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>().orthographic = true;
+            cam.SetActive(true);
+            GameObject ctrl = Obj("MainMenuCtrl", null, typeof(MainMenuCtrl));
+            ctrl.SetActive(true);
+        }
+    }
+}
