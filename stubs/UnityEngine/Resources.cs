@@ -22,10 +22,9 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
 
-        public static Object Load(string path, Type systemTypeInstance)
+        static Object Load(string path, Type type)
         {
             if (path == null) return null;
-            Type type = systemTypeInstance ?? typeof(Object);
             if (type.IsAssignableFrom(typeof(GameObject)) && builders.TryGetValue(path, out Func<GameObject> build))
             {
                 string key = "GameObject:" + path;
@@ -69,11 +68,10 @@ namespace UnityEngine
             return made;
         }
 
-        public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-
-        public static ResourceRequest LoadAsync(string path, Type type)
+        /// <summary>Done at once (a coroutine that yields it goes on in the next frame).</summary>
+        public static ResourceRequest LoadAsync(string path)
         {
-            var r = new ResourceRequest { m_Asset = Load(path, type) };
+            var r = new ResourceRequest { m_Asset = Load(path, typeof(Object)) };
             r.Complete();
             return r;
         }
