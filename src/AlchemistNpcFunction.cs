@@ -59,7 +59,7 @@ namespace Solvenex
             }
         }
 
-        public void AddGivePotion(Hero h, int giveNum, bool isPositive)
+        public void AddGivePotion(Hero h, int giveNum, bool isPositive = false)
         {
             if (!givePostionDict.ContainsKey(h))
             {

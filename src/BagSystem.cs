@@ -172,7 +172,7 @@ namespace Solvenex
 				moneyvalue_obj.GetComponentInChildren<MoneyValue> ().Init (add_value, owner.getDir(),owner.transform);//注意要把持有者的transform传过去
 			}
 		}
-		public void AddMoneyOnServer(int add_value, bool isOwnerUpdateUI){
+		public void AddMoneyOnServer(int add_value, bool isOwnerUpdateUI = true){
 			if (photonView.isMine) {
 				// Money is changed only on the owning client and clamped to 0..999 before
 				// broadcasting; e.g. 990 + 20 sends 999.

@@ -183,7 +183,7 @@ namespace Solvenex
                 Item b = ddSystem.bagMgr.GetBagSystem(item.NetId).GetTreasureByType(Props.TreasureCategory.SoulsGem);
                 if (b != null)
                 {
-                    ddSystem.bagMgr.GetBagSystem(item.NetId).RemoveProps(b);
+                    ddSystem.bagMgr.GetBagSystem(item.NetId).RemoveProps((Props)b);
                     b.DestorySelf();
                 }
             }

@@ -718,7 +718,7 @@ namespace Solvenex
 		/// scenes, level6_boss, no heroes, or every hero dead all store a profile that only marks
 		/// it as not loadable, with a time stamp.
 		/// </summary>
-		public void SaveProfile (bool isCanLoadProfile)
+		public void SaveProfile (bool isCanLoadProfile = false)
 		{
 			if (GameSettingMgr.singleton.isLoadProfile) {
 				return;

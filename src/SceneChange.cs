@@ -103,7 +103,7 @@ namespace Solvenex
 		/// the "default" state the screen is covered, so the stage loads at once instead of
 		/// replaying "cover".
 		/// </summary>
-		public void Cover(LoadScene load_scene)
+		public void Cover(LoadScene load_scene = LoadScene.Null)
 		{			
 			if (animator == null){
 				animator = GetComponent<Animator>();
