@@ -15,13 +15,13 @@ namespace Start
     {
         public static void Register()
         {
-            Resources.Register("EquipmentMgr", () => Active(Obj("EquipmentMgr", null, typeof(EquipmentMgr))));
-            Resources.Register("EffectsMgr", () => Active(Obj("EffectsMgr", null, typeof(EffectsMgr))));
-            Resources.Register("PropsMgr", () => Active(Obj("PropsMgr", null, typeof(PropsMgr))));
-            Resources.Register("PotionMgr", () => Active(Obj("PotionMgr", null, typeof(PotionMgr))));
-            Resources.Register("AudioMgr", () => Active(Obj("AudioMgr", null, typeof(AudioMgr))));
+            Resources.Register("EquipmentMgr", () => Obj("EquipmentMgr", null, typeof(EquipmentMgr)));
+            Resources.Register("EffectsMgr", () => Obj("EffectsMgr", null, typeof(EffectsMgr)));
+            Resources.Register("PropsMgr", () => Obj("PropsMgr", null, typeof(PropsMgr)));
+            Resources.Register("PotionMgr", () => Obj("PotionMgr", null, typeof(PotionMgr)));
+            Resources.Register("AudioMgr", () => Obj("AudioMgr", null, typeof(AudioMgr)));
             Resources.Register("ActionMgr", ActionMgr);
-            Resources.Register("DailyTaskMgr", () => Active(Obj("DailyTaskMgr", null, typeof(DailyTaskMgr))));
+            Resources.Register("DailyTaskMgr", () => Obj("DailyTaskMgr", null, typeof(DailyTaskMgr)));
             Resources.Register("SingleSystem", SingleSystem);
         }
 
@@ -30,7 +30,7 @@ namespace Start
             GameObject mgr = Obj("ActionMgr", null, typeof(ActionMgr));
             foreach (string group in new[] { "TWO_HANDED_MELEE_Skills", "SINGLE_HANDED_MELEE_Skills", "STAFF_Skills", "GUN_Skills", "SPEAR_Skills", "Dual_Sword_Skills", "Bow_Skills" })
                 Obj(group, mgr.transform);
-            return Active(mgr);
+            return mgr;
         }
 
         static GameObject SingleSystem()
@@ -43,16 +43,16 @@ namespace Start
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
             Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork));
-            return Active(single);
+            return single;
         }
 
-        public static GameObject BagSystem() => Engine.BuildAsset(() => Active(Obj("BagSystem", null, typeof(BagSystem))));
+        public static GameObject BagSystem() => Engine.BuildAsset(() => Obj("BagSystem", null, typeof(BagSystem)));
 
         public static GameObject RecordMgr() => Engine.BuildAsset(() =>
         {
             GameObject record = Obj("RecordMgr", null, typeof(RecordMgr));
             Obj("GeniusMgr", record.transform, typeof(GeniusMgr));
-            return Active(record);
+            return record;
         });
 
         /// <summary>The UI root of the main menu.</summary>
@@ -79,14 +79,14 @@ namespace Start
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
             coop.player_list = new List<UI_ShowJoinedPlayer>();
-            return Active(root);
+            return root;
         });
 
         /// <summary>The UI root of the game scenes.</summary>
         public static GameObject InGameUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
-            return Active(root);
+            return root;
         });
 
         /// <summary>UI_Root with its canvases and the scene-change cover every root has.</summary>
@@ -107,12 +107,6 @@ namespace Start
             return root;
         }
 
-        /// <summary>A prefab's root is active, so its copies are.</summary>
-        static GameObject Active(GameObject root)
-        {
-            root.SetActive(true);
-            return root;
-        }
 
         static TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TextMeshProUGUI>();
     }

@@ -36,16 +36,11 @@ namespace Start
             GameObject cam = Obj("Main Camera");
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>().orthographic = true;
-            cam.SetActive(true);
 
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
-            lobby.SetActive(true);
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
-            discord.SetActive(true);
             GameObject cheat = Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
-            cheat.SetActive(true);
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
-            play.SetActive(true);
 
             GameObject canvas = Obj("Canvas");
             VersionData version = canvas.AddComponent<VersionData>();
@@ -66,7 +61,6 @@ namespace Start
             load.progress_obj = progress;
             load.progress_text = Obj("progress_text", progress.transform).AddComponent<TextMeshProUGUI>();
             load.progress_iamge = Obj("progress_image", progress.transform).AddComponent<Image>();
-            canvas.SetActive(true);
         }
 
         /// <summary>Loaded on top of the loading screen: the persistent system object and the UI texts.</summary>
@@ -79,10 +73,8 @@ namespace Start
             UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
-            ui.SetActive(true);
 
             GameObject rpc = Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
-            rpc.SetActive(true);
 
             System();
         }
@@ -116,7 +108,6 @@ namespace Start
             Obj("PVPMgr", t, typeof(PVPMgr));
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
-            system.SetActive(true);
         }
 
         /// <summary>The main menu: its controller spawns the menu's UI root.</summary>
@@ -125,9 +116,7 @@ namespace Start
             GameObject cam = Obj("Main Camera");
             cam.tag = "MainCamera";
             cam.AddComponent<Camera>().orthographic = true;
-            cam.SetActive(true);
             GameObject ctrl = Obj("MainMenuCtrl", null, typeof(MainMenuCtrl));
-            ctrl.SetActive(true);
         }
     }
 }
