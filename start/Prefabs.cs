@@ -15,14 +15,24 @@ namespace Start
     {
         public static void Register()
         {
-            Resources.Register("EquipmentMgr", () => Obj("EquipmentMgr", null, typeof(EquipmentMgr)));
-            Resources.Register("EffectsMgr", () => Obj("EffectsMgr", null, typeof(EffectsMgr)));
-            Resources.Register("PropsMgr", () => Obj("PropsMgr", null, typeof(PropsMgr)));
-            Resources.Register("PotionMgr", () => Obj("PotionMgr", null, typeof(PotionMgr)));
-            Resources.Register("AudioMgr", () => Obj("AudioMgr", null, typeof(AudioMgr)));
+            Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
+            Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
+            Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
+            Resources.Register("PotionMgr", () => Mgr<PotionMgr>(Data.Potions));
+            Resources.Register("AudioMgr", () => Mgr<AudioMgr>(Data.Audio));
             Resources.Register("ActionMgr", ActionMgr);
             Resources.Register("DailyTaskMgr", () => Obj("DailyTaskMgr", null, typeof(DailyTaskMgr)));
             Resources.Register("SingleSystem", SingleSystem);
+            // The advertisement the title screen shows under its tips.
+            Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
+        }
+
+        /// <summary>A manager prefab: an object of the manager's name with it and its inspector data.</summary>
+        static GameObject Mgr<T>(System.Action<T> data) where T : Component
+        {
+            T mgr = Obj(typeof(T).Name).AddComponent<T>();
+            data(mgr);
+            return mgr.gameObject;
         }
 
         static GameObject ActionMgr()
@@ -35,9 +45,12 @@ namespace Start
 
         static GameObject SingleSystem()
         {
-            GameObject single = Obj("SingleSystem", null, typeof(InputController), typeof(MenuInputCtrl), typeof(SortingOrderCtrl),
+            // InputMapping reads the key bindings that InputController's Start binds.
+            GameObject single = Obj("SingleSystem", null, typeof(InputMapping), typeof(InputController), typeof(MenuInputCtrl), typeof(SortingOrderCtrl),
                 typeof(AnimatorCtrlSystem), typeof(BeAttackedColorSystem), typeof(GameStageCtrl), typeof(JoystickCtrl),
-                typeof(ManualDataMgr), typeof(InputMapping));
+                typeof(ManualDataMgr));
+            Data.InputIcons(single.GetComponent<InputMapping>());
+            Data.Manual(single.GetComponent<ManualDataMgr>());
             Obj("DebuffMgr", single.transform, typeof(DebuffMgr));
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
@@ -66,16 +79,13 @@ namespace Start
             foreach (string entry in new[] { "continue", "single_player", "start_game", "manual", "options", "exit" })
                 mainMenu.menuList.Add(Obj("select", Text(entry, mainMenu.transform).transform));
             mainMenu.move_transform = mainMenu.transform;
+            mainMenu.versionData = Version(mainMenu.gameObject);
             Obj("MainMenuAnim", menu, typeof(MainMenuAnim));
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
             Obj("menu_list", start.transform);
             start.menuList = new List<GameObject>();
-            SettingUI setting = Obj("SettingUI", menu, typeof(SettingUI)).GetComponent<SettingUI>();
-            setting.menu_list = new List<GameObject>();
-            ManualUI manual = Obj("ManualUI", menu, typeof(ManualUI)).GetComponent<ManualUI>();
-            manual.menu_list = new List<GameObject>();
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
             coop.player_list = new List<UI_ShowJoinedPlayer>();
@@ -107,6 +117,16 @@ namespace Start
             return root;
         }
 
+
+        /// <summary>The version numbers the menus show and compare saves with.</summary>
+        public static VersionData Version(GameObject go)
+        {
+            VersionData version = go.AddComponent<VersionData>();
+            Set(version, "m_version", "1.0.0");
+            Set(version, "m_profile_version", "1.0");
+            Set(version, "m_pun_version", "1.0");
+            return version;
+        }
 
         static TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TextMeshProUGUI>();
     }

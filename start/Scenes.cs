@@ -39,14 +39,10 @@ namespace Start
 
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
-            GameObject cheat = Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
 
             GameObject canvas = Obj("Canvas");
-            VersionData version = canvas.AddComponent<VersionData>();
-            Set(version, "m_version", "1.0.0");
-            Set(version, "m_profile_version", "1.0");
-            Set(version, "m_pun_version", "1.0");
+            VersionData version = Prefabs.Version(canvas);
             // The studio logo plays the clip whose end event starts the loading bar.
             GameObject logo = Obj("studio_logo", canvas.transform);
             Anim(logo, "studioLogo@LoadAnimEnd");
@@ -70,11 +66,14 @@ namespace Start
             NpcDialogCtrl dialogs = ui.GetComponent<NpcDialogCtrl>();
             dialogs.start_player_dialog = Lines("Where am I?");
             dialogs.not_enough_money_dialog = Lines("I don't have enough money.");
+            Data.Dialogs(dialogs);
             UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
 
-            GameObject rpc = Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            // Its Start finds the system object.
+            Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
 
             System();
         }
@@ -86,9 +85,9 @@ namespace Start
             Transform t = system.transform;
             Obj("AttributesMgr", t, typeof(AttributesMgr));
             Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr));
-            Obj("CoinMgr", t, typeof(CoinMgr));
-            Obj("SuppliesMgr", t, typeof(SuppliesMgr));
-            Obj("SoulMgr", t, typeof(SoulMgr));
+            Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
+            Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
+            Data.Souls(Obj("SoulMgr", t, typeof(SoulMgr)).GetComponent<SoulMgr>());
             Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Prefabs.BagSystem();
             ItemDropSys drop = Obj("ItemDropSys", t, typeof(ItemDropSys)).GetComponent<ItemDropSys>();
             drop.equip_dropSys = Obj("EquipmentDropSys", t, typeof(EquipmentDropSys)).GetComponent<EquipmentDropSys>();

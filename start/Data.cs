@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using InControl;
+using Solvenex;
+using UnityEngine;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// The inspector data of the managers, in its plainest working form: one entry of each kind
+    /// the code reads, with blank placeholder art and English text named after the entry.
+    /// </summary>
+    static class Data
+    {
+        /// <summary>What every item list entry carries: its prefab name, icon, texts and where it drops.</summary>
+        static T Item<T>(string name) where T : ItemInfo, new()
+        {
+            return new T
+            {
+                itemName = name,
+                typeIndex = name,
+                isCanDrop = true,
+                icon_name = name,
+                itemNameForShow = Text(name.Replace('_', ' ')),
+                intro = Text(name.Replace('_', ' ')),
+                dropConditions = new DropConditions { stageLevel = StageLevel.level_1, stageType = StageType.Normal },
+            };
+        }
+
+        public static void Equipment(EquipmentMgr mgr)
+        {
+            EquipmentInfo Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
+            {
+                EquipmentInfo info = Item<EquipmentInfo>(name);
+                info.type = type;
+                info.category = category;
+                info.manual_intor = Text(name.Replace('_', ' '));
+                return info;
+            }
+            mgr.weapons = new List<EquipmentInfo> { Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE) };
+            mgr.armors = new List<EquipmentInfo> { Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT) };
+            mgr.cthulhu_weapons = new List<EquipmentInfo>();
+            mgr.outcrop_armors = new List<EquipmentInfo>();
+            mgr.mysteriousSmithInShop_weapons = new List<EquipmentInfo>();
+            mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
+            mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
+        }
+
+        public static void Potions(PotionMgr mgr)
+        {
+            PotionInfo healing = Item<PotionInfo>(Potion.PotionType.Lesser_Healing_Potion.ToString());
+            healing.type = Potion.PotionType.Lesser_Healing_Potion;
+            mgr.potion_prefab_list = new List<PotionInfo> { healing };
+            mgr.positive_prefab_list = new List<PotionInfo> { healing };
+            mgr.negative_prefab_list = new List<PotionInfo>();
+        }
+
+        public static void Props(PropsMgr mgr)
+        {
+            PropsInfo Prop(string name, Props.PropsType type)
+            {
+                PropsInfo info = Item<PropsInfo>(name);
+                info.props_type = type;
+                info.drop_num = 1;
+                info.drop_allow_player_num = 1;
+                return info;
+            }
+            PropsInfo active = Prop(Solvenex.Props.ActiveCategory.HunterTrap.ToString(), Solvenex.Props.PropsType.Active);
+            active.active_category = Solvenex.Props.ActiveCategory.HunterTrap;
+            active.m_activeType = Solvenex.Props.ActiveType.Level_1;
+            PropsInfo common = Prop(Solvenex.Props.CommonCategory.Sapphire.ToString(), Solvenex.Props.PropsType.Passive);
+            common.passive_type = Solvenex.Props.PassiveType.Common;
+            common.common_category = Solvenex.Props.CommonCategory.Sapphire;
+            PropsInfo elf = Prop(Solvenex.Props.ElfCategory.Flame_Elf.ToString(), Solvenex.Props.PropsType.Passive);
+            elf.passive_type = Solvenex.Props.PassiveType.Elf;
+            elf.elf_category = Solvenex.Props.ElfCategory.Flame_Elf;
+            PropsInfo treasure = Prop(Solvenex.Props.TreasureCategory.ShieldArmlet.ToString(), Solvenex.Props.PropsType.Passive);
+            treasure.passive_type = Solvenex.Props.PassiveType.Treasure;
+            treasure.treasure_category = Solvenex.Props.TreasureCategory.ShieldArmlet;
+            mgr.active_props_list = new List<PropsInfo> { active };
+            mgr.active_level_1_list = new List<PropsInfo> { active };
+            mgr.active_level_2_list = new List<PropsInfo>();
+            mgr.active_level_3_list = new List<PropsInfo>();
+            mgr.active_level_4_list = new List<PropsInfo>();
+            mgr.active_level_5_list = new List<PropsInfo>();
+            mgr.active_weight_list = new List<int> { 100, 0, 0, 0, 0 };
+            mgr.passive_common_list = new List<PropsInfo> { common };
+            mgr.passive_elf_list = new List<PropsInfo> { elf };
+            mgr.passive_treasure_list = new List<PropsInfo> { treasure };
+        }
+
+        public static void Supplies(SuppliesMgr mgr)
+        {
+            SupplyInfo apple = Item<SupplyInfo>(Supply.SupplyType.Apple.ToString());
+            apple.supplyType = Supply.SupplyType.Apple;
+            mgr.supplies = new List<SupplyInfo> { apple };
+        }
+
+        public static void Coins(CoinMgr mgr)
+        {
+            CoinInfo coin = Item<CoinInfo>(Coin.CoinType.COIN.ToString());
+            coin.type = Coin.CoinType.COIN;
+            mgr.coin_prefab_list = new List<CoinInfo> { coin };
+        }
+
+        public static void Souls(SoulMgr mgr)
+        {
+            mgr.soul_prefab_name = "Soul";
+            mgr.soul_mid_prefab_name = "Soul_Mid";
+            mgr.soul_big_prefab_name = "Soul_Big";
+        }
+
+        /// <summary>A blank clip for every sound name, so each sound the code plays is found.</summary>
+        public static void Audio(AudioMgr mgr)
+        {
+            mgr.clip_dict_keys = new List<string>();
+            mgr.clip_dict_values = new List<AudioClip>();
+            foreach (string name in Enum.GetNames(typeof(AudioCategory)))
+            {
+                mgr.clip_dict_keys.Add(name);
+                mgr.clip_dict_values.Add(Resources.Load<AudioClip>("Audio/" + name));
+            }
+        }
+
+        public static void Effects(EffectsMgr mgr)
+        {
+            mgr.effect_prefab_list = new List<Effect>();
+        }
+
+        /// <summary>The monster and boss pages of the manual.</summary>
+        public static void Manual(ManualDataMgr mgr)
+        {
+            UIMonsterManual.MonsterInfo Monster(string name) => new UIMonsterManual.MonsterInfo
+            {
+                indexStr = name, icon_name = name, monster_name = name, preafab_name = name,
+                name = Text(name.Replace('_', ' ')), intro = Text(name.Replace('_', ' ')),
+            };
+            mgr.monster_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Slime") };
+            mgr.boss_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Evil_Earl_P3") };
+        }
+
+        /// <summary>The key and button icons of the key-binding screens.</summary>
+        public static void InputIcons(InputMapping mapping)
+        {
+            Set(mapping, "keyBoard_list", new List<Key> { Key.LeftArrow });
+            Set(mapping, "keyBoardInfo_list", new List<KeyBoardInfo> { new KeyBoardInfo { name = "Left", sprite = Resources.Load<Sprite>("UI/Keys/Left") } });
+            Set(mapping, "joystick_list", new List<InputControlType> { InputControlType.Action1 });
+            Set(mapping, "joystickSprite_list", new List<Sprite> { Resources.Load<Sprite>("UI/Keys/Action1") });
+        }
+
+        /// <summary>Every dialog list of a dialog holder gets one line named after it.</summary>
+        public static void Dialogs(MonoBehaviour holder)
+        {
+            foreach (FieldInfo f in holder.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.FieldType == typeof(List<DictionaryOfGameLanguageAndString>) && f.GetValue(holder) == null)
+                    f.SetValue(holder, Lines(f.Name.Replace('_', ' ')));
+        }
+    }
+}
