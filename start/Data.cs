@@ -141,13 +141,27 @@ namespace Start
             mgr.boss_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Evil_Earl_P3") };
         }
 
-        /// <summary>The key and button icons of the key-binding screens.</summary>
+        /// <summary>An icon for every key and pad button, which the key tips and binding screens show.</summary>
         public static void InputIcons(InputMapping mapping)
         {
-            Set(mapping, "keyBoard_list", new List<Key> { Key.LeftArrow });
-            Set(mapping, "keyBoardInfo_list", new List<KeyBoardInfo> { new KeyBoardInfo { name = "Left", sprite = Resources.Load<Sprite>("UI/Keys/Left") } });
-            Set(mapping, "joystick_list", new List<InputControlType> { InputControlType.Action1 });
-            Set(mapping, "joystickSprite_list", new List<Sprite> { Resources.Load<Sprite>("UI/Keys/Action1") });
+            var keys = new List<Key>();
+            var keyIcons = new List<KeyBoardInfo>();
+            foreach (Key key in Enum.GetValues(typeof(Key)))
+            {
+                keys.Add(key);
+                keyIcons.Add(new KeyBoardInfo { name = key.ToString(), sprite = Resources.Load<Sprite>("UI/Keys/" + key) });
+            }
+            var buttons = new List<InputControlType>();
+            var buttonIcons = new List<Sprite>();
+            foreach (InputControlType button in Enum.GetValues(typeof(InputControlType)))
+            {
+                buttons.Add(button);
+                buttonIcons.Add(Resources.Load<Sprite>("UI/Buttons/" + button));
+            }
+            Set(mapping, "keyBoard_list", keys);
+            Set(mapping, "keyBoardInfo_list", keyIcons);
+            Set(mapping, "joystick_list", buttons);
+            Set(mapping, "joystickSprite_list", buttonIcons);
         }
 
         /// <summary>Every dialog list of a dialog holder gets one line named after it.</summary>

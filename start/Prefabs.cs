@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
 using Solvenex;
 using TMPro;
 using UnityEngine;
@@ -61,10 +62,28 @@ namespace Start
 
         public static GameObject BagSystem() => Engine.BuildAsset(() => Obj("BagSystem", null, typeof(BagSystem)));
 
+        /// <summary>A player's record: its genius manager holds four genius trees (the fourth opens in
+        /// the second round), each with one genius.</summary>
         public static GameObject RecordMgr() => Engine.BuildAsset(() =>
         {
             GameObject record = Obj("RecordMgr", null, typeof(RecordMgr));
-            Obj("GeniusMgr", record.transform, typeof(GeniusMgr));
+            GeniusMgr mgr = Obj("GeniusMgr", record.transform, typeof(GeniusMgr)).GetComponent<GeniusMgr>();
+            mgr.sync_genius_list = new List<Genius>();
+            Equipment.EquipAttributeType[] types = { Equipment.EquipAttributeType.HP, Equipment.EquipAttributeType.ATTACK, Equipment.EquipAttributeType.DEFENCE, Equipment.EquipAttributeType.HP };
+            for (int i = 0; i < 4; i++)
+            {
+                Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
+                genius.genius_name = Build.Text(types[i] + " Up");
+                genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
+                genius.type = types[i];
+                genius.value = 10;
+                Set(genius, "max_level", (ObscuredInt)5);
+                Set(genius, "levelup_soul_num", new List<ObscuredInt> { 10, 20, 30, 40, 50 });
+                genius.parent_list = new List<Genius>();
+                genius.child_list = new List<Genius>();
+                mgr.sync_genius_list.Add(genius);
+            }
             return record;
         });
 
@@ -91,6 +110,52 @@ namespace Start
             coop.player_list = new List<UI_ShowJoinedPlayer>();
             return root;
         });
+
+        /// <summary>The UI root of the record scene: four record slots, back, key tips and the slot popup.</summary>
+        public static GameObject RecordUI() => Engine.BuildAsset(() =>
+        {
+            GameObject root = UIRoot(out Transform menu);
+            RecordUI record = Obj("RecordUI", menu, typeof(RecordUI)).GetComponent<RecordUI>();
+            Transform t = record.transform;
+            record.item_list = new List<GameObject>();
+            for (int i = 0; i < 4; i++)
+            {
+                RecordUnitUI unit = Obj("record_" + i, t, typeof(RecordUnitUI)).GetComponent<RecordUnitUI>();
+                Text("name", unit.transform).gameObject.AddComponent<TextColorTransition>();
+                Text("round", Text("round_text", unit.transform).transform);
+                Text("Text", Text("level_text", unit.transform).transform);
+                Text("time", unit.transform);
+                Text("round", Obj("nightmareRound_text", unit.transform).transform);
+                unit.nightmare_game_round_menu_text = unit.transform.Find("nightmareRound_text").gameObject.AddComponent<Image>();
+                Text("Text", unit.transform);
+                unit.selected_img = Obj("selected", unit.transform).AddComponent<Image>();
+                record.item_list.Add(unit.gameObject);
+            }
+            record.item_list.Add(Obj("select", Text("back", t).transform));
+            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1") };
+            record.player_name = Obj("player_name", t).AddComponent<Image>();
+            record.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("back_tips", t, InputController.KeyType.EXIT) };
+            SelectedRecordUI selected = Obj("SelectedRecordUI", t, typeof(SelectedRecordUI)).GetComponent<SelectedRecordUI>();
+            record.selectedUI = selected;
+            Text("tips_str", selected.transform);
+            selected.menu_list = new List<GameObject>();
+            foreach (string entry in new[] { "delete", "back", "play" })
+                selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
+            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            return root;
+        });
+
+        /// <summary>A key tip: the key's icon and name, and what it does.</summary>
+        static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)
+        {
+            KeyTipsUI tips = Obj(name, parent, typeof(KeyTipsUI)).GetComponent<KeyTipsUI>();
+            tips.key = key;
+            Text("tips_text", tips.transform);
+            tips.keySpriteUI = Obj("key", tips.transform, typeof(KeySpriteUI)).GetComponent<KeySpriteUI>();
+            tips.keySpriteUI.key_image = tips.keySpriteUI.gameObject.AddComponent<Image>();
+            Text("key_name", tips.keySpriteUI.transform);
+            return tips;
+        }
 
         /// <summary>The UI root of the game scenes.</summary>
         public static GameObject InGameUI() => Engine.BuildAsset(() =>

@@ -27,15 +27,14 @@ namespace Start
             SceneManager.Register("Loading", Loading);
             SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
             SceneManager.Register("MainMenu", MainMenu);
+            SceneManager.Register("LoadData", LoadData);
             Prefabs.Register();
         }
 
         /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>
         static void Loading()
         {
-            GameObject cam = Obj("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographic = true;
+            Camera();
 
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
@@ -112,10 +111,24 @@ namespace Start
         /// <summary>The main menu: its controller spawns the menu's UI root.</summary>
         static void MainMenu()
         {
+            Camera();
+            Obj("MainMenuCtrl", null, typeof(MainMenuCtrl));
+        }
+
+        /// <summary>The record slots: its controller spawns the record UI root and starts loading the records.</summary>
+        static void LoadData()
+        {
+            Camera();
+            Obj("LoadDataCtrl", null, typeof(LoadDataCtrl)).GetComponent<LoadDataCtrl>().ui_record_list = PerLanguage(Prefabs.RecordUI());
+        }
+
+        /// <summary>Every scene has its main camera, which the camera control moves.</summary>
+        static GameObject Camera()
+        {
             GameObject cam = Obj("Main Camera");
             cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographic = true;
-            GameObject ctrl = Obj("MainMenuCtrl", null, typeof(MainMenuCtrl));
+            cam.AddComponent<UnityEngine.Camera>().orthographic = true;
+            return cam;
         }
     }
 }
