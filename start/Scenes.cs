@@ -28,6 +28,7 @@ namespace Start
             SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
             SceneManager.Register("MainMenu", MainMenu);
             SceneManager.Register("LoadData", LoadData);
+            SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             Prefabs.Register();
         }
 
@@ -70,7 +71,6 @@ namespace Start
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
 
-            Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
             // Its Start finds the system object.
             Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
 
@@ -104,6 +104,8 @@ namespace Start
             Obj("DamageValueMgr", t, typeof(DamageValueMgr));
             Obj("SceneItemMgr", t, typeof(SceneItemMgr));
             Obj("PVPMgr", t, typeof(PVPMgr));
+            // The UI calls sent to every client go through this view; it lives as long as the system.
+            Obj("UIMessageRpcReceiver", t, typeof(PhotonView), typeof(UIMessageRpcReceiver));
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
         }
@@ -120,6 +122,18 @@ namespace Start
         {
             Camera();
             Obj("LoadDataCtrl", null, typeof(LoadDataCtrl)).GetComponent<LoadDataCtrl>().ui_record_list = PerLanguage(Prefabs.RecordUI());
+        }
+
+        /// <summary>The prologue of a new record (Story_1): the story animation, which can be skipped, then the tutorial.</summary>
+        static void Story1()
+        {
+            Camera();
+            Object.Instantiate(Prefabs.InGameUI());
+            // The story plays on the object the end-of-story message is sent to.
+            GameObject story = Obj("mainMenu", null, typeof(StoryMainMenuAnim));
+            Obj("story_text", story.transform).SetActive(false);
+            Anim(story, "storyAnim:10@AnimOver");
+            Obj("Chapter0_SkipAnim", null, typeof(Chapter0_SkipAnim));
         }
 
         /// <summary>Every scene has its main camera, which the camera control moves.</summary>
