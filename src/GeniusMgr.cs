@@ -115,12 +115,8 @@ namespace Solvenex
 
             for (int i = 0; i < tree_list.Count; i++)
             {
-                // Only the first three trees are restored from saves; the fourth is unlocked by
-                // GameRoundUp when round 2 starts.
-                if (i >= 3)
-                {
-                    break;
-                }
+                // A tree saved as unlocked opens again; the fourth is first unlocked by GameRoundUp
+                // when round 2 starts.
                 Dictionary<string, object> tree = tree_list[i] as Dictionary<string, object>;
 
                 bool isUnLock = Convert.ToBoolean(tree["isUnLock"]);
@@ -286,7 +282,7 @@ namespace Solvenex
             switch (t)
             {
                 case ObEventType.GameRoundUp:
-
+                    GameRoundUp();
                     break;
             }
         }

@@ -12,7 +12,7 @@ namespace Start
     /// The prefabs the game's code loads or instantiates, as their files would hold them: the
     /// children DDSystem loads from Resources, the UI roots per language, the hero.
     /// </summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -73,6 +73,7 @@ namespace Start
             for (int i = 0; i < 4; i++)
             {
                 Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                tree.gameObject.SetActive(i < 3);
                 AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
                 genius.genius_name = Build.Text(types[i] + " Up");
                 genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
@@ -141,7 +142,7 @@ namespace Start
             selected.menu_list = new List<GameObject>();
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
-            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            selected.sameKeyTips = YesNo(Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>());
             return root;
         });
 

@@ -165,12 +165,12 @@ namespace Steamworks
         internal static void Clear() { achievements.Clear(); stats.Clear(); unlockedSinceStore.Clear(); }
     }
 
-    /// <summary>Steam Cloud files, kept in a folder under the game's data folder.</summary>
+    /// <summary>Steam Cloud files of the signed-in account, kept in a folder of its own under the game's data folder.</summary>
     public static partial class SteamRemoteStorage
     {
         private static string PathOf(string file)
         {
-            string dir = Path.Combine(Application.persistentDataPath, "SteamRemoteStorage");
+            string dir = Path.Combine(Application.persistentDataPath, "SteamRemoteStorage", SteamUser.AccountId.ToString()); // each account has its own cloud
             Directory.CreateDirectory(dir);
             return Path.Combine(dir, file);
         }
