@@ -145,6 +145,56 @@ namespace Start
             return root;
         });
 
+        /// <summary>The UI root of the genius scene: a grid for each genius tree, the 31 genius cells the
+        /// keys move through (cell 31 is the finish entry), the texts and the death spirit's talk.</summary>
+        public static GameObject GeniusUI() => Engine.BuildAsset(() =>
+        {
+            GameObject root = UIRoot(out Transform menu);
+            // Its RPCs address it as UI_Root/GeniusUI.
+            GeniusUI genius = Obj("GeniusUI", root.transform, typeof(GeniusUI)).GetComponent<GeniusUI>();
+            Transform t = genius.transform;
+            Text("soul", Obj("soul_text", t).transform);
+            Text("level", Obj("level_text", t).transform);
+            Transform intro = Obj("intro", t).transform;
+            foreach (string name in new[] { "name", "intro", "price_text", "price" })
+                Text(name, intro);
+            Text("countdown_text", t);
+            Obj("player_name", t).AddComponent<Image>();
+            Transform ready = Obj("ReadyPlayerList", t).transform;
+            for (int i = 0; i < 4; i++)
+                Text("ready_text", Obj("player_" + i, ready).transform);
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            Transform grids = Obj("genius_list", t).transform;
+            genius.menu_list = new List<GameObject>();
+            int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };
+            for (int g = 0; g < 4; g++)
+            {
+                Transform grid = Obj("tree_" + g, grids).transform;
+                Obj("title", grid);
+                for (int i = firstCellOfGrid[g]; i < firstCellOfGrid[g + 1]; i++)
+                {
+                    GeniusUnitUI cell = Obj("genius_" + i, grid, typeof(GeniusUnitUI)).GetComponent<GeniusUnitUI>();
+                    cell.icon = Obj("icon", cell.transform).AddComponent<Image>();
+                    cell.bg = Obj("bg", cell.transform).AddComponent<Image>();
+                    cell.line = Obj("line", cell.transform).AddComponent<Image>();
+                    cell.level_text = Text("level", cell.transform);
+                    cell.icon_sprite = Resources.Load<Sprite>("UI/Genius/genius_" + i);
+                    cell.question_sprite = Resources.Load<Sprite>("UI/Genius/question");
+                    genius.menu_list.Add(cell.gameObject);
+                }
+            }
+            GameObject finish = Obj("finish", t);
+            finish.AddComponent<Image>();
+            genius.menu_list.Add(Obj("select", finish.transform));
+            genius.evilTalk = Obj("EvilTalk", t, typeof(EvilTalk)).GetComponent<EvilTalk>();
+            Text("Text", genius.evilTalk.transform);
+            genius.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("finish_tips", t, InputController.KeyType.EXIT) };
+            genius.ready_tips_obj = Obj("ready_tips", t);
+            Text("tips_text", genius.ready_tips_obj.transform);
+            Text("countdown_text", genius.ready_tips_obj.transform);
+            return root;
+        });
+
         /// <summary>A key tip: the key's icon and name, and what it does.</summary>
         static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)
         {

@@ -29,6 +29,7 @@ namespace Start
             SceneManager.Register("MainMenu", MainMenu);
             SceneManager.Register("LoadData", LoadData);
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
+            SceneManager.Register("GeniusUI", GeniusUI);
             Prefabs.Register();
         }
 
@@ -134,6 +135,23 @@ namespace Start
             Obj("story_text", story.transform).SetActive(false);
             Anim(story, "storyAnim:10@AnimOver");
             Obj("Chapter0_SkipAnim", null, typeof(Chapter0_SkipAnim));
+        }
+
+        /// <summary>Where a returning record starts: the first death's animation once, then the genius trees
+        /// where the player spends souls and then starts the run.</summary>
+        static void GeniusUI()
+        {
+            Camera();
+            Obj("GeniusSceneCtrl", null, typeof(GeniusSceneCtrl)).GetComponent<GeniusSceneCtrl>().ui_genius_list = PerLanguage(Prefabs.GeniusUI());
+            FirstDeathAnimCtrl death = Obj("firstDeathAnim", null, typeof(FirstDeathAnimCtrl)).GetComponent<FirstDeathAnimCtrl>();
+            Anim(death.gameObject, "firstDeathAnim:3@AnimEnd");
+            death.text_list = new List<GameObject>();
+            for (int i = 0; i < (int)GameLanguage.None; i++)
+            {
+                GameObject text = Obj("text_" + (GameLanguage)i, death.transform);
+                text.SetActive(false);
+                death.text_list.Add(text);
+            }
         }
 
         /// <summary>Every scene has its main camera, which the camera control moves.</summary>
