@@ -24,6 +24,10 @@ namespace Start
             Resources.Register("ActionMgr", ActionMgr);
             Resources.Register("DailyTaskMgr", () => Obj("DailyTaskMgr", null, typeof(DailyTaskMgr)));
             Resources.Register("SingleSystem", SingleSystem);
+            Resources.Register("Audio/AudioSyncLoad_level_1_Normal", () => Music("AudioSyncLoad_level_1_Normal", AudioCategory.sceneBGM_goblinTower));
+            // What PhotonNetwork.Instantiate makes, by name.
+            Resources.Register("Character", Character);
+            Resources.Register("BagSystem", BagSystem);
             // The advertisement the title screen shows under its tips.
             Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
         }
@@ -60,7 +64,52 @@ namespace Start
             return single;
         }
 
-        public static GameObject BagSystem() => Engine.BuildAsset(() => Obj("BagSystem", null, typeof(BagSystem)));
+        /// <summary>The hero: its body (with the hit box and dialog box), the shadow its feet stand on,
+        /// and the parts of its appearance; it starts with the weapon and armour named here.</summary>
+        static GameObject Character()
+        {
+            GameObject hero = Obj("Character", null, typeof(PhotonView), typeof(Rigidbody2D));
+            Anim(hero, "idle", "run", "fellDown:1", "attack@AttackStart,AttackEnd");
+            hero.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D)).transform;
+            Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>().enabled = false;
+            GameObject dialog = Obj("dialogBox", noumenon, typeof(DialogBox));
+            Obj("KeyTips", dialog.transform, typeof(KeyTipsUI));
+            Transform body = Obj("body", noumenon).transform;
+            Transform head = Obj("head", body).transform;
+            foreach (string part in new[] { "eyes", "faceFeature", "hair", "helmet" })
+                Obj(part, head, typeof(SpriteRenderer));
+            Obj("shoulderArmor", body, typeof(SpriteRenderer));
+            Obj("clothes", body, typeof(SpriteRenderer));
+            Obj("Lweapon", Obj("Lhand", noumenon, typeof(SpriteRenderer)).transform);
+            Obj("Rweapon", Obj("Rhand", noumenon, typeof(SpriteRenderer)).transform);
+            Obj("Lfoot", noumenon, typeof(SpriteRenderer));
+            Obj("Rfoot", noumenon, typeof(SpriteRenderer));
+            GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D));
+            shadow.tag = "hero_shadow";
+            Hero h = hero.AddComponent<Hero>();
+            hero.AddComponent<HeroAnim>();
+            hero.AddComponent<HumanAppearance>();
+            hero.AddComponent<Extra_DamageObject>();
+            h.initial_hp_min = 100;
+            h.initial_hp_max = 120;
+            h.initial_attack = 10;
+            h.initial_defence = 5;
+            h.initialWeaponList = new List<string> { "Short_Sword" };
+            h.initialArmorList = new List<string> { "Leather_Armor" };
+            return hero;
+        }
+
+        /// <summary>A level's music, loaded when the level starts.</summary>
+        static GameObject Music(string name, AudioCategory category)
+        {
+            AudioSyncLoad load = Obj(name).AddComponent<AudioSyncLoad>();
+            load.aduioCategory_list = new List<AudioCategory> { category };
+            load.audioClip_list = new List<AudioClip> { Resources.Load<AudioClip>("Audio/" + category) };
+            return load.gameObject;
+        }
+
+        static GameObject BagSystem() => Obj("BagSystem", null, typeof(PhotonView), typeof(BagSystem));
 
         /// <summary>A player's record: its genius manager holds four genius trees (the fourth opens in
         /// the second round), each with one genius.</summary>
@@ -207,10 +256,22 @@ namespace Start
             return tips;
         }
 
-        /// <summary>The UI root of the game scenes.</summary>
+        /// <summary>The UI root of the game scenes: the heroes' status panels, their revive overlays,
+        /// the boss status, the stage name and the dialog layer.</summary>
         public static GameObject InGameUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            UIMgr mgr = root.GetComponent<UIMgr>();
+            Transform game = root.transform.Find("Game_Canvas");
+            mgr.gameUICanvas = game;
+            mgr.otherUICanvas = Obj("Other_Canvas", root.transform, typeof(Canvas)).transform;
+            mgr.dialog_layer = Obj("dialog_layer", game).transform;
+            Obj("character_info", Obj("GameUI", game, typeof(GameUI)).transform);
+            Obj("ReviveUIMgr", game, typeof(ReviveUIMgr));
+            GameObject boss = Obj("BossUICtrl", game, typeof(BossUICtrl));
+            Anim(boss, "default");
+            Obj("SkipTips", boss.transform, typeof(AnimSkip));
+            Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             return root;
         });
 

@@ -30,6 +30,7 @@ namespace Start
             SceneManager.Register("LoadData", LoadData);
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
+            SceneManager.Register("StartStage", StartStage);
             Prefabs.Register();
         }
 
@@ -88,7 +89,7 @@ namespace Start
             Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
             Data.Souls(Obj("SoulMgr", t, typeof(SoulMgr)).GetComponent<SoulMgr>());
-            Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Prefabs.BagSystem();
+            Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Resources.Load<GameObject>("BagSystem");
             ItemDropSys drop = Obj("ItemDropSys", t, typeof(ItemDropSys)).GetComponent<ItemDropSys>();
             drop.equip_dropSys = Obj("EquipmentDropSys", t, typeof(EquipmentDropSys)).GetComponent<EquipmentDropSys>();
             drop.potion_dropSys = Obj("PotionDropSys", t, typeof(PotionDropSys)).GetComponent<PotionDropSys>();
@@ -152,6 +153,40 @@ namespace Start
                 text.SetActive(false);
                 death.text_list.Add(text);
             }
+        }
+
+        /// <summary>The first stage of a run: the stage with its entity layers, the controller that
+        /// brings the heroes in and opens the gates, and the spawn points the heroes appear at.</summary>
+        static void StartStage()
+        {
+            GameObject cam = Camera();
+            cam.AddComponent<CameraEffectCtrl>();
+            cam.AddComponent<CameraCtrl>();
+            GameStage stage = Obj("stage").AddComponent<GameStage>();
+            stage.stageName = "StartStage";
+            stage.level = StageLevel.level_1;
+            stage.stage_name = Text("Prison");
+            stage.camera_min_x = -1000;
+            stage.camera_max_x = 1000;
+            stage.camera_min_y = -24;
+            stage.exit_ways = new List<StageWay>();
+            stage.entry_way_objects = new List<StageWayObjects>();
+            Transform entity = Obj("entity", stage.transform).transform;
+            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
+                Obj(layer, entity);
+
+            StartStageCtrl ctrl = Obj("StartStageCtrl", null, typeof(StartStageCtrl)).GetComponent<StartStageCtrl>();
+            ctrl.room1_gate = Anim(Obj("room1_gate", stage.transform), "closed", "open");
+            ctrl.room1_gate_exit = Anim(Obj("room1_gate_exit", stage.transform), "closed", "open");
+            ctrl.room2_gate = Anim(Obj("room2_gate", stage.transform), "closed", "open");
+            ctrl.room2_gate_exit = Anim(Obj("room2_gate_exit", stage.transform), "closed", "open");
+            ctrl.gate_way_1 = Obj("gate_way_1", stage.transform).AddComponent<BoxCollider2D>();
+            ctrl.gate_way_2 = Obj("gate_way_2", stage.transform).AddComponent<BoxCollider2D>();
+            ctrl.gate_way_1.enabled = ctrl.gate_way_2.enabled = false;
+
+            Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
+            for (int i = 0; i < 8; i++)
+                Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
         }
 
         /// <summary>Every scene has its main camera, which the camera control moves.</summary>
