@@ -24,6 +24,10 @@ namespace Start
             Resources.Register("ActionMgr", ActionMgr);
             Resources.Register("DailyTaskMgr", () => Obj("DailyTaskMgr", null, typeof(DailyTaskMgr)));
             Resources.Register("SingleSystem", SingleSystem);
+            Resources.Register("Audio/AudioSyncLoad_level_1_Normal", () => Music("AudioSyncLoad_level_1_Normal", AudioCategory.sceneBGM_goblinTower));
+            // What PhotonNetwork.Instantiate makes, by name.
+            Resources.Register("Character", Character);
+            Resources.Register("BagSystem", BagSystem);
             // The advertisement the title screen shows under its tips.
             Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
         }
@@ -60,7 +64,52 @@ namespace Start
             return single;
         }
 
-        public static GameObject BagSystem() => Engine.BuildAsset(() => Obj("BagSystem", null, typeof(BagSystem)));
+        /// <summary>The hero: its body (with the hit box and dialog box), the shadow its feet stand on,
+        /// and the parts of its appearance; it starts with the weapon and armour named here.</summary>
+        static GameObject Character()
+        {
+            GameObject hero = Obj("Character", null, typeof(PhotonView), typeof(Rigidbody2D));
+            Anim(hero, "idle", "run", "fellDown:1", "attack@AttackStart,AttackEnd");
+            hero.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D)).transform;
+            Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>().enabled = false;
+            GameObject dialog = Obj("dialogBox", noumenon, typeof(DialogBox));
+            Obj("KeyTips", dialog.transform, typeof(KeyTipsUI));
+            Transform body = Obj("body", noumenon).transform;
+            Transform head = Obj("head", body).transform;
+            foreach (string part in new[] { "eyes", "faceFeature", "hair", "helmet" })
+                Obj(part, head, typeof(SpriteRenderer));
+            Obj("shoulderArmor", body, typeof(SpriteRenderer));
+            Obj("clothes", body, typeof(SpriteRenderer));
+            Obj("Lweapon", Obj("Lhand", noumenon, typeof(SpriteRenderer)).transform);
+            Obj("Rweapon", Obj("Rhand", noumenon, typeof(SpriteRenderer)).transform);
+            Obj("Lfoot", noumenon, typeof(SpriteRenderer));
+            Obj("Rfoot", noumenon, typeof(SpriteRenderer));
+            GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D));
+            shadow.tag = "hero_shadow";
+            Hero h = hero.AddComponent<Hero>();
+            hero.AddComponent<HeroAnim>();
+            hero.AddComponent<HumanAppearance>();
+            hero.AddComponent<Extra_DamageObject>();
+            h.initial_hp_min = 100;
+            h.initial_hp_max = 120;
+            h.initial_attack = 10;
+            h.initial_defence = 5;
+            h.initialWeaponList = new List<string> { "Short_Sword" };
+            h.initialArmorList = new List<string> { "Leather_Armor" };
+            return hero;
+        }
+
+        /// <summary>A level's music, loaded when the level starts.</summary>
+        static GameObject Music(string name, AudioCategory category)
+        {
+            AudioSyncLoad load = Obj(name).AddComponent<AudioSyncLoad>();
+            load.aduioCategory_list = new List<AudioCategory> { category };
+            load.audioClip_list = new List<AudioClip> { Resources.Load<AudioClip>("Audio/" + category) };
+            return load.gameObject;
+        }
+
+        static GameObject BagSystem() => Obj("BagSystem", null, typeof(PhotonView), typeof(BagSystem));
 
         /// <summary>A player's record: its genius manager holds four genius trees (the fourth opens in
         /// the second round), each with one genius.</summary>
@@ -146,6 +195,56 @@ namespace Start
             return root;
         });
 
+        /// <summary>The UI root of the genius scene: a grid for each genius tree, the 31 genius cells the
+        /// keys move through (cell 31 is the finish entry), the texts and the death spirit's talk.</summary>
+        public static GameObject GeniusUI() => Engine.BuildAsset(() =>
+        {
+            GameObject root = UIRoot(out Transform menu);
+            // Its RPCs address it as UI_Root/GeniusUI.
+            GeniusUI genius = Obj("GeniusUI", root.transform, typeof(GeniusUI)).GetComponent<GeniusUI>();
+            Transform t = genius.transform;
+            Text("soul", Obj("soul_text", t).transform);
+            Text("level", Obj("level_text", t).transform);
+            Transform intro = Obj("intro", t).transform;
+            foreach (string name in new[] { "name", "intro", "price_text", "price" })
+                Text(name, intro);
+            Text("countdown_text", t);
+            Obj("player_name", t).AddComponent<Image>();
+            Transform ready = Obj("ReadyPlayerList", t).transform;
+            for (int i = 0; i < 4; i++)
+                Text("ready_text", Obj("player_" + i, ready).transform);
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            Transform grids = Obj("genius_list", t).transform;
+            genius.menu_list = new List<GameObject>();
+            int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };
+            for (int g = 0; g < 4; g++)
+            {
+                Transform grid = Obj("tree_" + g, grids).transform;
+                Obj("title", grid);
+                for (int i = firstCellOfGrid[g]; i < firstCellOfGrid[g + 1]; i++)
+                {
+                    GeniusUnitUI cell = Obj("genius_" + i, grid, typeof(GeniusUnitUI)).GetComponent<GeniusUnitUI>();
+                    cell.icon = Obj("icon", cell.transform).AddComponent<Image>();
+                    cell.bg = Obj("bg", cell.transform).AddComponent<Image>();
+                    cell.line = Obj("line", cell.transform).AddComponent<Image>();
+                    cell.level_text = Text("level", cell.transform);
+                    cell.icon_sprite = Resources.Load<Sprite>("UI/Genius/genius_" + i);
+                    cell.question_sprite = Resources.Load<Sprite>("UI/Genius/question");
+                    genius.menu_list.Add(cell.gameObject);
+                }
+            }
+            GameObject finish = Obj("finish", t);
+            finish.AddComponent<Image>();
+            genius.menu_list.Add(Obj("select", finish.transform));
+            genius.evilTalk = Obj("EvilTalk", t, typeof(EvilTalk)).GetComponent<EvilTalk>();
+            Text("Text", genius.evilTalk.transform);
+            genius.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("finish_tips", t, InputController.KeyType.EXIT) };
+            genius.ready_tips_obj = Obj("ready_tips", t);
+            Text("tips_text", genius.ready_tips_obj.transform);
+            Text("countdown_text", genius.ready_tips_obj.transform);
+            return root;
+        });
+
         /// <summary>A key tip: the key's icon and name, and what it does.</summary>
         static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)
         {
@@ -158,10 +257,22 @@ namespace Start
             return tips;
         }
 
-        /// <summary>The UI root of the game scenes.</summary>
+        /// <summary>The UI root of the game scenes: the heroes' status panels, their revive overlays,
+        /// the boss status, the stage name and the dialog layer.</summary>
         public static GameObject InGameUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            UIMgr mgr = root.GetComponent<UIMgr>();
+            Transform game = root.transform.Find("Game_Canvas");
+            mgr.gameUICanvas = game;
+            mgr.otherUICanvas = Obj("Other_Canvas", root.transform, typeof(Canvas)).transform;
+            mgr.dialog_layer = Obj("dialog_layer", game).transform;
+            Obj("character_info", Obj("GameUI", game, typeof(GameUI)).transform);
+            Obj("ReviveUIMgr", game, typeof(ReviveUIMgr));
+            GameObject boss = Obj("BossUICtrl", game, typeof(BossUICtrl));
+            Anim(boss, "default");
+            Obj("SkipTips", boss.transform, typeof(AnimSkip));
+            Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             return root;
         });
 
