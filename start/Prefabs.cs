@@ -12,7 +12,7 @@ namespace Start
     /// The prefabs the game's code loads or instantiates, as their files would hold them: the
     /// children DDSystem loads from Resources, the UI roots per language, the hero.
     /// </summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -108,6 +108,7 @@ namespace Start
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
             coop.player_list = new List<UI_ShowJoinedPlayer>();
+            Options(menu);
             return root;
         });
 

@@ -8,7 +8,7 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | quit.
+    /// frames N | press KEY [frames] | click PATH | prefs KEY (prints a saved value) | quit.
     /// </summary>
     public static class Program
     {
@@ -52,6 +52,9 @@ namespace Start
                 case "click":
                     Click(rest);
                     Engine.Step();
+                    return true;
+                case "prefs":
+                    Console.WriteLine("[prefs] " + rest + " = " + (PlayerPrefs.HasKey(rest) ? PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()) : "(none)"));
                     return true;
                 case "quit":
                     return false;

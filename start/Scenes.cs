@@ -40,6 +40,7 @@ namespace Start
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
+            Obj("ResolutionMgr", null, typeof(ResolutionMgr));
 
             GameObject canvas = Obj("Canvas");
             VersionData version = Prefabs.Version(canvas);
