@@ -54,7 +54,7 @@ namespace Start
                     Engine.Step();
                     return true;
                 case "prefs":
-                    Console.WriteLine("[prefs] " + rest + " = " + (PlayerPrefs.HasKey(rest) ? PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()) : "(none)"));
+                    Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
                     return true;
                 case "quit":
                     return false;
