@@ -26,7 +26,18 @@ namespace Start
             if (!Application.isQuitting)
                 Application.Quit();
             Engine.Step();
+            Shutdown();
+            Console.WriteLine("[start] quit");
             return 0;
+        }
+
+        /// <summary>What the player does once the game has quit: every object goes (OnDisable, OnDestroy), kept ones too.</summary>
+        public static void Shutdown()
+        {
+            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (t.parent == null)
+                    UnityEngine.Object.Destroy(t.gameObject);
+            Engine.Step();
         }
 
         /// <summary>Runs one command; false for quit.</summary>

@@ -41,6 +41,7 @@ namespace Start
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
+            Obj("SteamScript", null, typeof(SteamScript));
 
             GameObject canvas = Obj("Canvas");
             VersionData version = Prefabs.Version(canvas);
