@@ -158,6 +158,7 @@ namespace Start
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
             coop.player_list = new List<UI_ShowJoinedPlayer>();
+            Options(menu);
             return root;
         });
 

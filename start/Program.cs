@@ -8,7 +8,7 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | quit.
+    /// frames N | press KEY [frames] | click PATH | prefs KEY (prints a saved value) | quit.
     /// </summary>
     public static class Program
     {
@@ -26,7 +26,18 @@ namespace Start
             if (!Application.isQuitting)
                 Application.Quit();
             Engine.Step();
+            Shutdown();
+            Console.WriteLine("[start] quit");
             return 0;
+        }
+
+        /// <summary>What the player does once the game has quit: every object goes (OnDisable, OnDestroy), kept ones too.</summary>
+        public static void Shutdown()
+        {
+            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (t.parent == null)
+                    UnityEngine.Object.Destroy(t.gameObject);
+            Engine.Step();
         }
 
         /// <summary>Runs one command; false for quit.</summary>
@@ -52,6 +63,9 @@ namespace Start
                 case "click":
                     Click(rest);
                     Engine.Step();
+                    return true;
+                case "prefs":
+                    Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
                     return true;
                 case "quit":
                     return false;
