@@ -192,7 +192,7 @@ namespace Start
             selected.menu_list = new List<GameObject>();
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
-            selected.sameKeyTips = YesNo(Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>());
+            selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
             return root;
         });
 
