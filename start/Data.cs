@@ -164,6 +164,31 @@ namespace Start
             Set(mapping, "joystickSprite_list", buttonIcons);
         }
 
+        /// <summary>The looks people are made from: one haircut, eyes, face feature and each skin colour's
+        /// head, body and hand per sex, one hair colour, one NPC helmet and cloth.</summary>
+        public static void Appearance(HumanAppearanceDataMgr mgr)
+        {
+            Sprite Art(string name) => Resources.Load<Sprite>("Appearance/" + name);
+            List<SkinColorSprite> Skins(string sex)
+            {
+                var skins = new List<SkinColorSprite>();
+                foreach (SkinColor color in Enum.GetValues(typeof(SkinColor)))
+                    skins.Add(new SkinColorSprite { color = color, head = Art(sex + "_head_" + color), body = Art(sex + "_body_" + color), hand = Art(sex + "_hand_" + color) });
+                return skins;
+            }
+            mgr.hair_color = new List<Color> { new Color(0.3f, 0.2f, 0.1f) };
+            mgr.man_haircuts = new List<Sprite> { Art("man_haircut") };
+            mgr.man_eyes = new List<Sprite> { Art("man_eyes") };
+            mgr.man_faceFeature = new List<Sprite> { Art("man_beard") };
+            mgr.man_skin_sprites = Skins("man");
+            mgr.woman_haircuts = new List<Sprite> { Art("woman_haircut") };
+            mgr.woman_eyes = new List<Sprite> { Art("woman_eyes") };
+            mgr.woman_faceFeature = new List<Sprite> { Art("woman_freckles") };
+            mgr.woman_skin_sprites = Skins("woman");
+            mgr.npc_helmets = new List<NpcHelmet> { new NpcHelmet { helmet = Art("npc_helmet"), helmet_color = Color.white, hair = Art("npc_hair") } };
+            mgr.npc_clothes = new List<NpcCloth> { new NpcCloth { cloth = Art("npc_cloth"), cloth_color = Color.white } };
+        }
+
         /// <summary>Every dialog list of a dialog holder gets one line named after it.</summary>
         public static void Dialogs(MonoBehaviour holder)
         {

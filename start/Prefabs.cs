@@ -28,6 +28,9 @@ namespace Start
             // What PhotonNetwork.Instantiate makes, by name.
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
+            Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
+            Hud.Register();
             // The advertisement the title screen shows under its tips.
             Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
         }
@@ -40,11 +43,27 @@ namespace Start
             return mgr.gameObject;
         }
 
+        /// <summary>The actions of each weapon category (the hero's animator with that category's
+        /// attack clips, and each attack's action) and the skill groups.</summary>
         static GameObject ActionMgr()
         {
             GameObject mgr = Obj("ActionMgr", null, typeof(ActionMgr));
             foreach (string group in new[] { "TWO_HANDED_MELEE_Skills", "SINGLE_HANDED_MELEE_Skills", "STAFF_Skills", "GUN_Skills", "SPEAR_Skills", "Dual_Sword_Skills", "Bow_Skills" })
                 Obj(group, mgr.transform);
+            CategoryInfo melee = Obj(Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE.ToString(), mgr.transform, typeof(CategoryInfo)).GetComponent<CategoryInfo>();
+            melee.ovrdCtrl = new AnimatorOverrideController(HeroController()) { name = "SINGLE_HANDED_MELEE" };
+            float[] damage = { 10f, 10f, 12f, 15f };
+            string[] attacks = { "attackA", "attackAA", "attackAAA", "attackAAAA" };
+            for (int i = 0; i < attacks.Length; i++)
+            {
+                ActionInfo action = Obj(attacks[i], melee.transform, typeof(ActionInfo)).GetComponent<ActionInfo>();
+                action.anim_clip_name = attacks[i];
+                action.damage_size = new Vector2(1.5f, 1f);
+                action.skillName = Build.Text(attacks[i]);
+                action.icon = Resources.Load<Sprite>("Actions/" + attacks[i]);
+                action.Damage = damage[i];
+                action.Damage_Factor = 1f;
+            }
             return mgr;
         }
 
@@ -64,19 +83,36 @@ namespace Start
             return single;
         }
 
+        /// <summary>The hero's animator states: moving, falling and getting up, and the combo attacks of
+        /// the "attack" state machine, each of which strikes with its action partway through.</summary>
+        public static RuntimeAnimatorController HeroController()
+        {
+            var clips = new List<AnimationClip>();
+            foreach (string state in new[] { "idle", "move", "run", "jump", "beAttackedA", "beAttackedB", "die", "revive" })
+                clips.Add(new AnimationClip { name = state, length = 0.5f });
+            clips.Add(new AnimationClip { name = "fellDown", length = 1f });
+            foreach (string attack in new[] { "attackA", "attackAA", "attackAAA", "attackAAAA" })
+            {
+                AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
+                clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
+                clips.Add(clip);
+            }
+            return new RuntimeAnimatorController("Character", clips.ToArray());
+        }
+
         /// <summary>The hero: its body (with the hit box and dialog box), the shadow its feet stand on,
         /// and the parts of its appearance; it starts with the weapon and armour named here.</summary>
         static GameObject Character()
         {
-            GameObject hero = Obj("Character", null, typeof(PhotonView), typeof(Rigidbody2D));
-            Anim(hero, "idle", "run", "fellDown:1", "attack@AttackStart,AttackEnd");
+            GameObject hero = Obj("Character", null, typeof(PhotonView), typeof(Rigidbody2D), typeof(Animator));
+            hero.GetComponent<Animator>().runtimeAnimatorController = HeroController();
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D)).transform;
             Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>().enabled = false;
             GameObject dialog = Obj("dialogBox", noumenon, typeof(DialogBox));
-            Obj("KeyTips", dialog.transform, typeof(KeyTipsUI));
-            Transform body = Obj("body", noumenon).transform;
-            Transform head = Obj("head", body).transform;
+            KeyTips("KeyTips", dialog.transform, InputController.KeyType.PickUp);
+            Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
+            Transform head = Obj("head", body, typeof(SpriteRenderer)).transform;
             foreach (string part in new[] { "eyes", "faceFeature", "hair", "helmet" })
                 Obj(part, head, typeof(SpriteRenderer));
             Obj("shoulderArmor", body, typeof(SpriteRenderer));
@@ -107,6 +143,33 @@ namespace Start
             load.aduioCategory_list = new List<AudioCategory> { category };
             load.audioClip_list = new List<AudioClip> { Resources.Load<AudioClip>("Audio/" + category) };
             return load.gameObject;
+        }
+
+        /// <summary>A weapon or armour lying in the stage: its body to pick it up by, its shadow, and
+        /// what it puts on the hero who wears it.</summary>
+        static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView));
+            Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Equipment equip = go.AddComponent<Equipment>();
+            equip.itemName = name;
+            equip.index_str = name;
+            equip.icon = Resources.Load<Sprite>("Equipment/" + name);
+            equip.type = type;
+            equip.category = category;
+            equip.manual_intor = Build.Text(name.Replace('_', ' '));
+            equip.basicAttributes = new List<Solvenex.Equipment.EquipAttribute>
+            {
+                new Solvenex.Equipment.EquipAttribute { type = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipAttributeType.ATTACK : Solvenex.Equipment.EquipAttributeType.DEFENCE, value = 5 },
+            };
+            equip.weaponAdditionAttributes = new List<Solvenex.Equipment.EquipAttribute>();
+            equip.weaponCategory_of_additionAttributes = new List<Solvenex.Equipment.EquipCategory>();
+            if (type == Solvenex.Equipment.EquipType.WEAPON)
+                equip.main_hand_prefab = Obj(name + "_hand", null, typeof(SpriteRenderer));
+            else
+                equip.clothes_sprite = Resources.Load<Sprite>("Equipment/" + name + "_clothes");
+            return go;
         }
 
         static GameObject BagSystem() => Obj("BagSystem", null, typeof(PhotonView), typeof(BagSystem));

@@ -85,7 +85,7 @@ namespace Start
             GameObject system = Obj("system", null, typeof(PhotonView));
             Transform t = system.transform;
             Obj("AttributesMgr", t, typeof(AttributesMgr));
-            Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr));
+            Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
             Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
             Data.Souls(Obj("SoulMgr", t, typeof(SoulMgr)).GetComponent<SoulMgr>());
