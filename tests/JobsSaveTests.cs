@@ -27,6 +27,7 @@ namespace Start.Tests
 
         public void Dispose()
         {
+            Program.Shutdown();
             Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
         }
 
@@ -81,6 +82,7 @@ namespace Start.Tests
         /// <summary>A new run of the program, as the account given: the loading screen to the title screen.</summary>
         static void Launch(string account = null)
         {
+            Program.Shutdown();   // the last run's objects go, as when a run ends
             Environment.SetEnvironmentVariable("STEAM_USER_ID", account);
             Engine.Reset();
             Scenes.Register();
@@ -115,6 +117,7 @@ namespace Start.Tests
         {
             Application.Quit();
             Engine.Step();
+            Program.Shutdown();
         }
 
         static GeniusMgr Talents() => DDSystem.Instance.gameDataMgr.recordMgr_list[0].geniusMgr;
