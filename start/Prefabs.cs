@@ -12,7 +12,7 @@ namespace Start
     /// The prefabs the game's code loads or instantiates, as their files would hold them: the
     /// children DDSystem loads from Resources, the UI roots per language, the hero.
     /// </summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -152,11 +152,12 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Obj("menu_list", start.transform);
+            Transform startList = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
+                start.menuList.Add(Obj("select", Text(entry, startList).transform));
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
-            coop.menu_list = new List<GameObject>();
-            coop.player_list = new List<UI_ShowJoinedPlayer>();
+            LocalCoop(coop);
             return root;
         });
 
