@@ -245,7 +245,7 @@ namespace Start
                 record.item_list.Add(unit.gameObject);
             }
             record.item_list.Add(Obj("select", Text("back", t).transform));
-            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1") };
+            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1"), Resources.Load<Sprite>("UI/Record/player_2"), Resources.Load<Sprite>("UI/Record/player_3"), Resources.Load<Sprite>("UI/Record/player_4") };
             record.player_name = Obj("player_name", t).AddComponent<Image>();
             record.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("back_tips", t, InputController.KeyType.EXIT) };
             SelectedRecordUI selected = Obj("SelectedRecordUI", t, typeof(SelectedRecordUI)).GetComponent<SelectedRecordUI>();
@@ -276,7 +276,7 @@ namespace Start
             Transform ready = Obj("ReadyPlayerList", t).transform;
             for (int i = 0; i < 4; i++)
                 Text("ready_text", Obj("player_" + i, ready).transform);
-            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1"), Resources.Load<Sprite>("UI/Genius/player_2"), Resources.Load<Sprite>("UI/Genius/player_3"), Resources.Load<Sprite>("UI/Genius/player_4") };
             Transform grids = Obj("genius_list", t).transform;
             genius.menu_list = new List<GameObject>();
             int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };

@@ -53,6 +53,9 @@ namespace Start
                     Click(rest);
                     Engine.Step();
                     return true;
+                case "pad":
+                    PadCommands.Press(rest);
+                    return true;
                 case "quit":
                     return false;
                 default:

@@ -44,10 +44,7 @@ namespace InControl
 		internal override bool GetState(InputDevice device) => device != null && device.GetControl(Control).IsPressed;
 		internal override bool GetLastState(InputDevice device)
 		{
-			if (device == null)
-				return false;
-			InputControl control = device.GetControl(Control);
-			return control.IsPressed && !control.WasPressed;
+			return device != null && device.GetControl(Control).LastPressed;
 		}
 	}
 }
