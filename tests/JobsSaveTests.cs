@@ -28,6 +28,8 @@ namespace Start.Tests
         public void Dispose()
         {
             Program.Shutdown();
+            foreach (InControl.InputDevice pad in InControl.InputManager.Devices.ToArray())
+                InControl.InputManager.DetachDevice(pad);
             Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
         }
 
@@ -275,6 +277,38 @@ namespace Start.Tests
             Assert.False(Talents().transform.GetChild(3).gameObject.activeSelf);
             Run("press Escape", "press RightArrow", "press Return", "frames 5");   // right from finish stays in the first trees
             Assert.Equal(0, Talents().level);
+        }
+
+        /// <summary>The keyboard and a pad take seats, Start: the record slots for two local players.</summary>
+        static void ToRecordSlotsForTwo()
+        {
+            Run("press Return", "frames 30", "press DownArrow", "frames 10", "press Return", "frames 30", "press Return", "frames 60",
+                "press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 600");
+            Assert.Equal("LoadData", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TwoLocalPlayersClaimDifferentSlotsAndTakeTurnsOnTheTrees()
+        {
+            WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100), Slot("2026/12/10 20:00", soul: 50)));
+            Launch();
+            ToRecordSlotsForTwo();
+            Run("press Return", "frames 30", "press Return", "frames 60");       // the keyboard player plays slot 0
+            Run("pad 1 LeftTrigger", "frames 30");                              // slot 0 is taken: no popup for the pad
+            Assert.Equal("LoadData", SceneManager.GetActiveScene().name);
+            Run("pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            var records = DDSystem.Instance.gameDataMgr.recordMgr_list;
+            Assert.Equal(new[] { 0, 1 }, records.Select(r => r.record_index).ToArray());
+
+            Run("pad 1 DPadLeft", "frames 5", "pad 1 LeftTrigger", "frames 5");   // not the pad's turn
+            Run("press LeftArrow", "press Return", "frames 5", "press Escape", "press Return", "frames 300");
+            Assert.Equal((1, 0), (records[0].geniusMgr.level, records[0].geniusMgr.SoulNum));
+            Assert.Equal((0, 50), (records[1].geniusMgr.level, records[1].geniusMgr.SoulNum));
+
+            Run("press LeftArrow", "press Return", "frames 5");                  // now the keyboard is ignored
+            Run("pad 1 DPadLeft", "frames 5", "pad 1 LeftTrigger", "frames 5");
+            Assert.Equal((1, 40), (records[1].geniusMgr.level, records[1].geniusMgr.SoulNum));
         }
 
         // ---- job: end of a round ----
