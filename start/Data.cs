@@ -124,9 +124,22 @@ namespace Start
             }
         }
 
+        /// <summary>The dust a hero raises walking and running: effects that play their animation and are
+        /// then free to be used again.</summary>
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
+            foreach (string name in new[] { "movingEffect", "runningEffect" })
+            {
+                GameObject effect = Engine.BuildAsset(() =>
+                {
+                    GameObject go = Obj(name, null, typeof(SpriteRenderer));
+                    Anim(go, name);
+                    go.AddComponent<Effect_Animator>().effect_se = string.Empty;
+                    return go;
+                });
+                mgr.effect_prefab_list.Add(effect.GetComponent<Effect>());
+            }
         }
 
         /// <summary>The monster and boss pages of the manual.</summary>

@@ -31,6 +31,8 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            for (int i = 0; i < (int)GameLanguage.None; i++)
+                Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
             Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
         }
@@ -84,17 +86,27 @@ namespace Start
         }
 
         /// <summary>The hero's animator states: moving, falling and getting up, and the combo attacks of
-        /// the "attack" state machine, each of which strikes with its action partway through.</summary>
+        /// the "attack" state machine, each of which strikes with its action partway through.
+        /// The Animator stand-in has no transitions: where the controller would go back to idle when
+        /// a clip ends (getting up, an attack done), the clip ends with an event that plays idle
+        /// (HeroAnim.jump_to_idle).</summary>
         public static RuntimeAnimatorController HeroController()
         {
             var clips = new List<AnimationClip>();
-            foreach (string state in new[] { "idle", "move", "run", "jump", "beAttackedA", "beAttackedB", "die", "revive" })
+            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "pray", "revive" })
                 clips.Add(new AnimationClip { name = state, length = 0.5f });
-            clips.Add(new AnimationClip { name = "fellDown", length = 1f });
+            foreach (string state in new[] { "fellDown:1", "beAttackedA:0.3", "beAttackedB:0.3" })
+            {
+                string[] named = state.Split(':');
+                AnimationClip clip = new AnimationClip { name = named[0], length = float.Parse(named[1], System.Globalization.CultureInfo.InvariantCulture) };
+                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
+                clips.Add(clip);
+            }
             foreach (string attack in new[] { "attackA", "attackAA", "attackAAA", "attackAAAA" })
             {
                 AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
                 clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 clips.Add(clip);
             }
             return new RuntimeAnimatorController("Character", clips.ToArray());
@@ -109,8 +121,8 @@ namespace Start
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D)).transform;
             Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>().enabled = false;
-            GameObject dialog = Obj("dialogBox", noumenon, typeof(DialogBox));
-            KeyTips("KeyTips", dialog.transform, InputController.KeyType.PickUp);
+            // Where its dialog box is shown.
+            Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
             Transform head = Obj("head", body, typeof(SpriteRenderer)).transform;
             foreach (string part in new[] { "eyes", "faceFeature", "hair", "helmet" })
@@ -307,8 +319,18 @@ namespace Start
             return root;
         });
 
+        /// <summary>The speech bubble a creature talks in, with the key that goes on.</summary>
+        public static GameObject DialogBox()
+        {
+            DialogBox box = Obj("DialogBox", null, typeof(RectTransform), typeof(DialogBox)).GetComponent<DialogBox>();
+            box.bgTransform = Obj("bg", box.transform, typeof(RectTransform), typeof(Image)).GetComponent<RectTransform>();
+            Obj("content", box.transform, typeof(RectTransform), typeof(UnityEngine.UI.Text));
+            KeyTips("KeyTips", box.transform, InputController.KeyType.PickUp).gameObject.AddComponent<RectTransform>();
+            return box.gameObject;
+        }
+
         /// <summary>A key tip: the key's icon and name, and what it does.</summary>
-        static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)
+        public static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)
         {
             KeyTipsUI tips = Obj(name, parent, typeof(KeyTipsUI)).GetComponent<KeyTipsUI>();
             tips.key = key;

@@ -17,13 +17,9 @@ namespace Start
     {
         public const string First = "Loading";
 
-        static bool registered;
-
+        /// <summary>Registers the scenes and the prefabs (again after Engine.Reset).</summary>
         public static void Register()
         {
-            if (registered)
-                return;
-            registered = true;
             SceneManager.Register("Loading", Loading);
             SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
             SceneManager.Register("MainMenu", MainMenu);
@@ -39,7 +35,9 @@ namespace Start
         {
             Camera();
 
-            GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
+            GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
+            lobby.AddComponent<SteamGameLobbyCtrl>();
+            lobby.AddComponent<PunGameLobbyCtrl>();
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
 
@@ -74,7 +72,7 @@ namespace Start
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
 
             // Its Start finds the system object.
-            Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
+            View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
         }
@@ -82,7 +80,7 @@ namespace Start
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
         static void System()
         {
-            GameObject system = Obj("system", null, typeof(PhotonView));
+            GameObject system = View(Obj("system"), 1);
             Transform t = system.transform;
             Obj("AttributesMgr", t, typeof(AttributesMgr));
             Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
@@ -107,7 +105,7 @@ namespace Start
             Obj("SceneItemMgr", t, typeof(SceneItemMgr));
             Obj("PVPMgr", t, typeof(PVPMgr));
             // The UI calls sent to every client go through this view; it lives as long as the system.
-            Obj("UIMessageRpcReceiver", t, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            View(Obj("UIMessageRpcReceiver", t), 2).AddComponent<UIMessageRpcReceiver>();
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
         }
