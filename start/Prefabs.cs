@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CodeStage.AntiCheat.ObscuredTypes;
 using Solvenex;
 using TMPro;
 using UnityEngine;
@@ -15,14 +16,24 @@ namespace Start
     {
         public static void Register()
         {
-            Resources.Register("EquipmentMgr", () => Active(Obj("EquipmentMgr", null, typeof(EquipmentMgr))));
-            Resources.Register("EffectsMgr", () => Active(Obj("EffectsMgr", null, typeof(EffectsMgr))));
-            Resources.Register("PropsMgr", () => Active(Obj("PropsMgr", null, typeof(PropsMgr))));
-            Resources.Register("PotionMgr", () => Active(Obj("PotionMgr", null, typeof(PotionMgr))));
-            Resources.Register("AudioMgr", () => Active(Obj("AudioMgr", null, typeof(AudioMgr))));
+            Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
+            Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
+            Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
+            Resources.Register("PotionMgr", () => Mgr<PotionMgr>(Data.Potions));
+            Resources.Register("AudioMgr", () => Mgr<AudioMgr>(Data.Audio));
             Resources.Register("ActionMgr", ActionMgr);
-            Resources.Register("DailyTaskMgr", () => Active(Obj("DailyTaskMgr", null, typeof(DailyTaskMgr))));
+            Resources.Register("DailyTaskMgr", () => Obj("DailyTaskMgr", null, typeof(DailyTaskMgr)));
             Resources.Register("SingleSystem", SingleSystem);
+            // The advertisement the title screen shows under its tips.
+            Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
+        }
+
+        /// <summary>A manager prefab: an object of the manager's name with it and its inspector data.</summary>
+        static GameObject Mgr<T>(System.Action<T> data) where T : Component
+        {
+            T mgr = Obj(typeof(T).Name).AddComponent<T>();
+            data(mgr);
+            return mgr.gameObject;
         }
 
         static GameObject ActionMgr()
@@ -30,29 +41,50 @@ namespace Start
             GameObject mgr = Obj("ActionMgr", null, typeof(ActionMgr));
             foreach (string group in new[] { "TWO_HANDED_MELEE_Skills", "SINGLE_HANDED_MELEE_Skills", "STAFF_Skills", "GUN_Skills", "SPEAR_Skills", "Dual_Sword_Skills", "Bow_Skills" })
                 Obj(group, mgr.transform);
-            return Active(mgr);
+            return mgr;
         }
 
         static GameObject SingleSystem()
         {
-            GameObject single = Obj("SingleSystem", null, typeof(InputController), typeof(MenuInputCtrl), typeof(SortingOrderCtrl),
+            // InputMapping reads the key bindings that InputController's Start binds.
+            GameObject single = Obj("SingleSystem", null, typeof(InputMapping), typeof(InputController), typeof(MenuInputCtrl), typeof(SortingOrderCtrl),
                 typeof(AnimatorCtrlSystem), typeof(BeAttackedColorSystem), typeof(GameStageCtrl), typeof(JoystickCtrl),
-                typeof(ManualDataMgr), typeof(InputMapping));
+                typeof(ManualDataMgr));
+            Data.InputIcons(single.GetComponent<InputMapping>());
+            Data.Manual(single.GetComponent<ManualDataMgr>());
             Obj("DebuffMgr", single.transform, typeof(DebuffMgr));
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
             Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork));
-            return Active(single);
+            return single;
         }
 
-        public static GameObject BagSystem() => Engine.BuildAsset(() => Active(Obj("BagSystem", null, typeof(BagSystem))));
+        public static GameObject BagSystem() => Engine.BuildAsset(() => Obj("BagSystem", null, typeof(BagSystem)));
 
+        /// <summary>A player's record: its genius manager holds four genius trees (the fourth opens in
+        /// the second round), each with one genius.</summary>
         public static GameObject RecordMgr() => Engine.BuildAsset(() =>
         {
             GameObject record = Obj("RecordMgr", null, typeof(RecordMgr));
-            Obj("GeniusMgr", record.transform, typeof(GeniusMgr));
-            return Active(record);
+            GeniusMgr mgr = Obj("GeniusMgr", record.transform, typeof(GeniusMgr)).GetComponent<GeniusMgr>();
+            mgr.sync_genius_list = new List<Genius>();
+            Equipment.EquipAttributeType[] types = { Equipment.EquipAttributeType.HP, Equipment.EquipAttributeType.ATTACK, Equipment.EquipAttributeType.DEFENCE, Equipment.EquipAttributeType.HP };
+            for (int i = 0; i < 4; i++)
+            {
+                Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
+                genius.genius_name = Build.Text(types[i] + " Up");
+                genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
+                genius.type = types[i];
+                genius.value = 10;
+                Set(genius, "max_level", (ObscuredInt)5);
+                Set(genius, "levelup_soul_num", new List<ObscuredInt> { 10, 20, 30, 40, 50 });
+                genius.parent_list = new List<Genius>();
+                genius.child_list = new List<Genius>();
+                mgr.sync_genius_list.Add(genius);
+            }
+            return record;
         });
 
         /// <summary>The UI root of the main menu.</summary>
@@ -66,27 +98,120 @@ namespace Start
             foreach (string entry in new[] { "continue", "single_player", "start_game", "manual", "options", "exit" })
                 mainMenu.menuList.Add(Obj("select", Text(entry, mainMenu.transform).transform));
             mainMenu.move_transform = mainMenu.transform;
+            mainMenu.versionData = Version(mainMenu.gameObject);
             Obj("MainMenuAnim", menu, typeof(MainMenuAnim));
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
             Obj("menu_list", start.transform);
             start.menuList = new List<GameObject>();
-            SettingUI setting = Obj("SettingUI", menu, typeof(SettingUI)).GetComponent<SettingUI>();
-            setting.menu_list = new List<GameObject>();
-            ManualUI manual = Obj("ManualUI", menu, typeof(ManualUI)).GetComponent<ManualUI>();
-            manual.menu_list = new List<GameObject>();
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
             coop.player_list = new List<UI_ShowJoinedPlayer>();
-            return Active(root);
+            return root;
         });
+
+        /// <summary>The UI root of the record scene: four record slots, back, key tips and the slot popup.</summary>
+        public static GameObject RecordUI() => Engine.BuildAsset(() =>
+        {
+            GameObject root = UIRoot(out Transform menu);
+            RecordUI record = Obj("RecordUI", menu, typeof(RecordUI)).GetComponent<RecordUI>();
+            Transform t = record.transform;
+            record.item_list = new List<GameObject>();
+            for (int i = 0; i < 4; i++)
+            {
+                RecordUnitUI unit = Obj("record_" + i, t, typeof(RecordUnitUI)).GetComponent<RecordUnitUI>();
+                Text("name", unit.transform).gameObject.AddComponent<TextColorTransition>();
+                Text("round", Text("round_text", unit.transform).transform);
+                Text("Text", Text("level_text", unit.transform).transform);
+                Text("time", unit.transform);
+                Text("round", Obj("nightmareRound_text", unit.transform).transform);
+                unit.nightmare_game_round_menu_text = unit.transform.Find("nightmareRound_text").gameObject.AddComponent<Image>();
+                Text("Text", unit.transform);
+                unit.selected_img = Obj("selected", unit.transform).AddComponent<Image>();
+                record.item_list.Add(unit.gameObject);
+            }
+            record.item_list.Add(Obj("select", Text("back", t).transform));
+            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1") };
+            record.player_name = Obj("player_name", t).AddComponent<Image>();
+            record.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("back_tips", t, InputController.KeyType.EXIT) };
+            SelectedRecordUI selected = Obj("SelectedRecordUI", t, typeof(SelectedRecordUI)).GetComponent<SelectedRecordUI>();
+            record.selectedUI = selected;
+            Text("tips_str", selected.transform);
+            selected.menu_list = new List<GameObject>();
+            foreach (string entry in new[] { "delete", "back", "play" })
+                selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
+            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            return root;
+        });
+
+        /// <summary>The UI root of the genius scene: a grid for each genius tree, the 31 genius cells the
+        /// keys move through (cell 31 is the finish entry), the texts and the death spirit's talk.</summary>
+        public static GameObject GeniusUI() => Engine.BuildAsset(() =>
+        {
+            GameObject root = UIRoot(out Transform menu);
+            // Its RPCs address it as UI_Root/GeniusUI.
+            GeniusUI genius = Obj("GeniusUI", root.transform, typeof(GeniusUI)).GetComponent<GeniusUI>();
+            Transform t = genius.transform;
+            Text("soul", Obj("soul_text", t).transform);
+            Text("level", Obj("level_text", t).transform);
+            Transform intro = Obj("intro", t).transform;
+            foreach (string name in new[] { "name", "intro", "price_text", "price" })
+                Text(name, intro);
+            Text("countdown_text", t);
+            Obj("player_name", t).AddComponent<Image>();
+            Transform ready = Obj("ReadyPlayerList", t).transform;
+            for (int i = 0; i < 4; i++)
+                Text("ready_text", Obj("player_" + i, ready).transform);
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            Transform grids = Obj("genius_list", t).transform;
+            genius.menu_list = new List<GameObject>();
+            int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };
+            for (int g = 0; g < 4; g++)
+            {
+                Transform grid = Obj("tree_" + g, grids).transform;
+                Obj("title", grid);
+                for (int i = firstCellOfGrid[g]; i < firstCellOfGrid[g + 1]; i++)
+                {
+                    GeniusUnitUI cell = Obj("genius_" + i, grid, typeof(GeniusUnitUI)).GetComponent<GeniusUnitUI>();
+                    cell.icon = Obj("icon", cell.transform).AddComponent<Image>();
+                    cell.bg = Obj("bg", cell.transform).AddComponent<Image>();
+                    cell.line = Obj("line", cell.transform).AddComponent<Image>();
+                    cell.level_text = Text("level", cell.transform);
+                    cell.icon_sprite = Resources.Load<Sprite>("UI/Genius/genius_" + i);
+                    cell.question_sprite = Resources.Load<Sprite>("UI/Genius/question");
+                    genius.menu_list.Add(cell.gameObject);
+                }
+            }
+            GameObject finish = Obj("finish", t);
+            finish.AddComponent<Image>();
+            genius.menu_list.Add(Obj("select", finish.transform));
+            genius.evilTalk = Obj("EvilTalk", t, typeof(EvilTalk)).GetComponent<EvilTalk>();
+            Text("Text", genius.evilTalk.transform);
+            genius.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("finish_tips", t, InputController.KeyType.EXIT) };
+            genius.ready_tips_obj = Obj("ready_tips", t);
+            Text("tips_text", genius.ready_tips_obj.transform);
+            Text("countdown_text", genius.ready_tips_obj.transform);
+            return root;
+        });
+
+        /// <summary>A key tip: the key's icon and name, and what it does.</summary>
+        static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)
+        {
+            KeyTipsUI tips = Obj(name, parent, typeof(KeyTipsUI)).GetComponent<KeyTipsUI>();
+            tips.key = key;
+            Text("tips_text", tips.transform);
+            tips.keySpriteUI = Obj("key", tips.transform, typeof(KeySpriteUI)).GetComponent<KeySpriteUI>();
+            tips.keySpriteUI.key_image = tips.keySpriteUI.gameObject.AddComponent<Image>();
+            Text("key_name", tips.keySpriteUI.transform);
+            return tips;
+        }
 
         /// <summary>The UI root of the game scenes.</summary>
         public static GameObject InGameUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
-            return Active(root);
+            return root;
         });
 
         /// <summary>UI_Root with its canvases and the scene-change cover every root has.</summary>
@@ -107,11 +232,15 @@ namespace Start
             return root;
         }
 
-        /// <summary>A prefab's root is active, so its copies are.</summary>
-        static GameObject Active(GameObject root)
+
+        /// <summary>The version numbers the menus show and compare saves with.</summary>
+        public static VersionData Version(GameObject go)
         {
-            root.SetActive(true);
-            return root;
+            VersionData version = go.AddComponent<VersionData>();
+            Set(version, "m_version", "1.0.0");
+            Set(version, "m_profile_version", "1.0");
+            Set(version, "m_pun_version", "1.0");
+            return version;
         }
 
         static TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TextMeshProUGUI>();
