@@ -14,7 +14,8 @@ namespace Solvenex
 	{
 		/// <summary>
 		/// None, Stand and PauseAndAttack are the free states in which the subclass picks its next
-		/// routine; the others name the routine in progress.
+		/// routine (some monsters choose theirs while they rest); the others name the routine in
+		/// progress.
 		/// </summary>
 		public enum MonsterMoveType
 		{
@@ -106,6 +107,8 @@ namespace Solvenex
 		private Vector3 move_to_pos;
 		private int move_y_factor;
 		private float move_stop_dist;
+		private int move_side;
+		private bool has_waypoint;
 		private float move_speed_factor = 1f;
 		private string move_other_state;
 		private Vector2 move_dir;
@@ -276,8 +279,8 @@ namespace Solvenex
 
 		/// <summary>
 		/// Runs the routine in progress. A free state that the subclass left untaken for a frame
-		/// passes on to the next free state (None, Stand, PauseAndAttack), so that each monster
-		/// gets the one it chooses its routines in.
+		/// passes on to the next free state (None, Stand, PauseAndAttack, Rest), so that each
+		/// monster meets the one it chooses its routines in; on that frame nothing else runs.
 		/// </summary>
 		protected virtual void move()
 		{
@@ -293,8 +296,13 @@ namespace Solvenex
 				}
 				else
 				{
-					m_moveType = MonsterMoveType.None;
+					// a rest that is over at once: the next frame goes on to None
+					m_moveType = MonsterMoveType.Rest;
+					move_timer = 0f;
 				}
+				monsterAnim.idle();
+				lastFrame_moveType = m_moveType;
+				return;
 			}
 			switch (m_moveType)
 			{
@@ -322,6 +330,9 @@ namespace Solvenex
 					break;
 				case MonsterMoveType.RunToTargetAndForward:
 					updateRunToTargetAndForward();
+					break;
+				case MonsterMoveType.MoveToTargetThreeWay:
+					updateMoveToTargetThreeWay();
 					break;
 				default:
 					updateMoveToPos();
@@ -728,10 +739,10 @@ namespace Solvenex
 		}
 
 		/// <summary>
-		/// Comes at the target by one of three ways, straight, from above or from below, and stops
-		/// within stop_dist.
+		/// Comes to the target's row, x_dist from it on this side, by one of three ways: straight,
+		/// or round by a point above or below the way.
 		/// </summary>
-		protected void beginMoveToTargetThreeWay(float time, float stop_dist)
+		protected void beginMoveToTargetThreeWay(float time, float x_dist)
 		{
 			if (attack_target == null)
 			{
@@ -739,17 +750,46 @@ namespace Solvenex
 			}
 			m_moveType = MonsterMoveType.MoveToTargetThreeWay;
 			move_timer = time;
-			move_stop_dist = stop_dist;
+			move_stop_dist = x_dist;
+			move_side = transform.position.x >= attack_target.position.x ? 1 : -1;
 			int way = Random.Range(0, 3);
-			move_to_pos = attack_target.position;
-			if (way == 1)
+			has_waypoint = way != 0;
+			if (has_waypoint)
 			{
-				move_to_pos.y += 1f;
+				move_to_pos = (transform.position + threeWayDestination()) * 0.5f;
+				move_to_pos.y += way == 1 ? 1f : -1f;
 			}
-			else if (way == 2)
+		}
+
+		Vector3 threeWayDestination()
+		{
+			Vector3 dest = attack_target.position;
+			dest.x += move_side * move_stop_dist;
+			return dest;
+		}
+
+		void updateMoveToTargetThreeWay()
+		{
+			move_timer -= Time.deltaTime;
+			if (move_timer < 0f)
 			{
-				move_to_pos.y -= 1f;
+				endMove();
+				return;
 			}
+			Vector3 to = has_waypoint ? move_to_pos : threeWayDestination();
+			Vector2 diff = to - transform.position;
+			if (diff.magnitude < 0.2f)
+			{
+				if (has_waypoint)
+				{
+					has_waypoint = false;
+					return;
+				}
+				endMove();
+				turnToTarget();
+				return;
+			}
+			walk(diff.normalized * monster.MoveSpeed, false);
 		}
 
 		/// <summary>
@@ -827,11 +867,6 @@ namespace Solvenex
 		{
 			move_timer -= Time.deltaTime;
 			if (move_timer < 0f)
-			{
-				endMove();
-				return;
-			}
-			if (m_moveType == MonsterMoveType.MoveToTargetThreeWay && dist_2_target < move_stop_dist)
 			{
 				endMove();
 				return;

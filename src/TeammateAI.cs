@@ -556,9 +556,10 @@ namespace Solvenex
 		}
 
 		/// <summary>
-		/// Comes at the target straight, from above or from below.
+		/// Comes to the target's row, x_dist from it on this side, straight or round by a point
+		/// above or below the way.
 		/// </summary>
-		protected void beginMoveToTargetThreeWay(float time, float stop_dist)
+		protected void beginMoveToTargetThreeWay(float time, float x_dist)
 		{
 			if (attack_target == null)
 			{
@@ -567,16 +568,13 @@ namespace Solvenex
 			m_moveType = MoveType.TO_POS;
 			move_timer = time;
 			move_to_pos = attack_target.position;
+			move_to_pos.x += transform.position.x >= attack_target.position.x ? x_dist : -x_dist;
 			int way = Random.Range(0, 3);
-			if (way == 1)
+			if (way != 0)
 			{
-				move_to_pos.y += 1f;
+				move_to_pos = (move_to_pos + transform.position) * 0.5f;
+				move_to_pos.y += way == 1 ? 1f : -1f;
 			}
-			else if (way == 2)
-			{
-				move_to_pos.y -= 1f;
-			}
-			move_to_pos.x += attack_target.position.x >= transform.position.x ? -stop_dist * 0.5f : stop_dist * 0.5f;
 		}
 
 		#endregion
