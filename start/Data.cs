@@ -124,12 +124,12 @@ namespace Start
             }
         }
 
-        /// <summary>The dust a hero raises walking and running: effects that play their animation and are
+        /// <summary>The dust a hero raises walking, running and landing: effects that play their animation and are
         /// then free to be used again.</summary>
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {

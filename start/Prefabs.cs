@@ -119,8 +119,11 @@ namespace Start
             GameObject hero = Obj("Character", null, typeof(PhotonView), typeof(Rigidbody2D), typeof(Animator));
             hero.GetComponent<Animator>().runtimeAnimatorController = HeroController();
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D)).transform;
-            Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>().enabled = false;
+            // The body that is hit, and the hit box its attacks strike with.
+            Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
@@ -133,7 +136,7 @@ namespace Start
             Obj("Rweapon", Obj("Rhand", noumenon, typeof(SpriteRenderer)).transform);
             Obj("Lfoot", noumenon, typeof(SpriteRenderer));
             Obj("Rfoot", noumenon, typeof(SpriteRenderer));
-            GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D));
+            GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D), typeof(MoveCollideDetector));
             shadow.tag = "hero_shadow";
             Hero h = hero.AddComponent<Hero>();
             hero.AddComponent<HeroAnim>();
