@@ -137,7 +137,7 @@ namespace Start
                 indexStr = name, icon_name = name, monster_name = name, preafab_name = name,
                 name = Text(name.Replace('_', ' ')), intro = Text(name.Replace('_', ' ')),
             };
-            mgr.monster_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Slime") };
+            mgr.monster_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Slime"), Monster("Bat") };
             mgr.boss_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Evil_Earl_P3") };
         }
 

@@ -141,10 +141,120 @@ namespace Start
             go.SetActive(false);
         }
 
+        /// <summary>ManualUI: four tabs (equipment, items, monsters, bosses), each a page with its
+        /// list cells, the entry's detail and the count found.</summary>
         static GameObject Manual(Transform parent)
         {
             GameObject go = Obj("ManualUI", parent);
+            ManualUI manual = go.AddComponent<ManualUI>();
+            manual.menu_list = new List<GameObject>();
+            foreach (string tab in new[] { "equipment_tab", "item_tab", "monster_tab", "boss_tab" })
+            {
+                GameObject t = Obj(tab, go.transform);
+                Text("Text", t.transform);
+                Obj("selected", t.transform);
+                manual.menu_list.Add(t);
+            }
+            manual.manual_image = Obj("manual_image", go.transform).AddComponent<Image>();
+            manual.tips_obj = Obj("tips", go.transform);
+            Text("tips_str", manual.tips_obj.transform);
+
+            UIEquipManual equip = Page<UIEquipManual>("Equipment_Manual", go.transform, 2, "Canvas/progress_text", cell =>
+            {
+                UIEquipManualUnit unit = cell.AddComponent<UIEquipManualUnit>();
+                unit.icon_transform = Obj("icon", cell.transform).transform;
+                unit.icon_image = Obj("icon_image", cell.transform).AddComponent<Image>();
+                unit.cover_image = Obj("cover_image", cell.transform).AddComponent<Image>();
+            });
+            UIEquipManualIntro equipIntro = equip.transform.Find("Intro").gameObject.AddComponent<UIEquipManualIntro>();
+            Text("Effect", equipIntro.transform);
+            equipIntro.icon_transform = Obj("icon", equipIntro.transform).transform;
+            equipIntro.cover_image = Obj("cover_image", equipIntro.transform).AddComponent<Image>();
+
+            UIItemManual item = Page<UIItemManual>("Item_Manual", go.transform, 2, "progress_text", cell =>
+            {
+                UIItemManualUnit unit = cell.AddComponent<UIItemManualUnit>();
+                unit.icon_image = Obj("icon_image", cell.transform).AddComponent<Image>();
+                unit.cover_image = Obj("cover_image", cell.transform).AddComponent<Image>();
+            });
+            UIItemManualIntro itemIntro = item.transform.Find("Intro").gameObject.AddComponent<UIItemManualIntro>();
+            itemIntro.icon_image = Obj("icon_image", itemIntro.transform).AddComponent<Image>();
+            itemIntro.cover_image = Obj("cover_image", itemIntro.transform).AddComponent<Image>();
+
+            foreach (UIMonsterManual page in new UIMonsterManual[] {
+                Page<UIMonsterManual>("Monster_Manual", go.transform, 2, "Canvas/progress_text", MonsterCell),
+                Page<UIBossManual>("Boss_Manual", go.transform, 1, "Canvas/progress_text", MonsterCell) })
+            {
+                UIMonsterManualIntro intro = page.transform.Find("Intro").gameObject.AddComponent<UIMonsterManualIntro>();
+                Text("Statistics", intro.transform);
+                intro.icon_transform = Obj("icon", intro.transform).transform;
+                intro.cover_image = Obj("cover_image", intro.transform).AddComponent<Image>();
+            }
             return go;
+        }
+
+        static void MonsterCell(GameObject cell)
+        {
+            UIMonsteManualUnit unit = cell.AddComponent<UIMonsteManualUnit>();
+            unit.icon_transform = Obj("icon", cell.transform).transform;
+            unit.icon_image = Obj("icon_image", cell.transform).AddComponent<Image>();
+            unit.cover_image = Obj("cover_image", cell.transform).AddComponent<Image>();
+        }
+
+        /// <summary>A manual page: its detail ("Intro", with name and text), the scroll view with the
+        /// selection and the grid of list cells, the scroll bar and the count found.</summary>
+        static T Page<T>(string name, Transform parent, int cells, string progress, System.Action<GameObject> cell) where T : MonoBehaviour
+        {
+            GameObject go = Obj(name, parent);
+            Transform intro = Obj("Intro", go.transform).transform;
+            Text("Name", intro);
+            Text("Intro", intro);
+            Transform view = Obj("Scroll View", go.transform).transform;
+            Obj("selectedImage", view);
+            GameObject grid = Obj("Grid", view, typeof(RectTransform), typeof(GridAndLoop));
+            for (int i = 0; i < cells; i++)
+            {
+                GameObject c = Obj("cell_" + i, grid.transform);
+                Text("name_text", c.transform);
+                Text("num_text", c.transform);
+                cell(c);
+            }
+            Obj("ScrollBar", go.transform, typeof(Scrollbar));
+            string[] path = progress.Split('/');
+            Transform at = go.transform;
+            for (int i = 0; i < path.Length - 1; i++)
+                at = Obj(path[i], at).transform;
+            Text(path[path.Length - 1], at);
+            T page = go.AddComponent<T>();
+            Build.Set(page, "grid", grid.GetComponent<RectTransform>());
+            return page;
+        }
+
+        /// <summary>The manual's icons: a blank sprite for every entry of the catalogues the manual shows.</summary>
+        static GameObject ManualSpriteData()
+        {
+            ManualSpriteData data = Obj("ManualSpriteData").AddComponent<ManualSpriteData>();
+            ManualDataMgr mgr = DDSystem.Instance.manualDataMgr;
+            foreach (EquipmentInfo e in mgr.equip_manual_list)
+                data.equipmentSpriteDict[e.icon_name] = Resources.Load<Sprite>("UI/Manual/" + e.icon_name);
+            foreach (ItemInfo i in mgr.item_manual_list)
+                data.propsSpriteDict[i.icon_name] = Resources.Load<Sprite>("UI/Manual/" + i.icon_name);
+            foreach (UIMonsterManual.MonsterInfo m in mgr.monster_manual_list)
+                data.monsterSpriteDict[m.icon_name] = Resources.Load<Sprite>("UI/Manual/" + m.icon_name);
+            foreach (UIMonsterManual.MonsterInfo m in mgr.boss_manual_list)
+                data.monsterSpriteDict[m.icon_name] = Resources.Load<Sprite>("UI/Manual/" + m.icon_name);
+            return data.gameObject;
+        }
+
+        /// <summary>Registers the resources the option screens load: the manual's icons, and the models
+        /// its detail shows of found equipment and met monsters (display only: no behaviours run there).</summary>
+        public static void RegisterOptions()
+        {
+            Resources.Register("SpriteData/ManualSpriteData", ManualSpriteData);
+            foreach (string model in new[] { "Short_Sword", "Leather_Armor" })
+                Resources.Register(model, () => Obj(model));
+            foreach (string model in new[] { "Slime", "Bat", "Evil_Earl_P3" })
+                Resources.Register(model, () => { GameObject m = Obj(model); m.AddComponent<Animator>(); return m; });
         }
     }
 }

@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
             Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));

@@ -8,7 +8,7 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | prefs KEY (prints a saved value) | quit.
+    /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) | prefs KEY (prints a saved value) | quit.
     /// </summary>
     public static class Program
     {
@@ -63,6 +63,10 @@ namespace Start
                 case "click":
                     Click(rest);
                     Engine.Step();
+                    return true;
+                case "text":
+                    GameObject shown = GameObject.Find(rest);
+                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : shown.GetComponent<TMPro.TextMeshProUGUI>()?.text));
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
