@@ -247,12 +247,10 @@ namespace Start
         }
 
         /// <summary>Registers the resources the option screens load: the manual's icons, and the models
-        /// its detail shows of found equipment and met monsters (display only: no behaviours run there).</summary>
+        /// its detail shows of met monsters (display only: the manual strips their behaviours).</summary>
         public static void RegisterOptions()
         {
             Resources.Register("SpriteData/ManualSpriteData", ManualSpriteData);
-            foreach (string model in new[] { "Short_Sword", "Leather_Armor" })
-                Resources.Register(model, () => Obj(model));
             foreach (string model in new[] { "Slime", "Bat", "Evil_Earl_P3" })
                 Resources.Register(model, () => { GameObject m = Obj(model); m.AddComponent<Animator>(); return m; });
         }
