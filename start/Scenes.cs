@@ -17,13 +17,9 @@ namespace Start
     {
         public const string First = "Loading";
 
-        static bool registered;
-
+        /// <summary>Registers every scene and prefab builder; again after Engine.Reset, as a new run needs.</summary>
         public static void Register()
         {
-            if (registered)
-                return;
-            registered = true;
             SceneManager.Register("Loading", Loading);
             SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
             SceneManager.Register("MainMenu", MainMenu);
@@ -40,7 +36,7 @@ namespace Start
             Camera();
 
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
-            GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
+            Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
             Obj("SteamScript", null, typeof(SteamScript));

@@ -1,0 +1,288 @@
+using System;
+using System.IO;
+using InControl;
+using Solvenex;
+using Start;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The option jobs of the main menu, run as the start runs them: settings, key bindings, the
+    /// manual, achievements and quitting.
+    /// </summary>
+    public class JobsMenuTests
+    {
+        /// <summary>
+        /// A fresh data folder (or the one given, for a restart) and the start up to the title menu.
+        /// A new process also starts with no settings loaded; else the settings in memory stay.
+        /// </summary>
+        static string Launch(string dir = null, bool newProcess = true)
+        {
+            if (newProcess)
+                typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            if (dir == null)
+            {
+                dir = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+            }
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Program.Run("frames 300");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Program.Run("press Return");   // any key: the menu opens on Single player (no save to continue)
+            Program.Run("frames 30");
+            return dir;
+        }
+
+        static void Keys(params string[] keys)
+        {
+            foreach (string key in keys)
+                Program.Run("press " + key);
+        }
+
+        /// <summary>Main menu, entry 4 (options), entry 0 (game settings).</summary>
+        static void OpenGameSettings()
+        {
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 10");
+            Keys("Return");
+            Program.Run("frames 5");
+        }
+
+        static GameSettingUI GameSettings => UIMgr.Instance.settingUI.transform.Find("gameSetting").GetComponent<GameSettingUI>();
+
+        /// <summary>
+        /// Music up, mic on, vsync on, the next language, save: the settings apply, the UI root is
+        /// built again for the new language, and after a restart the same values are loaded.
+        /// </summary>
+        [Fact]
+        public void SettingsApplyAndAreKeptAcrossARestart()
+        {
+            string dir = Launch();
+            UIMgr before = UIMgr.Instance;
+            OpenGameSettings();
+            Program.Run("press RightArrow 30");                          // music slider up
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");     // open mic
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // vsync
+            Keys("DownArrow", "RightArrow", "Return", "Return");       // next language, to save, save
+            Program.Run("frames 90");
+
+            Assert.True(GameSettingMgr.singleton.bg_music_value > 0.55f);
+            Assert.True(GameSettingMgr.singleton.isOpenMic);
+            Assert.True(GameSettingMgr.singleton.isReceiveVoiceChat);   // the mic needs voice received
+            Assert.Equal(1, QualitySettings.vSyncCount);
+            Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
+            Assert.NotSame(before, UIMgr.Instance);                      // the per-language UI root was built again
+            Assert.Equal(InputController.InputLayer.Setting, DDSystem.Instance.inputCtrl.inputLayer);
+
+            Launch(dir);
+            Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
+            Assert.True(GameSettingMgr.singleton.isOpenSync);
+            Assert.Equal(1, QualitySettings.vSyncCount);
+            OpenGameSettings();
+            Assert.True(GameSettings.openMic_toggle.isOn);
+            Assert.True(GameSettings.music_slider.value > 0.55f);
+        }
+
+        /// <summary>Leaving the game settings without saving puts the volume back as it was.</summary>
+        [Fact]
+        public void SettingsLeftWithoutSavingAreDropped()
+        {
+            Launch();
+            OpenGameSettings();
+            float music = GameSettingMgr.singleton.bg_music_value;
+            Program.Run("press RightArrow 30");
+            Keys("Escape");
+            Program.Run("frames 5");
+            Assert.Equal(music, GameSettingMgr.singleton.bg_music_value);
+            Assert.False(GameSettings.gameObject.activeSelf);
+            Assert.False(UIMgr.Instance.settingUI.isOtherCtrl);
+        }
+
+        /// <summary>Full screen (resolution 0) is asked of the screen when saved; vsync off caps the frame rate.</summary>
+        [Fact]
+        public void ResolutionAndVsyncAreApplied()
+        {
+            Launch();
+            OpenGameSettings();
+            Keys("UpArrow", "LeftArrow", "LeftArrow", "Return");        // to save, save
+            Program.Run("frames 10");
+            Assert.True(Screen.fullScreen);
+            Assert.Equal(0, QualitySettings.vSyncCount);
+            Assert.Equal(58, Application.targetFrameRate);
+        }
+
+        /// <summary>Credits open from the settings menu with their texts and close with the back key.</summary>
+        [Fact]
+        public void CreditsShowAndClose()
+        {
+            Launch();
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+            StaffUI staff = UIMgr.Instance.settingUI.GetComponentInChildren<StaffUI>();
+            Assert.NotNull(staff);
+            Assert.Equal(UITextCtrl.Instance.STAFF_str[GameLanguage.English], staff.staff_name_text.text);
+            Keys("Escape");
+            Assert.False(staff.gameObject.activeSelf);
+            Assert.False(UIMgr.Instance.settingUI.isOtherCtrl);
+        }
+
+        static void OpenKeyboardBindings()
+        {
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 10");
+            Keys("DownArrow", "Return");                                   // keyboard
+            Program.Run("frames 5");
+        }
+
+        /// <summary>
+        /// Attack bound to J, which special attack uses: the key in use is asked about, yes moves it
+        /// (special attack is left unbound), save stores it under Bindings, and after a restart the
+        /// game's controls take J as attack.
+        /// </summary>
+        [Fact]
+        public void KeyRebindReportsAKeyInUseAndIsInForceAfterARestart()
+        {
+            string dir = Launch();
+            OpenKeyboardBindings();
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // row 4: attack
+            Program.Run("frames 5");
+            Keys("J");
+            Program.Run("frames 5");
+            SameKeyTips asked = UIMgr.Instance.settingUI.transform.Find("keyboard_control/sameKey_tips").GetComponent<SameKeyTips>();
+            Assert.True(asked.gameObject.activeSelf);                        // the key in use is reported
+            Keys("RightArrow", "Return");                                    // yes
+            Program.Run("frames 5");
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "RightArrow", "Return"); // save
+            Program.Run("frames 5");
+            Assert.Contains("[45],[0]", PlayerPrefs.GetString("Bindings"));   // attack J, special attack none
+
+            Launch(dir);
+            InputMapping mapping = DDSystem.Instance.inputMapping;
+            Assert.Equal((int)Key.J, mapping.key_mapping[31 + (int)InputController.KeyType.Attack].bindings[0]);
+            GameSettingMgr.singleton.type_list = new System.Collections.Generic.List<ControllerType> { ControllerType.Controller_1 }; // as Single player sets it
+            DDSystem.Instance.menuInputCtrl.SetGameButtom();                  // as a stage starts
+            Input.Press(KeyCode.J);
+            Engine.Step();
+            Assert.True(DDSystem.Instance.inputCtrl.GetKeyDown(InputController.KeyType.Attack));
+            Input.ReleaseAll();
+        }
+
+        /// <summary>No to the key-in-use question leaves both bindings as they were.</summary>
+        [Fact]
+        public void KeyInUseRefusedKeepsTheBindings()
+        {
+            Launch();
+            string saved = PlayerPrefs.GetString("Bindings");
+            OpenKeyboardBindings();
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 5");
+            Keys("J");
+            Program.Run("frames 5");
+            Keys("Return");                                                  // no
+            Program.Run("frames 5");
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "RightArrow", "Return"); // save
+            Program.Run("frames 5");
+            Assert.Equal(saved, PlayerPrefs.GetString("Bindings"));
+        }
+
+        /// <summary>Reset to default puts a rebound key back before saving.</summary>
+        [Fact]
+        public void KeyResetToDefault()
+        {
+            Launch();
+            string saved = PlayerPrefs.GetString("Bindings");
+            OpenKeyboardBindings();
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 5");
+            Keys("Z");                                                       // a free key: bound at once
+            Program.Run("frames 5");
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // reset
+            Keys("RightArrow", "Return");                                    // save
+            Program.Run("frames 5");
+            Assert.Equal(saved, PlayerPrefs.GetString("Bindings"));
+        }
+
+        /// <summary>The manual shows what was found or killed, and "???" for the rest.</summary>
+        [Fact]
+        public void ManualShowsWhatWasMetAndHidesTheRest()
+        {
+            Launch();
+            DDSystem.Instance.manualDataMgr.AddKilledMonster("Slime");       // as a slime dies
+            DDSystem.Instance.manualDataMgr.AddPickupEquip("Short_Sword");   // as the sword is picked up
+            Keys("DownArrow", "DownArrow", "Return");                        // manual
+            Program.Run("frames 60");
+            Transform manual = UIMgr.Instance.manualUI.transform;
+            string Shown(string path) => manual.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+            Assert.Equal("1 / 2", Shown("Equipment_Manual/Canvas/progress_text"));
+            Assert.Equal("???", Shown("Equipment_Manual/Scroll View/Grid/cell_0/name_text"));
+            Assert.Equal("Short Sword", Shown("Equipment_Manual/Scroll View/Grid/cell_1/name_text"));
+            Keys("DownArrow", "DownArrow");                                  // the monsters' page
+            Assert.Equal("Slime", Shown("Monster_Manual/Scroll View/Grid/cell_0/name_text"));
+            Assert.Equal("???", Shown("Monster_Manual/Scroll View/Grid/cell_1/name_text"));
+            Keys("RightArrow");
+            Assert.Equal(string.Format(UITextCtrl.Instance.kill_str[GameLanguage.English], 1), Shown("Monster_Manual/Intro/Statistics"));
+            Keys("DownArrow");
+            Assert.Equal("???", Shown("Monster_Manual/Intro/Name"));
+            Keys("Escape", "Escape");
+            Assert.False(manual.gameObject.activeSelf);
+            Assert.Equal(InputController.InputLayer.MainMenu, DDSystem.Instance.inputCtrl.inputLayer);
+        }
+
+        /// <summary>
+        /// Killing 85 kinds of creature gains Biologist: it is stored in the platform's stats and,
+        /// once the platform confirms, in the local mirror; in a versus match nothing is gained.
+        /// </summary>
+        [Fact]
+        public void AchievementGainedThroughPlayIsStoredOnThePlatformAndLocally()
+        {
+            Launch();
+            for (int i = 0; i < ManualDataMgr.BiologistNum; i++)
+                DDSystem.Instance.manualDataMgr.AddKilledMonster("Creature_" + i);
+            Program.Run("frames 2");                                         // the platform's callbacks
+            SteamUserStats.GetAchievement(AchievementType.Biologist.ToString(), out bool achieved);
+            Assert.True(achieved);
+            Assert.Equal(1, PlayerPrefs.GetInt("Biologist_finish"));
+        }
+
+        /// <summary>The achievement manager started in a versus mode neither gains nor counts.</summary>
+        [Fact]
+        public void AchievementsAreOffInPvp()
+        {
+            string dir = Launch();
+            GameSettingMgr.singleton.gameMode = GameMode.PVP_Butcher;
+            Launch(dir, newProcess: false);
+            AchievementMgr mgr = DDSystem.Instance.achievementMgr;
+            mgr.GainAchievement(AchievementType.Biologist);
+            mgr.SaveAchievementConstInPrefs(AchievementType.Rookie_Treasure_Hunter, 10);
+            Program.Run("frames 2");
+            SteamUserStats.GetAchievement(AchievementType.Biologist.ToString(), out bool achieved);
+            Assert.False(achieved);
+            Assert.Equal(0, PlayerPrefs.GetInt("Biologist_finish"));
+            Assert.Equal(0, PlayerPrefs.GetInt("Rookie_Treasure_Hunter_progress"));
+        }
+
+        /// <summary>Exit on the main menu: the game quits, the data is saved, and the platform and
+        /// network stand-ins are shut down as the objects go.</summary>
+        [Fact]
+        public void QuitFromTheMainMenuSavesAndShutsDown()
+        {
+            string dir = Launch();
+            File.Delete(Path.Combine(dir, "PlayerPrefs.json"));
+            Assert.NotNull(DiscordRpc.CurrentPresence);
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // exit
+            Assert.True(Application.isQuitting);
+            Assert.True(File.Exists(Path.Combine(dir, "PlayerPrefs.json")));  // saved as the game quit
+            Program.Shutdown();
+            Assert.Null(UnityEngine.Object.FindObjectOfType<DDSystem>());
+            Assert.Null(DiscordRpc.CurrentPresence);                          // Discord shut down
+        }
+    }
+}
