@@ -20,6 +20,19 @@ namespace Start
             Manual(menu).SetActive(false);
         }
 
+        /// <summary>The pause menu of the game scenes' UI root (resume, back to menu, manual, settings,
+        /// quit) with its yes/no question, and the option screens it opens.</summary>
+        public static void Pause(Transform menu)
+        {
+            Options(menu);
+            GameObject go = Obj("PauseMenu", menu);
+            PauseMenu pause = go.AddComponent<PauseMenu>();
+            pause.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "resume", "back_to_menu", "manual", "options", "exit" })
+                pause.menuList.Add(Obj("select", Text(entry, go.transform).transform));
+            pause.sameKeyTips = YesNo("sameKey_tips", go.transform);
+        }
+
         /// <summary>SettingUI: five entries (game settings, keyboard, gamepad, credits, back) and the screens they open.</summary>
         static GameObject Settings(Transform parent)
         {

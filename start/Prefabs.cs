@@ -337,6 +337,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Pause(menu);
             return root;
         });
 
