@@ -17,7 +17,7 @@ namespace Start
     {
         public const string First = "Loading";
 
-        /// <summary>Registers every scene and prefab builder; again after Engine.Reset, as a new run needs.</summary>
+        /// <summary>Registers the scenes and the prefabs (again after Engine.Reset).</summary>
         public static void Register()
         {
             SceneManager.Register("Loading", Loading);
@@ -35,7 +35,9 @@ namespace Start
         {
             Camera();
 
-            GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
+            GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
+            lobby.AddComponent<SteamGameLobbyCtrl>();
+            lobby.AddComponent<PunGameLobbyCtrl>();
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
@@ -72,7 +74,7 @@ namespace Start
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
 
             // Its Start finds the system object.
-            Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
+            View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
         }
@@ -80,7 +82,7 @@ namespace Start
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
         static void System()
         {
-            GameObject system = Obj("system", null, typeof(PhotonView));
+            GameObject system = View(Obj("system"), 1);
             Transform t = system.transform;
             Obj("AttributesMgr", t, typeof(AttributesMgr));
             Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
@@ -105,7 +107,7 @@ namespace Start
             Obj("SceneItemMgr", t, typeof(SceneItemMgr));
             Obj("PVPMgr", t, typeof(PVPMgr));
             // The UI calls sent to every client go through this view; it lives as long as the system.
-            Obj("UIMessageRpcReceiver", t, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            View(Obj("UIMessageRpcReceiver", t), 2).AddComponent<UIMessageRpcReceiver>();
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
         }
