@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
             Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
@@ -363,6 +364,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Pause(menu);
             return root;
         });
 
