@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterTipBoxes();
             RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
@@ -365,6 +366,7 @@ namespace Start
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Pause(menu);
+            GameOver(menu, game);
             return root;
         });
 

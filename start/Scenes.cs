@@ -27,6 +27,7 @@ namespace Start
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("StatisticUI", Statistics);
             Prefabs.Register();
         }
 
@@ -160,6 +161,7 @@ namespace Start
         static void StartStage()
         {
             GameObject cam = Camera();
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
             GameStage stage = Obj("stage").AddComponent<GameStage>();

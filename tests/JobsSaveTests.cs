@@ -311,6 +311,30 @@ namespace Start.Tests
             Assert.Equal((1, 40), (records[1].geniusMgr.level, records[1].geniusMgr.SoulNum));
         }
 
+        // ---- job: game over and statistics ----
+
+        [Fact]
+        public void WhenEveryHeroIsDeadTheStatisticsThenTheTalentsFollow()
+        {
+            WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100)));
+            Launch();
+            ToTalents();
+            Run("press Escape", "press Return", "frames 900");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            DDSystem.Instance.GetLocalPlayer().die();   // (no monster in the start stage yet: the hero dies as a blow would end it)
+            Run("frames 600");
+            Assert.True(UIMgr.Instance.gameOverMenu.isGameOver);
+            Run("press Return", "frames 600");
+            Assert.Equal("StatisticUI", SceneManager.GetActiveScene().name);
+            Run("frames 120");
+            var cards = UIMgr.Instance.statisticsUI.personal_data_list;
+            Assert.Equal("0", cards[0].transform.Find("kill_monster/kill_monster").GetComponent<TMPro.TextMeshProUGUI>().text);   // one card: the one player's
+            Assert.NotEqual("", cards[0].transform.Find("time/time").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.False(cards[1].gameObject.activeSelf);
+            Run("press Return", "frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+        }
+
         // ---- job: end of a round ----
 
         [Fact]
