@@ -122,6 +122,14 @@ namespace Start.Tests
             Program.Shutdown();
         }
 
+        /// <summary>Engine.Reset ends other tests' runs without OnDestroy, so their managers stay subscribed
+        /// to the game's event hubs; a program's run never leaves them there.</summary>
+        static void ForgetObserversOfEndedRuns(Subject subject)
+        {
+            var observers = (List<Observer>)typeof(Subject).GetField("observers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(subject);
+            observers.RemoveAll(o => o is UnityEngine.Object u && u == null);
+        }
+
         static GeniusMgr Talents() => DDSystem.Instance.gameDataMgr.recordMgr_list[0].geniusMgr;
 
         // ---- job: automatic save (PlayerPrefs and cloud) ----
@@ -343,6 +351,7 @@ namespace Start.Tests
             WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100)));
             Launch();
             ToTalents();
+            ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
             GameRoundUpSub.GetInstance().GameRoundUp(1);   // as the final chapter of round 1 does
             DDSystem.Instance.gameDataMgr.SaveData();
 
