@@ -256,6 +256,10 @@ namespace Start.Tests
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
             Assert.Equal(0L, GeniusOf(GameDataPersistance.GetRecordData(), 0)["soul"]);
             Assert.Equal(2L, GeniusOf(GameDataPersistance.GetRecordData(), 0)["level"]);
+            // The start stage's checkpoint: a profile saved, not to be continued until the next stage.
+            var profile = (Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(PlayerPrefs.GetString("profile")))["profile"];
+            Assert.False((bool)profile["isCanLoadProfile"]);
+            Assert.NotEqual("1970/01/01 00:00", profile["time"]);
         }
 
         [Fact]
