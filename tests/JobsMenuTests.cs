@@ -284,5 +284,34 @@ namespace Game.Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<DDSystem>());
             Assert.Null(DiscordRpc.CurrentPresence);                          // Discord shut down
         }
+
+        /// <summary>
+        /// Quit from the pause menu of a run (a returning player's save, to the start stage): after
+        /// the yes, the profile is saved, Photon is stopped and the game quits.
+        /// </summary>
+        [Fact]
+        public void QuitFromThePauseMenuSavesStopsPhotonAndQuits()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Launch(dir);
+            foreach (string command in new[] { "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
+                Program.Run(command);                                         // single player, first slot, play, finish the talents
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.True(PhotonNetwork.inRoom);
+            PlayerPrefs.SetString("profile", "");
+            Keys("Escape");                                                   // pause
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // quit: asked first
+            Assert.False(Application.isQuitting);
+            Keys("RightArrow", "Return");                                     // yes
+            Engine.RunUntilQuit(300);
+            Assert.True(Application.isQuitting);
+            Assert.NotEqual("", PlayerPrefs.GetString("profile"));           // the profile was saved
+            Assert.False(PhotonNetwork.inRoom);                               // Photon stopped
+            Program.Shutdown();
+            Assert.Null(DiscordRpc.CurrentPresence);
+        }
     }
 }
