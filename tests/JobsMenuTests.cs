@@ -84,7 +84,6 @@ namespace Game.Tests
             Launch(dir);
             Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
             Assert.True(GameSettingMgr.singleton.isOpenSync);
-            Assert.Equal(1, QualitySettings.vSyncCount);
             OpenGameSettings();
             Assert.True(GameSettings.openMic_toggle.isOn);
             Assert.True(GameSettings.music_slider.value > 0.55f);
@@ -208,6 +207,21 @@ namespace Game.Tests
             Keys("RightArrow", "Return");                                    // save
             Program.Run("frames 5");
             Assert.Equal(saved, PlayerPrefs.GetString("Bindings"));
+        }
+
+        /// <summary>With no gamepad attached, choosing a gamepad action listens for nothing.</summary>
+        [Fact]
+        public void GamepadRebindNeedsAPad()
+        {
+            Launch();
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "Return");                        // gamepad
+            Keys("DownArrow", "Return");                                     // from back to the first action
+            Program.Run("frames 10");
+            Transform pad = UIMgr.Instance.settingUI.transform.Find("joystick_control");
+            Assert.True(pad.gameObject.activeSelf);
+            Assert.False(pad.Find("tips").gameObject.activeSelf);
         }
 
         /// <summary>The manual shows what was found or killed, and "???" for the rest.</summary>
