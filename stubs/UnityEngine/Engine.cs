@@ -402,6 +402,9 @@ namespace UnityEngine
         /// the quit flag and the rest of the world.</summary>
         public static void Reset()
         {
+            // As when play mode ends: every object is destroyed with its OnDisable and OnDestroy.
+            foreach (var go in GameObject.live.ToArray())
+                if (!go.m_Destroyed && go.m_Transform.parent == null) Object.DestroyImmediate(go);
             foreach (var go in GameObject.live) MarkDestroyed(go);
             foreach (var go in s_Assets) MarkDestroyed(go);
             GameObject.live.Clear();
