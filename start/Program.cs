@@ -8,7 +8,7 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | quit.
+    /// frames N | press KEY [frames] | click PATH | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -19,7 +19,11 @@ namespace Start
             string line;
             while (!Application.isQuitting && (line = Console.ReadLine()) != null)
             {
-                if (!Run(line.Trim()))
+                int comment = line.IndexOf('#');
+                string command = (comment >= 0 ? line.Substring(0, comment) : line).Trim();
+                if (command.Length == 0)
+                    continue;
+                if (!Run(command))
                     break;
                 Console.WriteLine("[scene] " + SceneManager.GetActiveScene().name);
             }
