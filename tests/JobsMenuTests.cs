@@ -299,12 +299,8 @@ namespace Game.Tests
             Assert.Null(DiscordRpc.CurrentPresence);                          // Discord shut down
         }
 
-        /// <summary>
-        /// Quit from the pause menu of a run (a returning player's save, to the start stage): after
-        /// the yes, the profile is saved, Photon is stopped and the game quits.
-        /// </summary>
-        [Fact]
-        public void QuitFromThePauseMenuSavesStopsPhotonAndQuits()
+        /// <summary>A fresh data folder with a returning player's save, and the start into a run's first stage.</summary>
+        static string LaunchIntoARun()
         {
             string dir = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -313,6 +309,40 @@ namespace Game.Tests
             foreach (string command in new[] { "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
                 Program.Run(command);                                         // single player, first slot, play, finish the talents
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            return dir;
+        }
+
+        /// <summary>
+        /// A language chosen in a run's settings builds the game UI root again for it, with the
+        /// pause menu still shown, the game still paused and the settings still open.
+        /// </summary>
+        [Fact]
+        public void LanguageChangedInARunRebuildsTheGameUi()
+        {
+            LaunchIntoARun();
+            UIMgr before = UIMgr.Instance;
+            Keys("Escape");                                                   // pause
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");           // options
+            Program.Run("frames 10");
+            Keys("Return");                                                   // game settings
+            Keys("UpArrow", "UpArrow", "UpArrow", "RightArrow", "Return", "Return"); // to language (0, 13, 10, 9), the next one, save
+            Program.Run("frames 90");                                         // the "saved" tip closes after a second
+            Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
+            Assert.NotSame(before, UIMgr.Instance);
+            Assert.Equal(0f, MyTime.timeScale);
+            Assert.Equal(InputController.InputLayer.Setting, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.True(UIMgr.Instance.settingUI.gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// Quit from the pause menu of a run (a returning player's save, to the start stage): after
+        /// the yes, the profile is saved, Photon is stopped and the game quits.
+        /// </summary>
+        [Fact]
+        public void QuitFromThePauseMenuSavesStopsPhotonAndQuits()
+        {
+            LaunchIntoARun();
             Assert.True(PhotonNetwork.inRoom);
             PlayerPrefs.SetString("profile", "");
             Keys("Escape");                                                   // pause
