@@ -129,26 +129,37 @@ public class ManagersTests
         GameObject texts = new GameObject("UITextCtrl");
         texts.AddComponent<UITextCtrl>();
 
+        // Engine.Reset drops the last world without messages, so the game's static subjects still
+        // hold its observers (e.g. an earlier run's UIChangeLanguageCtrl): this world starts without them.
+        var observers = (System.Collections.IList)typeof(Subject).GetField("observers", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(GameLanguageChangeSub.GetInstance());
+        observers.Clear();
         GameSettingMgr.singleton.language = GameLanguage.Japanese;
-        GameObject unit = new GameObject("RecordUnit");
-        foreach (string path in new[] { "round_text", "round_text/round", "level_text", "level_text/Text", "time", "nightmareRound_text", "nightmareRound_text/round", "Text" })
+        try
         {
-            string[] parts = path.Split('/');
-            Transform parent = parts.Length == 1 ? unit.transform : unit.transform.Find(parts[0]);
-            GameObject child = new GameObject(parts[parts.Length - 1]);
-            child.transform.SetParent(parent);
-            child.AddComponent<TextMeshProUGUI>();
-        }
-        RecordUnitUI record = unit.AddComponent<RecordUnitUI>();
-        Engine.Step(1);
+            GameObject unit = new GameObject("RecordUnit");
+            foreach (string path in new[] { "round_text", "round_text/round", "level_text", "level_text/Text", "time", "nightmareRound_text", "nightmareRound_text/round", "Text" })
+            {
+                string[] parts = path.Split('/');
+                Transform parent = parts.Length == 1 ? unit.transform : unit.transform.Find(parts[0]);
+                GameObject child = new GameObject(parts[parts.Length - 1]);
+                child.transform.SetParent(parent);
+                child.AddComponent<TextMeshProUGUI>();
+            }
+            RecordUnitUI record = unit.AddComponent<RecordUnitUI>();
+            Engine.Step(1);
 
-        // Japanese has no text of its own for these: the English one stands for it.
-        Assert.Equal("Round", record.game_round_menu_text.text);
-        Assert.Equal("Level", record.level_menu_text.text);
-        Assert.Equal("New Record", record.new_record_text.text);
-        // The language names are each in their own language.
-        Assert.Equal("日本語", UITextCtrl.Instance.japanese_str[GameSettingMgr.singleton.language]);
-        Assert.Equal("Japanese", UITextCtrl.Instance.japanese_str[GameLanguage.English]);
+            // Japanese has no text of its own for these: the English one stands for it.
+            Assert.Equal("Round", record.game_round_menu_text.text);
+            Assert.Equal("Level", record.level_menu_text.text);
+            Assert.Equal("New Record", record.new_record_text.text);
+            // The language names are each in their own language.
+            Assert.Equal("日本語", UITextCtrl.Instance.japanese_str[GameSettingMgr.singleton.language]);
+            Assert.Equal("Japanese", UITextCtrl.Instance.japanese_str[GameLanguage.English]);
+        }
+        finally
+        {
+            GameSettingMgr.singleton.language = GameLanguage.English;
+        }
     }
 
     [Fact]
