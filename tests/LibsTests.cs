@@ -1,91 +1,94 @@
-// Enabled once the game's files these tests go through are in the build (InputMapping,
-// InputController, DDSystem, GameDataPersistance, NetworkMgr and the lobby controllers): they wait
-// on the cluster around DDSystem/UIMgr. Then delete this #if and its #endif.
-#if LIBS_GAME_FILES_IN_BUILD
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using InControl;
 using MiniJSON;
 using Solvenex;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
+    /// <summary>The input, save and JSON stand-ins under the game's own persistence and input code.</summary>
     public class LibsTests
     {
-        /// <summary>A new run: an empty world, the game data folder given, the saved data read as LoadData reads it.</summary>
-        private static void StartRun(string dataDir)
-        {
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            Engine.Reset();
-            var net = new GameObject("NetworkCtrl");
-            net.AddComponent<DiscordController>();
-            net.AddComponent<SteamGameLobbyCtrl>();
-            net.AddComponent<PunGameLobbyCtrl>();
-            GameDataPersistance.gameData_persistence = new GameDataPersistance.GameData();
-            GameDataPersistance.LoadData();
-        }
-
         private static string NewDataDir()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "libs-tests-" + Guid.NewGuid().ToString("N"));
+            string dir = Path.Combine(Path.GetTempPath(), "libs-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             return dir;
         }
 
-        /// <summary>"system/SingleSystem" with the input components, as DDSystem finds them; the
-        /// inspector's key icon lists are empty.</summary>
-        private static InputController BuildInput(out InputMapping mapping)
+        /// <summary>A run of the program on the save folder: the first scene, then frames until the system's input is set up.</summary>
+        private static DDSystem StartRun(string dataDir)
         {
-            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
-            camera.AddComponent<Camera>();
-            var system = new GameObject("system");
-            var single = new GameObject("SingleSystem");
-            single.transform.SetParent(system.transform);
-            mapping = single.AddComponent<InputMapping>();
-            foreach (string field in new[] { "keyBoard_list", "keyBoardInfo_list", "joystick_list", "joystickSprite_list" })
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+            Engine.Reset();
+            Start.Scenes.Register();
+            SceneManager.LoadScene(Start.Scenes.First);
+            for (int i = 0; i < 3000; i++)
             {
-                FieldInfo f = typeof(InputMapping).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic);
-                f.SetValue(mapping, Activator.CreateInstance(f.FieldType));
+                Engine.Step();
+                DDSystem system = DDSystem.Instance;
+                if (system != null && system.inputMapping != null && system.inputMapping.menu_key_mapping != null
+                    && SceneManager.GetActiveScene().name == "MainMenu")
+                {
+                    Engine.Step(10);
+                    return system;
+                }
             }
-            var input = single.AddComponent<InputController>();
-            system.AddComponent<DDSystem>();
-            Engine.Step(1);
-            return input;
+            throw new Exception("the main menu was not reached");
+        }
+
+        /// <summary>Takes the presses the input controller reports while it listens, as the game's menus do.</summary>
+        private class PressListener : Observer
+        {
+            public readonly List<InputController.KeyType> pressed = new List<InputController.KeyType>();
+
+            public void onNotify(ObEvent obEvent)
+            {
+                if (obEvent.type == ObEventType.ButtomWasPressed)
+                    pressed.Add(((InputListeningData)obEvent.obj).input_key);
+            }
         }
 
         [Fact]
-        public void Rebound_key_is_saved_read_back_and_seen_pressed()
+        public void ReboundKeyIsSavedReadBackAndSeenPressed()
         {
             string dir = NewDataDir();
-            StartRun(dir);
-            BuildInput(out InputMapping mapping);
-            // The rebinding menu's save: the keyboard Jump (31 + Jump) moves from Space to F.
-            var changed = new List<BindingKey>(mapping.key_mapping);
-            changed[31 + (int)InputController.KeyType.Jump] = new BindingKey((int)Key.F);
-            mapping.SaveKeyMapping(changed);
+            DDSystem system = StartRun(dir);
+            // The binding screen's save: the keyboard's voice chat key (31 + Voice_Chat), which the
+            // menus use too, goes from T to F.
+            int index = 31 + (int)InputController.KeyType.Voice_Chat;
+            var changed = new List<BindingKey>(system.inputMapping.key_mapping);
+            changed[index] = new BindingKey((int)Key.F);
+            system.inputMapping.SaveKeyMapping(changed);
 
-            StartRun(dir);
-            InputController input = BuildInput(out mapping);
-            Assert.Equal(new[] { (int)Key.F }, mapping.key_mapping[31 + (int)InputController.KeyType.Jump].bindings);
-            Input.Press(KeyCode.F);
-            Engine.Step(1);
-            Assert.True(input.GetKeyDown(InputController.KeyType.Jump));
-            Input.Release(KeyCode.F);
-            Input.Press(KeyCode.Space);
-            Engine.Step(1);
-            Assert.False(input.GetKeyDown(InputController.KeyType.Jump));
+            system = StartRun(dir);
+            Assert.Equal(new[] { (int)Key.F }, system.inputMapping.key_mapping[index].bindings);
+            var listener = new PressListener();
+            InputListeningSub.GetInstance().addObserver(listener);
+            system.inputCtrl.inputLayer = InputController.InputLayer.Listener;
+            try
+            {
+                Start.Program.Run("press T");
+                Assert.DoesNotContain(InputController.KeyType.Voice_Chat, listener.pressed);
+                Start.Program.Run("press F");
+                Assert.Contains(InputController.KeyType.Voice_Chat, listener.pressed);
+            }
+            finally
+            {
+                InputListeningSub.GetInstance().removeObserver(listener);
+            }
         }
 
         [Fact]
-        public void Game_record_is_saved_with_minijson_and_read_back()
+        public void GameRecordIsSavedWithMiniJsonAndReadBack()
         {
             string dir = NewDataDir();
-            // A first run reads the built-in default record (its slots not comma-separated) and
-            // writes it back stamped with the player's id.
+            // The first run reads the built-in default record (its slots not comma-separated) and
+            // the game writes it back stamped with the player's id.
             StartRun(dir);
             var record = (Dictionary<string, object>)Json.Deserialize(GameDataPersistance.GetRecordData());
             var slots = (List<object>)record["record"];
@@ -104,13 +107,13 @@ namespace Game.Tests
 
             StartRun(dir);
             var back = (Dictionary<string, object>)Json.Deserialize(GameDataPersistance.GetRecordData());
-            var backSlot = (Dictionary<string, object>)((List<object>)back["record"])[2];
+            var backSlots = (List<object>)back["record"];
+            var backSlot = (Dictionary<string, object>)backSlots[2];
             Assert.Equal(3L, backSlot["gameRound"]);
             Assert.Equal("2026/12/14 01:00", backSlot["time"]);
             Assert.Equal(new List<object> { "Sword" }, backSlot["unLockEquip"]);
+            Assert.Equal(1L, ((Dictionary<string, object>)backSlots[0])["gameRound"]);
             Assert.Equal(record["playerID"], back["playerID"]);
-            Assert.Equal(1L, ((Dictionary<string, object>)((List<object>)back["record"])[0])["gameRound"]);
         }
     }
 }
-#endif
