@@ -23,8 +23,26 @@ namespace Start.Tests
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Engine.Reset();
+            // As in a new process: the local Photon server starts afresh before the scene views register.
+            Assert.False(PhotonNetwork.connected);
             Scenes.Register();
             SceneManager.LoadScene(Scenes.First);
+            try
+            {
+                Run();
+            }
+            finally
+            {
+                // The game's singletons outlive Engine.Reset: its objects go with their OnDestroy, which
+                // takes them out of the game's subjects.
+                foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                    UnityEngine.Object.Destroy(go);
+                Engine.Step();
+            }
+        }
+
+        static void Run()
+        {
 
             Program.Run("frames 600");
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
