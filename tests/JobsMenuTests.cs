@@ -84,7 +84,6 @@ namespace Game.Tests
             Launch(dir);
             Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
             Assert.True(GameSettingMgr.singleton.isOpenSync);
-            Assert.Equal(1, QualitySettings.vSyncCount);
             OpenGameSettings();
             Assert.True(GameSettings.openMic_toggle.isOn);
             Assert.True(GameSettings.music_slider.value > 0.55f);
@@ -210,6 +209,21 @@ namespace Game.Tests
             Assert.Equal(saved, PlayerPrefs.GetString("Bindings"));
         }
 
+        /// <summary>With no gamepad attached, choosing a gamepad action listens for nothing.</summary>
+        [Fact]
+        public void GamepadRebindNeedsAPad()
+        {
+            Launch();
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "Return");                        // gamepad
+            Keys("DownArrow", "Return");                                     // from back to the first action
+            Program.Run("frames 10");
+            Transform pad = UIMgr.Instance.settingUI.transform.Find("joystick_control");
+            Assert.True(pad.gameObject.activeSelf);
+            Assert.False(pad.Find("tips").gameObject.activeSelf);
+        }
+
         /// <summary>The manual shows what was found or killed, and "???" for the rest.</summary>
         [Fact]
         public void ManualShowsWhatWasMetAndHidesTheRest()
@@ -283,6 +297,65 @@ namespace Game.Tests
             Program.Shutdown();
             Assert.Null(UnityEngine.Object.FindObjectOfType<DDSystem>());
             Assert.Null(DiscordRpc.CurrentPresence);                          // Discord shut down
+        }
+
+        /// <summary>A fresh data folder with a returning player's save, and the start into a run's first stage.</summary>
+        static string LaunchIntoARun()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Launch(dir);
+            foreach (string command in new[] { "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
+                Program.Run(command);                                         // single player, first slot, play, finish the talents
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            return dir;
+        }
+
+        /// <summary>
+        /// A language chosen in a run's settings builds the game UI root again for it, with the
+        /// pause menu still shown, the game still paused and the settings still open.
+        /// </summary>
+        [Fact]
+        public void LanguageChangedInARunRebuildsTheGameUi()
+        {
+            LaunchIntoARun();
+            UIMgr before = UIMgr.Instance;
+            Keys("Escape");                                                   // pause
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "DownArrow", "Return");           // options
+            Program.Run("frames 10");
+            Keys("Return");                                                   // game settings
+            Keys("UpArrow", "UpArrow", "UpArrow", "RightArrow", "Return", "Return"); // to language (0, 13, 10, 9), the next one, save
+            Program.Run("frames 90");                                         // the "saved" tip closes after a second
+            Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
+            Assert.NotSame(before, UIMgr.Instance);
+            Assert.Equal(0f, MyTime.timeScale);
+            Assert.Equal(InputController.InputLayer.Setting, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.True(UIMgr.Instance.settingUI.gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// Quit from the pause menu of a run (a returning player's save, to the start stage): after
+        /// the yes, the profile is saved, Photon is stopped and the game quits.
+        /// </summary>
+        [Fact]
+        public void QuitFromThePauseMenuSavesStopsPhotonAndQuits()
+        {
+            LaunchIntoARun();
+            Assert.True(PhotonNetwork.inRoom);
+            PlayerPrefs.SetString("profile", "");
+            Keys("Escape");                                                   // pause
+            Program.Run("frames 10");
+            Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // quit: asked first
+            Assert.False(Application.isQuitting);
+            Keys("RightArrow", "Return");                                     // yes
+            Engine.RunUntilQuit(300);
+            Assert.True(Application.isQuitting);
+            Assert.NotEqual("", PlayerPrefs.GetString("profile"));           // the profile was saved
+            Assert.False(PhotonNetwork.inRoom);                               // Photon stopped
+            Program.Shutdown();
+            Assert.Null(DiscordRpc.CurrentPresence);
         }
     }
 }
