@@ -173,18 +173,45 @@ namespace Start
             foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
                 Obj(layer, entity);
 
+            // Two rooms, each with its gate and, past it, where the heroes come out in the hall; a
+            // hero's shadow in a gate's way (opened once the heroes are up) takes them through.
             StartStageCtrl ctrl = Obj("StartStageCtrl", null, typeof(StartStageCtrl)).GetComponent<StartStageCtrl>();
-            ctrl.room1_gate = Anim(Obj("room1_gate", stage.transform), "closed", "open");
-            ctrl.room1_gate_exit = Anim(Obj("room1_gate_exit", stage.transform), "closed", "open");
-            ctrl.room2_gate = Anim(Obj("room2_gate", stage.transform), "closed", "open");
-            ctrl.room2_gate_exit = Anim(Obj("room2_gate_exit", stage.transform), "closed", "open");
-            ctrl.gate_way_1 = Obj("gate_way_1", stage.transform).AddComponent<BoxCollider2D>();
-            ctrl.gate_way_2 = Obj("gate_way_2", stage.transform).AddComponent<BoxCollider2D>();
-            ctrl.gate_way_1.enabled = ctrl.gate_way_2.enabled = false;
+            ctrl.room1_gate = Gate("room1_gate", stage.transform, new Vector3(8, 0, 0));
+            ctrl.room1_gate_exit = Gate("room1_gate_exit", stage.transform, new Vector3(8, 12, 0));
+            ctrl.room2_gate = Gate("room2_gate", stage.transform, new Vector3(-8, 0, 0));
+            ctrl.room2_gate_exit = Gate("room2_gate_exit", stage.transform, new Vector3(-8, 12, 0));
+            ctrl.gate_way_1 = GateWay("gate_way_1", stage.transform, new Vector3(8, 0, 0), ctrl, 1);
+            ctrl.gate_way_2 = GateWay("gate_way_2", stage.transform, new Vector3(-8, 0, 0), ctrl, 2);
+            // The heroes come into the hall walking up from the gates.
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.transform.position = new Vector3(8, 12, 0);
+            entry.inputToMove = DIR.UP;
+            stage.entry_way = entry;
 
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
+        }
+
+        static Animator Gate(string name, Transform parent, Vector3 position)
+        {
+            GameObject gate = Obj(name, parent);
+            gate.transform.position = position;
+            return Anim(gate, "closed", "open");
+        }
+
+        static BoxCollider2D GateWay(string name, Transform parent, Vector3 position, StartStageCtrl ctrl, int room)
+        {
+            GameObject way = Obj(name, parent);
+            way.transform.position = position;
+            BoxCollider2D trigger = way.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector2(1, 4);
+            trigger.enabled = false;
+            StartStageGateCollide collide = way.AddComponent<StartStageGateCollide>();
+            collide.startStageCtrl = ctrl;
+            collide.room_index = room;
+            return trigger;
         }
 
         /// <summary>Every scene has its main camera, which the camera control moves.</summary>

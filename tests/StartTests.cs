@@ -13,7 +13,7 @@ namespace Start.Tests
         /// <summary>
         /// From the loading screen to the main menu; Single player; a record slot of a returning
         /// player (a new record goes to the prologue instead); the genius trees; the start stage,
-        /// where the hero is spawned and walks right with the arrow key.
+        /// where the hero is spawned, walks right with the arrow key and through the gate into the hall.
         /// </summary>
         [Fact]
         public void MainMenuToNewRunToHeroMovingInStartStage()
@@ -72,6 +72,10 @@ namespace Start.Tests
             float x = hero.transform.position.x;
             Program.Run("press RightArrow 60");
             Assert.True(hero.transform.position.x > x + 1, "the hero walked from " + x + " to " + hero.transform.position.x);
+
+            Program.Run("press RightArrow 90");   // on through the first room's gate, into the hall
+            Program.Run("frames 180");
+            Assert.Equal(UITextCtrl.Instance.prison_str[GameSettingMgr.singleton.language], UIMgr.Instance.stageName.GetComponent<TMPro.TextMeshProUGUI>().text);
         }
     }
 }
