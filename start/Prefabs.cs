@@ -230,11 +230,27 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Obj("menu_list", start.transform);
+            Transform startMenu = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
+                start.menuList.Add(Obj("select", Text(entry, startMenu).transform));
+            // Local co-op: a seat for each of four players, start and back.
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
+            foreach (string entry in new[] { "start", "back" })
+                coop.menu_list.Add(Obj("select", Text(entry, coop.transform).transform));
             coop.player_list = new List<UI_ShowJoinedPlayer>();
+            for (int i = 0; i < 4; i++)
+            {
+                UI_ShowJoinedPlayer seat = Obj("player_" + i, coop.transform, typeof(UI_ShowJoinedPlayer)).GetComponent<UI_ShowJoinedPlayer>();
+                seat.player_obj = Obj("player", seat.transform);
+                seat.nick_name_text = Text("nick_name", seat.transform);
+                seat.controller_tips = Obj("controller_tips", seat.transform);
+                seat.change_face_tips = Obj("change_face_tips", seat.transform);
+                seat.selected_obj = Obj("selected", seat.transform);
+                seat.join_tips = Obj("join_tips", seat.transform);
+                coop.player_list.Add(seat);
+            }
             return root;
         });
 
