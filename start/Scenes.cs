@@ -38,8 +38,10 @@ namespace Start
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
-            GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
+            Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
+            Obj("ResolutionMgr", null, typeof(ResolutionMgr));
+            Obj("SteamScript", null, typeof(SteamScript));
 
             GameObject canvas = Obj("Canvas");
             VersionData version = Prefabs.Version(canvas);
