@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using System.Linq;
+using InControl;
+using Solvenex;
+using Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Local co-op and the local arena, from the start's main menu through the game's own screens.</summary>
+    public class JobsCoopTests : IDisposable
+    {
+        /// <summary>Boots the start on a copy of one of its saves and opens the start-game menu's entry
+        /// (0 local co-op, 1 local arena), which shows the seats screen.</summary>
+        static void OpenSeats(int entry, string save = "coop")
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "coop-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Run("frames 600", "press Return", "frames 30", "press DownArrow", "frames 10", "press Return", "frames 30");
+            for (int i = 0; i < entry; i++)
+                Run("press DownArrow", "frames 10");
+            Run("press Return", "frames 60");
+        }
+
+        static void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+                Program.Run(command);
+        }
+
+        static LocalCoopUI Seats => UIMgr.Instance.localCoopUI;
+
+        static int Seated()
+        {
+            int n = 0;
+            foreach (UI_ShowJoinedPlayer seat in Seats.player_list)
+                if (seat.IsHadPlayer())
+                    n++;
+            return n;
+        }
+
+        public void Dispose()
+        {
+            foreach (InputDevice pad in InputManager.Devices.ToArray())
+                InputManager.DetachDevice(pad);
+        }
+
+        /// <summary>
+        /// The keyboard (attack: Space) and a pad (attack: LeftBumper) join, each rerolls its face,
+        /// Start; each claims a record, the genius trees, the start stage: two heroes, the second
+        /// driven by the pad's keys that InputMapping gives its controller.
+        /// </summary>
+        [Fact]
+        public void TwoPlayersJoinAndStartTheRunWithAHeroEach()
+        {
+            OpenSeats(0);
+            Run("press Space", "frames 10", "pad 1 LeftBumper", "frames 10");
+            Assert.Equal(2, Seated());
+            int seed = GameSettingMgr.singleton.player_seed_list[0];
+            Run("press Tab", "frames 10");
+            Assert.NotEqual(seed, GameSettingMgr.singleton.player_seed_list[0]);
+
+            Run("press Return", "frames 600");
+            Assert.Equal("LoadData", SceneManager.GetActiveScene().name);
+            Assert.Equal(new[] { ControllerType.KeyBoard, ControllerType.Controller_1 }, GameSettingMgr.singleton.type_list.ToArray());
+            Run("press Return", "frames 30", "press Return", "frames 60",
+                "pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            Run("press Escape", "frames 30", "press Return", "frames 60", "pad 1 RightTrigger", "frames 30", "pad 1 LeftTrigger", "frames 900");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+
+            Assert.Equal(2, DDSystem.Instance.heros.Count);
+            Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
+            float x = second.transform.position.x, firstX = first.transform.position.x;
+            Run("pad 1 DPadRight 60");
+            Assert.True(second.transform.position.x > x + 1, "the second hero walked from " + x + " to " + second.transform.position.x);
+            Assert.Equal(firstX, first.transform.position.x);
+        }
+        /// <summary>The back key leaves: the other player moves down to the first seat; when the
+        /// last one leaves, the screen closes back to the start-game menu.</summary>
+        [Fact]
+        public void BackKeyLeavesAndTheLastToLeaveClosesTheScreen()
+        {
+            OpenSeats(0);
+            Run("press Space", "frames 10", "pad 1 LeftBumper", "frames 10");
+            Run("press Escape", "frames 10");
+            Assert.Equal(1, Seated());
+            Assert.True(Seats.player_list[0].IsHadPlayer());
+            Run("pad 1 RightTrigger", "frames 30");
+            Assert.Equal(0, Seated());
+            Assert.Equal(new Vector3(-10000, -10000, 0), Seats.transform.localPosition);
+            Assert.Equal(Vector3.zero, UIMgr.Instance.starGameUI.transform.localPosition);
+        }
+
+        /// <summary>The arena needs two players: with one seated, Start does nothing.</summary>
+        [Fact]
+        public void ArenaWithOnePlayerDoesNotStart()
+        {
+            OpenSeats(1);
+            Assert.Equal(GameMode.PVP_Butcher, GameSettingMgr.singleton.gameMode);
+            Run("press Space", "frames 10", "press Return", "frames 300");
+            Assert.Equal(1, Seated());
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+    }
+}
