@@ -110,5 +110,31 @@ namespace Game.Tests
             Assert.Equal(1, Seated());
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
+
+        /// <summary>
+        /// Two players seat and start the arena: the loading scene draws the matches and loads the
+        /// first arena, where each has a hero on his own team; the last hero standing wins the match
+        /// and the end-of-match screen shows him.
+        /// </summary>
+        [Fact]
+        public void ArenaMatchIsWonByTheLastHeroStanding()
+        {
+            OpenSeats(1);
+            Run("press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 900");
+            Assert.StartsWith("pvp_", SceneManager.GetActiveScene().name);
+            PVPMode mode = DDSystem.Instance.pvpMgr.pvpMode;
+            Assert.NotNull(mode);
+            Assert.True(mode.IsStartMode);
+            Assert.Equal(2, DDSystem.Instance.heros.Count);
+            Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
+            Assert.NotEqual(first.MyTeamType, second.MyTeamType);
+            Console.WriteLine("DEBUG " + SceneManager.GetActiveScene().name + " " + first.MyTeamType + " " + second.MyTeamType);
+
+            second.die();
+            Run("frames 600");
+            Assert.True(mode.IsEndMode);
+            Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Console.WriteLine("DEBUG layer " + DDSystem.Instance.inputCtrl.inputLayer);
+        }
     }
 }

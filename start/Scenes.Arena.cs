@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using Solvenex;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// The local arena's scenes: the loading scene that starts the run of matches, one arena for
+    /// each mode that has its scene (PVPMgr finds a mode's arena by "pvp" and the mode's name in the
+    /// scene name), and the arena statistics.
+    /// </summary>
+    public static partial class Scenes
+    {
+        /// <summary>Between the seats screen and the first match: its stage controller tells the
+        /// master the scene is loaded, which draws the order of the matches and loads the first.</summary>
+        static void LoadPVPScene()
+        {
+            Camera();
+            Object.Instantiate(Prefabs.InGameUI());
+            Obj("PVP_StageCtrl", null, typeof(PVPStageCtrl));
+        }
+
+        static void SurvivalArena() => Arena("pvp_survival_1", typeof(PVPSurvivalMode));
+
+        static void WealthyArena()
+        {
+            PVPWealthyMode mode = (PVPWealthyMode)Arena("pvp_wealthy_1", typeof(PVPWealthyMode));
+            mode.godOfWealthyPrefab = Resources.Load<GameObject>("PVP/GodOfWealthy");
+        }
+
+        /// <summary>An arena: the stage with its entity layers, the stage controller, the heroes'
+        /// spawn points, the mode, the room with its rules and points, and the in-game UI with the
+        /// match clock and the end-of-match screen.</summary>
+        static PVPMode Arena(string name, System.Type mode)
+        {
+            GameObject cam = Camera();
+            cam.AddComponent<CameraEffectCtrl>();
+            cam.AddComponent<CameraCtrl>();
+            GameObject ui = Object.Instantiate(Prefabs.InGameUI());
+            Prefabs.ArenaScreens(ui.transform);
+
+            GameStage stage = Obj("stage").AddComponent<GameStage>();
+            stage.stageName = name;
+            stage.level = StageLevel.level_1;
+            stage.stage_name = Text("Arena");
+            stage.camera_min_x = -1000;
+            stage.camera_max_x = 1000;
+            stage.camera_min_y = -24;
+            stage.exit_ways = new List<StageWay>();
+            stage.entry_way_objects = new List<StageWayObjects>();
+            Transform entity = Obj("entity", stage.transform).transform;
+            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
+                Obj(layer, entity);
+
+            Obj("PVP_StageCtrl", null, typeof(PVPStageCtrl));
+            Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
+            for (int i = 0; i < 4; i++)
+                Obj("spawn_" + i, spawn).transform.position = new Vector3(3 * i, 0, 0);
+
+            PVPMode pvpMode = (PVPMode)Obj(mode.Name, null).AddComponent(mode);
+            pvpMode.game_time = 60f;
+
+            GameObject positions = Obj("PVP_PositionDataMgr", null, typeof(PVP_PositionDataMgr));
+            Obj("CameraPositionList", positions.transform);
+            Obj("MonsterBornPositionList", positions.transform);
+
+            PVP_InitPara_Ctrl room = Obj("room", stage.transform, typeof(PVP_InitPara_Ctrl)).GetComponent<PVP_InitPara_Ctrl>();
+            room.treasureList = new List<GameObject>();
+            room.monsterList = new List<GameObject>();
+            Points(room.transform, "PlayerBornPositionList", 4, 0);
+            Points(room.transform, "PlayerRebornPositionList", 4, 0);
+            Points(room.transform, "TreasureBornPositionList", 3, 4);
+            Points(room.transform, "CameraPositionList", 1, 0);
+            return pvpMode;
+        }
+
+        static void Points(Transform room, string name, int count, float y)
+        {
+            Transform list = Obj(name, room).transform;
+            for (int i = 0; i < count; i++)
+                Obj("point_" + i, list).transform.localPosition = new Vector3(-6 + 4 * i, y, 0);
+        }
+    }
+
+    public static partial class Prefabs
+    {
+        /// <summary>The arena's screens in the in-game UI root: the match clock and the end-of-match
+        /// screen (winner banner, the winners' pictures, Continue / Back).</summary>
+        public static void ArenaScreens(Transform root)
+        {
+            Transform game = root.Find("Game_Canvas");
+            Transform menu = root.Find("Menu_Canvas");
+            UI_PVPGameUI clock = Obj("PVP_GameUI", game, typeof(UI_PVPGameUI)).GetComponent<UI_PVPGameUI>();
+            Text("time_text", clock.transform);
+            clock.countdown_list = new List<Image>();
+            for (int i = 0; i < 4; i++)
+                clock.countdown_list.Add(Obj("countdown_" + i, clock.transform).AddComponent<Image>());
+
+            UI_PVPGameOver over = Obj("PVPGameOverMenu", menu, typeof(UI_PVPGameOver)).GetComponent<UI_PVPGameOver>();
+            Transform t = over.transform;
+            over.winner_text = Obj("winner_text", t).transform;
+            over.winner_text.localPosition = new Vector3(0, 600, 0);
+            over.player_parent = Obj("player_parent", t).transform;
+            over.Winner_list = Obj("Winner_list", t).transform;
+            over.bottom = Obj("bottom", t).transform;
+            over.bottom.localPosition = new Vector3(0, -300, 0);
+            over.material = new Material((Shader)null);
+            over.winner_player_image_list = new List<Image>();
+            over.index_image_list = new List<Sprite>();
+            for (int i = 0; i < 4; i++)
+            {
+                over.winner_player_image_list.Add(Obj("winner_" + i, over.Winner_list).AddComponent<Image>());
+                over.index_image_list.Add(Resources.Load<Sprite>("UI/PVP/player_" + (i + 1)));
+            }
+            over.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "continue", "back" })
+                over.menuList.Add(Obj("select", Text(entry, over.bottom).transform));
+            over.ui_player_prefab = ArenaFigure();
+        }
+
+        /// <summary>The figure the end-of-match screen copies for each hero: its look and animator.</summary>
+        static GameObject ArenaFigure() => Engine.BuildAsset(() =>
+        {
+            HumanAppearance look = Look(null);
+            Anim(look.gameObject, "idle");
+            return look.gameObject;
+        });
+    }
+}
