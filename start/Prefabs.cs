@@ -28,6 +28,7 @@ namespace Start
             // What PhotonNetwork.Instantiate makes, by name.
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
+            Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();

@@ -28,7 +28,7 @@ namespace Start
         static void WealthyArena()
         {
             PVPWealthyMode mode = (PVPWealthyMode)Arena("pvp_wealthy_1", typeof(PVPWealthyMode));
-            mode.godOfWealthyPrefab = Resources.Load<GameObject>("PVP/GodOfWealthy");
+            mode.godOfWealthyPrefab = Resources.Load<GameObject>("PVP_GodOfWealthy");
         }
 
         /// <summary>An arena: the stage with its entity layers, the stage controller, the heroes'
@@ -119,6 +119,16 @@ namespace Start
             foreach (string entry in new[] { "continue", "back" })
                 over.menuList.Add(Obj("select", Text(entry, over.bottom).transform));
             over.ui_player_prefab = ArenaFigure();
+        }
+
+        /// <summary>The God of Wealth of the wealth arena: a spirit that wanders and drops coins.</summary>
+        static GameObject GodOfWealthy()
+        {
+            GameObject god = Obj("PVP_GodOfWealthy", null, typeof(PhotonView), typeof(BoxCollider2D));
+            god.GetComponent<BoxCollider2D>().isTrigger = true;
+            Anim(god, "idle");
+            god.AddComponent<PVP_GodOFWealthyCtrl>();
+            return god;
         }
 
         /// <summary>The figure the end-of-match screen copies for each hero: its look and animator.</summary>
