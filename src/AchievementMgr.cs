@@ -12,21 +12,20 @@ namespace Solvenex {
 public class AchievementMgr : MonoBehaviour, Observer
 {    
     /// <summary>
-    /// Set once in Start; in versus matches saving and gaining are skipped, while the stage-change
-    /// upload still runs.
+    /// Read when asked (the system outlives the main menu, where the mode is chosen); in versus
+    /// matches saving and gaining are skipped, while the stage-change upload still runs. The
+    /// parent object must carry a DDSystem.
     /// </summary>
-    bool isPvPMode = false;
+    bool isPvPMode
+    {
+        get
+        {
+            DDSystem DDSystem = transform.parent.GetComponent<DDSystem>();
+            return DDSystem.pvpMgr != null && DDSystem.pvpMgr.getIsPVPMode;
+        }
+    }
     private void Start()
     {
-        // The parent object must carry a DDSystem.
-        DDSystem DDSystem           = transform.parent.GetComponent<DDSystem>();
-        if(DDSystem.pvpMgr != null && DDSystem.pvpMgr.getIsPVPMode == true)
-        {
-            isPvPMode = true;
-        }else{
-            isPvPMode = false;
-        }
-
         Start_OnSteam();
         // Registration follows the Steam seeding, so stage-change uploads start from values read
         // from Steam.

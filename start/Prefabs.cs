@@ -29,6 +29,8 @@ namespace Start
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
             Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
+            Resources.Register("UI/MoneyEffect", MoneyEffect);
+            Resources.Register("COIN", CoinPrefab);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();

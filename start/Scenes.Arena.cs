@@ -99,6 +99,8 @@ namespace Start
             for (int i = 0; i < 4; i++)
                 clock.countdown_list.Add(Obj("countdown_" + i, clock.transform).AddComponent<Image>());
 
+            root.GetComponent<UIMgr>().moneyValueMgr = Obj("MoneyValueMgr", game, typeof(MoneyValueMgr)).GetComponent<MoneyValueMgr>();
+
             UI_PVPGameOver over = Obj("PVPGameOverMenu", menu, typeof(UI_PVPGameOver)).GetComponent<UI_PVPGameOver>();
             Transform t = over.transform;
             over.winner_text = Obj("winner_text", t).transform;
@@ -119,6 +121,31 @@ namespace Start
             foreach (string entry in new[] { "continue", "back" })
                 over.menuList.Add(Obj("select", Text(entry, over.bottom).transform));
             over.ui_player_prefab = ArenaFigure();
+        }
+
+        /// <summary>The popup of gold gained or lost over a hero: its text plays a clip to either side
+        /// whose end hands it back to the pool.</summary>
+        static GameObject MoneyEffect()
+        {
+            GameObject effect = Obj("MoneyEffect", null, typeof(RectTransform));
+            GameObject value = Obj("value", effect.transform, typeof(Text));
+            Anim(value, "drop_money_right@DestroySelf", "drop_money_left@DestroySelf");
+            value.AddComponent<MoneyValue>();
+            return effect;
+        }
+
+        /// <summary>A gold coin on the ground, worth one gold.</summary>
+        static GameObject CoinPrefab()
+        {
+            GameObject go = Obj("COIN", null, typeof(PhotonView));
+            Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            go.AddComponent<DropEntity>();
+            Coin coin = go.AddComponent<Coin>();
+            coin.itemName = "COIN";
+            coin.type = Coin.CoinType.COIN;
+            coin.value = 1;
+            return go;
         }
 
         /// <summary>The God of Wealth of the wealth arena: a spirit that wanders and drops coins.</summary>

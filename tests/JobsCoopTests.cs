@@ -15,7 +15,7 @@ namespace Game.Tests
     {
         /// <summary>Boots the start on a copy of one of its saves and opens the start-game menu's entry
         /// (0 local co-op, 1 local arena), which shows the seats screen.</summary>
-        static void OpenSeats(int entry, string save = "coop")
+        static void OpenSeats(int entry, int pads = 0, string save = "coop")
         {
             string dir = Path.Combine(Path.GetTempPath(), "coop-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -24,6 +24,7 @@ namespace Game.Tests
             Engine.Reset();
             Scenes.Register();
             SceneManager.LoadScene(Scenes.First);
+            Run("pad " + pads);
             Run("frames 600", "press Return", "frames 30", "press DownArrow", "frames 10", "press Return", "frames 30");
             for (int i = 0; i < entry; i++)
                 Run("press DownArrow", "frames 10");
@@ -111,30 +112,85 @@ namespace Game.Tests
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
+        /// <summary>Seats the keyboard and that many pads in the arena's seats screen and starts:
+        /// the loading scene draws the order of the matches and loads the first arena.</summary>
+        static PVPMode StartArena(int pads)
+        {
+            OpenSeats(1, pads);
+            Run("press Space", "frames 10");
+            for (int i = 1; i <= pads; i++)
+                Run("pad " + i + " LeftBumper", "frames 10");
+            Run("press Return", "frames 900");
+            Assert.StartsWith("pvp_", SceneManager.GetActiveScene().name);
+            return DDSystem.Instance.pvpMgr.pvpMode;
+        }
+
         /// <summary>
-        /// Two players seat and start the arena: the loading scene draws the matches and loads the
-        /// first arena, where each has a hero on his own team; the last hero standing wins the match
-        /// and the end-of-match screen shows him.
+        /// Two players start the arena: each has a hero on his own team in the first match; the last
+        /// hero standing wins it and the end-of-match screen waits for Continue or Back; the records
+        /// are not saved, and no achievement progress is kept.
         /// </summary>
         [Fact]
-        public void ArenaMatchIsWonByTheLastHeroStanding()
+        public void ArenaMatchIsWonByTheLastHeroStandingAndNothingIsSaved()
         {
-            OpenSeats(1);
-            Run("press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 900");
-            Assert.StartsWith("pvp_", SceneManager.GetActiveScene().name);
-            PVPMode mode = DDSystem.Instance.pvpMgr.pvpMode;
-            Assert.NotNull(mode);
+            PVPMode mode = StartArena(1);
+            string records = PlayerPrefs.GetString("data");
             Assert.True(mode.IsStartMode);
             Assert.Equal(2, DDSystem.Instance.heros.Count);
             Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
             Assert.NotEqual(first.MyTeamType, second.MyTeamType);
-            Console.WriteLine("DEBUG " + SceneManager.GetActiveScene().name + " " + first.MyTeamType + " " + second.MyTeamType);
 
             second.die();
             Run("frames 600");
             Assert.True(mode.IsEndMode);
             Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
-            Console.WriteLine("DEBUG layer " + DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.Equal(InputController.InputLayer.Listener, DDSystem.Instance.inputCtrl.inputLayer);
+
+            DDSystem.Instance.achievementMgr.SaveAchievementDataInPrefs(AchievementType.Rescue_Expert, 1);
+            Assert.Equal(0, PlayerPrefs.GetInt(AchievementType.Rescue_Expert + "_progress", 0));
+            Run("press Return", "frames 900");   // Continue: the next match
+            Assert.StartsWith("pvp_", SceneManager.GetActiveScene().name);
+            Assert.NotSame(mode, DDSystem.Instance.pvpMgr.pvpMode);
+            Assert.True(DDSystem.Instance.pvpMgr.pvpMode.IsStartMode);
+            Assert.Equal(records, PlayerPrefs.GetString("data"));
+        }
+
+        /// <summary>When the clock runs out before anyone has won, the match ends with no winner.</summary>
+        [Fact]
+        public void ArenaMatchEndsWithNoWinnerWhenTheClockRunsOut()
+        {
+            PVPMode mode = StartArena(1);
+            Run("frames " + (int)(mode.game_time * 60 + 60));
+            Assert.True(mode.IsEndMode);
+            Assert.Equal(Creature.TeamType.Enemy, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+        }
+
+        /// <summary>The wealth arena: a hero who falls while others stand drops half his gold as
+        /// coins and the match goes on; the last one standing wins.</summary>
+        [Fact]
+        public void WealthArenaFallenHeroDropsHalfHisGold()
+        {
+            PVPMode mode = StartArena(2);
+            if (!(mode is PVPWealthyMode))
+            {
+                UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LoadPVPScene);   // the next match
+                Run("frames 900");
+                mode = DDSystem.Instance.pvpMgr.pvpMode;
+            }
+            Assert.IsType<PVPWealthyMode>(mode);
+            Assert.Equal(3, DDSystem.Instance.heros.Count);
+            Hero fallen = DDSystem.Instance.heros[2];
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(fallen.NetId);
+            bag.AddMoneyOnServer(7 - bag.GetMoney(), true);
+
+            fallen.die();
+            Run("frames 60");
+            Assert.Equal(4, bag.GetMoney());
+            Assert.False(mode.IsEndMode);
+            DDSystem.Instance.heros[1].die();
+            Run("frames 60");
+            Assert.True(mode.IsEndMode);
+            Assert.Equal(DDSystem.Instance.heros[0].MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
         }
     }
 }
