@@ -101,6 +101,22 @@ namespace Game.Tests
             Assert.Equal(Vector3.zero, UIMgr.Instance.starGameUI.transform.localPosition);
         }
 
+        /// <summary>Four seats: the keyboard and three pads fill them; a fifth device finds none, and
+        /// Start takes the four devices in seat order.</summary>
+        [Fact]
+        public void FourSeatsAndNoFifth()
+        {
+            OpenSeats(0, 4);
+            Run("press Space", "frames 10");
+            for (int i = 1; i <= 4; i++)
+                Run("pad " + i + " LeftBumper", "frames 10");
+            Assert.Equal(4, Seated());
+            Run("press Return", "frames 600");
+            Assert.Equal(new[] { ControllerType.KeyBoard, ControllerType.Controller_1, ControllerType.Controller_2, ControllerType.Controller_3 },
+                GameSettingMgr.singleton.type_list.ToArray());
+            Assert.Equal(4, GameSettingMgr.singleton.player_num);
+        }
+
         /// <summary>The arena needs two players: with one seated, Start does nothing.</summary>
         [Fact]
         public void ArenaWithOnePlayerDoesNotStart()
