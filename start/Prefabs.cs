@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
             Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
@@ -122,8 +123,11 @@ namespace Start
             GameObject hero = Obj("Character", null, typeof(PhotonView), typeof(Rigidbody2D), typeof(Animator));
             hero.GetComponent<Animator>().runtimeAnimatorController = HeroController();
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D)).transform;
-            Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>().enabled = false;
+            // The body that is hit, and the hit box its attacks strike with.
+            Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
@@ -136,7 +140,7 @@ namespace Start
             Obj("Rweapon", Obj("Rhand", noumenon, typeof(SpriteRenderer)).transform);
             Obj("Lfoot", noumenon, typeof(SpriteRenderer));
             Obj("Rfoot", noumenon, typeof(SpriteRenderer));
-            GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D));
+            GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D), typeof(MoveCollideDetector));
             shadow.tag = "hero_shadow";
             Hero h = hero.AddComponent<Hero>();
             hero.AddComponent<HeroAnim>();
@@ -230,12 +234,14 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Transform startList = Obj("menu_list", start.transform).transform;
+            Transform startMenu = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
             foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
-                start.menuList.Add(Obj("select", Text(entry, startList).transform));
+                start.menuList.Add(Obj("select", Text(entry, startMenu).transform));
+            // Local co-op: a seat for each of four players, start and back.
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             LocalCoop(coop);
+            Options(menu);
             return root;
         });
 
@@ -361,6 +367,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Pause(menu);
             return root;
         });
 
