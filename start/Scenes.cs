@@ -28,6 +28,9 @@ namespace Start
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("StatisticUI", Statistics);
+            SceneManager.Register("LoadPVPScene", LoadPVPScene);
+            SceneManager.Register("pvp_survival_1", SurvivalArena);
+            SceneManager.Register("pvp_wealthy_1", WealthyArena);
             Prefabs.Register();
         }
 
