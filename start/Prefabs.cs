@@ -124,6 +124,9 @@ namespace Start
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
+            hitBox.tag = "mDamage_collider";   // what enemies are hit by
+            // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
+            // has no curves, so it stays off.
             hitBox.enabled = false;
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
