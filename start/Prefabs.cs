@@ -343,6 +343,18 @@ namespace Start
             return root;
         });
 
+        /// <summary>The tutorial's tip: the key and pad button for an action, and what it does.</summary>
+        public static GameObject TutorUI() => Engine.BuildAsset(() =>
+        {
+            TutorUI tutor = Obj("TutorUI", null, typeof(RectTransform), typeof(TutorUI)).GetComponent<TutorUI>();
+            GameObject key = Obj("keyboard_buttom", tutor.transform);
+            Text("keyboard_text", key.transform);
+            tutor.keyboard_image = key.AddComponent<Image>();
+            tutor.joystick_image = Obj("joystick_buttom", tutor.transform).AddComponent<Image>();
+            Text("do_text", tutor.transform);
+            return tutor.gameObject;
+        });
+
         /// <summary>The speech bubble a creature talks in, with the key that goes on.</summary>
         public static GameObject DialogBox()
         {

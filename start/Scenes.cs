@@ -27,6 +27,7 @@ namespace Start
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("chapter2_scene1_tutor", Tutor);
             Prefabs.Register();
         }
 
@@ -41,6 +42,8 @@ namespace Start
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
+            // Watches the frame rate of the runs (stage changes start it).
+            Obj("FPSChecker", null, typeof(FPSChecker));
             Obj("SteamScript", null, typeof(SteamScript));
 
             GameObject canvas = Obj("Canvas");
@@ -159,21 +162,8 @@ namespace Start
         /// brings the heroes in and opens the gates, and the spawn points the heroes appear at.</summary>
         static void StartStage()
         {
-            GameObject cam = Camera();
-            cam.AddComponent<CameraEffectCtrl>();
-            cam.AddComponent<CameraCtrl>();
-            GameStage stage = Obj("stage").AddComponent<GameStage>();
-            stage.stageName = "StartStage";
-            stage.level = StageLevel.level_1;
-            stage.stage_name = Text("Prison");
-            stage.camera_min_x = -1000;
-            stage.camera_max_x = 1000;
-            stage.camera_min_y = -24;
-            stage.exit_ways = new List<StageWay>();
-            stage.entry_way_objects = new List<StageWayObjects>();
-            Transform entity = Obj("entity", stage.transform).transform;
-            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
-                Obj(layer, entity);
+            StageCamera();
+            GameStage stage = Stage("StartStage", "Prison");
 
             // Two rooms, each with its gate and, past it, where the heroes come out in the hall; a
             // hero's shadow in a gate's way (opened once the heroes are up) takes them through.
@@ -190,6 +180,75 @@ namespace Start
             entry.inputToMove = DIR.UP;
             stage.entry_way = entry;
 
+            SpawnPoints();
+        }
+
+        /// <summary>The tutorial a new record plays after the prologue: the heroes spawn with their
+        /// weapon and armour, the tutorial's key tip shows, and the gate leads on to the hall.</summary>
+        static void Tutor()
+        {
+            StageCamera();
+            Object.Instantiate(Prefabs.InGameUI());
+            GameStage stage = Stage("chapter2_scene1_tutor", "Tutorial");
+            // The heroes come in walking from the left.
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.inputToMove = DIR.LEFT;
+            stage.entry_way = entry;
+            Obj("GameSceneChange", null, typeof(GameSceneChange));
+            SpawnPoints();
+
+            Chapter2_TutorPart1 tutor = Obj("TutorPart1", null, typeof(Chapter2_TutorPart1)).GetComponent<Chapter2_TutorPart1>();
+            tutor.tutor_prefab = PerLanguage(Prefabs.TutorUI());
+            tutor.camera_minX = -1000;
+            tutor.camera_maxX = 1000;
+            tutor.camera_minY = -24;
+
+            Chapter2_StageChangeCtrl change = Obj("StageChangeCtrl", stage.transform, typeof(Chapter2_StageChangeCtrl)).GetComponent<Chapter2_StageChangeCtrl>();
+            change.gate = Obj("gate", change.transform).transform;
+            change.gate.position = new Vector3(6, 0, 0);
+            change.gate_exit = Obj("gate_exit", change.transform).transform;
+            change.gate_exit.position = new Vector3(30, 0, 0);
+            GameObject way = View(Obj("gate_collider", change.transform), 5);
+            way.transform.position = new Vector3(6, 0, 0);
+            BoxCollider2D trigger = way.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector2(1, 4);
+            way.AddComponent<Chapter2_StageGateCollider>();
+        }
+
+        /// <summary>A stage camera: the camera control follows the heroes, the effects fade it.</summary>
+        static void StageCamera()
+        {
+            GameObject cam = Camera();
+            foreach (System.Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.BlurOptimized), typeof(UnityStandardAssets.ImageEffects.CameraMotionBlur),
+                typeof(UnityStandardAssets.ImageEffects.TiltShift), typeof(UnityStandardAssets.ImageEffects.Twirl), typeof(UnityStandardAssets.ImageEffects.ScreenOverlay),
+                typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.Fisheye) })
+                ((Behaviour)cam.AddComponent(effect)).enabled = false;
+            cam.AddComponent<CameraEffectCtrl>();
+            cam.AddComponent<CameraCtrl>();
+        }
+
+        /// <summary>A playable stage: its layers for heroes, monsters, items and effects.</summary>
+        static GameStage Stage(string sceneName, string shownName)
+        {
+            GameStage stage = Obj("stage").AddComponent<GameStage>();
+            stage.stageName = sceneName;
+            stage.level = StageLevel.level_1;
+            stage.stage_name = Text(shownName);
+            stage.camera_min_x = -1000;
+            stage.camera_max_x = 1000;
+            stage.camera_min_y = -24;
+            stage.exit_ways = new List<StageWay>();
+            stage.entry_way_objects = new List<StageWayObjects>();
+            Transform entity = Obj("entity", stage.transform).transform;
+            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
+                Obj(layer, entity);
+            return stage;
+        }
+
+        /// <summary>The eight points the heroes spawn at.</summary>
+        static void SpawnPoints()
+        {
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
