@@ -128,6 +128,9 @@ namespace Start
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
+            hitBox.tag = "mDamage_collider";   // what enemies are hit by
+            // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
+            // has no curves, so it stays off.
             hitBox.enabled = false;
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
@@ -328,6 +331,18 @@ namespace Start
             Text("tips_text", genius.ready_tips_obj.transform);
             Text("countdown_text", genius.ready_tips_obj.transform);
             return root;
+        });
+
+        /// <summary>The tutorial's tip: the key and pad button for an action, and what it does.</summary>
+        public static GameObject TutorUI() => Engine.BuildAsset(() =>
+        {
+            TutorUI tutor = Obj("TutorUI", null, typeof(RectTransform), typeof(TutorUI)).GetComponent<TutorUI>();
+            GameObject key = Obj("keyboard_buttom", tutor.transform);
+            Text("keyboard_text", key.transform);
+            tutor.keyboard_image = key.AddComponent<Image>();
+            tutor.joystick_image = Obj("joystick_buttom", tutor.transform).AddComponent<Image>();
+            Text("do_text", tutor.transform);
+            return tutor.gameObject;
         });
 
         /// <summary>The speech bubble a creature talks in, with the key that goes on.</summary>
