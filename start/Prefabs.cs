@@ -31,6 +31,7 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Stations.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -180,6 +181,7 @@ namespace Start
             };
             equip.weaponAdditionAttributes = new List<Solvenex.Equipment.EquipAttribute>();
             equip.weaponCategory_of_additionAttributes = new List<Solvenex.Equipment.EquipCategory>();
+            Stations.Item(go);
             if (type == Solvenex.Equipment.EquipType.WEAPON)
                 equip.main_hand_prefab = Obj(name + "_hand", null, typeof(SpriteRenderer));
             else
@@ -360,6 +362,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Stations.InGameUI(game);
             return root;
         });
 

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using Solvenex;
+using UnityEngine;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// What the start stage holds besides its gates, left of the spawn points: an NPC to talk to,
+    /// a chest, and the shop with its four stands, each as its prefab and the stage place it.
+    /// </summary>
+    public static class Stations
+    {
+        public static void Register()
+        {
+            // The money a hero pays pops up over it.
+            Resources.Register("UI/MoneyEffect", MoneyEffect);
+        }
+
+        /// <summary>The pop-up pool of the in-game UI root.</summary>
+        public static void InGameUI(Transform game)
+        {
+            Obj("MoneyValueMgr", game, typeof(MoneyValueMgr));
+        }
+
+        /// <summary>What a weapon or armour lying in the stage is picked up and dropped by.</summary>
+        public static void Item(GameObject item)
+        {
+            item.AddComponent<DropEntity>();
+            BoxCollider2D pickup = Obj("pickup", item.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>();
+            pickup.isTrigger = true;
+        }
+
+        public static void StartStage(GameStage stage)
+        {
+            Transform other = stage.transform.Find("entity/other");
+            Talker(other, new Vector3(-4f, 0f, 0f));
+            Chest(other, new Vector3(-8f, 0f, 0f));
+            Shop(other, new Vector3(-12f, 0f, 0f));
+        }
+
+        /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
+        static GameObject Talker(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("Prisoner", parent, at, 901);
+            go.AddComponent<NpcFunction>();
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("They locked me up too.", "The stairs are to the right.");
+            return go;
+        }
+
+        /// <summary>An NPC: its body, shadow and the spot over its head its dialog box is shown at, its
+        /// body and the trigger range it notices heroes in.</summary>
+        static GameObject NpcBody(string name, Transform parent, Vector3 at, int viewID)
+        {
+            GameObject go = View(Obj(name, parent), viewID);
+            go.transform.position = at;
+            go.AddComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer)).transform;
+            Obj("dialogBox", noumenon, typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 1.5f, 0);
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            BoxCollider2D range = Obj("detection", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            range.isTrigger = true;
+            range.size = new Vector2(2f, 1f);
+            range.gameObject.AddComponent<NpcCollideDetector>();
+            go.AddComponent<Entity>();
+            go.AddComponent<Solvenex.Npc>().Name = name;
+            return go;
+        }
+
+        /// <summary>A chest that drops gear: closed, opening and opened looks, and the range a hero
+        /// opens it from.</summary>
+        static Chest Chest(Transform parent, Vector3 at)
+        {
+            GameObject go = View(Obj("chest", parent), 902);
+            go.transform.position = at;
+            Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            BoxCollider2D range = Obj("chest_collide", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            range.isTrigger = true;
+            range.gameObject.AddComponent<SceneItemCollideDetector>();
+            Anim(go, "closed", "open", "opened");
+            Chest chest = go.AddComponent<Chest>();
+            chest.itemName = Text("Chest");
+            chest.itemIntro = Text("A wooden chest.");
+            chest.chestType = ChestType.Basis;
+            chest.equip_num = 4;
+            chest.drop_equip_prob = 100;
+            return chest;
+        }
+
+        /// <summary>The shop: four stands under "shop", which its manager finds by that name; every
+        /// stand sells gear.</summary>
+        static void Shop(Transform parent, Vector3 at)
+        {
+            GameObject shop = Obj("shop", parent);
+            shop.transform.position = at;
+            shop.AddComponent<ShopItemMgr>();
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject stand = View(Obj("ShopItemPedestal", shop.transform), 910 + i);
+                stand.transform.position = at + new Vector3(-3f * i, 0f, 0f);
+                ShopItemPedestal pedestal = stand.AddComponent<ShopItemPedestal>();
+                pedestal.priceText = Obj("price", stand.transform).AddComponent<TextMesh>();
+                pedestal.Potion_prob = 0;
+                pedestal.equip_prob = 100;
+                pedestal.props_prob = 0;
+                pedestal.supply_prob = 0;
+                pedestal.act_props_prob = 0;
+            }
+        }
+
+        static GameObject MoneyEffect()
+        {
+            GameObject go = Obj("MoneyEffect", null, typeof(RectTransform));
+            GameObject value = Obj("value", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(MoneyValue));
+            Anim(value, "drop_money_right:0.5@DestroySelf", "drop_money_left:0.5@DestroySelf");
+            return go;
+        }
+    }
+}
