@@ -12,10 +12,12 @@ namespace Start
     /// The prefabs the game's code loads or instantiates, as their files would hold them: the
     /// children DDSystem loads from Resources, the UI roots per language, the hero.
     /// </summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
+            RegisterTipBoxes();
+            RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
             Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
@@ -202,6 +204,7 @@ namespace Start
             for (int i = 0; i < 4; i++)
             {
                 Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                tree.gameObject.SetActive(i < 3);
                 AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
                 genius.genius_name = Build.Text(types[i] + " Up");
                 genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
@@ -232,11 +235,13 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Obj("menu_list", start.transform);
+            Transform startList = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
+                start.menuList.Add(Obj("select", Text(entry, startList).transform));
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
-            coop.menu_list = new List<GameObject>();
-            coop.player_list = new List<UI_ShowJoinedPlayer>();
+            LocalCoop(coop);
+            Options(menu);
             return root;
         });
 
@@ -261,7 +266,7 @@ namespace Start
                 record.item_list.Add(unit.gameObject);
             }
             record.item_list.Add(Obj("select", Text("back", t).transform));
-            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1") };
+            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1"), Resources.Load<Sprite>("UI/Record/player_2"), Resources.Load<Sprite>("UI/Record/player_3"), Resources.Load<Sprite>("UI/Record/player_4") };
             record.player_name = Obj("player_name", t).AddComponent<Image>();
             record.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("back_tips", t, InputController.KeyType.EXIT) };
             SelectedRecordUI selected = Obj("SelectedRecordUI", t, typeof(SelectedRecordUI)).GetComponent<SelectedRecordUI>();
@@ -270,7 +275,7 @@ namespace Start
             selected.menu_list = new List<GameObject>();
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
-            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
             return root;
         });
 
@@ -292,7 +297,7 @@ namespace Start
             Transform ready = Obj("ReadyPlayerList", t).transform;
             for (int i = 0; i < 4; i++)
                 Text("ready_text", Obj("player_" + i, ready).transform);
-            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1"), Resources.Load<Sprite>("UI/Genius/player_2"), Resources.Load<Sprite>("UI/Genius/player_3"), Resources.Load<Sprite>("UI/Genius/player_4") };
             Transform grids = Obj("genius_list", t).transform;
             genius.menu_list = new List<GameObject>();
             int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };
@@ -362,6 +367,8 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Pause(menu);
+            GameOver(menu, game);
             Stations.InGameUI(game);
             return root;
         });

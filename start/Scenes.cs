@@ -13,7 +13,7 @@ namespace Start
     /// The scenes of the game as their files would hold them, registered by name with the
     /// engine stand-in, which builds one when it is loaded.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Loading";
 
@@ -27,6 +27,7 @@ namespace Start
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("StatisticUI", Statistics);
             Prefabs.Register();
         }
 
@@ -38,8 +39,10 @@ namespace Start
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
-            GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
+            Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
+            Obj("ResolutionMgr", null, typeof(ResolutionMgr));
+            Obj("SteamScript", null, typeof(SteamScript));
 
             GameObject canvas = Obj("Canvas");
             VersionData version = Prefabs.Version(canvas);
@@ -158,6 +161,7 @@ namespace Start
         static void StartStage()
         {
             GameObject cam = Camera();
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
             GameStage stage = Obj("stage").AddComponent<GameStage>();
