@@ -44,6 +44,7 @@ namespace Start
             mgr.cthulhu_weapons = new List<EquipmentInfo>();
             mgr.outcrop_armors = new List<EquipmentInfo>();
             mgr.mysteriousSmithInShop_weapons = new List<EquipmentInfo>();
+            Stations.SecondLevelGear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
         }

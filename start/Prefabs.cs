@@ -84,7 +84,7 @@ namespace Start
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
-            Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork));
+            Stations.NotInNetwork(Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork)).GetComponent<PrefabsNotInNetwork>());
             return single;
         }
 
@@ -165,7 +165,7 @@ namespace Start
 
         /// <summary>A weapon or armour lying in the stage: its body to pick it up by, its shadow, and
         /// what it puts on the hero who wears it.</summary>
-        static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
+        internal static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
             GameObject go = Obj(name, null, typeof(PhotonView));
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));

@@ -70,7 +70,7 @@ namespace Start
                     return true;
                 case "text":
                     GameObject shown = GameObject.Find(rest);
-                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : shown.GetComponent<TMPro.TextMeshProUGUI>()?.text));
+                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : (shown.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? shown.GetComponent<Text>()?.text)));
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));

@@ -15,6 +15,33 @@ namespace Start
         {
             // The money a hero pays pops up over it.
             Resources.Register("UI/MoneyEffect", MoneyEffect);
+            Resources.Register("Iron_Sword", () => Prefabs.Equip("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("Chain_Mail", () => Prefabs.Equip("Chain_Mail", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
+        }
+
+        /// <summary>The gear of the second level, which shops and chests of the first may offer.</summary>
+        public static void SecondLevelGear(EquipmentMgr mgr)
+        {
+            EquipmentInfo Gear(string name, Solvenex.Equipment.EquipType type)
+            {
+                EquipmentInfo info = new EquipmentInfo
+                {
+                    itemName = name, typeIndex = name, isCanDrop = true, icon_name = name,
+                    itemNameForShow = Text(name.Replace('_', ' ')), intro = Text(name.Replace('_', ' ')),
+                    dropConditions = new DropConditions { stageLevel = StageLevel.level_2, stageType = StageType.Normal },
+                    type = type, category = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE : Solvenex.Equipment.EquipCategory.LIGHT,
+                    manual_intor = Text(name.Replace('_', ' ')),
+                };
+                return info;
+            }
+            mgr.weapons.Add(Gear("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON));
+            mgr.armors.Add(Gear("Chain_Mail", Solvenex.Equipment.EquipType.ARMOR));
+        }
+
+        /// <summary>The tip over a hero whose next buy is free.</summary>
+        public static void NotInNetwork(PrefabsNotInNetwork prefabs)
+        {
+            prefabs.FreeToBuyTip_prefab = Engine.BuildAsset(() => Obj("FreeToBuyTip", null, typeof(SpriteRenderer), typeof(FreeToBuyTipObj)));
         }
 
         /// <summary>The pop-up pool of the in-game UI root.</summary>
@@ -26,6 +53,9 @@ namespace Start
         /// <summary>What a weapon or armour lying in the stage is picked up and dropped by.</summary>
         public static void Item(GameObject item)
         {
+            Item it = item.GetComponent<Item>();
+            it.itemNameForShow = Text(item.name.Replace('_', ' '));
+            it.intro = Text(item.name.Replace('_', ' '));
             item.AddComponent<DropEntity>();
             BoxCollider2D pickup = Obj("pickup", item.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>();
             pickup.isTrigger = true;
@@ -99,6 +129,8 @@ namespace Start
             {
                 GameObject stand = View(Obj("ShopItemPedestal", shop.transform), 910 + i);
                 stand.transform.position = at + new Vector3(-3f * i, 0f, 0f);
+                // The goods stand on its top.
+                Obj("noumenon", stand.transform, typeof(SpriteRenderer));
                 ShopItemPedestal pedestal = stand.AddComponent<ShopItemPedestal>();
                 pedestal.priceText = Obj("price", stand.transform).AddComponent<TextMesh>();
                 pedestal.Potion_prob = 0;

@@ -32,18 +32,101 @@ namespace Start.Tests
             return DDSystem.Instance.GetLocalPlayer();
         }
 
+        static int Money(Hero hero) => DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney();
+
+        /// <summary>The first stand's goods: walking left from the spawn point onto it.</summary>
+        static Item WalkToFirstStand(Hero hero)
+        {
+            Program.Run("press LeftArrow 150");
+            Item goods = hero.FocusItemOnGround;
+            Assert.NotNull(goods);
+            Assert.True(goods.IsForSale);
+            return goods;
+        }
+
+        /// <summary>Job 1: the goods on a shop stand are bought with the confirm key; the price is paid
+        /// from the hero's money and the goods go to the hero.</summary>
         [Fact]
-        public void Explore()
+        public void BuyFromShopStand()
         {
             Hero hero = ToStartStage();
-            output.WriteLine("hero at " + hero.transform.position);
-            for (int i = 0; i < 12; i++)
-            {
-                Program.Run("press LeftArrow 30");
-                output.WriteLine($"hero at {hero.transform.position} npc={hero.FocusNpc?.name} scene={hero.FocusSceneItem?.name} item={hero.FocusItemOnGround?.name}");
-            }
-            foreach (var p in UnityEngine.Object.FindObjectsOfType<ShopItemPedestal>())
-                output.WriteLine(p.name + " " + p.transform.position + " " + p.priceText.text + " child=" + p.GetComponentInChildren<Item>()?.name);
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            Item goods = WalkToFirstStand(hero);
+            Assert.Equal(20, goods.price);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(30, Money(hero));
+            Assert.True(goods.isPickup);
+            Assert.False(goods.IsForSale);
+        }
+
+        /// <summary>Short of money, the purchase is refused and the hero says so; the goods stay for sale.</summary>
+        [Fact]
+        public void PurchaseRefusedWhenMoneyIsShort()
+        {
+            Hero hero = ToStartStage();
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal(0, Money(hero));
+            Assert.True(goods.IsForSale);
+            Assert.False(goods.isPickup);
+            Assert.Equal("I don't have enough money.", hero.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>A free buy takes the goods without paying, once.</summary>
+        [Fact]
+        public void FreeBuyTakesGoodsWithoutPaying()
+        {
+            Hero hero = ToStartStage();
+            hero.IsFreeToBuy = true;
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.True(goods.isPickup);
+            Assert.False(hero.IsFreeToBuy);
+        }
+
+        static string Said(DialogBox box) => box.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text;
+
+        /// <summary>Job 2: the confirm key next to an NPC starts the talk; each press shows its next line
+        /// in its dialog box, and the press after the last ends the talk.</summary>
+        [Fact]
+        public void TalkToNpc()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 50");
+            Solvenex.Npc npc = hero.FocusNpc;
+            Assert.Equal("Prisoner", npc?.name);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.True(hero.m_isTalking);
+            Assert.Equal("They locked me up too.", Said(npc.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("The stairs are to the right.", Said(npc.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.False(npc.m_isTalking);
+        }
+
+        /// <summary>Job 8: the confirm key at a chest opens it and it drops its gear; it opens only once.</summary>
+        [Fact]
+        public void ChestOpensOnce()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 100");
+            Chest chest = hero.FocusSceneItem as Chest;
+            Assert.NotNull(chest);
+            int before = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.False(chest.IsCanInteraction());
+            int dropped = UnityEngine.Object.FindObjectsOfType<Equipment>().Length - before;
+            Assert.True(dropped > 0);
+            chest.Interaction(hero.NetId);
+            Program.Run("frames 120");
+            Assert.Equal(before + dropped, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
         }
     }
 }
