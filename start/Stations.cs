@@ -15,6 +15,8 @@ namespace Start
         {
             // The money a hero pays pops up over it.
             Resources.Register("UI/MoneyEffect", MoneyEffect);
+            for (int i = 0; i < (int)GameLanguage.None; i++)
+                Resources.Register("UI/DialogBoxSelection_" + (GameLanguage)i, DialogBoxSelection);
             Resources.Register("Iron_Sword", () => Prefabs.Equip("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Chain_Mail", () => Prefabs.Equip("Chain_Mail", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
         }
@@ -67,6 +69,7 @@ namespace Start
             Talker(other, new Vector3(-4f, 0f, 0f));
             Chest(other, new Vector3(-8f, 0f, 0f));
             Shop(other, new Vector3(-12f, 0f, 0f));
+            EvilMage(other, new Vector3(-28f, 0f, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -76,6 +79,39 @@ namespace Start
             go.AddComponent<NpcFunction>();
             go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("They locked me up too.", "The stairs are to the right.");
             return go;
+        }
+
+        /// <summary>The evil mage, who is only there once a record has finished a round: he asks
+        /// whether the run should turn to nightmare.</summary>
+        static GameObject EvilMage(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("EvilMage", parent, at, 903);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
+            EvilMageNpcFunction mage = go.AddComponent<EvilMageNpcFunction>();
+            mage.m_introDialog = Lines("So you came back.");
+            mage.m_choiceDiaolog = Text("Do you want the nightmare?");
+            mage.m_selectionDialog = Lines("Nightmare", "Normal");
+            mage.m_nightmareDialog = Text("Then suffer.");
+            mage.m_refuseDialog = Text("Coward.");
+            mage.choiceObj = Engine.BuildAsset(() => Obj("DialogBoxSelection"));
+            return go;
+        }
+
+        /// <summary>The two-choice box an NPC's question is answered in.</summary>
+        static GameObject DialogBoxSelection()
+        {
+            DialogBoxSelection box = Obj("DialogBoxSelection", null, typeof(RectTransform), typeof(DialogBoxSelection)).GetComponent<DialogBoxSelection>();
+            box.menu_list = new List<UnityEngine.UI.Image>();
+            box.bg_image = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject option = Obj("select_" + i, box.transform, typeof(UnityEngine.UI.Image));
+                box.menu_list.Add(option.GetComponent<UnityEngine.UI.Image>());
+                box.bg_image.Add(Obj("bg", option.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+                Obj("select_text", option.transform, typeof(TMPro.TextMeshProUGUI));
+            }
+            box.keyTips = Prefabs.KeyTips("KeyTips", box.transform, InputController.KeyType.PickUp);
+            return box.gameObject;
         }
 
         /// <summary>An NPC: its body, shadow and the spot over its head its dialog box is shown at, its

@@ -17,11 +17,11 @@ namespace Start.Tests
         public JobsNpcTests(ITestOutputHelper output) { this.output = output; }
 
         /// <summary>The start's way from the main menu to the start stage, on a returning record.</summary>
-        static Hero ToStartStage()
+        static Hero ToStartStage(string save = "returning")
         {
             string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Engine.Reset();
             Scenes.Register();
@@ -127,6 +127,29 @@ namespace Start.Tests
             chest.Interaction(hero.NetId);
             Program.Run("frames 120");
             Assert.Equal(before + dropped, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+        }
+
+        /// <summary>Job 7: on a record that has finished a round, the evil mage asks; choosing nightmare
+        /// switches the run's difficulty and the record keeps it.</summary>
+        [Fact]
+        public void EvilMageSwitchesToNightmare()
+        {
+            Hero hero = ToStartStage("roundup");
+            Program.Run("press LeftArrow 330");
+            Assert.Equal("EvilMage", hero.FocusNpc?.name);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "frames 10", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal(GameDifficultyMode.DifficultyMode.Nightmare, GameDifficultyMode.getSingleton().Mode);
+        }
+
+        /// <summary>On a record in its first round the evil mage is not there.</summary>
+        [Fact]
+        public void EvilMageAbsentInFirstRound()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 330");
+            Assert.Null(hero.FocusNpc);
+            Assert.Equal(GameDifficultyMode.DifficultyMode.Normal, GameDifficultyMode.getSingleton().Mode);
         }
     }
 }
