@@ -8,7 +8,8 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) | prefs KEY (prints a saved value) | quit ("#" starts a comment).
+    /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
+    /// prefs KEY (prints a saved value) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
