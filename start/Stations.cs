@@ -6,8 +6,9 @@ using static Start.Build;
 namespace Start
 {
     /// <summary>
-    /// What the start stage holds besides its gates, left of the spawn points: an NPC to talk to,
-    /// a chest, and the shop with its four stands, each as its prefab and the stage place it.
+    /// What the start stage's hall holds, left of where the first room's gate lets the heroes in:
+    /// an NPC to talk to, a chest, the shop with its four stands and, after a finished round, the
+    /// evil mage; each as its prefab and the place the stage gives it.
     /// </summary>
     public static class Stations
     {
@@ -61,15 +62,19 @@ namespace Start
             item.AddComponent<DropEntity>();
             BoxCollider2D pickup = Obj("pickup", item.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>();
             pickup.isTrigger = true;
+            pickup.size = new Vector2(1f, 3f);
         }
+
+        /// <summary>The height of the hall's floor the heroes walk along from the gates.</summary>
+        const float Hall = 13f;
 
         public static void StartStage(GameStage stage)
         {
             Transform other = stage.transform.Find("entity/other");
-            Talker(other, new Vector3(-4f, 0f, 0f));
-            Chest(other, new Vector3(-8f, 0f, 0f));
-            Shop(other, new Vector3(-12f, 0f, 0f));
-            EvilMage(other, new Vector3(-28f, 0f, 0f));
+            Talker(other, new Vector3(4f, Hall, 0f));
+            Chest(other, new Vector3(0f, Hall, 0f));
+            Shop(other, new Vector3(-4f, Hall, 0f));
+            EvilMage(other, new Vector3(-20f, Hall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -126,7 +131,7 @@ namespace Start
             Obj("shadow", go.transform, typeof(BoxCollider2D));
             BoxCollider2D range = Obj("detection", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
             range.isTrigger = true;
-            range.size = new Vector2(2f, 1f);
+            range.size = new Vector2(2f, 3f);
             range.gameObject.AddComponent<NpcCollideDetector>();
             go.AddComponent<Entity>();
             go.AddComponent<Solvenex.Npc>().Name = name;
@@ -143,6 +148,7 @@ namespace Start
             Obj("shadow", go.transform, typeof(BoxCollider2D));
             BoxCollider2D range = Obj("chest_collide", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
             range.isTrigger = true;
+            range.size = new Vector2(1f, 3f);
             range.gameObject.AddComponent<SceneItemCollideDetector>();
             Anim(go, "closed", "open", "opened");
             Chest chest = go.AddComponent<Chest>();

@@ -10,7 +10,7 @@ using Xunit.Abstractions;
 namespace Start.Tests
 {
     /// <summary>Jobs of issue 14 (shops, NPCs, chests and scene machines), from the start to the start
-    /// stage, where the start places an NPC, a chest and the shop left of the spawn points.</summary>
+    /// stage, where the start places an NPC, a chest, the shop and the evil mage in the hall.</summary>
     public class JobsNpcTests
     {
         readonly ITestOutputHelper output;
@@ -26,15 +26,17 @@ namespace Start.Tests
             Engine.Reset();
             Scenes.Register();
             SceneManager.LoadScene(Scenes.First);
-            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
+            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900", "press RightArrow 150", "frames 180" })
                 Program.Run(c);
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
-            return DDSystem.Instance.GetLocalPlayer();
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            Assert.True(hero.transform.position.y > 12, "the hero came into the hall: " + hero.transform.position);
+            return hero;
         }
 
         static int Money(Hero hero) => DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney();
 
-        /// <summary>The first stand's goods: walking left from the spawn point onto it.</summary>
+        /// <summary>The first stand's goods: walking left from the gate onto it.</summary>
         static Item WalkToFirstStand(Hero hero)
         {
             Program.Run("press LeftArrow 150");
