@@ -36,6 +36,7 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Stations.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -86,7 +87,7 @@ namespace Start
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
-            Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork));
+            Stations.NotInNetwork(Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork)).GetComponent<PrefabsNotInNetwork>());
             return single;
         }
 
@@ -170,7 +171,7 @@ namespace Start
 
         /// <summary>A weapon or armour lying in the stage: its body to pick it up by, its shadow, and
         /// what it puts on the hero who wears it.</summary>
-        static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
+        internal static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
             GameObject go = Obj(name, null, typeof(PhotonView));
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -188,6 +189,7 @@ namespace Start
             };
             equip.weaponAdditionAttributes = new List<Solvenex.Equipment.EquipAttribute>();
             equip.weaponCategory_of_additionAttributes = new List<Solvenex.Equipment.EquipCategory>();
+            Stations.Item(go);
             if (type == Solvenex.Equipment.EquipType.WEAPON)
                 equip.main_hand_prefab = Obj(name + "_hand", null, typeof(SpriteRenderer));
             else
@@ -385,6 +387,7 @@ namespace Start
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Pause(menu);
             GameOver(menu, game);
+            Stations.InGameUI(game);
             return root;
         });
 

@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using Solvenex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Start.Tests
+{
+    /// <summary>Jobs of issue 14 (shops, NPCs, chests and scene machines), from the start to the start
+    /// stage, where the start places an NPC, a chest, the shop and the evil mage in the hall.</summary>
+    public class JobsNpcTests
+    {
+        readonly ITestOutputHelper output;
+        public JobsNpcTests(ITestOutputHelper output) { this.output = output; }
+
+        /// <summary>The start's way from the main menu to the start stage, on a returning record.</summary>
+        static Hero ToStartStage(string save = "returning")
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900", "press RightArrow 150", "frames 180" })
+                Program.Run(c);
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            Assert.True(hero.transform.position.y > 12, "the hero came into the hall: " + hero.transform.position);
+            return hero;
+        }
+
+        static int Money(Hero hero) => DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney();
+
+        /// <summary>The first stand's goods: walking left from the gate onto it.</summary>
+        static Item WalkToFirstStand(Hero hero)
+        {
+            Program.Run("press LeftArrow 150");
+            Item goods = hero.FocusItemOnGround;
+            Assert.NotNull(goods);
+            Assert.True(goods.IsForSale);
+            return goods;
+        }
+
+        /// <summary>Job 1: the goods on a shop stand are bought with the confirm key; the price is paid
+        /// from the hero's money and the goods go to the hero.</summary>
+        [Fact]
+        public void BuyFromShopStand()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            Item goods = WalkToFirstStand(hero);
+            Assert.Equal(20, goods.price);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(30, Money(hero));
+            Assert.True(goods.isPickup);
+            Assert.False(goods.IsForSale);
+        }
+
+        /// <summary>Short of money, the purchase is refused and the hero says so; the goods stay for sale.</summary>
+        [Fact]
+        public void PurchaseRefusedWhenMoneyIsShort()
+        {
+            Hero hero = ToStartStage();
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal(0, Money(hero));
+            Assert.True(goods.IsForSale);
+            Assert.False(goods.isPickup);
+            Assert.Equal("I don't have enough money.", hero.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        /// <summary>A free buy takes the goods without paying, once.</summary>
+        [Fact]
+        public void FreeBuyTakesGoodsWithoutPaying()
+        {
+            Hero hero = ToStartStage();
+            hero.IsFreeToBuy = true;
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.True(goods.isPickup);
+            Assert.False(hero.IsFreeToBuy);
+        }
+
+        static string Said(DialogBox box) => box.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text;
+
+        /// <summary>Job 2: the confirm key next to an NPC starts the talk; each press shows its next line
+        /// in its dialog box, and the press after the last ends the talk.</summary>
+        [Fact]
+        public void TalkToNpc()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 50");
+            Solvenex.Npc npc = hero.FocusNpc;
+            Assert.Equal("Prisoner", npc?.name);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.True(hero.m_isTalking);
+            Assert.Equal("They locked me up too.", Said(npc.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("The stairs are to the right.", Said(npc.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.False(npc.m_isTalking);
+        }
+
+        /// <summary>Job 8: the confirm key at a chest opens it and it drops its gear; it opens only once.</summary>
+        [Fact]
+        public void ChestOpensOnce()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 100");
+            Chest chest = hero.FocusSceneItem as Chest;
+            Assert.NotNull(chest);
+            int before = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.False(chest.IsCanInteraction());
+            int dropped = UnityEngine.Object.FindObjectsOfType<Equipment>().Length - before;
+            Assert.True(dropped > 0);
+            chest.Interaction(hero.NetId);
+            Program.Run("frames 120");
+            Assert.Equal(before + dropped, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+        }
+
+        /// <summary>Job 7: on a record that has finished a round, the evil mage asks; choosing nightmare
+        /// switches the run's difficulty and the record keeps it.</summary>
+        [Fact]
+        public void EvilMageSwitchesToNightmare()
+        {
+            Hero hero = ToStartStage("roundup");
+            Program.Run("press LeftArrow 330");
+            Assert.Equal("EvilMage", hero.FocusNpc?.name);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "frames 10", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal(GameDifficultyMode.DifficultyMode.Nightmare, GameDifficultyMode.getSingleton().Mode);
+        }
+
+        /// <summary>On a record in its first round the evil mage is not there.</summary>
+        [Fact]
+        public void EvilMageAbsentInFirstRound()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 330");
+            Assert.Null(hero.FocusNpc);
+            Assert.Equal(GameDifficultyMode.DifficultyMode.Normal, GameDifficultyMode.getSingleton().Mode);
+        }
+    }
+}
