@@ -37,6 +37,7 @@ namespace Start
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
             Stations.Register();
+            Scenes.RegisterChallenge();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -388,6 +389,7 @@ namespace Start
             Pause(menu);
             GameOver(menu, game);
             Stations.InGameUI(game);
+            Scenes.StageWayUI(game);
             return root;
         });
 

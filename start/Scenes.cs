@@ -32,6 +32,7 @@ namespace Start
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
             SceneManager.Register("chapter2_scene1_tutor", Tutor);
+            SceneManager.Register("ChallengeStage", ChallengeStage);
             Prefabs.Register();
         }
 
@@ -186,6 +187,7 @@ namespace Start
 
             SpawnPoints();
             Stations.StartStage(stage);
+            ChallengeNpc(stage);
         }
 
         /// <summary>The tutorial a new record plays after the prologue: the heroes spawn with their
