@@ -31,6 +31,7 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Play.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -106,6 +107,8 @@ namespace Start
             {
                 AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
                 clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOn", time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOff", time = 0.3f });
                 clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 clips.Add(clip);
             }
@@ -121,9 +124,14 @@ namespace Start
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
             // The body that is hit, and the hit box its attacks strike with.
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
             hitBox.enabled = false;
+            hitBox.gameObject.tag = "mDamage_collider";
+            hitBox.size = new Vector2(1.5f, 1f);
+            hitBox.offset = new Vector2(0.75f, 0f);
+            hero.AddComponent<Clips>();
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;

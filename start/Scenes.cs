@@ -185,6 +185,7 @@ namespace Start
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
+            Play.StartStage(stage);
         }
 
         /// <summary>Every scene has its main camera, which the camera control moves.</summary>
