@@ -1,21 +1,17 @@
 using System;
 using System.IO;
+using System.Linq;
 using Solvenex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Start.Tests
 {
     /// <summary>Playing a run (issue 13), from the start as it joins the game: a returning record's
     /// run in the start stage, driven with the keys.</summary>
-    public class Probe : MonoBehaviour { public static string log = ""; void OnTriggerEnter2D(Collider2D o) { log += "enter " + o.name + " " + o.tag + ";"; } }
     public class JobsPlayTests
     {
-        readonly ITestOutputHelper output;
-        public JobsPlayTests(ITestOutputHelper output) { this.output = output; }
-
         /// <summary>From the loading screen to the hero standing in the start stage.</summary>
         static Hero ToStartStage()
         {
@@ -33,33 +29,72 @@ namespace Start.Tests
             return DDSystem.Instance.GetLocalPlayer();
         }
 
-        [Fact]
-        public void HeroAttacksSlimeUntilItDiesAndDropsCoins()
+        /// <summary>Walks the hero with the arrow keys until it stands beside the target (dx between
+        /// 0.3 and reach, the same depth), facing it. False if it never got there.</summary>
+        static bool Approach(Hero hero, Transform target, float reach)
         {
-            Hero hero = ToStartStage();
-            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
-            output.WriteLine("hero " + hero.transform.position + " slime " + slime.transform.position + " hp " + slime.propertiesInspector.CurrentHp + " alive " + slime.IsAlive);
-            slime.transform.Find("noumenon").gameObject.AddComponent<Probe>();
-            var box = hero.transform.Find("noumenon/damageObject").GetComponent<BoxCollider2D>();
-            output.WriteLine("layers " + box.gameObject.layer + " " + slime.transform.Find("noumenon").gameObject.layer + " " + " en " + slime.transform.Find("noumenon").GetComponent<BoxCollider2D>().enabled);
-            for (int i = 0; i < 200 && slime.IsAlive; i++)
+            for (int i = 0; i < 100; i++)
             {
-                Vector3 d = slime.transform.position - hero.transform.position;
+                Vector3 d = target.position - hero.transform.position;
                 if (Mathf.Abs(d.y) > 0.3f)
                     Program.Run(d.y > 0 ? "press UpArrow 5" : "press DownArrow 5");
-                else if (Mathf.Abs(d.x) > 1.2f || Mathf.Abs(d.x) < 0.3f)
+                else if (Mathf.Abs(d.x) > reach || Mathf.Abs(d.x) < 0.3f)
                     Program.Run(d.x > 0 ? "press RightArrow 5" : "press LeftArrow 5");
                 else
                 {
                     if (hero.getDir() != (d.x > 0 ? 1 : -1))
                         Program.Run(d.x > 0 ? "press RightArrow" : "press LeftArrow");
-                    Program.Run("press K");
-                    Program.Run("frames 30");
+                    return true;
                 }
-                output.WriteLine("hero " + hero.transform.position + " slime " + slime.transform.position + " hp " + slime.propertiesInspector.CurrentHp);
             }
-            output.WriteLine(Probe.log);
+            return false;
+        }
+
+        /// <summary>Job 1: the hero walks up to the start stage's slime and strikes it with K until it
+        /// dies (at zero life); its death drops coins through the drop systems.</summary>
+        [Fact]
+        public void HeroStrikesSlimeUntilItDiesAndDropsCoins()
+        {
+            Hero hero = ToStartStage();
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Assert.True(Approach(hero, slime.transform, 1.2f));
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
             Assert.False(slime.IsAlive);
+            Assert.Equal(0, slime.propertiesInspector.CurrentHp);
+            Program.Run("frames 60");
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
+        }
+
+        /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
+        /// hero's purse.</summary>
+        [Fact]
+        public void HeroWalksOverDroppedCoinAndItsMoneyGoesUp()
+        {
+            Hero hero = ToStartStage();
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Approach(hero, slime.transform, 1.2f);
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Program.Run("frames 60");
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            int money = bag.GetMoney();
+            Coin coin = UnityEngine.Object.FindObjectsOfType<Coin>().First();
+            for (int i = 0; i < 100 && bag.GetMoney() == money; i++)
+            {
+                Vector3 d = coin.transform.position - hero.transform.position;
+                if (Mathf.Abs(d.y) > 0.2f)
+                    Program.Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
+                else
+                    Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
+            }
+            Assert.Equal(money + coin.value, bag.GetMoney());
         }
     }
 }
