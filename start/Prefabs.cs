@@ -12,10 +12,11 @@ namespace Start
     /// The prefabs the game's code loads or instantiates, as their files would hold them: the
     /// children DDSystem loads from Resources, the UI roots per language, the hero.
     /// </summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
+            RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
             Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
@@ -127,6 +128,9 @@ namespace Start
             noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
+            hitBox.tag = "mDamage_collider";   // what enemies are hit by
+            // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
+            // has no curves, so it stays off.
             hitBox.enabled = false;
             hitBox.gameObject.tag = "mDamage_collider";
             hitBox.size = new Vector2(1.5f, 1f);
@@ -238,11 +242,28 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Obj("menu_list", start.transform);
+            Transform startMenu = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
+                start.menuList.Add(Obj("select", Text(entry, startMenu).transform));
+            // Local co-op: a seat for each of four players, start and back.
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
+            foreach (string entry in new[] { "start", "back" })
+                coop.menu_list.Add(Obj("select", Text(entry, coop.transform).transform));
             coop.player_list = new List<UI_ShowJoinedPlayer>();
+            for (int i = 0; i < 4; i++)
+            {
+                UI_ShowJoinedPlayer seat = Obj("player_" + i, coop.transform, typeof(UI_ShowJoinedPlayer)).GetComponent<UI_ShowJoinedPlayer>();
+                seat.player_obj = Obj("player", seat.transform);
+                seat.nick_name_text = Text("nick_name", seat.transform);
+                seat.controller_tips = Obj("controller_tips", seat.transform);
+                seat.change_face_tips = Obj("change_face_tips", seat.transform);
+                seat.selected_obj = Obj("selected", seat.transform);
+                seat.join_tips = Obj("join_tips", seat.transform);
+                coop.player_list.Add(seat);
+            }
+            Options(menu);
             return root;
         });
 
@@ -368,6 +389,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Pause(menu);
             return root;
         });
 

@@ -8,7 +8,8 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | quit ("#" starts a comment).
+    /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
+    /// prefs KEY (prints a saved value) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -30,7 +31,18 @@ namespace Start
             if (!Application.isQuitting)
                 Application.Quit();
             Engine.Step();
+            Shutdown();
+            Console.WriteLine("[start] quit");
             return 0;
+        }
+
+        /// <summary>What the player does once the game has quit: every object goes (OnDisable, OnDestroy), kept ones too.</summary>
+        public static void Shutdown()
+        {
+            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (t.parent == null)
+                    UnityEngine.Object.Destroy(t.gameObject);
+            Engine.Step();
         }
 
         /// <summary>Runs one command; false for quit.</summary>
@@ -56,6 +68,13 @@ namespace Start
                 case "click":
                     Click(rest);
                     Engine.Step();
+                    return true;
+                case "text":
+                    GameObject shown = GameObject.Find(rest);
+                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : shown.GetComponent<TMPro.TextMeshProUGUI>()?.text));
+                    return true;
+                case "prefs":
+                    Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
                     return true;
                 case "quit":
                     return false;
