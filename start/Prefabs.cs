@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterTipBoxes();
             RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
@@ -29,6 +30,9 @@ namespace Start
             // What PhotonNetwork.Instantiate makes, by name.
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
+            Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
+            Resources.Register("UI/MoneyEffect", MoneyEffect);
+            Resources.Register("COIN", CoinPrefab);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
@@ -212,6 +216,7 @@ namespace Start
             for (int i = 0; i < 4; i++)
             {
                 Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                tree.gameObject.SetActive(i < 3);
                 AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
                 genius.genius_name = Build.Text(types[i] + " Up");
                 genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
@@ -242,27 +247,12 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Transform startMenu = Obj("menu_list", start.transform).transform;
+            Transform startList = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
             foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
-                start.menuList.Add(Obj("select", Text(entry, startMenu).transform));
-            // Local co-op: a seat for each of four players, start and back.
+                start.menuList.Add(Obj("select", Text(entry, startList).transform));
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
-            coop.menu_list = new List<GameObject>();
-            foreach (string entry in new[] { "start", "back" })
-                coop.menu_list.Add(Obj("select", Text(entry, coop.transform).transform));
-            coop.player_list = new List<UI_ShowJoinedPlayer>();
-            for (int i = 0; i < 4; i++)
-            {
-                UI_ShowJoinedPlayer seat = Obj("player_" + i, coop.transform, typeof(UI_ShowJoinedPlayer)).GetComponent<UI_ShowJoinedPlayer>();
-                seat.player_obj = Obj("player", seat.transform);
-                seat.nick_name_text = Text("nick_name", seat.transform);
-                seat.controller_tips = Obj("controller_tips", seat.transform);
-                seat.change_face_tips = Obj("change_face_tips", seat.transform);
-                seat.selected_obj = Obj("selected", seat.transform);
-                seat.join_tips = Obj("join_tips", seat.transform);
-                coop.player_list.Add(seat);
-            }
+            LocalCoop(coop);
             Options(menu);
             return root;
         });
@@ -288,7 +278,7 @@ namespace Start
                 record.item_list.Add(unit.gameObject);
             }
             record.item_list.Add(Obj("select", Text("back", t).transform));
-            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1") };
+            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1"), Resources.Load<Sprite>("UI/Record/player_2"), Resources.Load<Sprite>("UI/Record/player_3"), Resources.Load<Sprite>("UI/Record/player_4") };
             record.player_name = Obj("player_name", t).AddComponent<Image>();
             record.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("back_tips", t, InputController.KeyType.EXIT) };
             SelectedRecordUI selected = Obj("SelectedRecordUI", t, typeof(SelectedRecordUI)).GetComponent<SelectedRecordUI>();
@@ -297,7 +287,7 @@ namespace Start
             selected.menu_list = new List<GameObject>();
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
-            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
             return root;
         });
 
@@ -319,7 +309,7 @@ namespace Start
             Transform ready = Obj("ReadyPlayerList", t).transform;
             for (int i = 0; i < 4; i++)
                 Text("ready_text", Obj("player_" + i, ready).transform);
-            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1"), Resources.Load<Sprite>("UI/Genius/player_2"), Resources.Load<Sprite>("UI/Genius/player_3"), Resources.Load<Sprite>("UI/Genius/player_4") };
             Transform grids = Obj("genius_list", t).transform;
             genius.menu_list = new List<GameObject>();
             int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };
@@ -390,6 +380,7 @@ namespace Start
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Pause(menu);
+            GameOver(menu, game);
             return root;
         });
 
