@@ -15,7 +15,6 @@ namespace Start
         {
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
-            Resources.Register("COIN", Coin);
         }
 
         /// <summary>The start stage's monsters: a slime a few steps right of the spawn points.</summary>
@@ -46,23 +45,6 @@ namespace Start
             }
             Anim(go, states.ToArray());
             go.AddComponent<Solvenex.DamageValue>();
-            return go;
-        }
-
-        /// <summary>A coin lying in the stage: it falls where it drops, and a hero whose feet touch it
-        /// picks it up.</summary>
-        static GameObject Coin()
-        {
-            GameObject go = Obj("COIN", null, typeof(PhotonView), typeof(Rigidbody2D));
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Obj("noumenon", go.transform, typeof(SpriteRenderer));
-            BoxCollider2D feet = Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollidePickup)).GetComponent<BoxCollider2D>();
-            feet.isTrigger = true;
-            Solvenex.Coin coin = go.AddComponent<Solvenex.Coin>();
-            coin.itemName = "COIN";
-            coin.type = Solvenex.Coin.CoinType.COIN;
-            coin.value = 1;
-            go.AddComponent<DropEntity>();
             return go;
         }
 

@@ -137,9 +137,11 @@ namespace Start
         /// <summary>A gold coin on the ground, worth one gold.</summary>
         static GameObject CoinPrefab()
         {
-            GameObject go = Obj("COIN", null, typeof(PhotonView));
+            GameObject go = Obj("COIN", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
-            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            // A hero whose feet touch it picks it up.
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollidePickup)).GetComponent<BoxCollider2D>().isTrigger = true;
             go.AddComponent<DropEntity>();
             Coin coin = go.AddComponent<Coin>();
             coin.itemName = "COIN";
