@@ -15,6 +15,9 @@ namespace Start
         {
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
+            // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
+            Resources.Register("UI/Game/money", () => Obj("money", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyAnim)));
+            Resources.Register("UI/Game/money_fly", () => Obj("money_fly", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyFlyAnim)));
         }
 
         /// <summary>The start stage's monsters: a slime a few steps right of the spawn points.</summary>
