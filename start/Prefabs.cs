@@ -393,7 +393,8 @@ namespace Start
             menuCanvas = Obj("Menu_Canvas", root.transform, typeof(Canvas)).transform;
             Obj("Game_Canvas", root.transform, typeof(Canvas));
             GameObject cover = Obj("SceneChangeAnim", forward, typeof(SceneChange));
-            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change");
+            // It plays on unscaled time: a paused game (time stopped) still covers the screen to leave.
+            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
             Text("TipsText", cover.transform);
             UIMgr mgr = root.AddComponent<UIMgr>();
             mgr.forwardCanvas = forward;

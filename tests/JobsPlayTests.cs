@@ -96,5 +96,53 @@ namespace Start.Tests
             }
             Assert.Equal(money + coin.value, bag.GetMoney());
         }
+
+        /// <summary>Job 8: Escape pauses a run offline: time stops (the slime stands still, the hero
+        /// doesn't walk); resume (the first entry) lets it go on.</summary>
+        [Fact]
+        public void PauseStopsTimeOfflineAndResumeGoesOn()
+        {
+            Hero hero = ToStartStage();
+            Transform slime = GameObject.Find("Slime").transform;
+            Program.Run("press Escape");
+            Program.Run("frames 10");
+            Assert.Equal(0f, MyTime.timeScale);
+            Assert.Equal(InputController.InputLayer.PauseMenu, DDSystem.Instance.inputCtrl.inputLayer);
+            Vector3 slimeAt = slime.position, heroAt = hero.transform.position;
+            Program.Run("frames 120");
+            Program.Run("press RightArrow 30");
+            Assert.Equal(slimeAt, slime.position);
+            Assert.Equal(heroAt, hero.transform.position);
+
+            Program.Run("press Return");      // resume
+            Program.Run("frames 30");
+            Assert.Equal(1f, MyTime.timeScale);
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            Program.Run("press RightArrow 30");
+            Assert.NotEqual(heroAt, hero.transform.position);
+        }
+
+        /// <summary>Job 8: back to the main menu is asked first; no keeps the run paused, yes goes
+        /// to the main menu.</summary>
+        [Fact]
+        public void PauseBackToMainMenuAsksThenGoes()
+        {
+            ToStartStage();
+            Program.Run("press Escape");
+            Program.Run("frames 10");
+            Program.Run("press DownArrow");   // main menu
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Program.Run("press Return");      // no (the question starts on no)
+            Program.Run("frames 60");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.Equal(0f, MyTime.timeScale);
+            Program.Run("press Return");      // main menu again
+            Program.Run("frames 10");
+            Program.Run("press RightArrow");  // yes
+            Program.Run("press Return");
+            Program.Run("frames 600");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
     }
 }
