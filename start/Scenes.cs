@@ -27,31 +27,21 @@ namespace Start
             SceneManager.Register("Loading", Loading);
             SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
             SceneManager.Register("MainMenu", MainMenu);
+            SceneManager.Register("LoadData", LoadData);
             Prefabs.Register();
         }
 
         /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>
         static void Loading()
         {
-            GameObject cam = Obj("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographic = true;
-            cam.SetActive(true);
+            Camera();
 
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
-            lobby.SetActive(true);
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
-            discord.SetActive(true);
-            GameObject cheat = Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
-            cheat.SetActive(true);
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
-            play.SetActive(true);
 
             GameObject canvas = Obj("Canvas");
-            VersionData version = canvas.AddComponent<VersionData>();
-            Set(version, "m_version", "1.0.0");
-            Set(version, "m_profile_version", "1.0");
-            Set(version, "m_pun_version", "1.0");
+            VersionData version = Prefabs.Version(canvas);
             // The studio logo plays the clip whose end event starts the loading bar.
             GameObject logo = Obj("studio_logo", canvas.transform);
             Anim(logo, "studioLogo@LoadAnimEnd");
@@ -66,7 +56,6 @@ namespace Start
             load.progress_obj = progress;
             load.progress_text = Obj("progress_text", progress.transform).AddComponent<TextMeshProUGUI>();
             load.progress_iamge = Obj("progress_image", progress.transform).AddComponent<Image>();
-            canvas.SetActive(true);
         }
 
         /// <summary>Loaded on top of the loading screen: the persistent system object and the UI texts.</summary>
@@ -76,13 +65,14 @@ namespace Start
             NpcDialogCtrl dialogs = ui.GetComponent<NpcDialogCtrl>();
             dialogs.start_player_dialog = Lines("Where am I?");
             dialogs.not_enough_money_dialog = Lines("I don't have enough money.");
+            Data.Dialogs(dialogs);
             UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
-            ui.SetActive(true);
 
-            GameObject rpc = Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
-            rpc.SetActive(true);
+            Obj("UIMessageRpcReceiver", null, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            // Its Start finds the system object.
+            Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
 
             System();
         }
@@ -94,9 +84,9 @@ namespace Start
             Transform t = system.transform;
             Obj("AttributesMgr", t, typeof(AttributesMgr));
             Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr));
-            Obj("CoinMgr", t, typeof(CoinMgr));
-            Obj("SuppliesMgr", t, typeof(SuppliesMgr));
-            Obj("SoulMgr", t, typeof(SoulMgr));
+            Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
+            Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
+            Data.Souls(Obj("SoulMgr", t, typeof(SoulMgr)).GetComponent<SoulMgr>());
             Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Prefabs.BagSystem();
             ItemDropSys drop = Obj("ItemDropSys", t, typeof(ItemDropSys)).GetComponent<ItemDropSys>();
             drop.equip_dropSys = Obj("EquipmentDropSys", t, typeof(EquipmentDropSys)).GetComponent<EquipmentDropSys>();
@@ -116,18 +106,29 @@ namespace Start
             Obj("PVPMgr", t, typeof(PVPMgr));
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
-            system.SetActive(true);
         }
 
         /// <summary>The main menu: its controller spawns the menu's UI root.</summary>
         static void MainMenu()
         {
+            Camera();
+            Obj("MainMenuCtrl", null, typeof(MainMenuCtrl));
+        }
+
+        /// <summary>The record slots: its controller spawns the record UI root and starts loading the records.</summary>
+        static void LoadData()
+        {
+            Camera();
+            Obj("LoadDataCtrl", null, typeof(LoadDataCtrl)).GetComponent<LoadDataCtrl>().ui_record_list = PerLanguage(Prefabs.RecordUI());
+        }
+
+        /// <summary>Every scene has its main camera, which the camera control moves.</summary>
+        static GameObject Camera()
+        {
             GameObject cam = Obj("Main Camera");
             cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographic = true;
-            cam.SetActive(true);
-            GameObject ctrl = Obj("MainMenuCtrl", null, typeof(MainMenuCtrl));
-            ctrl.SetActive(true);
+            cam.AddComponent<UnityEngine.Camera>().orthographic = true;
+            return cam;
         }
     }
 }
