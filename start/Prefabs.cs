@@ -12,7 +12,7 @@ namespace Start
     /// The prefabs the game's code loads or instantiates, as their files would hold them: the
     /// children DDSystem loads from Resources, the UI roots per language, the hero.
     /// </summary>
-    public static class Prefabs
+    public static partial class Prefabs
     {
         public static void Register()
         {
@@ -103,8 +103,10 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Obj("menu_list", start.transform);
+            Transform startList = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
+                start.menuList.Add(Obj("select", Text(entry, startList).transform));
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             coop.menu_list = new List<GameObject>();
             coop.player_list = new List<UI_ShowJoinedPlayer>();
@@ -115,6 +117,13 @@ namespace Start
         public static GameObject RecordUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            RecordPanel(menu);
+            return root;
+        });
+
+        /// <summary>The record slots panel, in the record scene's root and the lobby's.</summary>
+        static RecordUI RecordPanel(Transform menu)
+        {
             RecordUI record = Obj("RecordUI", menu, typeof(RecordUI)).GetComponent<RecordUI>();
             Transform t = record.transform;
             record.item_list = new List<GameObject>();
@@ -142,8 +151,8 @@ namespace Start
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
             selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
-            return root;
-        });
+            return record;
+        }
 
         /// <summary>A key tip: the key's icon and name, and what it does.</summary>
         static KeyTipsUI KeyTips(string name, Transform parent, InputController.KeyType key)

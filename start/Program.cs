@@ -8,7 +8,7 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | quit.
+    /// frames N | press KEY [frames] | click PATH | type TEXT | show PATH | quit.
     /// </summary>
     public static class Program
     {
@@ -52,6 +52,13 @@ namespace Start
                 case "click":
                     Click(rest);
                     Engine.Step();
+                    return true;
+                case "type":
+                    OnlineCommands.Type(rest);
+                    Engine.Step();
+                    return true;
+                case "show":
+                    OnlineCommands.Show(rest);
                     return true;
                 case "quit":
                     return false;

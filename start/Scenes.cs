@@ -13,7 +13,7 @@ namespace Start
     /// The scenes of the game as their files would hold them, registered by name with the
     /// engine stand-in, which builds one when it is loaded.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Loading";
 
@@ -29,6 +29,7 @@ namespace Start
             SceneManager.Register("MainMenu", MainMenu);
             SceneManager.Register("LoadData", LoadData);
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
+            RegisterLobby();
             Prefabs.Register();
         }
 
@@ -37,7 +38,7 @@ namespace Start
         {
             Camera();
 
-            GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(PhotonView));
+            GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(SensitiveWordFilterCtrl), typeof(PhotonView));
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
 

@@ -1,7 +1,3 @@
-// Enabled once the game's network files are in the build (PunGameLobbyCtrl, SteamGameLobbyCtrl,
-// NetworkGameLobbyCtrl, DiscordController, ContentUnlockCtrl, DDSystem): they wait on the cluster
-// around DDSystem/UIMgr/SceneChange. Then delete this #if and its #endif.
-#if NET_GAME_FILES_IN_BUILD
 using ExitGames.Client.Photon;
 using Solvenex;
 using UnityEngine;
@@ -79,4 +75,3 @@ namespace Game.Tests
         }
     }
 }
-#endif

@@ -1,0 +1,40 @@
+using System;
+using TMPro;
+using UnityEngine;
+
+namespace Start
+{
+    /// <summary>
+    /// Two commands the online jobs need: "type TEXT" types into the input field that has the focus
+    /// (room names, phrases), and "show PATH" prints the texts under an object (tips, lists), since
+    /// the game turns its own log off.
+    /// </summary>
+    static class OnlineCommands
+    {
+        public static void Type(string text)
+        {
+            foreach (TMP_InputField field in UnityEngine.Object.FindObjectsOfType<TMP_InputField>())
+                if (field.isFocused)
+                {
+                    field.text = text;
+                    return;
+                }
+            Console.WriteLine("[start] no input field has the focus");
+        }
+
+        public static void Show(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            if (target == null)
+            {
+                Console.WriteLine("[start] no object at " + path);
+                return;
+            }
+            foreach (TMP_Text text in target.GetComponentsInChildren<TMP_Text>(true))
+                if (!string.IsNullOrEmpty(text.text))
+                    Console.WriteLine("[show] " + Path(text.transform) + (text.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + text.text);
+        }
+
+        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+}
