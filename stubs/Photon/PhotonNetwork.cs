@@ -171,6 +171,7 @@ public static partial class PhotonNetwork
 
     private static bool Connect(string version, bool nameServerOnly, CloudRegionCode region)
     {
+        Sync();
         if (isOfflineMode) { Debug.LogWarning("ConnectUsingSettings() disabled the offline mode. No longer offline."); offlineMode = false; }
         if (peerConnected || peerConnecting)
         {
@@ -234,6 +235,7 @@ public static partial class PhotonNetwork
 
     public static void OverrideBestCloudServer(CloudRegionCode region)
     {
+        Sync();
         PhotonHandler.BestRegionCodeInPreferences = region;
     }
 
