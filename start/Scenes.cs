@@ -17,13 +17,9 @@ namespace Start
     {
         public const string First = "Loading";
 
-        static bool registered;
-
+        /// <summary>Registering again (after a test's Engine.Reset) registers the same builders.</summary>
         public static void Register()
         {
-            if (registered)
-                return;
-            registered = true;
             SceneManager.Register("Loading", Loading);
             SceneManager.Register("Loading2MainMenu", Loading2MainMenu);
             SceneManager.Register("MainMenu", MainMenu);

@@ -1,0 +1,89 @@
+using System;
+using System.IO;
+using Solvenex;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
+    public class JobsOnlineTests
+    {
+        /// <summary>From a fresh start to the online lobby with a record picked: main menu → start game →
+        /// online co-op; the regions are pinged, the best one joined, then the first record is played.</summary>
+        static UIGameLobby OpenLobby()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            // The world goes without OnDestroy, so the input subject would still hold the last test's menus.
+            typeof(InputListeningSub).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            Start.Scenes.Register();
+            SceneManager.LoadScene(Start.Scenes.First);
+            Run("frames 300", "press Return", "frames 120", "press DownArrow", "frames 10", "press Return", "frames 30",
+                "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
+                "press Return", "frames 5", "press Return", "frames 200");
+            return UIMgr.Instance.gameLobbyUI;
+        }
+
+        static void Run(params string[] commands)
+        {
+            foreach (string command in commands)
+                Start.Program.Run(command);
+        }
+
+        /// <summary>Lobby menu entry 3, the create prompt: name row, type the name, down to back, right to create.</summary>
+        static void CreateRoom(string name)
+        {
+            Run("press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return");
+            if (name != null)
+                Run("type " + name);
+            Run("press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "press Return", "frames 120");
+        }
+
+        static string Tips(UIGameLobby lobby) => lobby.transform.Find("tips/tips_text").GetComponent<TextMeshProUGUI>().text;
+
+        [Fact]
+        public void LobbyPingsTheRegionsAndJoinsTheBestOne()
+        {
+            UIGameLobby lobby = OpenLobby();
+
+            Assert.Equal("GameLobby", SceneManager.GetActiveScene().name);
+            Assert.False(lobby.IsPinging);
+            Assert.True(lobby.IsCanInput);
+            Assert.Equal(ClientState.JoinedLobby, PhotonNetwork.connectionStateDetailed);
+            Assert.Equal(8, lobby.server_dropdown.options.Count);
+            Assert.Equal(PhotonNetwork.CloudRegion.ToString(), GameDataPersistance.GetBestRegion());
+        }
+
+        [Fact]
+        public void CreatingARoomOpensTheRoomScreen()
+        {
+            UIGameLobby lobby = OpenLobby();
+
+            CreateRoom("Room One");
+
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal("Room One", PhotonNetwork.room.Name);
+            Assert.Equal(0, PhotonNetwork.room.CustomProperties["m"]);
+            Assert.True(PhotonNetwork.room.IsVisible);
+            Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
+            Assert.Equal("room name : room one", UIMgr.Instance.gameRoomUI.room_name_text.text);
+        }
+
+        [Fact]
+        public void AnEmptyRoomNameIsRefused()
+        {
+            UIGameLobby lobby = OpenLobby();
+
+            CreateRoom(null);
+
+            Assert.False(PhotonNetwork.inRoom);
+            Assert.Equal(UITextCtrl.Instance.enter_room_str[GameSettingMgr.singleton.language], Tips(lobby));
+        }
+    }
+}
