@@ -19,6 +19,14 @@ namespace Start
             SceneManager.Register("GameLobby", GameLobby);
         }
 
+        /// <summary>The kept objects of online play, beside the system object: the frame-rate checker the
+        /// room ranks clients by, and the voice chat.</summary>
+        static void OnlineObjects()
+        {
+            Obj("FPSChecker", null, typeof(FPSChecker));
+            Obj("VoiceChatMgr", null, typeof(VoiceChatMgr), typeof(AudioSource));
+        }
+
         /// <summary>The online lobby: its controller spawns the lobby's UI root and starts the region pings.</summary>
         static void GameLobby()
         {
@@ -140,19 +148,19 @@ namespace Start
                 card.join_tips = Obj("join_tips", card.transform);
                 room.player_list.Add(card);
             }
+            KeyTips("KeyTips_VoiceTips", t, InputController.KeyType.Voice_Chat);
             room.kick_tips = Obj("kick_tips", t, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
             Text("tips_str", room.kick_tips.transform);
             DialogListCtrl dialogs = Obj("DialogList", t, typeof(DialogListCtrl)).GetComponent<DialogListCtrl>();
             dialogs.title_text = Text("title", dialogs.transform);
             dialogs.dialog_tips_text = Text("dialog_tips", dialogs.transform);
             Text("tips_text", dialogs.transform);
+            // Seven editable phrases (the first one is fixed), then back.
             dialogs.dialog_input_list = new List<TMP_InputField>();
-            dialogs.menu_list = new List<GameObject>();
-            for (int i = 0; i < 8; i++)
-            {
+            for (int i = 1; i <= 7; i++)
                 dialogs.dialog_input_list.Add(Input("dialog_" + i, dialogs.transform));
-                dialogs.menu_list.Add(Entry("dialog_" + i, dialogs.transform));
-            }
+            dialogs.menu_list = new List<GameObject> { Entry("back", dialogs.transform) };
+            dialogs.gameObject.SetActive(false);
             room.gameObject.SetActive(false);
             return room;
         }

@@ -74,6 +74,7 @@ namespace Start
             Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
 
             System();
+            OnlineObjects();
         }
 
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>

@@ -764,7 +764,7 @@ public static partial class PhotonNetwork
                 if (mi == null) continue;
                 object result;
                 try { result = mi.Invoke(mb, mi.GetParameters().Length == 0 ? null : args); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); break; }
+                catch (TargetInvocationException e) { Debug.WriteException(e.InnerException ?? e); break; }
                 if (result is IEnumerator) mb.StartCoroutine((IEnumerator)result);
                 break;
             }
