@@ -85,5 +85,51 @@ namespace Game.Tests
             Assert.False(PhotonNetwork.inRoom);
             Assert.Equal(UITextCtrl.Instance.enter_room_str[GameSettingMgr.singleton.language], Tips(lobby));
         }
+    
+        [Fact]
+        public void QuickJoinWithNoOpenRoomCreatesOne()
+        {
+            OpenLobby();
+
+            Run("press DownArrow", "press Return", "frames 120");
+
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.Equal(NetworkMgr.gameLobbyCtrl.NickName + "'s Room ", PhotonNetwork.room.Name);
+            Assert.Equal(0, PhotonNetwork.room.CustomProperties["m"]);
+            Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void JoiningAnUnknownRoomNameShowsThatThereIsNoSuchRoom()
+        {
+            UIGameLobby lobby = OpenLobby();
+
+            Run("press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10",
+                "press Return", "type Nowhere", "press DownArrow", "press RightArrow", "press Return", "frames 60");
+
+            Assert.False(PhotonNetwork.inRoom);
+            Assert.Equal(string.Format(UITextCtrl.Instance.without_room_str[GameSettingMgr.singleton.language], "Nowhere"), Tips(lobby));
+        }
+
+        [Fact]
+        public void TheMasterStartsTheRoomAndTheRecordsAreLoaded()
+        {
+            OpenLobby();
+            CreateRoom("Room One");
+            var steam = (SteamGameLobbyCtrl)NetworkMgr.gameLobbyCtrl;
+            Assert.True(steam.IsInLobby);
+            Assert.Equal("Room One", Steamworks.SteamMatchmaking.GetLobbyData(steam.LobbyID, "PhotonRoomName"));
+            Assert.Equal("Room One", DiscordRpc.CurrentPresence.partyId);
+
+            Room room = PhotonNetwork.room;
+
+            Run("press UpArrow", "press Return");
+            Assert.False(room.IsOpen);
+            Assert.False(room.IsVisible);
+
+            Run("frames 400");
+            Assert.Equal(0, ((GameRecordData)PhotonNetwork.player.TagObject).record_index);
+            Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
+        }
     }
 }
