@@ -17,6 +17,15 @@ namespace Start
         static void RegisterLobby()
         {
             SceneManager.Register("GameLobby", GameLobby);
+            SceneManager.Register("GameLobbyInvited", GameLobbyInvited);
+        }
+
+        /// <summary>The lobby joined from an invitation: the same UI root; its controller reads the friend's
+        /// room, region and version from the platform lobby.</summary>
+        static void GameLobbyInvited()
+        {
+            Camera();
+            Obj("GameLobbyInvitedUICtrl", null, typeof(GameLobbyInvitedUICtrl)).GetComponent<GameLobbyInvitedUICtrl>().ui_gameLobby_list = PerLanguage(Prefabs.GameLobbyUI());
         }
 
         /// <summary>The kept objects of online play, beside the system object: the frame-rate checker the
