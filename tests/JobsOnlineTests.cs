@@ -4,6 +4,7 @@ using Solvenex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Steamworks;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -14,7 +15,17 @@ namespace Game.Tests
     {
         /// <summary>From a fresh start to the online lobby with a record picked: main menu → start game →
         /// online co-op; the regions are pinged, the best one joined, then the first record is played.</summary>
-        static UIGameLobby OpenLobby()
+        static UIGameLobby OpenLobby(string recentPlayers = null)
+        {
+            StartGame(recentPlayers);
+            Run("press DownArrow", "frames 10", "press Return", "frames 30",
+                "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
+                "press Return", "frames 5", "press Return", "frames 200");
+            return UIMgr.Instance.gameLobbyUI;
+        }
+
+        /// <summary>A fresh start up to the main menu (a last session's recent players saved, if given).</summary>
+        static void StartGame(string recentPlayers = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -22,12 +33,11 @@ namespace Game.Tests
             Engine.Reset();
             // The world goes without OnDestroy, so the input subject would still hold the last test's menus.
             typeof(InputListeningSub).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            if (recentPlayers != null)
+                PlayerPrefs.SetString("RecentPlayerList", recentPlayers);
             Start.Scenes.Register();
             SceneManager.LoadScene(Start.Scenes.First);
-            Run("frames 300", "press Return", "frames 120", "press DownArrow", "frames 10", "press Return", "frames 30",
-                "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
-                "press Return", "frames 5", "press Return", "frames 200");
-            return UIMgr.Instance.gameLobbyUI;
+            Run("frames 300", "press Return", "frames 120");
         }
 
         static void Run(params string[] commands)
@@ -130,6 +140,77 @@ namespace Game.Tests
             Run("frames 400");
             Assert.Equal(0, ((GameRecordData)PhotonNetwork.player.TagObject).record_index);
             Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
+        }
+    
+        static string CoverTips() => UIMgr.Instance.sceneChange.transform.Find("TipsText").GetComponent<TextMeshProUGUI>().text;
+
+        /// <summary>The friend's platform lobby the invitation names, with the room, region and version it carries.</summary>
+        static CSteamID FriendLobby(string version)
+        {
+            CSteamID lobby = CSteamID.Nil;
+            CallResult<LobbyCreated_t> created = CallResult<LobbyCreated_t>.Create((r, failed) => lobby = new CSteamID(r.m_ulSteamIDLobby));
+            created.Set(SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypeFriendsOnly, 4));
+            Run("frames 2");
+            SteamMatchmaking.SetLobbyData(lobby, "PhotonRegion", "eu");
+            SteamMatchmaking.SetLobbyData(lobby, "PhotonRoomName", "Friend Room");
+            SteamMatchmaking.SetLobbyData(lobby, "PhotonVersion", version);
+            return lobby;
+        }
+
+        [Fact]
+        public void AnInvitationToALobbyThatIsGoneSaysTheJoinFailed()
+        {
+            StartGame();
+
+            // What MainMenu.Init does with "+connect_lobby <id>".
+            ((SteamGameLobbyCtrl)NetworkMgr.gameLobbyCtrl).OnJoinRequestedLobby(new CSteamID(104145741382942727));
+            Run("frames 10");
+
+            Assert.Equal(UITextCtrl.Instance.join_room_failed_str[GameSettingMgr.singleton.language], CoverTips());
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void AnInvitationFromAnotherVersionIsRefused()
+        {
+            StartGame();
+
+            ((SteamGameLobbyCtrl)NetworkMgr.gameLobbyCtrl).OnJoinRequestedLobby(FriendLobby("0.9"));
+            Run("frames 150");
+
+            Assert.Equal("GameLobbyInvited", SceneManager.GetActiveScene().name);
+            Assert.Equal(UITextCtrl.Instance.version_no_match_str[GameSettingMgr.singleton.language], CoverTips());
+            Assert.False(PhotonNetwork.inRoom);
+        }
+
+        [Fact]
+        public void AnInvitationOfTheSameVersionPicksARecordAndJoinsTheFriendsRoom()
+        {
+            StartGame();
+
+            ((SteamGameLobbyCtrl)NetworkMgr.gameLobbyCtrl).OnJoinRequestedLobby(FriendLobby("1.0"));
+            Run("frames 150", "press Return", "frames 5", "press Return", "frames 200");
+
+            // The friend's room is on the friend's side; this server holds only this player.
+            Assert.Equal("eu", PhotonNetwork.CloudRegion.ToString());
+            Assert.Equal(string.Format(UITextCtrl.Instance.without_room_str[GameSettingMgr.singleton.language], "Friend Room"), CoverTips());
+        }
+
+        [Fact]
+        public void RecentPlayersListsTheSteamPlayersAndOpensTheFriendRequest()
+        {
+            UIGameLobby lobby = OpenLobby("{\"RecentPlayerList\":[{\"NickName\":\"Friend\",\"UniqueId\":\"Steam_2\"},{\"NickName\":\"Old Tester\",\"UniqueId\":\"Test_host\"}]}");
+
+            Run("press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10");
+            RecentPlayerUnit[] units = lobby.GetComponentsInChildren<RecentPlayerUnit>();
+            Assert.Single(units);
+            Assert.Equal("Friend", units[0].name_text.text);
+            // The entry that is no Steam id is dropped from the saved list.
+            Assert.DoesNotContain("Test_host", GameDataPersistance.GetRecentPlayerList());
+
+            Run("press UpArrow", "press Return");
+
+            Assert.Equal("friendadd 2", SteamFriends.OverlayPage);
         }
     }
 }

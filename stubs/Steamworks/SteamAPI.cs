@@ -34,6 +34,7 @@ namespace Steamworks
             foreach (Action clear in onShutdown) clear();
             SteamMatchmaking.Clear();
             SteamUserStats.Clear();
+            SteamFriends.OverlayPage = null;
         }
 
         internal static void Post<T>(T callback)
@@ -108,9 +109,18 @@ namespace Steamworks
 
         public static int GetLargeFriendAvatar(CSteamID steamIDFriend) { return 0; }
 
-        // The overlay is not shown here.
-        public static void ActivateGameOverlay(string pchDialog) { }
-        public static void ActivateGameOverlayToUser(string pchDialog, CSteamID steamID) { }
+        /// <summary>Stand-in: the overlay page last opened ("Friends", "friendadd <id>", ...); nothing is shown,
+        /// the start's log says which page it is.</summary>
+        public static string OverlayPage { get; internal set; }
+
+        public static void ActivateGameOverlay(string pchDialog) { OpenOverlay(pchDialog); }
+        public static void ActivateGameOverlayToUser(string pchDialog, CSteamID steamID) { OpenOverlay(pchDialog + " " + steamID.GetAccountID().m_AccountID); }
+
+        private static void OpenOverlay(string page)
+        {
+            OverlayPage = page;
+            Console.WriteLine("[Steam overlay] " + page);
+        }
     }
 
     public static partial class SteamUserStats
