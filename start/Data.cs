@@ -124,9 +124,22 @@ namespace Start
             }
         }
 
+        /// <summary>The dust a hero raises walking, running and landing: effects that play their animation and are
+        /// then free to be used again.</summary>
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect" })
+            {
+                GameObject effect = Engine.BuildAsset(() =>
+                {
+                    GameObject go = Obj(name, null, typeof(SpriteRenderer));
+                    Anim(go, name);
+                    go.AddComponent<Effect_Animator>().effect_se = string.Empty;
+                    return go;
+                });
+                mgr.effect_prefab_list.Add(effect.GetComponent<Effect>());
+            }
         }
 
         /// <summary>The monster and boss pages of the manual.</summary>
@@ -137,7 +150,7 @@ namespace Start
                 indexStr = name, icon_name = name, monster_name = name, preafab_name = name,
                 name = Text(name.Replace('_', ' ')), intro = Text(name.Replace('_', ' ')),
             };
-            mgr.monster_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Slime") };
+            mgr.monster_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Slime"), Monster("Bat") };
             mgr.boss_manual_list = new List<UIMonsterManual.MonsterInfo> { Monster("Evil_Earl_P3") };
         }
 

@@ -8,7 +8,9 @@ namespace Start
     /// <summary>
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
-    /// frames N | press KEY [frames] | click PATH | type TEXT | show PATH | quit.
+    /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
+    /// prefs KEY (prints a saved value) | type TEXT (into the focused input field) |
+    /// show PATH (prints every text under an object) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -19,14 +21,29 @@ namespace Start
             string line;
             while (!Application.isQuitting && (line = Console.ReadLine()) != null)
             {
-                if (!Run(line.Trim()))
+                int comment = line.IndexOf('#');
+                string command = (comment >= 0 ? line.Substring(0, comment) : line).Trim();
+                if (command.Length == 0)
+                    continue;
+                if (!Run(command))
                     break;
                 Console.WriteLine("[scene] " + SceneManager.GetActiveScene().name);
             }
             if (!Application.isQuitting)
                 Application.Quit();
             Engine.Step();
+            Shutdown();
+            Console.WriteLine("[start] quit");
             return 0;
+        }
+
+        /// <summary>What the player does once the game has quit: every object goes (OnDisable, OnDestroy), kept ones too.</summary>
+        public static void Shutdown()
+        {
+            foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
+                if (t.parent == null)
+                    UnityEngine.Object.Destroy(t.gameObject);
+            Engine.Step();
         }
 
         /// <summary>Runs one command; false for quit.</summary>
@@ -59,6 +76,13 @@ namespace Start
                     return true;
                 case "show":
                     OnlineCommands.Show(rest);
+                    return true;
+                case "text":
+                    GameObject shown = GameObject.Find(rest);
+                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : shown.GetComponent<TMPro.TextMeshProUGUI>()?.text));
+                    return true;
+                case "prefs":
+                    Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
                     return true;
                 case "quit":
                     return false;

@@ -17,7 +17,7 @@ namespace Start
     {
         public const string First = "Loading";
 
-        /// <summary>Registering again (after a test's Engine.Reset) registers the same builders.</summary>
+        /// <summary>Registers the scenes and the prefabs (again after Engine.Reset).</summary>
         public static void Register()
         {
             SceneManager.Register("Loading", Loading);
@@ -36,9 +36,18 @@ namespace Start
         {
             Camera();
 
+<<<<<<< HEAD
             GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(SensitiveWordFilterCtrl), typeof(PhotonView));
             GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
+=======
+            GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
+            lobby.AddComponent<SteamGameLobbyCtrl>();
+            lobby.AddComponent<PunGameLobbyCtrl>();
+            Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
+>>>>>>> refs/heads/main
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
+            Obj("ResolutionMgr", null, typeof(ResolutionMgr));
+            Obj("SteamScript", null, typeof(SteamScript));
 
             GameObject canvas = Obj("Canvas");
             VersionData version = Prefabs.Version(canvas);
@@ -71,7 +80,7 @@ namespace Start
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
 
             // Its Start finds the system object.
-            Obj("CheatChecker", null, typeof(CheatChecker), typeof(PhotonView));
+            View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
             OnlineObjects();
@@ -80,7 +89,7 @@ namespace Start
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
         static void System()
         {
-            GameObject system = Obj("system", null, typeof(PhotonView));
+            GameObject system = View(Obj("system"), 1);
             Transform t = system.transform;
             Obj("AttributesMgr", t, typeof(AttributesMgr));
             Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
@@ -105,7 +114,7 @@ namespace Start
             Obj("SceneItemMgr", t, typeof(SceneItemMgr));
             Obj("PVPMgr", t, typeof(PVPMgr));
             // The UI calls sent to every client go through this view; it lives as long as the system.
-            Obj("UIMessageRpcReceiver", t, typeof(PhotonView), typeof(UIMessageRpcReceiver));
+            View(Obj("UIMessageRpcReceiver", t), 2).AddComponent<UIMessageRpcReceiver>();
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
         }
