@@ -36,15 +36,11 @@ namespace Start
         {
             Camera();
 
-<<<<<<< HEAD
-            GameObject lobby = Obj("NetworkGameLobbyCtrl", null, typeof(SteamGameLobbyCtrl), typeof(PunGameLobbyCtrl), typeof(SensitiveWordFilterCtrl), typeof(PhotonView));
-            GameObject discord = Obj("DiscordController", null, typeof(DiscordController));
-=======
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
+            lobby.AddComponent<SensitiveWordFilterCtrl>();
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
->>>>>>> refs/heads/main
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
             Obj("SteamScript", null, typeof(SteamScript));
