@@ -33,6 +33,8 @@ namespace Start
             foreach (TMP_Text text in target.GetComponentsInChildren<TMP_Text>(true))
                 if (!string.IsNullOrEmpty(text.text))
                     Console.WriteLine("[show] " + Path(text.transform) + (text.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + text.text);
+            foreach (TMP_InputField field in target.GetComponentsInChildren<TMP_InputField>(true))
+                Console.WriteLine("[show] " + Path(field.transform) + (field.isFocused ? " (typing)" : "") + ": " + field.text);
             foreach (UnityEngine.UI.Dropdown list in target.GetComponentsInChildren<UnityEngine.UI.Dropdown>(true))
                 for (int i = 0; i < list.options.Count; i++)
                     Console.WriteLine("[show] " + Path(list.transform) + (i == list.value ? " [selected] " : " ") + i + ": " + list.options[i].text);

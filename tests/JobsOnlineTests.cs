@@ -212,5 +212,39 @@ namespace Game.Tests
 
             Assert.Equal("friendadd 2", SteamFriends.OverlayPage);
         }
+    
+        /// <summary>In the room: entry 1 opens the phrases; the first one is retyped, then back saves them.</summary>
+        static void EditFirstPhrase(string phrase)
+        {
+            Run("press DownArrow", "press Return", "frames 5", "press DownArrow", "press UpArrow");
+            if (phrase != null)
+                Run("type " + phrase);
+            Run("press Return", "press Escape", "press Return", "frames 5");
+        }
+
+        [Fact]
+        public void ACustomPhraseIsSavedThroughTheWordFilter()
+        {
+            OpenLobby();
+            CreateRoom("Room One");
+
+            EditFirstPhrase("you idiot");
+
+            Assert.True(GameDataPersistance.IsHadSaveDialog());
+            Assert.Contains("\"you *****\"", GameDataPersistance.GetDialogList());
+            Run("press Return", "frames 5");
+            Assert.Equal("you *****", UIMgr.Instance.gameRoomUI.GetComponentInChildren<DialogListCtrl>().dialog_input_list[0].text);
+        }
+
+        [Fact]
+        public void UnchangedPhrasesAreNotSaved()
+        {
+            OpenLobby();
+            CreateRoom("Room One");
+
+            EditFirstPhrase(null);
+
+            Assert.False(GameDataPersistance.IsHadSaveDialog());
+        }
     }
 }
