@@ -5,9 +5,9 @@ using UnityEngine;
 namespace Start
 {
     /// <summary>
-    /// Two commands the online jobs need: "type TEXT" types into the input field that has the focus
-    /// (room names, phrases), and "show PATH" prints the texts under an object (tips, lists), since
-    /// the game turns its own log off.
+    /// Commands the online jobs need: "type TEXT" types into the input field that has the focus
+    /// (room names, phrases), "show PATH" prints the texts under an object (tips, lists), since
+    /// the game turns its own log off, and "drop" has the server drop this client's connection.
     /// </summary>
     static class OnlineCommands
     {
@@ -20,6 +20,13 @@ namespace Start
                     return;
                 }
             Console.WriteLine("[start] no input field has the focus");
+        }
+
+        /// <summary>The connection is lost: the client did not ask for it, so the game's own
+        /// disconnect handling runs.</summary>
+        public static void Drop()
+        {
+            PhotonNetwork.Disconnect();
         }
 
         public static void Show(string path)

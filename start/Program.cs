@@ -10,7 +10,7 @@ namespace Start
     /// the frame loop, reading one command a line from standard input:
     /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
     /// prefs KEY (prints a saved value) | type TEXT (into the focused input field) |
-    /// show PATH (prints every text under an object) | quit ("#" starts a comment).
+    /// show PATH (prints every text under an object) | drop (the connection is lost) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -72,6 +72,10 @@ namespace Start
                     return true;
                 case "type":
                     OnlineCommands.Type(rest);
+                    Engine.Step();
+                    return true;
+                case "drop":
+                    OnlineCommands.Drop();
                     Engine.Step();
                     return true;
                 case "show":

@@ -246,5 +246,20 @@ namespace Game.Tests
 
             Assert.False(GameDataPersistance.IsHadSaveDialog());
         }
+    
+        [Fact]
+        public void ALostConnectionInTheRoomGoesBackToTheLobbyAndReconnects()
+        {
+            UIGameLobby lobby = OpenLobby();
+            CreateRoom("Room One");
+
+            Run("drop", "frames 200");
+
+            Assert.False(PhotonNetwork.inRoom);
+            Assert.False(NetworkMgr.gameLobbyCtrl.IsInLobby);
+            Assert.True(PhotonNetwork.insideLobby);
+            Assert.True(lobby.IsCanInput);
+            Assert.Equal(UITextCtrl.Instance.connect_error_str[GameSettingMgr.singleton.language], UIMgr.Instance.gameRoomUI.transform.Find("tips_obj/tips").GetComponent<TextMeshProUGUI>().text);
+        }
     }
 }
