@@ -18,6 +18,7 @@ namespace Start
         {
             SceneManager.Register("GameLobby", GameLobby);
             SceneManager.Register("GameLobbyInvited", GameLobbyInvited);
+            SceneManager.Register("OffLineScene", OffLineScene);
         }
 
         /// <summary>The lobby joined from an invitation: the same UI root; its controller reads the friend's
@@ -26,6 +27,14 @@ namespace Start
         {
             Camera();
             Obj("GameLobbyInvitedUICtrl", null, typeof(GameLobbyInvitedUICtrl)).GetComponent<GameLobbyInvitedUICtrl>().ui_gameLobby_list = PerLanguage(Prefabs.GameLobbyUI());
+        }
+
+        /// <summary>After a lost connection: the lobby's UI root again; its controller rejoins or recreates
+        /// the room it was in.</summary>
+        static void OffLineScene()
+        {
+            Camera();
+            Obj("OffLineCtrl", null, typeof(OffLineCtrl)).GetComponent<OffLineCtrl>().offline_ui_list = PerLanguage(Prefabs.GameLobbyUI());
         }
 
         /// <summary>The kept objects of online play, beside the system object: the frame-rate checker the
