@@ -27,6 +27,10 @@ namespace Start
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("StatisticUI", Statistics);
+            SceneManager.Register("LoadPVPScene", LoadPVPScene);
+            SceneManager.Register("pvp_survival_1", SurvivalArena);
+            SceneManager.Register("pvp_wealthy_1", WealthyArena);
             RegisterLobby();
             Prefabs.Register();
         }
@@ -163,6 +167,7 @@ namespace Start
         static void StartStage()
         {
             GameObject cam = Camera();
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
             GameStage stage = Obj("stage").AddComponent<GameStage>();
