@@ -71,6 +71,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PickingTheChinaRegionReconnectsThroughItsNameServer()
+        {
+            UIGameLobby lobby = OpenLobby();
+
+            Run("press Return", "frames 10", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 200");
+
+            Assert.Equal(5, lobby.server_dropdown.value);
+            Assert.Equal(CloudRegionCode.cn, PhotonNetwork.CloudRegion);
+            Assert.True(PunGameLobbyCtrl.IsUsingChinaServer());
+            Assert.True(PhotonNetwork.insideLobby);
+            Assert.Equal("cn", GameDataPersistance.GetBestRegion());
+        }
+
+        [Fact]
         public void CreatingARoomOpensTheRoomScreen()
         {
             UIGameLobby lobby = OpenLobby();
