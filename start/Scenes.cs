@@ -31,6 +31,7 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            RegisterLobby();
             Prefabs.Register();
         }
 
@@ -42,6 +43,7 @@ namespace Start
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
+            lobby.AddComponent<SensitiveWordFilterCtrl>();
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
@@ -81,6 +83,7 @@ namespace Start
             View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
+            OnlineObjects();
         }
 
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>

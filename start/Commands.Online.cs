@@ -1,0 +1,52 @@
+using System;
+using TMPro;
+using UnityEngine;
+
+namespace Start
+{
+    /// <summary>
+    /// Commands the online jobs need: "type TEXT" types into the input field that has the focus
+    /// (room names, phrases), "show PATH" prints the texts under an object (tips, lists), since
+    /// the game turns its own log off, and "drop" has the server drop this client's connection.
+    /// </summary>
+    static class OnlineCommands
+    {
+        public static void Type(string text)
+        {
+            foreach (TMP_InputField field in UnityEngine.Object.FindObjectsOfType<TMP_InputField>())
+                if (field.isFocused)
+                {
+                    field.text = text;
+                    return;
+                }
+            Console.WriteLine("[start] no input field has the focus");
+        }
+
+        /// <summary>The connection is lost: the client did not ask for it, so the game's own
+        /// disconnect handling runs.</summary>
+        public static void Drop()
+        {
+            PhotonNetwork.Disconnect();
+        }
+
+        public static void Show(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            if (target == null)
+            {
+                Console.WriteLine("[start] no object at " + path);
+                return;
+            }
+            foreach (TMP_Text text in target.GetComponentsInChildren<TMP_Text>(true))
+                if (!string.IsNullOrEmpty(text.text))
+                    Console.WriteLine("[show] " + Path(text.transform) + (text.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + text.text);
+            foreach (TMP_InputField field in target.GetComponentsInChildren<TMP_InputField>(true))
+                Console.WriteLine("[show] " + Path(field.transform) + (field.isFocused ? " (typing)" : "") + ": " + field.text);
+            foreach (UnityEngine.UI.Dropdown list in target.GetComponentsInChildren<UnityEngine.UI.Dropdown>(true))
+                for (int i = 0; i < list.options.Count; i++)
+                    Console.WriteLine("[show] " + Path(list.transform) + (i == list.value ? " [selected] " : " ") + i + ": " + list.options[i].text);
+        }
+
+        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+    }
+}
