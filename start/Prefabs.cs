@@ -190,6 +190,8 @@ namespace Start
             equip.type = type;
             equip.category = category;
             equip.manual_intor = Build.Text(name.Replace('_', ' '));
+            equip.itemNameForShow = Build.Text(name.Replace('_', ' '));
+            equip.intro = Build.Text(name.Replace('_', ' '));
             equip.basicAttributes = new List<Solvenex.Equipment.EquipAttribute>
             {
                 new Solvenex.Equipment.EquipAttribute { type = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipAttributeType.ATTACK : Solvenex.Equipment.EquipAttributeType.DEFENCE, value = 5 },

@@ -97,6 +97,24 @@ namespace Start.Tests
             Assert.Equal(money + coin.value, bag.GetMoney());
         }
 
+        /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
+        /// hides it.</summary>
+        [Fact]
+        public void TabShowsTheHerosStatsAndHidesThem()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press Tab");
+            Program.Run("frames 60");
+            Assert.True(hero.IsShowProperties);
+            Transform grid = UnityEngine.Object.FindObjectOfType<PropertiesInspectorUI>().transform.Find("scroll_rect/grid");
+            Assert.StartsWith(((int)hero.propertiesInspector.attack).ToString(), grid.Find("Attack/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.StartsWith(((int)hero.propertiesInspector.defence).ToString(), grid.Find("Defend/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Contains("Short", grid.Find("Weapon/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Program.Run("press Tab");
+            Program.Run("frames 60");
+            Assert.False(hero.IsShowProperties);
+        }
+
         /// <summary>Job 8: Escape pauses a run offline: time stops (the slime stands still, the hero
         /// doesn't walk); resume (the first entry) lets it go on.</summary>
         [Fact]
