@@ -38,6 +38,7 @@ namespace Start
             Hud.Register();
             Stations.Register();
             Scenes.RegisterChallenge();
+            Play.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -113,6 +114,8 @@ namespace Start
             {
                 AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
                 clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOn", time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOff", time = 0.3f });
                 clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 clips.Add(clip);
             }
@@ -128,12 +131,17 @@ namespace Start
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
             // The body that is hit, and the hit box its attacks strike with.
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
             hitBox.tag = "mDamage_collider";   // what enemies are hit by
             // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
             // has no curves, so it stays off.
             hitBox.enabled = false;
+            hitBox.gameObject.tag = "mDamage_collider";
+            hitBox.size = new Vector2(1.5f, 1f);
+            hitBox.offset = new Vector2(0.75f, 0f);
+            hero.AddComponent<Clips>();
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
@@ -184,6 +192,8 @@ namespace Start
             equip.type = type;
             equip.category = category;
             equip.manual_intor = Build.Text(name.Replace('_', ' '));
+            equip.itemNameForShow = Build.Text(name.Replace('_', ' '));
+            equip.intro = Build.Text(name.Replace('_', ' '));
             equip.basicAttributes = new List<Solvenex.Equipment.EquipAttribute>
             {
                 new Solvenex.Equipment.EquipAttribute { type = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipAttributeType.ATTACK : Solvenex.Equipment.EquipAttributeType.DEFENCE, value = 5 },
@@ -256,6 +266,13 @@ namespace Start
         public static GameObject RecordUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            RecordPanel(menu);
+            return root;
+        });
+
+        /// <summary>The record slots panel, in the record scene's root and the lobby's.</summary>
+        static RecordUI RecordPanel(Transform menu)
+        {
             RecordUI record = Obj("RecordUI", menu, typeof(RecordUI)).GetComponent<RecordUI>();
             Transform t = record.transform;
             record.item_list = new List<GameObject>();
@@ -283,8 +300,8 @@ namespace Start
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
             selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
-            return root;
-        });
+            return record;
+        }
 
         /// <summary>The UI root of the genius scene: a grid for each genius tree, the 31 genius cells the
         /// keys move through (cell 31 is the finish entry), the texts and the death spirit's talk.</summary>
@@ -402,7 +419,8 @@ namespace Start
             menuCanvas = Obj("Menu_Canvas", root.transform, typeof(Canvas)).transform;
             Obj("Game_Canvas", root.transform, typeof(Canvas));
             GameObject cover = Obj("SceneChangeAnim", forward, typeof(SceneChange));
-            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change");
+            // It plays on unscaled time: a paused game (time stopped) still covers the screen to leave.
+            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
             Text("TipsText", cover.transform);
             UIMgr mgr = root.AddComponent<UIMgr>();
             mgr.forwardCanvas = forward;

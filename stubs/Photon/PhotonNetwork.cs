@@ -171,6 +171,7 @@ public static partial class PhotonNetwork
 
     private static bool Connect(string version, bool nameServerOnly, CloudRegionCode region)
     {
+        Sync();
         if (isOfflineMode) { Debug.LogWarning("ConnectUsingSettings() disabled the offline mode. No longer offline."); offlineMode = false; }
         if (peerConnected || peerConnecting)
         {
@@ -234,6 +235,7 @@ public static partial class PhotonNetwork
 
     public static void OverrideBestCloudServer(CloudRegionCode region)
     {
+        Sync();
         PhotonHandler.BestRegionCodeInPreferences = region;
     }
 
@@ -762,7 +764,7 @@ public static partial class PhotonNetwork
                 if (mi == null) continue;
                 object result;
                 try { result = mi.Invoke(mb, mi.GetParameters().Length == 0 ? null : args); }
-                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); break; }
+                catch (TargetInvocationException e) { Debug.WriteException(e.InnerException ?? e); break; }
                 if (result is IEnumerator) mb.StartCoroutine((IEnumerator)result);
                 break;
             }
