@@ -11,6 +11,9 @@ namespace Start
     /// </summary>
     public static class Play
     {
+        /// <summary>The first normal stage of level 1, entered from its left.</summary>
+        public const string Level1Stage = "level1_stage1_LEFT";
+
         public static void Register()
         {
             Resources.Register("Slime", Slime);
@@ -20,9 +23,19 @@ namespace Start
             Resources.Register("UI/Game/money_fly", () => Obj("money_fly", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyFlyAnim)));
         }
 
-        /// <summary>The start stage's monsters: a slime a few steps right of the spawn points.</summary>
+        /// <summary>The scenes of the run after the start stage (registered after it, as in the build list).</summary>
+        public static void RegisterScenes()
+        {
+            UnityEngine.SceneManagement.SceneManager.Register(Level1Stage, Level1);
+        }
+
+        /// <summary>The start stage's way in (where the heroes came from) and its way out to the right,
+        /// a trigger the heroes walk into; and its monsters: a slime a few steps right of the spawn points.</summary>
         public static void StartStage(GameStage stage)
         {
+            stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-30f, 0f, 0f));
+            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)));
+
             // The master makes the stage's monsters over the network, so that every client has them.
             GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(5f, 0f, 0f), Quaternion.identity, 0);
             slime.name = "Slime";
@@ -30,6 +43,59 @@ namespace Start
             // The controller's entry state.
             slime.GetComponent<Animator>().Play("idle");
         }
+
+        /// <summary>A way between stages: a trigger across the whole depth of the stage, at pos.</summary>
+        static StageWay Way(string name, Transform parent, DIR dir, Vector3 pos)
+        {
+            GameObject go = Obj(name, parent);
+            go.transform.position = pos;
+            BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(2f, 100f);
+            StageWay way = go.AddComponent<StageWay>();
+            way.inputToMove = dir;
+            return way;
+        }
+
+        /// <summary>A normal stage of level 1: the stage with its entity layers and its ways, the
+        /// controller that brings the heroes in (and saves the checkpoint), and a slime.</summary>
+        static void Level1()
+        {
+            GameObject cam = Obj("Main Camera");
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>().orthographic = true;
+            cam.AddComponent<CameraEffectCtrl>();
+            cam.AddComponent<CameraCtrl>();
+            Prefabs.ImageEffects(cam);
+            GameStage stage = Obj("stage").AddComponent<GameStage>();
+            stage.stageName = Level1Stage;
+            stage.level = StageLevel.level_1;
+            stage.stage_name = Build.Text("Goblin Tower");
+            stage.camera_min_x = -1000;
+            stage.camera_max_x = 1000;
+            stage.camera_min_y = -24;
+            Transform entity = Obj("entity", stage.transform).transform;
+            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
+                Obj(layer, entity);
+            stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-10f, 0f, 0f));
+            stage.exit_ways = new List<StageWay> { Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)) };
+            stage.entry_way_objects = new List<StageWayObjects>();
+            Obj("GameSceneChange", null, typeof(GameSceneChange));
+        }
+
+        /// <summary>The run's parts of the game UI: the potion tips. The game UI is kept from stage to stage (the next scene's objects
+        /// use it as they wake; a menu's UI root replaces it).</summary>
+        public static void GameUI(Transform game)
+        {
+            game.parent.gameObject.AddComponent<DontDestroyChangedScene>();
+            Transform potionTips = Obj("PotionTipsMgr", game, typeof(RectTransform), typeof(PotionTipsMgr)).transform;
+            for (int i = 0; i < 2; i++)
+                Text("tips_text", Obj("PotionTipsBox_" + i, potionTips, typeof(RectTransform), typeof(PotionTipsBox)).transform);
+            Transform edge = Obj("BloodEdg", game, typeof(RectTransform), typeof(BloodEdg)).transform;
+            Obj("edg", edge, typeof(RectTransform), typeof(UnityEngine.UI.Image));
+        }
+
+        static TMPro.TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TMPro.TextMeshProUGUI>();
 
         /// <summary>A damage number: its text, and the clips that show it rising on either side and then
         /// free it for reuse.</summary>

@@ -388,6 +388,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Play.GameUI(game);
             Pause(menu);
             GameOver(menu, game);
             return root;

@@ -27,6 +27,7 @@ namespace Start
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            Play.RegisterScenes();
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);

@@ -97,6 +97,21 @@ namespace Start.Tests
             Assert.Equal(money + coin.value, bag.GetMoney());
         }
 
+        /// <summary>Job 5: the hero holding its weapon walks right into the start stage's exit: the next
+        /// stage loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
+        [Fact]
+        public void HeroWithWeaponWalksIntoTheExitAndTheNextStageLoadsAndIsSaved()
+        {
+            Hero hero = ToStartStage();
+            for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal(Play.Level1Stage, SceneManager.GetActiveScene().name);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.hero_layer, hero.transform.parent);
+            Assert.Equal(Play.Level1Stage, DDSystem.Instance.profileMgr.StageName);
+            Assert.Contains(Play.Level1Stage, GameDataPersistance.GetProfile());
+        }
+
         /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
         /// hides it.</summary>
         [Fact]
