@@ -407,7 +407,6 @@ namespace Start
             Pause(menu);
             GameOver(menu, game);
             Stations.InGameUI(game);
-            Scenes.StageWayUI(game);
             return root;
         });
 

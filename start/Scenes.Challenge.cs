@@ -9,7 +9,8 @@ namespace Start
 {
     /// <summary>
     /// The daily challenge: the challenge NPC right of the start stage's first gate, its choice
-    /// screen, the challenge stage it sends an agreeing party to, and the task tips shown there.
+    /// screen, the challenge stage it sends an agreeing party to (through the start stage's first
+    /// exit, which it redirects), and the task tips shown there.
     /// </summary>
     public static partial class Scenes
     {
@@ -26,11 +27,6 @@ namespace Start
         /// <summary>The challenge NPC in the start stage's hall (one line in StartStage).</summary>
         public static void ChallengeNpc(GameStage stage)
         {
-            // The hall's way on up, the stage's first exit, which the NPC sends an agreeing party through.
-            StageWay stairs = Obj("stairs_way", stage.transform).AddComponent<StageWay>();
-            stairs.transform.position = new Vector3(30f, 13f, 0f);
-            stairs.inputToMove = DIR.RIGHT;
-            stage.exit_ways.Add(stairs);
             GameObject go = Stations.NpcBody("ChallengeNpc", stage.transform.Find("entity/other"), new Vector3(12f, 13f, 0f), 904);
             go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
             Anim(go, "challenge_cancel", "talk_start", "active");
@@ -42,20 +38,10 @@ namespace Start
             challenge.m_backDialog = Text("Back to the start with you.");
         }
 
-        /// <summary>What the game UI root hides when the heroes leave a stage by a way: the two potion
-        /// tip boxes (one line in Prefabs.InGameUI).</summary>
-        public static void StageWayUI(Transform game)
-        {
-            Transform tips = Obj("PotionTipsMgr", game, typeof(PotionTipsMgr)).transform;
-            for (int i = 0; i < 2; i++)
-                Obj("tips_text", Obj("PotionTipsBox_" + i, tips, typeof(PotionTipsBox)).transform, typeof(TextMeshProUGUI));
-        }
-
         /// <summary>The challenge stage: its controller starts the day's tasks.</summary>
         static void ChallengeStage()
         {
             StageCamera();
-            Object.Instantiate(Prefabs.InGameUI());
             GameStage stage = Stage("ChallengeStage", "Challenge");
             StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
             entry.inputToMove = DIR.RIGHT;

@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Solvenex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Start.Tests
+{
+    /// <summary>Job 5 of issue 15, the daily challenge: from the start to the challenge NPC in the
+    /// start stage's hall, its choice screen, the challenge stage and the day's tasks in force there.</summary>
+    public class JobsDailyTests
+    {
+        /// <summary>The start's way from the main menu into the start stage's hall on a returning
+        /// record, then right to the challenge NPC; the talk runs up to the choice screen.</summary>
+        static NpcChallengeIntroUI ToChoice(params DailyTaskMgr.DailyTaskType[] today)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "daily-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900", "press RightArrow 150", "frames 180" })
+                Program.Run(c);
+            if (today.Length > 0)
+                // The day is one whose tasks are these (the manager picks them from the date).
+                typeof(DailyTaskMgr).GetField("task_list", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .SetValue(DailyTaskMgr.Instance, today.Select(t => (int)t).ToList());
+            Program.Run("press RightArrow 60");
+            Assert.Equal("ChallengeNpc", DDSystem.Instance.GetLocalPlayer().FocusNpc?.name);
+            foreach (string c in new[] { "frames 10", "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+            NpcChallengeIntroUI ui = UnityEngine.Object.FindObjectOfType<NpcChallengeIntroUI>();
+            Assert.True(ui != null && ui.gameObject.activeInHierarchy, "the choice screen is up");
+            return ui;
+        }
+
+        /// <summary>Job 5: the choice screen lists the day's tasks; agreeing takes the party through the
+        /// hall's way to the challenge stage, where the tasks come into force and their icons show.</summary>
+        [Fact]
+        public void AgreedChallengeStartsTheDaysTasks()
+        {
+            NpcChallengeIntroUI ui = ToChoice();
+            List<int> tasks = DailyTaskMgr.Instance.GetLocalTaskList();
+            Assert.Equal(DailyTaskMgr.Instance.dailyTaskInfoList[tasks[0]].intro[GameLanguage.English], Shown(ui, "intro/intro/intro_1/intro_text"));
+            Assert.Equal("Accept", Shown(ui, "Save/action_name"));
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 600" })
+                Program.Run(c);
+            Assert.Equal("ChallengeStage", SceneManager.GetActiveScene().name);
+            Assert.True(DailyTaskMgr.Instance.IsDailyTask);
+            Assert.All(tasks, t => Assert.True(DailyTaskMgr.Instance.CheckDailyTask((DailyTaskMgr.DailyTaskType)t)));
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<ChallengeTipsUI>());
+        }
+
+        /// <summary>Back on the choice screen refuses: the NPC says so, the party stays in the start
+        /// stage and no task is in force.</summary>
+        [Fact]
+        public void RefusedChallengeLeavesTheRunAsItIs()
+        {
+            ToChoice(DailyTaskMgr.DailyTaskType.IamVampair);
+            foreach (string c in new[] { "press RightArrow", "frames 10", "press Return", "frames 120" })
+                Program.Run(c);
+            Solvenex.Npc npc = DDSystem.Instance.GetLocalPlayer().FocusNpc;
+            Assert.Equal("Another time, then.", npc.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text);
+            foreach (string c in new[] { "press Return", "frames 30", "press Return", "frames 600" })
+                Program.Run(c);
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.False(DailyTaskMgr.Instance.IsAgree);
+            Assert.False(DailyTaskMgr.Instance.CheckDailyTask(DailyTaskMgr.DailyTaskType.IamVampair));
+        }
+
+        /// <summary>A task's rule is in force in the challenge stage: on a day of "I am a vampire" the
+        /// heroes' health drains down to half.</summary>
+        [Fact]
+        public void TaskRuleInForceInTheChallengeStage()
+        {
+            ToChoice(DailyTaskMgr.DailyTaskType.IamVampair);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            int full = hero.propertiesInspector.CurrentHp;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 600" })
+                Program.Run(c);
+            Assert.Equal("ChallengeStage", SceneManager.GetActiveScene().name);
+            hero = DDSystem.Instance.GetLocalPlayer();
+            Program.Run("frames 600");
+            Assert.True(hero.propertiesInspector.CurrentHp < full, hero.propertiesInspector.CurrentHp + " of " + full);
+            Assert.True(hero.propertiesInspector.CurrentHp >= hero.propertiesInspector.maxHp / 2);
+        }
+
+        static string Shown(Component ui, string path) => ui.transform.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+}
