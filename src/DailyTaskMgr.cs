@@ -163,9 +163,13 @@ namespace Solvenex
             }
         }
 
+        /// <summary>
+        /// The challenge NPC's first button: agree, or, once agreed, disagree (its text turns to
+        /// the disagree string then).
+        /// </summary>
         public void AgreeDailyTask()
         {
-            IsAgree = true;
+            IsAgree = !IsAgree;
         }
 
         /// <summary>

@@ -25,9 +25,12 @@ namespace Start
         }
 
         /// <summary>The challenge NPC in the start stage's hall (one line in StartStage).</summary>
-        public static void ChallengeNpc(GameStage stage)
+        public static void ChallengeNpc(GameStage stage) => ChallengeNpc(stage, new Vector3(12f, 13f, 0f));
+
+        /// <summary>The challenge NPC: offers the day's challenge, or, once agreed, to give it up.</summary>
+        static void ChallengeNpc(GameStage stage, Vector3 at)
         {
-            GameObject go = Stations.NpcBody("ChallengeNpc", stage.transform.Find("entity/other"), new Vector3(12f, 13f, 0f), 904);
+            GameObject go = Stations.NpcBody("ChallengeNpc", stage.transform.Find("entity/other"), at, 904);
             go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
             Anim(go, "challenge_cancel", "talk_start", "active");
             ChallengeNpcFunction challenge = go.AddComponent<ChallengeNpcFunction>();
@@ -38,7 +41,8 @@ namespace Start
             challenge.m_backDialog = Text("Back to the start with you.");
         }
 
-        /// <summary>The challenge stage: its controller starts the day's tasks.</summary>
+        /// <summary>The challenge stage: its controller starts the day's tasks; the challenge NPC,
+        /// right of where the heroes come in, lets them give it up.</summary>
         static void ChallengeStage()
         {
             StageCamera();
@@ -49,6 +53,7 @@ namespace Start
             Obj("GameSceneChange", null, typeof(GameSceneChange));
             SpawnPoints();
             Obj("ChallengeStageCtrl", null, typeof(ChallegenStageCtrl));
+            ChallengeNpc(stage, new Vector3(3f, 0f, 0f));
         }
 
         /// <summary>The choice screen: today's one to three tasks (icon and text) and agree / back.</summary>

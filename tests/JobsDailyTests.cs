@@ -90,6 +90,28 @@ namespace Start.Tests
             Assert.True(hero.propertiesInspector.CurrentHp >= hero.propertiesInspector.maxHp / 2);
         }
 
+        /// <summary>In the challenge stage the NPC offers to give the challenge up: choosing that ends
+        /// it and the run starts again from the start stage, with no task in force.</summary>
+        [Fact]
+        public void ChallengeGivenUpRestartsTheRun()
+        {
+            ToChoice(DailyTaskMgr.DailyTaskType.IamVampair);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 600" })
+                Program.Run(c);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            Program.Run("press RightArrow 60");
+            Assert.Equal("ChallengeNpc", hero.FocusNpc?.name);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+            NpcChallengeIntroUI ui = UnityEngine.Object.FindObjectOfType<NpcChallengeIntroUI>();
+            Assert.Equal("Refuse", Shown(ui, "Save/action_name"));
+            foreach (string c in new[] { "press LeftArrow", "frames 10", "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 900" })
+                Program.Run(c);
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.False(DailyTaskMgr.Instance.IsDailyTask);
+            Assert.False(DailyTaskMgr.Instance.CheckDailyTask(DailyTaskMgr.DailyTaskType.IamVampair));
+        }
+
         static string Shown(Component ui, string path) => ui.transform.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
     }
 }
