@@ -76,6 +76,9 @@ namespace Start
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
                     return true;
+                case "pad":
+                    PadCommands.Press(rest);
+                    return true;
                 case "quit":
                     return false;
                 default:

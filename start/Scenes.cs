@@ -13,7 +13,7 @@ namespace Start
     /// The scenes of the game as their files would hold them, registered by name with the
     /// engine stand-in, which builds one when it is loaded.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Loading";
 
@@ -28,6 +28,10 @@ namespace Start
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("chapter2_scene1_tutor", Tutor);
+            SceneManager.Register("StatisticUI", Statistics);
+            SceneManager.Register("LoadPVPScene", LoadPVPScene);
+            SceneManager.Register("pvp_survival_1", SurvivalArena);
+            SceneManager.Register("pvp_wealthy_1", WealthyArena);
             Prefabs.Register();
         }
 
@@ -220,10 +224,7 @@ namespace Start
         static void StageCamera()
         {
             GameObject cam = Camera();
-            foreach (System.Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.BlurOptimized), typeof(UnityStandardAssets.ImageEffects.CameraMotionBlur),
-                typeof(UnityStandardAssets.ImageEffects.TiltShift), typeof(UnityStandardAssets.ImageEffects.Twirl), typeof(UnityStandardAssets.ImageEffects.ScreenOverlay),
-                typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.Fisheye) })
-                ((Behaviour)cam.AddComponent(effect)).enabled = false;
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
         }
