@@ -28,11 +28,11 @@ namespace Start
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             Play.RegisterScenes();
+            SceneManager.Register("chapter2_scene1_tutor", Tutor);
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
-            SceneManager.Register("chapter2_scene1_tutor", Tutor);
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
             Prefabs.Register();
@@ -232,10 +232,7 @@ namespace Start
         static void StageCamera()
         {
             GameObject cam = Camera();
-            foreach (System.Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.BlurOptimized), typeof(UnityStandardAssets.ImageEffects.CameraMotionBlur),
-                typeof(UnityStandardAssets.ImageEffects.TiltShift), typeof(UnityStandardAssets.ImageEffects.Twirl), typeof(UnityStandardAssets.ImageEffects.ScreenOverlay),
-                typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.Fisheye) })
-                ((Behaviour)cam.AddComponent(effect)).enabled = false;
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
         }
