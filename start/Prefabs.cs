@@ -35,7 +35,7 @@ namespace Start
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
-            Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
+            Resources.Register("UI/DMR/DMR_AD", WishlistBanner);
         }
 
         /// <summary>A manager prefab: an object of the manager's name with it and its inspector data.</summary>

@@ -13,7 +13,7 @@ namespace Start
     /// The scenes of the game as their files would hold them, registered by name with the
     /// engine stand-in, which builds one when it is loaded.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Loading";
 
@@ -25,6 +25,7 @@ namespace Start
             SceneManager.Register("MainMenu", MainMenu);
             SceneManager.Register("LoadData", LoadData);
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
+            SceneManager.Register("chapter2_scene1_tutor", Tutor);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             Prefabs.Register();
@@ -106,6 +107,7 @@ namespace Start
             Obj("DamageValueMgr", t, typeof(DamageValueMgr));
             Obj("SceneItemMgr", t, typeof(SceneItemMgr));
             Obj("PVPMgr", t, typeof(PVPMgr));
+            Obj("FPSChecker", t, typeof(FPSChecker));
             // The UI calls sent to every client go through this view; it lives as long as the system.
             View(Obj("UIMessageRpcReceiver", t), 2).AddComponent<UIMessageRpcReceiver>();
             system.AddComponent<DDSystem>();

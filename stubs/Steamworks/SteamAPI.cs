@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: the Steam client API on this machine, one local user (id and name from the
-// environment variables STEAM_USER_ID and STEAM_USER_NAME), lobbies, stats and remote files kept here; DLC not owned.
+// environment variables STEAM_USER_ID and STEAM_USER_NAME, its language from STEAM_LANGUAGE, "english" by default), lobbies, stats and remote files kept here; DLC not owned.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,12 +87,13 @@ namespace Steamworks
     {
         /// <summary>DLC is not owned here.</summary>
         public static bool BIsDlcInstalled(AppId_t appID) { return false; }
-        public static string GetCurrentGameLanguage() { return "english"; }
+        public static string GetCurrentGameLanguage() { return SteamUtils.Language; }
     }
 
     public static partial class SteamUtils
     {
-        public static string GetSteamUILanguage() { return "english"; }
+        internal static string Language { get { return Environment.GetEnvironmentVariable("STEAM_LANGUAGE") ?? "english"; } }
+        public static string GetSteamUILanguage() { return Language; }
         public static string GetIPCountry() { return "US"; }
         // No avatar images are set for anyone.
         public static bool GetImageSize(int iImage, out uint pnWidth, out uint pnHeight) { pnWidth = 0; pnHeight = 0; return false; }
