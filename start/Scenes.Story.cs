@@ -8,6 +8,24 @@ namespace Start
 {
     public static partial class Scenes
     {
+        /// <summary>The Evil Earl of the prologue, who talks to the heroes while the story plays: his
+        /// clip hands the keys to the players as it starts (PlayerCtrl), so a skip can be asked.</summary>
+        static void EvilEarl()
+        {
+            GameObject earl = View(Obj("StoryNPC_Chapter0EvilEarl", null, typeof(Rigidbody2D)), 30);
+            earl.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", earl.transform, typeof(BoxCollider2D)).transform;
+            Obj("damageObject", noumenon, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().enabled = false;
+            Obj("dialogBox", noumenon);
+            Obj("shadow", earl.transform, typeof(BoxCollider2D));
+            // The controller's entry state plays as the scene starts.
+            Anim(earl, "idle:0.1@PlayerCtrl", "talking", "cast").Play("idle");
+            StoryNPC_Chapter0EvilEarl npc = earl.AddComponent<StoryNPC_Chapter0EvilEarl>();
+            npc.m_defaultDialog = Lines("So you have come at last.");
+            npc.castFailDialog = Lines("What? The spell failed!");
+            earl.AddComponent<Chapter0_EvilEarl>();
+        }
+
         /// <summary>The tutorial a new record plays after the prologue (Tutor): the tutorial room where the
         /// heroes appear with their first weapon and armour and the pick-up key is shown, and the gate
         /// that takes them, once all stand in it, to the hall beyond.</summary>

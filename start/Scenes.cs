@@ -138,6 +138,7 @@ namespace Start
             Obj("story_text", story.transform).SetActive(false);
             Anim(story, "storyAnim:10@AnimOver");
             Obj("Chapter0_SkipAnim", null, typeof(Chapter0_SkipAnim));
+            EvilEarl();
         }
 
         /// <summary>Where a returning record starts: the first death's animation once, then the genius trees

@@ -1,0 +1,204 @@
+using System;
+using System.IO;
+using Solvenex;
+using Start;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The title jobs run as the start runs them: the title screen and main menu, continuing the
+    /// last run, a new single-player run, and a new record's prologue and tutorial.
+    /// </summary>
+    public class JobsTitleTests : IDisposable
+    {
+        /// <summary>
+        /// The start, as a new process, up to the title screen, with the data folder given (else a
+        /// fresh one) and the platform language given.
+        /// </summary>
+        static string Launch(string dir = null, string platformLanguage = "english")
+        {
+            typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            if (dir == null)
+            {
+                dir = Path.Combine(Path.GetTempPath(), "jobs-title-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(dir);
+            }
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Environment.SetEnvironmentVariable("STEAM_LANGUAGE", platformLanguage);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            Program.Run("frames 300");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            return dir;
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("STEAM_LANGUAGE", null);
+            // The game's singletons outlive Engine.Reset: its objects go with their OnDestroy.
+            foreach (GameObject go in Object.FindObjectsOfType<GameObject>())
+                Object.Destroy(go);
+            Engine.Step();
+            typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        }
+
+        static MainMenu Menu => UIMgr.Instance.mainMenu;
+        static bool ContinueShown => Menu.menuList[0].transform.parent.gameObject.activeSelf;
+        static bool Selected(int entry) => Menu.menuList[entry].activeSelf;
+        static DMR_AD Banner => Menu.GetComponentInChildren<DMR_AD>(true);
+
+        static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+        /// <summary>Job 1: the first launch takes the platform's language; the title shows the version
+        /// and the wishlist banner in that language; any key opens the menu, on Single player when
+        /// there is no run to continue.</summary>
+        [Fact]
+        public void FirstLaunchTitleScreenInThePlatformLanguageThenAnyKeyOpensTheMenu()
+        {
+            Launch(platformLanguage: "schinese");
+
+            Assert.Equal(GameLanguage.SimplifiedChinese, GameSettingMgr.singleton.language);
+            Assert.Equal("1.0.0", Menu.transform.Find("versionText").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(Banner.gameObject.activeInHierarchy);
+            Assert.Equal("添加我们的新游戏进愿望单吧!!", Banner.transform.Find("ad/tips_text").GetComponent<TextMeshProUGUI>().text);
+
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.False(ContinueShown);
+            Assert.True(Selected(1));
+            Assert.Equal(InputController.InputLayer.MainMenu, DDSystem.Instance.inputCtrl.inputLayer);
+        }
+
+        /// <summary>The platform's language is taken on the first launch only: a language the player
+        /// chose stays on the next launch while the platform's stays the same.</summary>
+        [Fact]
+        public void LaterLaunchKeepsThePlayersLanguage()
+        {
+            string dir = Launch();
+            // As the game settings do: the language set, the settings saved and written.
+            GameSettingMgr.singleton.language = GameLanguage.German;
+            GameSettingMgr.singleton.Save();
+            GameDataPersistance.SaveData();
+
+            Launch(dir);
+            Assert.Equal(GameLanguage.German, GameSettingMgr.singleton.language);
+        }
+
+        /// <summary>The banner hides itself for good once closed three times (one close a launch).</summary>
+        [Fact]
+        public void WishlistBannerGoneAfterThreeCloses()
+        {
+            string dir = null;
+            for (int i = 0; i < 3; i++)
+            {
+                dir = Launch(dir);
+                Assert.True(Banner.gameObject.activeInHierarchy, "shown on launch " + (i + 1));
+                Program.Run("click " + PathOf(Banner.transform) + "/ad/close_btn");
+                Assert.False(Banner.gameObject.activeSelf);
+            }
+            Launch(dir);
+            Assert.False(Banner.gameObject.activeSelf);
+        }
+
+        /// <summary>A loadable saved run is not offered when it was saved under another profile
+        /// version; the new version is recorded.</summary>
+        [Fact]
+        public void ContinueHiddenWhenTheProfileVersionDiffers()
+        {
+            string dir = Launch();
+            PlayerPrefs.SetString("profile", "{\"profile\":{\"isCanLoadProfile\":true,\"curStage\":\"level1_hall_1\"}}");
+            PlayerPrefs.SetString("profile_version", "0.9");
+            PlayerPrefs.Save();
+
+            Launch(dir);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.False(ContinueShown);
+            Assert.True(Selected(1));
+            Assert.Equal("1.0", GameDataPersistance.GetProfileVersionInfo());
+        }
+
+        /// <summary>Job 3: Single player sets up a one-player PVE run and the record slots load
+        /// inside Photon's offline room.</summary>
+        [Fact]
+        public void SinglePlayerStartsInTheOfflineRoom()
+        {
+            Launch();
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Program.Run("press Return");   // Single player
+            Program.Run("frames 300");
+
+            Assert.Equal("LoadData", SceneManager.GetActiveScene().name);
+            Assert.Equal(1, GameSettingMgr.singleton.player_num);
+            Assert.Equal(GameMode.PVE, GameSettingMgr.singleton.gameMode);
+            Assert.Equal(GameType.SingelPlayer, GameSettingMgr.singleton.gameType);
+            Assert.True(PhotonNetwork.offlineMode);
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.StartsWith("LocalRoom", PhotonNetwork.room.Name);
+            Assert.True(PhotonNetwork.isMasterClient);
+        }
+
+        /// <summary>From the title to a fresh record's slot: the prologue starts.</summary>
+        static void NewRecordToPrologue()
+        {
+            Launch();
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Program.Run("press Return");   // Single player
+            Program.Run("frames 300");
+            Program.Run("press Return");   // the first slot
+            Program.Run("frames 30");
+            Program.Run("press Return");   // play
+            Program.Run("frames 120");
+            Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>Job 5: a fresh record plays the prologue to its end, then the tutorial: the hero
+        /// comes in with its first weapon and armour, the pick-up key is shown, and walking into the
+        /// gate takes the hero on to the hall.</summary>
+        [Fact]
+        public void FreshRecordPlaysThePrologueThenTheTutorial()
+        {
+            NewRecordToPrologue();
+            Program.Run("frames 660");     // the story's ten seconds
+            Assert.Equal("chapter2_scene1_tutor", SceneManager.GetActiveScene().name);
+            Program.Run("frames 480");
+
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            Assert.NotNull(hero.Weapon);
+            Assert.NotNull(hero.Armor);
+            TutorUI tutor = Object.FindObjectOfType<TutorUI>();
+            Assert.NotNull(tutor);
+            Assert.Equal(DDSystem.Instance.inputMapping.GetKeyInfo(InputController.KeyType.PickUp).name, tutor.transform.Find("keyboard_buttom/keyboard_text").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Talk with the others", tutor.transform.Find("do_text").GetComponent<TextMeshProUGUI>().text);
+
+            Program.Run("press RightArrow 240");
+            Program.Run("frames 120");
+            Assert.True(hero.transform.position.x > 90, "the hero is in the hall: " + hero.transform.position);
+            Assert.Null(Object.FindObjectOfType<TutorUI>());
+        }
+
+        /// <summary>The prologue can be skipped, but only after its first two seconds; then one
+        /// player's skip (everyone, offline) goes straight to the tutorial.</summary>
+        [Fact]
+        public void PrologueSkippedOnlyAfterTwoSeconds()
+        {
+            NewRecordToPrologue();
+            Program.Run("press Escape");
+            Program.Run("frames 60");
+            Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
+
+            Program.Run("frames 60");
+            Program.Run("press Escape");
+            Program.Run("frames 120");
+            Assert.Equal("chapter2_scene1_tutor", SceneManager.GetActiveScene().name);
+        }
+    }
+}
