@@ -31,30 +31,9 @@ namespace Start
         /// that takes them, once all stand in it, to the hall beyond.</summary>
         static void Tutor()
         {
-            GameObject cam = Camera();
-            // The image effects the camera effects drive (the tutorial fades in through the overlay).
-            foreach (System.Type effect in new[] { typeof(BlurOptimized), typeof(CameraMotionBlur), typeof(TiltShift), typeof(Twirl),
-                typeof(ScreenOverlay), typeof(VignetteAndChromaticAberration), typeof(Fisheye) })
-                ((Behaviour)cam.AddComponent(effect)).enabled = false;
-            cam.AddComponent<CameraEffectCtrl>();
-            cam.AddComponent<CameraCtrl>();
+            GameCamera();
             Object.Instantiate(Prefabs.InGameUI());
-            GameStage stage = Obj("stage").AddComponent<GameStage>();
-            stage.stageName = "chapter2_scene1_tutor";
-            stage.level = StageLevel.level_1;
-            stage.stage_name = Text("Tutorial");
-            stage.camera_min_x = -1000;
-            stage.camera_max_x = 1000;
-            stage.camera_min_y = -24;
-            stage.exit_ways = new List<StageWay>();
-            stage.entry_way_objects = new List<StageWayObjects>();
-            Transform entity = Obj("entity", stage.transform).transform;
-            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
-                Obj(layer, entity);
-            // The heroes come into the room walking in from its left end.
-            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
-            entry.inputToMove = DIR.LEFT;
-            stage.entry_way = entry;
+            GameStage stage = Stage("chapter2_scene1_tutor", "Tutorial");
             stage.gameObject.AddComponent<GameSceneChange>();
 
             Chapter2_TutorPart1 tutor = Obj("Chapter2_TutorPart1", null, typeof(Chapter2_TutorPart1)).GetComponent<Chapter2_TutorPart1>();
@@ -78,6 +57,55 @@ namespace Start
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
+        }
+
+        /// <summary>Where a saved run is loaded (LoadProfile): a bare stage while the party is rebuilt
+        /// from the profile, before the saved stage is loaded.</summary>
+        static void LoadProfile()
+        {
+            GameCamera();
+            Stage("LoadProfile", "");
+            Obj("LoadProfileCtrl", null, typeof(LoadProfileCtrl));
+        }
+
+        /// <summary>A hall of the first level, as a saved run may stand in; the heroes walk in from the left.</summary>
+        static void Hall()
+        {
+            GameCamera();
+            Stage("level1_hall_1", "Prison Hall").gameObject.AddComponent<GameSceneChange>();
+        }
+
+        /// <summary>A stage: its entity layers, and the way the heroes come in (walking in from the left).</summary>
+        static GameStage Stage(string name, string title)
+        {
+            GameStage stage = Obj("stage").AddComponent<GameStage>();
+            stage.stageName = name;
+            stage.level = StageLevel.level_1;
+            stage.stage_name = Text(title);
+            stage.camera_min_x = -1000;
+            stage.camera_max_x = 1000;
+            stage.camera_min_y = -24;
+            stage.exit_ways = new List<StageWay>();
+            stage.entry_way_objects = new List<StageWayObjects>();
+            Transform entity = Obj("entity", stage.transform).transform;
+            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
+                Obj(layer, entity);
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.inputToMove = DIR.LEFT;
+            stage.entry_way = entry;
+            return stage;
+        }
+
+        /// <summary>The main camera of a stage, with the camera control and the image effects its effects drive.</summary>
+        static GameObject GameCamera()
+        {
+            GameObject cam = Camera();
+            foreach (System.Type effect in new[] { typeof(BlurOptimized), typeof(CameraMotionBlur), typeof(TiltShift), typeof(Twirl),
+                typeof(ScreenOverlay), typeof(VignetteAndChromaticAberration), typeof(Fisheye) })
+                ((Behaviour)cam.AddComponent(effect)).enabled = false;
+            cam.AddComponent<CameraEffectCtrl>();
+            cam.AddComponent<CameraCtrl>();
+            return cam;
         }
     }
 }

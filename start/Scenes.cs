@@ -26,6 +26,8 @@ namespace Start
             SceneManager.Register("LoadData", LoadData);
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("chapter2_scene1_tutor", Tutor);
+            SceneManager.Register("LoadProfile", LoadProfile);
+            SceneManager.Register("level1_hall_1", Hall);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             Prefabs.Register();
