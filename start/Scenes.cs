@@ -30,6 +30,10 @@ namespace Start
             SceneManager.Register("level1_hall_1", Hall);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("StatisticUI", Statistics);
+            SceneManager.Register("LoadPVPScene", LoadPVPScene);
+            SceneManager.Register("pvp_survival_1", SurvivalArena);
+            SceneManager.Register("pvp_wealthy_1", WealthyArena);
             Prefabs.Register();
         }
 
@@ -165,6 +169,7 @@ namespace Start
         static void StartStage()
         {
             GameObject cam = Camera();
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
             GameStage stage = Obj("stage").AddComponent<GameStage>();
