@@ -7,7 +7,7 @@ using static Start.Build;
 
 namespace Start
 {
-    /// <summary>The title screen's and the prologue's prefabs.</summary>
+    /// <summary>The title screen's prefabs.</summary>
     public static partial class Prefabs
     {
         /// <summary>The wishlist banner the title screen shows under its tips: the banner with its
@@ -25,16 +25,5 @@ namespace Start
             root.AddComponent<DMR_AD>();
             return root;
         }
-
-        /// <summary>The tutorial's key prompt: the key on the keyboard and on the pad, and what it does.</summary>
-        public static GameObject TutorUI() => Engine.BuildAsset(() =>
-        {
-            TutorUI tutor = Obj("TutorUI", null, typeof(RectTransform), typeof(TutorUI)).GetComponent<TutorUI>();
-            tutor.keyboard_image = Obj("keyboard_buttom", tutor.transform, typeof(Image)).GetComponent<Image>();
-            Obj("keyboard_text", tutor.keyboard_image.transform, typeof(TextMeshProUGUI));
-            tutor.joystick_image = Obj("joystick_buttom", tutor.transform, typeof(Image)).GetComponent<Image>();
-            Obj("do_text", tutor.transform, typeof(TextMeshProUGUI));
-            return tutor.gameObject;
-        });
     }
 }

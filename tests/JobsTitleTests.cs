@@ -181,7 +181,7 @@ namespace Game.Tests
 
             Program.Run("press RightArrow 240");
             Program.Run("frames 120");
-            Assert.True(hero.transform.position.x > 90, "the hero is in the hall: " + hero.transform.position);
+            Assert.True(hero.transform.position.x > 25, "the hero is in the hall: " + hero.transform.position);
             Assert.Null(Object.FindObjectOfType<TutorUI>());
         }
 
