@@ -172,7 +172,7 @@ namespace Start
         /// what it puts on the hero who wears it.</summary>
         static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
-            GameObject go = Obj(name, null, typeof(PhotonView));
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(DropEntity));
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
             Obj("shadow", go.transform, typeof(BoxCollider2D));
             Equipment equip = go.AddComponent<Equipment>();
@@ -372,6 +372,8 @@ namespace Start
         public static GameObject InGameUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            // It stays from stage to stage until the next UI root takes its place (UIMgr.Awake).
+            root.AddComponent<DontDestroyChangedScene>();
             UIMgr mgr = root.GetComponent<UIMgr>();
             Transform game = root.transform.Find("Game_Canvas");
             mgr.gameUICanvas = game;

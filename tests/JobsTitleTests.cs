@@ -124,6 +124,83 @@ namespace Game.Tests
             Assert.Equal("1.0", GameDataPersistance.GetProfileVersionInfo());
         }
 
+        /// <summary>A data folder with the start's save of a run to continue (start/Saves/continue),
+        /// its profile changed by the edit given.</summary>
+        static string ContinueSave(Action<System.Text.Json.Nodes.JsonObject> edit = null)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-title-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Saves", "continue", "PlayerPrefs.json")));
+            var profile = System.Text.Json.Nodes.JsonNode.Parse((string)prefs["string"]["profile"]).AsObject();
+            edit?.Invoke(profile["profile"].AsObject());
+            prefs["string"]["profile"] = profile.ToJsonString();
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
+            return dir;
+        }
+
+        /// <summary>The title menu opened on Continue, then Continue chosen.</summary>
+        static void Continue()
+        {
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.True(ContinueShown);
+            Assert.True(Selected(0));
+            Program.Run("press Return");
+        }
+
+        /// <summary>Job 2: Continue loads the saved run: the party is rebuilt from the profile (health,
+        /// weapon and armour, money) in the saved stage, with the stage's chest and NPC states.</summary>
+        [Fact]
+        public void ContinueRestoresThePartyInTheSavedStage()
+        {
+            Launch(ContinueSave());
+            Continue();
+            for (int i = 0; i < 1200 && !DDSystem.Instance.profileMgr.IsLoadEnd; i++)
+                Engine.Step();
+            Program.Run("frames 60");
+
+            Assert.True(DDSystem.Instance.profileMgr.IsLoadEnd);
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Assert.Equal("level1_hall_1", DDSystem.Instance.stageCtrl.cur_stage.stageName);
+            Hero hero = Assert.Single(DDSystem.Instance.heros);
+            Assert.Equal(130, hero.propertiesInspector.maxHp);
+            Assert.Equal(77, hero.propertiesInspector.CurrentHp);
+            Assert.Equal("Short_Sword", hero.Weapon.itemName);
+            Assert.Equal(11, hero.Weapon.Sync_Seed);
+            Assert.Equal("Leather_Armor", hero.Armor.itemName);
+            Assert.Equal(150, DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney());
+            Assert.False(DDSystem.Instance.profileMgr.profileHolder.GetCurStageChestState("chest_1"));
+            Assert.Equal(2, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState("smith"));
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+        }
+
+        /// <summary>A profile the menu takes for loadable but that can't be read (no stage seed) shows
+        /// the load error and goes back to the main menu.</summary>
+        [Fact]
+        public void UnreadableProfileBackToTheMenu()
+        {
+            Launch(ContinueSave(p => p.Remove("stageSeed")));
+            Continue();
+            Program.Run("frames 120");
+            Assert.Equal("Could not load the saved game", UIMgr.Instance.sceneChange.transform.Find("TipsText").GetComponent<TextMeshProUGUI>().text);
+            Program.Run("frames 300");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>A load that never ends (the saved armour is no item) is given up by the watchdog
+        /// after 25 seconds: back to the main menu.</summary>
+        [Fact]
+        public void StuckProfileLoadBackToTheMenuAfterTheWatchdog()
+        {
+            Launch(ContinueSave(p => p["hero_list"][0]["armor"]["name"] = "No_Such_Armor"));
+            Continue();
+            Program.Run("frames 1200");
+            Assert.False(DDSystem.Instance.profileMgr.IsLoadEnd);
+            Assert.NotEqual("MainMenu", SceneManager.GetActiveScene().name);
+            Program.Run("frames 600");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+
         /// <summary>Job 3: Single player sets up a one-player PVE run and the record slots load
         /// inside Photon's offline room.</summary>
         [Fact]
