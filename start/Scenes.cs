@@ -117,6 +117,8 @@ namespace Start
             Obj("PVPMgr", t, typeof(PVPMgr));
             // The UI calls sent to every client go through this view; it lives as long as the system.
             View(Obj("UIMessageRpcReceiver", t), 2).AddComponent<UIMessageRpcReceiver>();
+            // Kept beside the system (its Start finds it): voice chat, which leaving a game stops.
+            Obj("VoiceChatMgr", null, typeof(VoiceChatMgr), typeof(AudioSource));
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
         }

@@ -33,8 +33,16 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene { m_Name = Engine.activeSceneName ?? "" };
 
         /// <summary>As in Unity, the load happens at the start of the next frame.</summary>
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            // As in Unity, a scene with no name is not loaded (it is in no build).
+            if (string.IsNullOrEmpty(sceneName))
+            {
+                Debug.LogError("Scene '' couldn't be loaded because it has not been added to the build settings");
+                return;
+            }
             pending.Add(new Pending { name = sceneName, mode = mode, op = new AsyncOperation(), sync = true });
+        }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
         {
