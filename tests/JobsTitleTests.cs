@@ -124,6 +124,29 @@ namespace Game.Tests
             Assert.Equal("1.0", GameDataPersistance.GetProfileVersionInfo());
         }
 
+        /// <summary>The launch argument of a Steam invitation, "+connect_lobby &lt;lobby id&gt;", read by the
+        /// main menu once: the game tries to join that lobby, which is not here, and says so. (The start
+        /// is run as its own process: the menu reads the process's command line.)</summary>
+        [Fact]
+        public void ConnectLobbyArgumentJoinsTheLobbyGiven()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-title-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", "Start.dll +connect_lobby 109775241021358080")
+            {
+                WorkingDirectory = AppContext.BaseDirectory,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+            };
+            start.Environment["GAME_DATA_DIR"] = dir;
+            using var process = System.Diagnostics.Process.Start(start);
+            process.StandardInput.Write("frames 180\ntext UI_Root/Forward_Canvas/SceneChangeAnim/TipsText\nquit\n");
+            process.StandardInput.Close();
+            string log = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.Contains("[text] UI_Root/Forward_Canvas/SceneChangeAnim/TipsText = Could not join the room", log);
+        }
+
         /// <summary>A data folder with the start's save of a run to continue (start/Saves/continue),
         /// its profile changed by the edit given.</summary>
         static string ContinueSave(Action<System.Text.Json.Nodes.JsonObject> edit = null)
