@@ -43,6 +43,16 @@ namespace Start
             entry.inputToMove = DIR.LEFT;
             stage.entry_way = entry;
             Obj("GameSceneChange", null, typeof(GameSceneChange));
+            // A chest, named by its place in the stage (its Start makes it chest_0_level_1_N).
+            GameObject chest = View(Obj("chest", stage.transform.Find("entity/other"), typeof(Rigidbody2D)), 40);
+            chest.GetComponent<Rigidbody2D>().gravityScale = 0;
+            chest.transform.position = new Vector3(6, 0, 0);
+            Obj("noumenon", chest.transform, typeof(SpriteRenderer));
+            Obj("shadow", chest.transform, typeof(BoxCollider2D));
+            BoxCollider2D open = Obj("chest_collide", chest.transform, typeof(BoxCollider2D), typeof(SceneItemCollideDetector)).GetComponent<BoxCollider2D>();
+            open.isTrigger = true;
+            Anim(chest, "idle", "open", "opened");
+            chest.AddComponent<Chest>();
         }
     }
 }

@@ -172,7 +172,8 @@ namespace Game.Tests
         }
 
         /// <summary>Job 2: Continue loads the saved run: the party is rebuilt from the profile (health,
-        /// weapon and armour, money) in the saved stage, with the stage's chest and NPC states.</summary>
+        /// weapon and armour, money) in the saved stage, whose chest the run had opened stands open;
+        /// the stage's NPC states are back.</summary>
         [Fact]
         public void ContinueRestoresThePartyInTheSavedStage()
         {
@@ -192,7 +193,10 @@ namespace Game.Tests
             Assert.Equal(11, hero.Weapon.Sync_Seed);
             Assert.Equal("Leather_Armor", hero.Armor.itemName);
             Assert.Equal(150, DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney());
-            Assert.False(DDSystem.Instance.profileMgr.profileHolder.GetCurStageChestState("chest_1"));
+            // The chest the run had opened stands open.
+            Chest chest = Object.FindObjectOfType<Chest>();
+            Assert.Equal("chest_0_level_1_1", chest.name);
+            Assert.True(chest.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("opened"));
             Assert.Equal(2, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState("smith"));
             Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
         }
