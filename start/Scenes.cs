@@ -34,6 +34,7 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            RegisterLobby();
             Prefabs.Register();
         }
 
@@ -45,6 +46,7 @@ namespace Start
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
+            lobby.AddComponent<SensitiveWordFilterCtrl>();
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
@@ -86,6 +88,7 @@ namespace Start
             View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
+            OnlineObjects();
         }
 
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
@@ -117,8 +120,6 @@ namespace Start
             Obj("PVPMgr", t, typeof(PVPMgr));
             // The UI calls sent to every client go through this view; it lives as long as the system.
             View(Obj("UIMessageRpcReceiver", t), 2).AddComponent<UIMessageRpcReceiver>();
-            // Kept beside the system (its Start finds it): voice chat, which leaving a game stops.
-            Obj("VoiceChatMgr", null, typeof(VoiceChatMgr), typeof(AudioSource));
             system.AddComponent<DDSystem>();
             system.AddComponent<DontDestroyChangedScene>();
         }
@@ -229,10 +230,7 @@ namespace Start
         static void StageCamera()
         {
             GameObject cam = Camera();
-            foreach (System.Type effect in new[] { typeof(UnityStandardAssets.ImageEffects.BlurOptimized), typeof(UnityStandardAssets.ImageEffects.CameraMotionBlur),
-                typeof(UnityStandardAssets.ImageEffects.TiltShift), typeof(UnityStandardAssets.ImageEffects.Twirl), typeof(UnityStandardAssets.ImageEffects.ScreenOverlay),
-                typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(UnityStandardAssets.ImageEffects.Fisheye) })
-                ((Behaviour)cam.AddComponent(effect)).enabled = false;
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
         }
