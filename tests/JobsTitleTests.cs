@@ -132,7 +132,7 @@ namespace Game.Tests
         {
             string dir = Path.Combine(Path.GetTempPath(), "jobs-title-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
-            var start = new System.Diagnostics.ProcessStartInfo("dotnet", "Start.dll +connect_lobby 109775241021358080")
+            var start = new System.Diagnostics.ProcessStartInfo("dotnet", "Start.dll +connect_lobby 104145741382942727")
             {
                 WorkingDirectory = AppContext.BaseDirectory,
                 RedirectStandardInput = true,

@@ -9,7 +9,7 @@ namespace Steamworks
     public enum EChatEntryType { k_EChatEntryTypeInvalid = 0, k_EChatEntryTypeChatMsg = 1 }
     public enum EVoiceResult { k_EVoiceResultOK = 0, k_EVoiceResultNotInitialized = 1, k_EVoiceResultNotRecording = 2, k_EVoiceResultNoData = 3 }
     public enum EUniverse { k_EUniverseInvalid = 0, k_EUniversePublic = 1 }
-    public enum EAccountType { k_EAccountTypeInvalid = 0, k_EAccountTypeIndividual = 1, k_EAccountTypeChat = 8 }
+    public enum EAccountType { k_EAccountTypeInvalid = 0, k_EAccountTypeIndividual = 1, k_EAccountTypeChat = 7 }
 
     public partial struct AccountID_t : IEquatable<AccountID_t>
     {
@@ -54,7 +54,7 @@ namespace Steamworks
     {
         public ulong m_SteamID;
         public static readonly CSteamID Nil = new CSteamID();
-        internal const uint k_EChatInstanceFlagLobby = 0x000FFFFF + 1 >> 2;
+        internal const uint k_EChatInstanceFlagLobby = 0x000FFFFF + 1 >> 3;
 
         public CSteamID(ulong ulSteamID) { m_SteamID = ulSteamID; }
 
