@@ -9,7 +9,8 @@ namespace Solvenex
     /// load to the master (RpcLoadPVPSceneOver), which then starts the run of matches. In a match
     /// scene each client reports its load (RpcPVPCountPlayerNum); once all have, every client sets
     /// the match up (RpcPVPUnCover): the mode's room (modeTrans, with its PVP_InitPara_Ctrl) is
-    /// configured, the heroes are placed at their born points and the match starts.
+    /// configured, the heroes are placed at their born points, the clock counts down and the
+    /// players take control as the match starts.
     /// </summary>
     public class PVPStageCtrl : MonoBehaviour
     {
@@ -59,7 +60,8 @@ namespace Solvenex
         public IEnumerator RpcUnCover()
         {
             ddSystem.stageCtrl.EveryClientsLoadSceneOver();
-            while (ddSystem.pvpMgr.pvpMode == null)
+            // The heroes are spawned once every client has loaded (SpawnPlayer), a few frames on.
+            while (ddSystem.pvpMgr.pvpMode == null || ddSystem.heros.Count < GameSettingMgr.singleton.player_num)
             {
                 yield return new WaitForEndOfFrame();
             }
@@ -93,6 +95,8 @@ namespace Solvenex
                     continue;
                 }
                 hero.transform.parent = ddSystem.stageCtrl.cur_stage.hero_layer;
+                // The weapon and armour the match's rules give (none in an empty-handed match).
+                hero.PVPModeRebornChangeEquip();
                 if (positionDataMgr != null)
                 {
                     positionDataMgr.SetPlayerBornTransfrom(hero, hero.PlayerIndex);
@@ -104,6 +108,15 @@ namespace Solvenex
                 ddSystem.camCtrl.StartPVPModeCameraMove(true);
             }
             UIMgr.Instance.sceneChange.UnCover();
+            // The match clock counts down its four images (0.8 s each); the players take control
+            // and the match starts with the last one.
+            UI_PVPGameUI gameUI = GameObject.FindObjectOfType<UI_PVPGameUI>();
+            if (gameUI != null)
+            {
+                gameUI.Show();
+                yield return new WaitForSeconds(2.4f);
+            }
+            ddSystem.inputCtrl.inputLayer = InputController.InputLayer.GAME;
             ddSystem.pvpMgr.pvpMode.StartGameMode();
         }
     }

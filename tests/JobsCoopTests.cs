@@ -142,7 +142,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Two players start the arena: each has a hero on his own team in the first match; the last
+        /// Two players start the arena: each has a hero on his own team in the first match, armed by
+        /// the match's rules and moved by his own keys; the last
         /// hero standing wins it and the end-of-match screen waits for Continue or Back; the records
         /// are not saved, and no achievement progress is kept.
         /// </summary>
@@ -155,6 +156,12 @@ namespace Game.Tests
             Assert.Equal(2, DDSystem.Instance.heros.Count);
             Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
             Assert.NotEqual(first.MyTeamType, second.MyTeamType);
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.NotNull(first.Weapon);
+            Assert.NotNull(second.Weapon);
+            float x = second.transform.position.x;
+            Run("pad 1 DPadLeft 30");   // the second player's hero walks towards the first
+            Assert.True(second.transform.position.x < x - 1);
 
             second.die();
             Run("frames 600");
