@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterTipBoxes();
             RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
@@ -127,6 +128,9 @@ namespace Start
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
+            hitBox.tag = "mDamage_collider";   // what enemies are hit by
+            // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
+            // has no curves, so it stays off.
             hitBox.enabled = false;
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
@@ -204,6 +208,7 @@ namespace Start
             for (int i = 0; i < 4; i++)
             {
                 Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                tree.gameObject.SetActive(i < 3);
                 AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
                 genius.genius_name = Build.Text(types[i] + " Up");
                 genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
@@ -234,11 +239,10 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Transform startMenu = Obj("menu_list", start.transform).transform;
+            Transform startList = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
             foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
-                start.menuList.Add(Obj("select", Text(entry, startMenu).transform));
-            // Local co-op: a seat for each of four players, start and back.
+                start.menuList.Add(Obj("select", Text(entry, startList).transform));
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
             LocalCoop(coop);
             Options(menu);
@@ -275,7 +279,7 @@ namespace Start
             selected.menu_list = new List<GameObject>();
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
-            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
             return root;
         });
 
@@ -329,6 +333,18 @@ namespace Start
             return root;
         });
 
+        /// <summary>The tutorial's tip: the key and pad button for an action, and what it does.</summary>
+        public static GameObject TutorUI() => Engine.BuildAsset(() =>
+        {
+            TutorUI tutor = Obj("TutorUI", null, typeof(RectTransform), typeof(TutorUI)).GetComponent<TutorUI>();
+            GameObject key = Obj("keyboard_buttom", tutor.transform);
+            Text("keyboard_text", key.transform);
+            tutor.keyboard_image = key.AddComponent<Image>();
+            tutor.joystick_image = Obj("joystick_buttom", tutor.transform).AddComponent<Image>();
+            Text("do_text", tutor.transform);
+            return tutor.gameObject;
+        });
+
         /// <summary>The speech bubble a creature talks in, with the key that goes on.</summary>
         public static GameObject DialogBox()
         {
@@ -368,6 +384,7 @@ namespace Start
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Pause(menu);
+            GameOver(menu, game);
             return root;
         });
 

@@ -69,15 +69,15 @@ namespace Start
                     Click(rest);
                     Engine.Step();
                     return true;
-                case "pad":
-                    PadCommands.Press(rest);
-                    return true;
                 case "text":
                     GameObject shown = GameObject.Find(rest);
                     Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : shown.GetComponent<TMPro.TextMeshProUGUI>()?.text));
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
+                    return true;
+                case "pad":
+                    PadCommands.Press(rest);
                     return true;
                 case "quit":
                     return false;
