@@ -23,6 +23,14 @@ namespace Start
             Obj("PVP_StageCtrl", null, typeof(PVPStageCtrl));
         }
 
+        /// <summary>The arena statistics: its controller spawns the statistics UI root and shows each
+        /// player's card once every client has loaded.</summary>
+        static void ArenaStatistics()
+        {
+            Camera();
+            Obj("PVPStatisticsCtrl", null, typeof(PVPStatisticCtrl)).GetComponent<PVPStatisticCtrl>().ui_statistics_list = PerLanguage(Prefabs.StatisticsUI());
+        }
+
         static void SurvivalArena() => Arena("pvp_survival_1", typeof(PVPSurvivalMode));
 
         static void WealthyArena()

@@ -32,6 +32,7 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             Prefabs.Register();
         }
 

@@ -178,6 +178,18 @@ namespace Game.Tests
             Assert.Equal(records, PlayerPrefs.GetString("data"));
         }
 
+        /// <summary>The arena statistics (the scene SceneChange's LocalPVPStaticsUI loads; no screen of
+        /// the game asks for it) shows the statistics once the master counts every client loaded.</summary>
+        [Fact]
+        public void ArenaStatisticsAreShown()
+        {
+            StartArena(1);
+            UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LocalPVPStaticsUI);
+            Run("frames 300");
+            Assert.Equal("LocalPVPStatisticUI", SceneManager.GetActiveScene().name);
+            Assert.Equal(Vector3.zero, UIMgr.Instance.statisticsUI.transform.localPosition);
+        }
+
         /// <summary>When the clock runs out before anyone has won, the match ends with no winner.</summary>
         [Fact]
         public void ArenaMatchEndsWithNoWinnerWhenTheClockRunsOut()
