@@ -253,6 +253,13 @@ namespace Start
         public static GameObject RecordUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            RecordPanel(menu);
+            return root;
+        });
+
+        /// <summary>The record slots panel, in the record scene's root and the lobby's.</summary>
+        static RecordUI RecordPanel(Transform menu)
+        {
             RecordUI record = Obj("RecordUI", menu, typeof(RecordUI)).GetComponent<RecordUI>();
             Transform t = record.transform;
             record.item_list = new List<GameObject>();
@@ -280,8 +287,8 @@ namespace Start
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
             selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
-            return root;
-        });
+            return record;
+        }
 
         /// <summary>The UI root of the genius scene: a grid for each genius tree, the 31 genius cells the
         /// keys move through (cell 31 is the finish entry), the texts and the death spirit's talk.</summary>

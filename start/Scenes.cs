@@ -33,6 +33,7 @@ namespace Start
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
+            RegisterLobby();
             Prefabs.Register();
         }
 
@@ -44,6 +45,7 @@ namespace Start
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
+            lobby.AddComponent<SensitiveWordFilterCtrl>();
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
@@ -85,6 +87,7 @@ namespace Start
             View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
+            OnlineObjects();
         }
 
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
