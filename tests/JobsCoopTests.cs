@@ -190,14 +190,18 @@ namespace Game.Tests
             Assert.Equal(Vector3.zero, UIMgr.Instance.statisticsUI.transform.localPosition);
         }
 
-        /// <summary>When the clock runs out before anyone has won, the match ends with no winner.</summary>
+        /// <summary>When the clock runs out before anyone has won, the match ends with no winner;
+        /// Back (right, then confirm) on the end-of-match screen returns to the main menu.</summary>
         [Fact]
-        public void ArenaMatchEndsWithNoWinnerWhenTheClockRunsOut()
+        public void ArenaMatchEndsWithNoWinnerWhenTheClockRunsOutAndBackLeaves()
         {
             PVPMode mode = StartArena(1);
-            Run("frames " + (int)(mode.game_time * 60 + 60));
+            Run("frames " + (int)(mode.game_time * 60 + 600));
             Assert.True(mode.IsEndMode);
             Assert.Equal(Creature.TeamType.Enemy, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Run("press RightArrow", "frames 10", "press Return", "frames 600");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Null(DDSystem.Instance.pvpMgr.pvpMode);
         }
 
         /// <summary>The wealth arena: a hero who falls while others stand drops half his gold as
