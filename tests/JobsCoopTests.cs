@@ -142,7 +142,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Two players start the arena: each has a hero on his own team in the first match; the last
+        /// Two players start the arena: each has a hero on his own team in the first match, armed by
+        /// the match's rules and moved by his own keys; the last
         /// hero standing wins it and the end-of-match screen waits for Continue or Back; the records
         /// are not saved, and no achievement progress is kept.
         /// </summary>
@@ -155,6 +156,12 @@ namespace Game.Tests
             Assert.Equal(2, DDSystem.Instance.heros.Count);
             Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
             Assert.NotEqual(first.MyTeamType, second.MyTeamType);
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.NotNull(first.Weapon);
+            Assert.NotNull(second.Weapon);
+            float x = second.transform.position.x;
+            Run("pad 1 DPadLeft 30");   // the second player's hero walks towards the first
+            Assert.True(second.transform.position.x < x - 1);
 
             second.die();
             Run("frames 600");
@@ -171,14 +178,30 @@ namespace Game.Tests
             Assert.Equal(records, PlayerPrefs.GetString("data"));
         }
 
-        /// <summary>When the clock runs out before anyone has won, the match ends with no winner.</summary>
+        /// <summary>The arena statistics (the scene SceneChange's LocalPVPStaticsUI loads; no screen of
+        /// the game asks for it) shows the statistics once the master counts every client loaded.</summary>
         [Fact]
-        public void ArenaMatchEndsWithNoWinnerWhenTheClockRunsOut()
+        public void ArenaStatisticsAreShown()
+        {
+            StartArena(1);
+            UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LocalPVPStaticsUI);
+            Run("frames 300");
+            Assert.Equal("LocalPVPStatisticUI", SceneManager.GetActiveScene().name);
+            Assert.Equal(Vector3.zero, UIMgr.Instance.statisticsUI.transform.localPosition);
+        }
+
+        /// <summary>When the clock runs out before anyone has won, the match ends with no winner;
+        /// Back (right, then confirm) on the end-of-match screen returns to the main menu.</summary>
+        [Fact]
+        public void ArenaMatchEndsWithNoWinnerWhenTheClockRunsOutAndBackLeaves()
         {
             PVPMode mode = StartArena(1);
-            Run("frames " + (int)(mode.game_time * 60 + 60));
+            Run("frames " + (int)(mode.game_time * 60 + 600));
             Assert.True(mode.IsEndMode);
             Assert.Equal(Creature.TeamType.Enemy, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Run("press RightArrow", "frames 10", "press Return", "frames 600");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.Null(DDSystem.Instance.pvpMgr.pvpMode);
         }
 
         /// <summary>The wealth arena: a hero who falls while others stand drops half his gold as
