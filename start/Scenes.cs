@@ -32,6 +32,7 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            RegisterLobby();
             Prefabs.Register();
         }
 
@@ -43,6 +44,7 @@ namespace Start
             GameObject lobby = View(Obj("NetworkGameLobbyCtrl"), 4);
             lobby.AddComponent<SteamGameLobbyCtrl>();
             lobby.AddComponent<PunGameLobbyCtrl>();
+            lobby.AddComponent<SensitiveWordFilterCtrl>();
             Obj("DiscordController", lobby.transform, typeof(DiscordController));   // kept with the lobby controller
             GameObject play = Obj("TestSetPlay", null, typeof(TestSetPlay));
             Obj("ResolutionMgr", null, typeof(ResolutionMgr));
@@ -84,6 +86,7 @@ namespace Start
             View(Obj("CheatChecker"), 3).AddComponent<CheatChecker>();
 
             System();
+            OnlineObjects();
         }
 
         /// <summary>The system object: DDSystem and the managers its Awake finds under it.</summary>
@@ -253,6 +256,7 @@ namespace Start
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
+            Play.StartStage(stage);
         }
 
         static Animator Gate(string name, Transform parent, Vector3 position)
