@@ -91,11 +91,10 @@ namespace Start
             return single;
         }
 
-        /// <summary>The hero's animator states: moving, falling and getting up, and the combo attacks of
-        /// the "attack" state machine, each of which strikes with its action partway through.
-        /// The Animator stand-in has no transitions: where the controller would go back to idle when
-        /// a clip ends (getting up, an attack done), the clip ends with an event that plays idle
-        /// (HeroAnim.jump_to_idle).</summary>
+        /// <summary>The hero's animator states (idle the default): moving, falling and getting up, and the
+        /// combo attacks of the "attack" state machine, each of which strikes with its action partway
+        /// through and switches the body's hit box on for the swing. Getting up, being hit and an attack
+        /// go back to idle when their clips end.</summary>
         public static RuntimeAnimatorController HeroController()
         {
             var clips = new List<AnimationClip>();
@@ -104,20 +103,19 @@ namespace Start
             foreach (string state in new[] { "fellDown:1", "beAttackedA:0.3", "beAttackedB:0.3" })
             {
                 string[] named = state.Split(':');
-                AnimationClip clip = new AnimationClip { name = named[0], length = float.Parse(named[1], System.Globalization.CultureInfo.InvariantCulture) };
-                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
-                clips.Add(clip);
+                clips.Add(new AnimationClip { name = named[0], length = float.Parse(named[1], System.Globalization.CultureInfo.InvariantCulture) });
             }
             foreach (string attack in new[] { "attackA", "attackAA", "attackAAA", "attackAAAA" })
             {
                 AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
                 clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
-                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOn", time = 0.15f });
-                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOff", time = 0.3f });
-                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
+                clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.15f, 0.3f));
                 clips.Add(clip);
             }
-            return new RuntimeAnimatorController("Character", clips.ToArray());
+            var controller = new RuntimeAnimatorController("Character", clips.ToArray());
+            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA" })
+                controller.AddTransition(state, "idle");
+            return controller;
         }
 
         /// <summary>The hero: its body (with the hit box and dialog box), the shadow its feet stand on,
@@ -133,13 +131,11 @@ namespace Start
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
             hitBox.tag = "mDamage_collider";   // what enemies are hit by
-            // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
-            // has no curves, so it stays off.
+            // Off but while an attack clip's curve switches it on.
             hitBox.enabled = false;
             hitBox.gameObject.tag = "mDamage_collider";
             hitBox.size = new Vector2(1.5f, 1f);
             hitBox.offset = new Vector2(0.75f, 0f);
-            hero.AddComponent<Clips>();
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
@@ -413,7 +409,7 @@ namespace Start
             Obj("Game_Canvas", root.transform, typeof(Canvas));
             GameObject cover = Obj("SceneChangeAnim", forward, typeof(SceneChange));
             // It plays on unscaled time: a paused game (time stopped) still covers the screen to leave.
-            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
+            Anim(cover, "empty", "cover@OnCover,LoadStage", "default", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
             Text("TipsText", cover.transform);
             UIMgr mgr = root.AddComponent<UIMgr>();
             mgr.forwardCanvas = forward;

@@ -61,6 +61,12 @@ namespace UnityEngine
         internal override string StatePath(string shortName) =>
             runtimeAnimatorController != null ? runtimeAnimatorController.StatePath(shortName) : base.StatePath(shortName);
 
+        internal override string DefaultState() =>
+            runtimeAnimatorController != null ? runtimeAnimatorController.DefaultState() : base.DefaultState();
+
+        internal override string ExitTransition(string shortName) =>
+            runtimeAnimatorController != null ? runtimeAnimatorController.ExitTransition(shortName) : base.ExitTransition(shortName);
+
         internal override AnimationClip ClipForState(string shortName)
         {
             if (shortName == null) return null;

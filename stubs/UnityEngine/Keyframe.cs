@@ -1,0 +1,18 @@
+// Stand-in for the Unity engine (UnityEngine): Keyframe (a key of an AnimationCurve: time, value and tangents).
+namespace UnityEngine
+{
+    public partial struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+
+        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
+    }
+}
