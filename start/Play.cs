@@ -18,9 +18,23 @@ namespace Start
         {
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
+            Resources.Register("Lesser_Healing_Potion", HealingPotion);
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
             Resources.Register("UI/Game/money", () => Obj("money", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyAnim)));
             Resources.Register("UI/Game/money_fly", () => Obj("money_fly", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyFlyAnim)));
+        }
+
+        /// <summary>The hero's clips of using a bag item: drinking a potion, setting off an active prop
+        /// (or a trap): the item takes effect midway, then the hero stands again.</summary>
+        public static IEnumerable<AnimationClip> HeroClips()
+        {
+            foreach (string state in new[] { "drinkPotion", "activeItem", "trapped" })
+            {
+                AnimationClip clip = new AnimationClip { name = state, length = 0.6f };
+                clip.AddEvent(new AnimationEvent { functionName = "UseItem", time = 0.3f });
+                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
+                yield return clip;
+            }
         }
 
         /// <summary>The scenes of the run after the start stage (registered after it, as in the build list).</summary>
@@ -35,6 +49,9 @@ namespace Start
         {
             stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-30f, 0f, 0f));
             stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)));
+            // A potion on the floor left of the spawn points.
+            GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-4f, 0f, 0f), Quaternion.identity, 0);
+            potion.transform.SetParent(stage.transform.Find("entity/item"), true);
 
             // The master makes the stage's monsters over the network, so that every client has them.
             GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(5f, 0f, 0f), Quaternion.identity, 0);
@@ -96,6 +113,32 @@ namespace Start
         }
 
         static TMPro.TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TMPro.TextMeshProUGUI>();
+
+        /// <summary>A lesser healing potion lying in the stage: a hero standing by it picks it up with the
+        /// key; drunk, it gives back 30% of the hero's life at once.</summary>
+        static GameObject HealingPotion()
+        {
+            GameObject go = Obj("Lesser_Healing_Potion", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            BoxCollider2D feet = Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>();
+            feet.isTrigger = true;
+            go.AddComponent<DropEntity>();
+            AttributePotion potion = go.AddComponent<AttributePotion>();
+            potion.itemName = "Lesser_Healing_Potion";
+            potion.icon = Resources.Load<Sprite>("Potions/Lesser_Healing_Potion");
+            potion.type = Potion.PotionType.Lesser_Healing_Potion;
+            potion.powerValue = 30;
+            potion.duration = 0;
+            potion.drink_audio = string.Empty;
+            potion.itemNameForShow = Build.Text("Lesser Healing Potion");
+            potion.intro = Build.Text("Gives back some life.");
+            potion.pickupDialog = Build.Text("A healing potion.");
+            potion.useDialog = Build.Text("I feel better.");
+            potion.drink_tips = Build.Text("Healed");
+            potion.resist_drink_tips = Build.Text("Resisted");
+            return go;
+        }
 
         /// <summary>A damage number: its text, and the clips that show it rising on either side and then
         /// free it for reuse.</summary>

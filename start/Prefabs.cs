@@ -117,6 +117,7 @@ namespace Start
                 clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 clips.Add(clip);
             }
+            clips.AddRange(Play.HeroClips());
             return new RuntimeAnimatorController("Character", clips.ToArray());
         }
 

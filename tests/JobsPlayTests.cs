@@ -112,6 +112,37 @@ namespace Start.Tests
             Assert.Contains(Play.Level1Stage, GameDataPersistance.GetProfile());
         }
 
+        /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
+        /// spawn with the pickup key; in the bag it goes by an unknown name until drunk; the use key
+        /// drinks it: its kind is known from then on and it leaves the bag.</summary>
+        [Fact]
+        public void PotionPickedUpIsUnknownUntilDrunk()
+        {
+            Hero hero = ToStartStage();
+            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
+            {
+                Vector3 d = potion.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Assert.Same(potion, hero.FocusItemOnGround);
+            for (int i = 0; i < 10 && bag.GetCurrentItem() != potion; i++)
+            {
+                Program.Run("press Return");
+                Program.Run("frames 10");
+            }
+            Assert.Same(potion, bag.GetCurrentItem());
+            Assert.NotEqual("Lesser Healing Potion", potion.GetItemName());
+            Assert.False(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+
+            Program.Run("press I");
+            Program.Run("frames 60");
+            Assert.True(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+            Assert.Equal("Lesser Healing Potion", potion.GetItemName());
+            Assert.NotSame(potion, bag.GetCurrentItem());
+        }
+
         /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
         /// hides it.</summary>
         [Fact]
