@@ -160,7 +160,7 @@ namespace Start
             return go;
         }
 
-        /// <summary>A slime: its body that is hit, its hit box, its shadow, its table data (30 HP,
+        /// <summary>A slime: its body that is hit, its hit box, its shadow, its table data (300 HP,
         /// sure to drop coins) and its AI; its animator's clips (waking, hurt, death).</summary>
         static GameObject Slime()
         {
@@ -180,7 +180,7 @@ namespace Start
             MonsterData data = go.AddComponent<MonsterData>();
             data.Name = "Slime";
             data.Manual_Name = "Slime";
-            data.hp = 30;
+            data.hp = 300;
             data.attack = 5;
             data.Speed = 100;
             data.Attack_Dis = 100;

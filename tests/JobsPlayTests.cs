@@ -51,18 +51,22 @@ namespace Start.Tests
         }
 
         /// <summary>Job 1: the hero walks up to the start stage's slime and strikes it with K until it
-        /// dies (at zero life); its death drops coins through the drop systems.</summary>
+        /// dies: a blow that lands takes life, and it dies at zero; its death drops coins through the drop systems.</summary>
         [Fact]
         public void HeroStrikesSlimeUntilItDiesAndDropsCoins()
         {
             Hero hero = ToStartStage();
             Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            int hp = slime.propertiesInspector.CurrentHp;
+            bool hurtButAlive = false;
             for (int i = 0; i < 40 && slime.IsAlive; i++)
             {
                 Assert.True(Approach(hero, slime.transform, 1.2f));
                 Program.Run("press K");
                 Program.Run("frames 30");
+                hurtButAlive |= slime.IsAlive && slime.propertiesInspector.CurrentHp < hp;
             }
+            Assert.True(hurtButAlive, "a blow took life without killing");
             Assert.False(slime.IsAlive);
             Assert.Equal(0, slime.propertiesInspector.CurrentHp);
             Program.Run("frames 60");
