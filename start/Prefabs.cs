@@ -112,8 +112,9 @@ namespace Start
                 clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.15f, 0.3f));
                 clips.Add(clip);
             }
+            clips.AddRange(Play.HeroClips());
             var controller = new RuntimeAnimatorController("Character", clips.ToArray());
-            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA" })
+            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped" })
                 controller.AddTransition(state, "idle");
             return controller;
         }
@@ -186,6 +187,8 @@ namespace Start
             equip.type = type;
             equip.category = category;
             equip.manual_intor = Build.Text(name.Replace('_', ' '));
+            equip.itemNameForShow = Build.Text(name.Replace('_', ' '));
+            equip.intro = Build.Text(name.Replace('_', ' '));
             equip.basicAttributes = new List<Solvenex.Equipment.EquipAttribute>
             {
                 new Solvenex.Equipment.EquipAttribute { type = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipAttributeType.ATTACK : Solvenex.Equipment.EquipAttributeType.DEFENCE, value = 5 },
@@ -394,6 +397,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Play.GameUI(game);
             Pause(menu);
             GameOver(menu, game);
             return root;

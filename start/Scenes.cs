@@ -28,6 +28,7 @@ namespace Start
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("chapter2_scene1_tutor", Tutor);
+            Play.RegisterScenes();
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);

@@ -51,18 +51,22 @@ namespace Start.Tests
         }
 
         /// <summary>Job 1: the hero walks up to the start stage's slime and strikes it with K until it
-        /// dies (at zero life); its death drops coins through the drop systems.</summary>
+        /// dies: a blow that lands takes life, and it dies at zero; its death drops coins through the drop systems.</summary>
         [Fact]
         public void HeroStrikesSlimeUntilItDiesAndDropsCoins()
         {
             Hero hero = ToStartStage();
             Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            int hp = slime.propertiesInspector.CurrentHp;
+            bool hurtButAlive = false;
             for (int i = 0; i < 40 && slime.IsAlive; i++)
             {
                 Assert.True(Approach(hero, slime.transform, 1.2f));
                 Program.Run("press K");
                 Program.Run("frames 30");
+                hurtButAlive |= slime.IsAlive && slime.propertiesInspector.CurrentHp < hp;
             }
+            Assert.True(hurtButAlive, "a blow took life without killing");
             Assert.False(slime.IsAlive);
             Assert.Equal(0, slime.propertiesInspector.CurrentHp);
             Program.Run("frames 60");
@@ -95,6 +99,70 @@ namespace Start.Tests
                     Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
             }
             Assert.Equal(money + coin.value, bag.GetMoney());
+        }
+
+        /// <summary>Job 5: the hero holding its weapon walks right into the start stage's exit: the next
+        /// stage loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
+        [Fact]
+        public void HeroWithWeaponWalksIntoTheExitAndTheNextStageLoadsAndIsSaved()
+        {
+            Hero hero = ToStartStage();
+            for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal(Play.Level1Stage, SceneManager.GetActiveScene().name);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.hero_layer, hero.transform.parent);
+            Assert.Equal(Play.Level1Stage, DDSystem.Instance.profileMgr.StageName);
+            Assert.Contains(Play.Level1Stage, GameDataPersistance.GetProfile());
+        }
+
+        /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
+        /// spawn with the pickup key; in the bag it goes by an unknown name until drunk; the use key
+        /// drinks it: its kind is known from then on and it leaves the bag.</summary>
+        [Fact]
+        public void PotionPickedUpIsUnknownUntilDrunk()
+        {
+            Hero hero = ToStartStage();
+            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
+            {
+                Vector3 d = potion.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Assert.Same(potion, hero.FocusItemOnGround);
+            for (int i = 0; i < 10 && bag.GetCurrentItem() != potion; i++)
+            {
+                Program.Run("press Return");
+                Program.Run("frames 10");
+            }
+            Assert.Same(potion, bag.GetCurrentItem());
+            Assert.NotEqual("Lesser Healing Potion", potion.GetItemName());
+            Assert.False(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+
+            Program.Run("press I");
+            Program.Run("frames 60");
+            Assert.True(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+            Assert.Equal("Lesser Healing Potion", potion.GetItemName());
+            Assert.NotSame(potion, bag.GetCurrentItem());
+        }
+
+        /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
+        /// hides it.</summary>
+        [Fact]
+        public void TabShowsTheHerosStatsAndHidesThem()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press Tab");
+            Program.Run("frames 60");
+            Assert.True(hero.IsShowProperties);
+            Transform grid = UnityEngine.Object.FindObjectOfType<PropertiesInspectorUI>().transform.Find("scroll_rect/grid");
+            Assert.StartsWith(((int)hero.propertiesInspector.attack).ToString(), grid.Find("Attack/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.StartsWith(((int)hero.propertiesInspector.defence).ToString(), grid.Find("Defend/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Contains("Short", grid.Find("Weapon/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Program.Run("press Tab");
+            Program.Run("frames 60");
+            Assert.False(hero.IsShowProperties);
         }
 
         /// <summary>Job 8: Escape pauses a run offline: time stops (the slime stands still, the hero
