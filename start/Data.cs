@@ -93,9 +93,14 @@ namespace Start
 
         public static void Supplies(SuppliesMgr mgr)
         {
-            SupplyInfo apple = Item<SupplyInfo>(Supply.SupplyType.Apple.ToString());
-            apple.supplyType = Supply.SupplyType.Apple;
-            mgr.supplies = new List<SupplyInfo> { apple };
+            // In the order the drop roll reads them: apple, banana, chicken, dumpling.
+            mgr.supplies = new List<SupplyInfo>();
+            foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
+            {
+                SupplyInfo info = Item<SupplyInfo>(type.ToString());
+                info.supplyType = type;
+                mgr.supplies.Add(info);
+            }
         }
 
         public static void Coins(CoinMgr mgr)

@@ -19,6 +19,8 @@ namespace Start
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
+            foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
+                Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
             Resources.Register("UI/Game/money", () => Obj("money", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyAnim)));
             Resources.Register("UI/Game/money_fly", () => Obj("money_fly", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyFlyAnim)));
@@ -43,18 +45,19 @@ namespace Start
             UnityEngine.SceneManagement.SceneManager.Register(Level1Stage, Level1);
         }
 
-        /// <summary>The start stage's way in (where the heroes came from) and its way out to the right,
-        /// a trigger the heroes walk into; and its monsters: a slime a few steps right of the spawn points.</summary>
+        /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
+        /// potion in the first room; and a slime in the hall.</summary>
         public static void StartStage(GameStage stage)
         {
-            stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-30f, 0f, 0f));
-            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)));
-            // A potion on the floor left of the spawn points.
-            GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-4f, 0f, 0f), Quaternion.identity, 0);
+            // The stage's floor reaches up to the hall (monsters outside the floor are removed).
+            stage.up_ground_y = 16f;
+            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 12f, 0f)));
+            // A potion on the floor of the first room, left of the spawn points.
+            GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
 
             // The master makes the stage's monsters over the network, so that every client has them.
-            GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(5f, 0f, 0f), Quaternion.identity, 0);
+            GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(16f, 12f, 0f), Quaternion.identity, 0);
             slime.name = "Slime";
             slime.transform.SetParent(stage.transform.Find("entity/monster"), true);
             // The controller's entry state.
@@ -137,6 +140,25 @@ namespace Start
             potion.useDialog = Build.Text("I feel better.");
             potion.drink_tips = Build.Text("Healed");
             potion.resist_drink_tips = Build.Text("Resisted");
+            return go;
+        }
+
+        /// <summary>Food lying in the stage: picked up by key, eaten from the bag for some life.</summary>
+        static GameObject Food(Supply.SupplyType type)
+        {
+            GameObject go = Obj(type.ToString(), null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            Supply food = go.AddComponent<Supply>();
+            food.itemName = type.ToString();
+            food.supplyType = type;
+            food.value = type == Supply.SupplyType.Chicken || type == Supply.SupplyType.Dumpling ? 30 : 10;
+            food.icon = Resources.Load<Sprite>("Supplies/" + type);
+            food.itemNameForShow = Build.Text(type.ToString());
+            food.intro = Build.Text(type.ToString());
+            food.pickupDialog = Build.Text(type.ToString());
             return go;
         }
 

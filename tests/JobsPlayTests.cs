@@ -29,6 +29,17 @@ namespace Start.Tests
             return DDSystem.Instance.GetLocalPlayer();
         }
 
+        /// <summary>From the first room through its gate into the hall.</summary>
+        static Hero ToHall()
+        {
+            Hero hero = ToStartStage();
+            for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
+                Program.Run("press RightArrow 20");
+            Program.Run("frames 120");
+            Assert.True(hero.transform.position.y > 10f, "the hero is in the hall");
+            return hero;
+        }
+
         /// <summary>Walks the hero with the arrow keys until it stands beside the target (dx between
         /// 0.3 and reach, the same depth), facing it. False if it never got there.</summary>
         static bool Approach(Hero hero, Transform target, float reach)
@@ -55,7 +66,7 @@ namespace Start.Tests
         [Fact]
         public void HeroStrikesSlimeUntilItDiesAndDropsCoins()
         {
-            Hero hero = ToStartStage();
+            Hero hero = ToHall();
             Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
             int hp = slime.propertiesInspector.CurrentHp;
             bool hurtButAlive = false;
@@ -78,7 +89,7 @@ namespace Start.Tests
         [Fact]
         public void HeroWalksOverDroppedCoinAndItsMoneyGoesUp()
         {
-            Hero hero = ToStartStage();
+            Hero hero = ToHall();
             Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
             for (int i = 0; i < 40 && slime.IsAlive; i++)
             {
@@ -101,7 +112,7 @@ namespace Start.Tests
             Assert.Equal(money + coin.value, bag.GetMoney());
         }
 
-        /// <summary>Job 5: the hero holding its weapon walks right into the start stage's exit: the next
+        /// <summary>Job 5: the hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
         /// stage loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
         [Fact]
         public void HeroWithWeaponWalksIntoTheExitAndTheNextStageLoadsAndIsSaved()
