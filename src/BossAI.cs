@@ -29,8 +29,8 @@ namespace Solvenex
 		/// <summary>
 		/// Called on every client when the boss dies (Monster.MonsterDie and its RPC, or the boss
 		/// itself). The boss is marked dead, so that BossStageCtrl sees it fall and hands out the
-		/// chest, the boss's items and its achievement; its AI stops, and the local death work
-		/// runs.
+		/// chest, the boss's items and its achievement; the boss-kill observers are told; its AI
+		/// stops, and the local death work runs.
 		/// </summary>
 		public virtual void BossDie()
 		{
@@ -46,6 +46,9 @@ namespace Solvenex
 			if (boss != null)
 			{
 				boss.IsAlive = false;
+				// Before the boss drops its souls: the geniuses that react to a boss kill (more
+				// souls, life stolen) hear of it here.
+				BossKilledSub.GetInstance().BossKilled(boss);
 			}
 			delay_ai_timer = int.MaxValue;
 			OnEventBossDieOnLocal();
