@@ -208,10 +208,9 @@ namespace Start
             data.coinDropNum = 1;
             data.coinDropProp = 100;
             // "idle" first: the controller's entry state.
-            Anim(go, "idle", "move", "run", "rest", "attack0@HitBoxOff,ToIdle", "beAttackedA:0.3@ToIdle", "beAttackedB:0.3@ToIdle", "beKnockedDown:0.6@ToIdle", "die:0.6");
+            Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Slime>();
-            go.AddComponent<Clips>();
             return go;
         }
     }
