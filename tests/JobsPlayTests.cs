@@ -113,7 +113,7 @@ namespace Start.Tests
         }
 
         /// <summary>Job 5: the hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
-        /// stage loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
+        /// stage the game picks among the level-1 scenes loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
         [Fact]
         public void HeroWithWeaponWalksIntoTheExitAndTheNextStageLoadsAndIsSaved()
         {
@@ -121,10 +121,11 @@ namespace Start.Tests
             for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
                 Program.Run("press RightArrow 30");
             Program.Run("frames 300");
-            Assert.Equal(Play.Level1Stage, SceneManager.GetActiveScene().name);
+            string scene = SceneManager.GetActiveScene().name;
+            Assert.StartsWith("level1_", scene);
             Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.hero_layer, hero.transform.parent);
-            Assert.Equal(Play.Level1Stage, DDSystem.Instance.profileMgr.StageName);
-            Assert.Contains(Play.Level1Stage, GameDataPersistance.GetProfile());
+            Assert.Equal(scene, DDSystem.Instance.profileMgr.StageName);
+            Assert.Contains(scene, GameDataPersistance.GetProfile());
         }
 
         /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
