@@ -11,9 +11,6 @@ namespace Start
     /// </summary>
     public static class Play
     {
-        /// <summary>The first normal stage of level 1, entered from its left.</summary>
-        public const string Level1Stage = "level1_stage1_LEFT";
-
         public static void Register()
         {
             Resources.Register("Slime", Slime);
@@ -36,12 +33,6 @@ namespace Start
                 clip.AddEvent(new AnimationEvent { functionName = "UseItem", time = 0.3f });
                 yield return clip;
             }
-        }
-
-        /// <summary>The scenes of the run after the start stage (registered after it, as in the build list).</summary>
-        public static void RegisterScenes()
-        {
-            UnityEngine.SceneManagement.SceneManager.Register(Level1Stage, Level1);
         }
 
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
@@ -74,32 +65,6 @@ namespace Start
             StageWay way = go.AddComponent<StageWay>();
             way.inputToMove = dir;
             return way;
-        }
-
-        /// <summary>A normal stage of level 1: the stage with its entity layers and its ways, the
-        /// controller that brings the heroes in (and saves the checkpoint), and a slime.</summary>
-        static void Level1()
-        {
-            GameObject cam = Obj("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographic = true;
-            cam.AddComponent<CameraEffectCtrl>();
-            cam.AddComponent<CameraCtrl>();
-            Prefabs.ImageEffects(cam);
-            GameStage stage = Obj("stage").AddComponent<GameStage>();
-            stage.stageName = Level1Stage;
-            stage.level = StageLevel.level_1;
-            stage.stage_name = Build.Text("Goblin Tower");
-            stage.camera_min_x = -1000;
-            stage.camera_max_x = 1000;
-            stage.camera_min_y = -24;
-            Transform entity = Obj("entity", stage.transform).transform;
-            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
-                Obj(layer, entity);
-            stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-10f, 0f, 0f));
-            stage.exit_ways = new List<StageWay> { Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)) };
-            stage.entry_way_objects = new List<StageWayObjects>();
-            Obj("GameSceneChange", null, typeof(GameSceneChange));
         }
 
         /// <summary>The run's parts of the game UI: the potion tips. The game UI is kept from stage to stage (the next scene's objects

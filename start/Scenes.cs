@@ -30,7 +30,6 @@ namespace Start
             SceneManager.Register("level1_hall_1", Hall);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
-            Play.RegisterScenes();
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
