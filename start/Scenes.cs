@@ -192,6 +192,7 @@ namespace Start
             stage.entry_way = entry;
 
             SpawnPoints();
+            Play.StartStage(stage);
         }
 
         /// <summary>The tutorial a new record plays after the prologue: the heroes spawn with their
