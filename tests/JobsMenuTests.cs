@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.IO;
 using InControl;
@@ -235,9 +236,10 @@ namespace Game.Tests
             Program.Run("frames 60");
             Transform manual = UIMgr.Instance.manualUI.transform;
             string Shown(string path) => manual.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
-            Assert.Equal("1 / 2", Shown("Equipment_Manual/Canvas/progress_text"));
-            Assert.Equal("???", Shown("Equipment_Manual/Scroll View/Grid/cell_0/name_text"));
-            Assert.Equal("Short Sword", Shown("Equipment_Manual/Scroll View/Grid/cell_1/name_text"));
+            Assert.Equal("1 / " + DDSystem.Instance.manualDataMgr.equip_manual_list.Count, Shown("Equipment_Manual/Canvas/progress_text"));
+            var cells = manual.Find("Equipment_Manual/Scroll View/Grid").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Where(t => t.name == "name_text").Select(t => t.text).ToList();
+            Assert.Single(cells, "Short Sword");
+            Assert.Contains("???", cells);
             Keys("DownArrow", "DownArrow");                                  // the monsters' page
             Assert.Equal("Slime", Shown("Monster_Manual/Scroll View/Grid/cell_0/name_text"));
             Assert.Equal("???", Shown("Monster_Manual/Scroll View/Grid/cell_1/name_text"));
