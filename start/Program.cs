@@ -9,7 +9,9 @@ namespace Start
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
     /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
-    /// prefs KEY (prints a saved value) | quit ("#" starts a comment).
+    /// prefs KEY (prints a saved value) | load SCENE (loads a scene on top, as the editor adds a dev
+    /// scene) | send PATH METHOD (a message by name, as an inspector event) | type PATH TEXT (an input
+    /// field's text, ended with Enter) | gui (prints the labels drawn last frame) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -75,6 +77,35 @@ namespace Start
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
+                    return true;
+                case "load":
+                    SceneManager.LoadScene(rest, LoadSceneMode.Additive);
+                    Engine.Step();
+                    return true;
+                case "send":
+                    string[] sent = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    GameObject receiver = GameObject.Find(sent[0]);
+                    if (receiver == null)
+                        Console.WriteLine("[start] no object at " + sent[0]);
+                    else
+                        receiver.SendMessage(sent[1]);
+                    Engine.Step();
+                    return true;
+                case "type":
+                    string[] typed = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+                    InputField field = GameObject.Find(typed[0])?.GetComponent<InputField>();
+                    if (field == null)
+                        Console.WriteLine("[start] no InputField at " + typed[0]);
+                    else
+                    {
+                        field.text = typed.Length > 1 ? typed[1] : "";
+                        field.onEndEdit.Invoke(field.text);
+                    }
+                    Engine.Step();
+                    return true;
+                case "gui":
+                    foreach (string label in GUI.drawn)
+                        Console.WriteLine("[gui] " + label);
                     return true;
                 case "quit":
                     return false;

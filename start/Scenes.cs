@@ -13,7 +13,7 @@ namespace Start
     /// The scenes of the game as their files would hold them, registered by name with the
     /// engine stand-in, which builds one when it is loaded.
     /// </summary>
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Loading";
 
@@ -27,7 +27,9 @@ namespace Start
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("Dev", Dev);
             Prefabs.Register();
+            RegisterDev();
         }
 
         /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>

@@ -156,6 +156,8 @@ namespace UnityEngine
             try { AnimatorsStepped(); } catch (Exception e) { Debug.WriteException(e); }
             phase++;
             CallAll(m => m.LateUpdate);
+            GUI.drawn.Clear();
+            CallAll(m => m.OnGUI);
             phase++;
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 

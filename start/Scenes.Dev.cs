@@ -1,0 +1,92 @@
+using System.Collections.Generic;
+using Solvenex;
+using UnityEngine;
+using UnityEngine.UI;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// The developers' scene, loaded on top of a running game (`load Dev`) as the editor adds a test
+    /// scene: the hotkeys, the cheat codes, the stage jump, the frame-rate readout and the save
+    /// restore. None of it is on the player's path.
+    /// </summary>
+    public static partial class Scenes
+    {
+        /// <summary>The stage jump's list: the stages the start has.</summary>
+        static readonly string[] DevStages = { "StartStage" };
+
+        static void Dev()
+        {
+            Obj("testThings", null, typeof(TestThings));
+
+            TestScene jump = View(Obj("Test_Scene"), 5).AddComponent<TestScene>();
+            jump.isTestScene = true;
+            jump.test_scene = DevStages[0];
+            jump.gameLevel = StageLevel.level_1;
+            jump.gameType = StageType.Normal;
+
+            TestCheat cheat = Obj("TestCheat", null, typeof(TestCheat)).GetComponent<TestCheat>();
+            cheat.lockEntityList = new List<string> { "Slime" };
+
+            Obj("ShowFPS", null, typeof(ShowFPS));
+
+            // A test stage's way out, which the stage jump sends the heroes through (the start's
+            // stages have none of their own yet).
+            GameStage stage = Object.FindObjectOfType<GameStage>();
+            if (stage != null && stage.exit_ways.Count == 0)
+            {
+                StageWay exit = Obj("dev_exit_way", null, typeof(StageWay)).GetComponent<StageWay>();
+                exit.inputToMove = DIR.RIGHT;
+                stage.exit_ways.Add(exit);
+            }
+        }
+
+        /// <summary>The developers' prefabs the dev objects load.</summary>
+        internal static void RegisterDev()
+        {
+            Resources.Register("UI/Game/CheatInput", () => Obj("CheatInput", null, typeof(RectTransform), typeof(InputField)));
+            Resources.Register("UI/TestSceneUI", TestSceneUI);
+            // The treasure and the active prop the F7 and F10 keys spawn (the start's props data).
+            Resources.Register(Props.TreasureCategory.ShieldArmlet.ToString(), () => DevProp(Props.TreasureCategory.ShieldArmlet.ToString(), Props.PropsType.Passive));
+            Resources.Register(Props.ActiveCategory.HunterTrap.ToString(), () => DevProp(Props.ActiveCategory.HunterTrap.ToString(), Props.PropsType.Active));
+        }
+
+        static GameObject DevProp(string name, Props.PropsType type)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView));
+            Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Props props = go.AddComponent<Props>();
+            props.itemName = name;
+            props.index_str = name;
+            props.props_type = type;
+            props.icon = Resources.Load<Sprite>("Props/" + name);
+            return go;
+        }
+
+        /// <summary>The stage picker: the stage, level and type lists, the boss and level filters and the round field.</summary>
+        static GameObject TestSceneUI()
+        {
+            GameObject root = Obj("TestSceneUI", null, typeof(RectTransform));
+            TestSceneUI ui = root.AddComponent<TestSceneUI>();
+            ui.scenedropDown = DevDropdown("scene", root.transform);
+            ui.leveldropDown = DevDropdown("level", root.transform);
+            ui.typedropDown = DevDropdown("type", root.transform);
+            ui.isBossToggle = Obj("isBoss", root.transform, typeof(Toggle)).GetComponent<Toggle>();
+            ui.isLevelToggle = Obj("isLevel", root.transform, typeof(Toggle)).GetComponent<Toggle>();
+            ui.gameRoundText = Obj("gameRound", root.transform, typeof(InputField)).GetComponent<InputField>();
+            ui.scene_name_list = new List<TestSceneUI.SceneData>();
+            foreach (string stage in DevStages)
+                ui.scene_name_list.Add(new TestSceneUI.SceneData { scene_name = stage, level = StageLevel.level_1, type = StageType.Normal });
+            return root;
+        }
+
+        static Dropdown DevDropdown(string name, Transform parent)
+        {
+            Dropdown dropdown = Obj(name, parent, typeof(Dropdown)).GetComponent<Dropdown>();
+            dropdown.captionText = Obj("Label", dropdown.transform, typeof(Text)).GetComponent<Text>();
+            return dropdown;
+        }
+    }
+}
