@@ -42,6 +42,19 @@ namespace Start
             }
         }
 
+        /// <summary>The support scene (`load Support`): the save restore for the accounts support listed,
+        /// here account 1 (76561197960265729, the stand-in's Steam user unless STEAM_USER_ID names another), whose first record it restores
+        /// to round 3 with the souls of level 10 and the whole manual.</summary>
+        static void Support()
+        {
+            RecoverRecord recover = Obj("RecoverRecord", null, typeof(RecoverRecord)).GetComponent<RecoverRecord>();
+            recover.lockEntityList = new List<string> { "Slime" };
+            recover.recoverRecordData_list = new List<RecoverRecordData>
+            {
+                new RecoverRecordData { steam_id = 76561197960265729UL, record_index = 1, gameRound = 3, nightmare_gameRound = 0, level = 10, isUnlockAllManual = true },
+            };
+        }
+
         /// <summary>The developers' prefabs the dev objects load.</summary>
         internal static void RegisterDev()
         {

@@ -28,6 +28,7 @@ namespace Start
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("Dev", Dev);
+            SceneManager.Register("Support", Support);
             Prefabs.Register();
             RegisterDev();
         }

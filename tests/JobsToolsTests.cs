@@ -1,0 +1,213 @@
+using System;
+using System.IO;
+using System.Linq;
+using Solvenex;
+using Start;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The developers' and support tools, run as the start runs them: a returning record's run in
+    /// StartStage, then the dev scene (or the support scene) loaded on top.
+    /// </summary>
+    public class JobsToolsTests
+    {
+        /// <summary>A fresh data folder with the returning save, and the start up to the hero in StartStage.</summary>
+        static void ToStartStage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-tools-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string command in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600",
+                "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
+                Program.Run(command);
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>Runs a test in StartStage with the given scene loaded on top; the world goes at the end.</summary>
+        static void InStage(string scene, Action test)
+        {
+            ToStartStage();
+            try
+            {
+                Program.Run("load " + scene);
+                Program.Run("frames 10");
+                test();
+            }
+            finally
+            {
+                foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                    UnityEngine.Object.Destroy(go);
+                Engine.Step();
+            }
+        }
+
+        static DDSystem System => DDSystem.Instance;
+
+        static int Count<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Length;
+
+        /// <summary>F1 money, F2 souls, F7, F9, F10 item spawns, Alpha0 the DLC readout, F5 the stage picker.</summary>
+        [Fact]
+        public void HotkeysGiveMoneySoulsItemsAndTheReadout() => InStage("Dev", () =>
+        {
+            Hero hero = System.GetLocalPlayer();
+            BagSystem bag = System.bagMgr.GetBagSystem(hero.NetId);
+            int money = bag.GetMoney(), souls = bag.GetSoul();
+            Program.Run("press F1");
+            Program.Run("press F2");
+            Assert.Equal(money + 100, bag.GetMoney());
+            Assert.Equal(souls + 1000, bag.GetSoul());
+
+            int props = Count<Props>(), equips = Count<Equipment>();
+            Program.Run("press F7");    // a treasure
+            Program.Run("press F9");    // a weapon
+            Program.Run("press F10");   // an active prop
+            Assert.Equal(props + 2, Count<Props>());
+            Assert.Equal(equips + 1, Count<Equipment>());
+
+            Program.Run("press Alpha0");
+            Assert.Contains("Owner DLC: False", GUI.drawn);
+            Assert.Contains("DLC: Close", GUI.drawn);
+
+            // The stage picker shows; the hotkeys' object is hidden while it is open.
+            Program.Run("press F5");
+            Assert.Equal(Vector3.zero, GameObject.Find("UI_Root/TestSceneUI(Clone)").transform.localPosition);
+            Assert.Null(GameObject.Find("testThings"));
+        });
+
+        /// <summary>F11 and F12 switch the game's own DLC flag; the platform still answers not owned.</summary>
+        [Fact]
+        public void DlcSwitchKeysLeaveThePlatformAnswerNotOwned() => InStage("Dev", () =>
+        {
+            Program.Run("press F11");
+            Assert.True(ContentUnlockCtrl.Instance.isCanPlayDLC);
+            Assert.False(NetworkMgr.gameLobbyCtrl.IsCanPlayDLC);
+            Program.Run("press F12");
+            Assert.False(ContentUnlockCtrl.Instance.isCanPlayDLC);
+            Assert.False(NetworkMgr.gameLobbyCtrl.IsCanPlayDLC);
+        });
+
+        /// <summary>The stage picker's confirm hands its stage to the stage jump, which sends the heroes through
+        /// the stage's way out to it.</summary>
+        [Fact]
+        public void StagePickerJumpsThroughTheExitWay() => InStage("Dev", () =>
+        {
+            GameStage before = System.stageCtrl.cur_stage;
+            Program.Run("press F5");
+            Program.Run("send UI_Root/TestSceneUI(Clone) Comfirm");
+            Program.Run("frames 14");   // the picker's and the jump's delays, a tenth of a second each
+            Assert.Equal("StartStage", before.exit_ways[0].to_scene_name);   // the way out leads to the chosen stage
+            Program.Run("frames 300");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.NotSame(before, System.stageCtrl.cur_stage);
+            Assert.NotNull(System.GetLocalPlayer());
+        });
+
+        /// <summary>The picker's round field sets the game round only when it holds a number.</summary>
+        [Fact]
+        public void StagePickerSetsTheRoundOnlyForANumber() => InStage("Dev", () =>
+        {
+            int round = System.gameDataMgr.GetGameRound();
+            Program.Run("press F5");
+            Program.Run("type UI_Root/TestSceneUI(Clone)/gameRound five");
+            Program.Run("send UI_Root/TestSceneUI(Clone) SetGameMode");
+            Assert.Equal(round, System.gameDataMgr.GetGameRound());
+            Program.Run("type UI_Root/TestSceneUI(Clone)/gameRound 5");
+            Program.Run("send UI_Root/TestSceneUI(Clone) SetGameMode");
+            Assert.Equal(5, System.gameDataMgr.GetGameRound());
+        });
+
+        static Genius[] ActiveGenius(RecordMgr record) =>
+            Enumerable.Range(0, record.geniusMgr.transform.childCount).Select(i => record.geniusMgr.transform.GetChild(i))
+                .Where(t => t.gameObject.activeSelf).SelectMany(t => t.GetComponentsInChildren<Genius>()).ToArray();
+
+        static void TypeCode(string code)
+        {
+            Program.Run("send TestCheat ShowChestUI");
+            Program.Run("type UI_Root/CheatInput(Clone) " + code);
+            Program.Run("send TestCheat CheckCode");
+            Program.Run("send TestCheat HideChestUI");
+        }
+
+        /// <summary>"DontCheatMe" fills every talent, unlocks the locked items and fills the manual.</summary>
+        [Fact]
+        public void CheatCodeFillsTalentsItemsAndManual() => InStage("Dev", () =>
+        {
+            RecordMgr record = System.gameDataMgr.recordMgr_list[0];
+            Assert.Contains(ActiveGenius(record), g => g.Level < g.MaxLevel);
+            TypeCode("DontCheatMe");
+            Assert.All(ActiveGenius(record), g => Assert.Equal(g.MaxLevel, g.Level));
+            Assert.Empty(System.equipMgr.LockList);
+            Assert.Empty(System.propsMgr.LockList);
+            Assert.True(System.manualDataMgr.monster_list["Slime"] > 0);
+            Assert.True(System.manualDataMgr.boss_list["Evil_Earl_P3"] > 0);
+            Assert.Contains("Short_Sword", System.manualDataMgr.equip_list);
+        });
+
+        /// <summary>A code is matched exactly: other text (here the right code in lower case) does nothing.</summary>
+        [Fact]
+        public void WrongCheatCodeDoesNothing() => InStage("Dev", () =>
+        {
+            RecordMgr record = System.gameDataMgr.recordMgr_list[0];
+            int[] levels = ActiveGenius(record).Select(g => g.Level).ToArray();
+            TypeCode("dontcheatme");
+            Assert.Equal(levels, ActiveGenius(record).Select(g => g.Level).ToArray());
+            Assert.False(System.manualDataMgr.monster_list?.ContainsKey("Slime") == true);
+        });
+
+        /// <summary>F12 held for three seconds unlocks as the code does; released earlier, nothing.</summary>
+        [Fact]
+        public void HoldingF12MoreThanThreeSecondsUnlocks() => InStage("Dev", () =>
+        {
+            RecordMgr record = System.gameDataMgr.recordMgr_list[0];
+            Program.Run("press F12 170");
+            Assert.Contains(ActiveGenius(record), g => g.Level < g.MaxLevel);
+            Program.Run("press F12 190");
+            Assert.All(ActiveGenius(record), g => Assert.Equal(g.MaxLevel, g.Level));
+        });
+
+        /// <summary>The readout of the frames a second, drawn on the screen.</summary>
+        [Fact]
+        public void ShowFpsDrawsTheFrameRate() => InStage("Dev", () =>
+        {
+            Program.Run("frames 60");
+            Assert.Contains("FPS: 60.00", GUI.drawn);
+        });
+
+        /// <summary>The support restore: the listed account's first record gets the listed round, the souls of its
+        /// level and the whole manual, once.</summary>
+        [Fact]
+        public void RecoverRecordRestoresTheListedAccount() => InStage("Support", () =>
+        {
+            Assert.Equal(1, PlayerPrefs.GetInt("isHadRecoverRecord"));
+            string saved = GameDataPersistance.GetRecordData();
+            var record = ((System.Collections.Generic.List<object>)((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(saved))["record"])[0] as System.Collections.Generic.Dictionary<string, object>;
+            Assert.Equal(3L, Convert.ToInt64(record["gameRound"]));
+            var genius = (System.Collections.Generic.Dictionary<string, object>)record["genius"];
+            Assert.Equal(610L, Convert.ToInt64(genius["soul"]));   // level 10: 50*10 + 11*5*2
+            Assert.True(System.manualDataMgr.monster_list["Slime"] > 0);
+        });
+
+        /// <summary>Another account is not in the list: nothing is restored and the flag stays unset.</summary>
+        [Fact]
+        public void RecoverRecordLeavesOtherAccounts()
+        {
+            Environment.SetEnvironmentVariable("STEAM_USER_ID", "2");
+            try
+            {
+                InStage("Support", () => Assert.Equal(0, PlayerPrefs.GetInt("isHadRecoverRecord")));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
+            }
+        }
+    }
+}
