@@ -9,7 +9,7 @@ namespace Start
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
     /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
-    /// prefs KEY (prints a saved value) | quit ("#" starts a comment).
+    /// prefs KEY (prints a saved value) | said NAME (prints what a hero or NPC says) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -72,6 +72,9 @@ namespace Start
                 case "text":
                     GameObject shown = GameObject.Find(rest);
                     Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : (shown.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? shown.GetComponent<Text>()?.text)));
+                    return true;
+                case "said":
+                    Stations.Said(rest);
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));

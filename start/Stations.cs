@@ -65,6 +65,16 @@ namespace Start
             pickup.size = new Vector2(1f, 3f);
         }
 
+        /// <summary>The start's "said NAME" command: what the NPC of that name, or the local hero
+        /// ("hero"), shows in its dialog box.</summary>
+        public static void Said(string name)
+        {
+            GameObject who = name == "hero" ? DDSystem.Instance.GetLocalPlayer()?.gameObject : GameObject.Find(name);
+            DialogBox box = who?.GetComponent<Solvenex.Npc>()?.dialogBox ?? who?.GetComponent<Creature>()?.dialogBox;
+            string text = box != null && box.gameObject.activeInHierarchy ? box.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text : "(nothing)";
+            System.Console.WriteLine("[said] " + name + ": " + text);
+        }
+
         /// <summary>The height of the hall's floor the heroes walk along from the gates.</summary>
         const float Hall = 13f;
 
