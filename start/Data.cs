@@ -44,6 +44,7 @@ namespace Start
             mgr.cthulhu_weapons = new List<EquipmentInfo>();
             mgr.outcrop_armors = new List<EquipmentInfo>();
             mgr.mysteriousSmithInShop_weapons = new List<EquipmentInfo>();
+            Stations.SecondLevelGear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
         }
@@ -129,7 +130,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "dropMoney_effect" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {

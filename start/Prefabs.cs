@@ -16,6 +16,7 @@ namespace Start
     {
         public static void Register()
         {
+            RegisterTipBoxes();
             RegisterOptions();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
@@ -32,6 +33,7 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Stations.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -82,7 +84,7 @@ namespace Start
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
-            Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork));
+            Stations.NotInNetwork(Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork)).GetComponent<PrefabsNotInNetwork>());
             return single;
         }
 
@@ -124,6 +126,9 @@ namespace Start
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
+            hitBox.tag = "mDamage_collider";   // what enemies are hit by
+            // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
+            // has no curves, so it stays off.
             hitBox.enabled = false;
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
@@ -163,7 +168,7 @@ namespace Start
 
         /// <summary>A weapon or armour lying in the stage: its body to pick it up by, its shadow, and
         /// what it puts on the hero who wears it.</summary>
-        static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
+        internal static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
             GameObject go = Obj(name, null, typeof(PhotonView));
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -181,6 +186,7 @@ namespace Start
             };
             equip.weaponAdditionAttributes = new List<Solvenex.Equipment.EquipAttribute>();
             equip.weaponCategory_of_additionAttributes = new List<Solvenex.Equipment.EquipCategory>();
+            Stations.Item(go);
             if (type == Solvenex.Equipment.EquipType.WEAPON)
                 equip.main_hand_prefab = Obj(name + "_hand", null, typeof(SpriteRenderer));
             else
@@ -201,6 +207,7 @@ namespace Start
             for (int i = 0; i < 4; i++)
             {
                 Transform tree = Obj("GeniusTree_" + i, mgr.transform, typeof(GeniusTree)).transform;
+                tree.gameObject.SetActive(i < 3);
                 AttributeGenius genius = Obj(types[i] + "_Genius", tree, typeof(AttributeGenius)).GetComponent<AttributeGenius>();
                 genius.genius_name = Build.Text(types[i] + " Up");
                 genius.genius_intro = Build.Text(types[i] + " +{0}\\n+{1}");
@@ -231,11 +238,12 @@ namespace Start
             Anim(menu.Find("MainMenuAnim").gameObject, "mainMenuStartAnim@ShowTips", "mainMenuStartAnim_loop");
             StartGameUI start = Obj("StartGameUI", menu, typeof(StartGameUI)).GetComponent<StartGameUI>();
             Obj("GameModeUI", start.transform, typeof(GameModeUI));
-            Obj("menu_list", start.transform);
+            Transform startList = Obj("menu_list", start.transform).transform;
             start.menuList = new List<GameObject>();
+            foreach (string entry in new[] { "local_coop", "local_arena", "online_coop", "back" })
+                start.menuList.Add(Obj("select", Text(entry, startList).transform));
             LocalCoopUI coop = Obj("LocalCoopUI", menu, typeof(LocalCoopUI)).GetComponent<LocalCoopUI>();
-            coop.menu_list = new List<GameObject>();
-            coop.player_list = new List<UI_ShowJoinedPlayer>();
+            LocalCoop(coop);
             Options(menu);
             return root;
         });
@@ -261,7 +269,7 @@ namespace Start
                 record.item_list.Add(unit.gameObject);
             }
             record.item_list.Add(Obj("select", Text("back", t).transform));
-            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1") };
+            record.player_sprite = new List<Sprite> { Resources.Load<Sprite>("UI/Record/player_1"), Resources.Load<Sprite>("UI/Record/player_2"), Resources.Load<Sprite>("UI/Record/player_3"), Resources.Load<Sprite>("UI/Record/player_4") };
             record.player_name = Obj("player_name", t).AddComponent<Image>();
             record.key_tips_ui_list = new List<KeyTipsUI> { KeyTips("confirm_tips", t, InputController.KeyType.PickUp), KeyTips("back_tips", t, InputController.KeyType.EXIT) };
             SelectedRecordUI selected = Obj("SelectedRecordUI", t, typeof(SelectedRecordUI)).GetComponent<SelectedRecordUI>();
@@ -270,7 +278,7 @@ namespace Start
             selected.menu_list = new List<GameObject>();
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
-            selected.sameKeyTips = Obj("SameKeyTips", selected.transform, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
+            selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
             return root;
         });
 
@@ -292,7 +300,7 @@ namespace Start
             Transform ready = Obj("ReadyPlayerList", t).transform;
             for (int i = 0; i < 4; i++)
                 Text("ready_text", Obj("player_" + i, ready).transform);
-            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1") };
+            genius.player_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Genius/player_1"), Resources.Load<Sprite>("UI/Genius/player_2"), Resources.Load<Sprite>("UI/Genius/player_3"), Resources.Load<Sprite>("UI/Genius/player_4") };
             Transform grids = Obj("genius_list", t).transform;
             genius.menu_list = new List<GameObject>();
             int[] firstCellOfGrid = { 0, 6, 18, 27, 31 };
@@ -363,6 +371,8 @@ namespace Start
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Pause(menu);
+            GameOver(menu, game);
+            Stations.InGameUI(game);
             return root;
         });
 

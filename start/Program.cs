@@ -11,7 +11,8 @@ namespace Start
     /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
     /// prefs KEY (prints a saved value) | load SCENE (loads a scene on top, as the editor adds a dev
     /// scene) | send PATH METHOD (a message by name, as an inspector event) | type PATH TEXT (an input
-    /// field's text, ended with Enter) | gui (prints the labels drawn last frame) | quit ("#" starts a comment).
+    /// field's text, ended with Enter) | gui (prints the labels drawn last frame) | said NAME (prints
+    /// what a hero or NPC says) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -73,7 +74,10 @@ namespace Start
                     return true;
                 case "text":
                     GameObject shown = GameObject.Find(rest);
-                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : shown.GetComponent<TMPro.TextMeshProUGUI>()?.text));
+                    Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : (shown.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? shown.GetComponent<Text>()?.text)));
+                    return true;
+                case "said":
+                    Stations.Said(rest);
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
@@ -106,6 +110,9 @@ namespace Start
                 case "gui":
                     foreach (string label in GUI.drawn)
                         Console.WriteLine("[gui] " + label);
+                    return true;
+                case "pad":
+                    PadCommands.Press(rest);
                     return true;
                 case "quit":
                     return false;

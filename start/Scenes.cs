@@ -29,6 +29,7 @@ namespace Start
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("Dev", Dev);
             SceneManager.Register("Support", Support);
+            SceneManager.Register("StatisticUI", Statistics);
             Prefabs.Register();
             RegisterDev();
         }
@@ -163,6 +164,7 @@ namespace Start
         static void StartStage()
         {
             GameObject cam = Camera();
+            Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
             GameStage stage = Obj("stage").AddComponent<GameStage>();
@@ -196,6 +198,7 @@ namespace Start
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
+            Stations.StartStage(stage);
         }
 
         static Animator Gate(string name, Transform parent, Vector3 position)

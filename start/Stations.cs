@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using Solvenex;
+using UnityEngine;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// What the start stage's hall holds, left of where the first room's gate lets the heroes in:
+    /// an NPC to talk to, a chest, the shop with its four stands and, after a finished round, the
+    /// evil mage; each as its prefab and the place the stage gives it.
+    /// </summary>
+    public static class Stations
+    {
+        public static void Register()
+        {
+            // The money a hero pays pops up over it.
+            Resources.Register("UI/MoneyEffect", MoneyEffect);
+            for (int i = 0; i < (int)GameLanguage.None; i++)
+                Resources.Register("UI/DialogBoxSelection_" + (GameLanguage)i, DialogBoxSelection);
+            Resources.Register("Iron_Sword", () => Prefabs.Equip("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("Chain_Mail", () => Prefabs.Equip("Chain_Mail", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
+        }
+
+        /// <summary>The gear of the second level, which shops and chests of the first may offer.</summary>
+        public static void SecondLevelGear(EquipmentMgr mgr)
+        {
+            EquipmentInfo Gear(string name, Solvenex.Equipment.EquipType type)
+            {
+                EquipmentInfo info = new EquipmentInfo
+                {
+                    itemName = name, typeIndex = name, isCanDrop = true, icon_name = name,
+                    itemNameForShow = Text(name.Replace('_', ' ')), intro = Text(name.Replace('_', ' ')),
+                    dropConditions = new DropConditions { stageLevel = StageLevel.level_2, stageType = StageType.Normal },
+                    type = type, category = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE : Solvenex.Equipment.EquipCategory.LIGHT,
+                    manual_intor = Text(name.Replace('_', ' ')),
+                };
+                return info;
+            }
+            mgr.weapons.Add(Gear("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON));
+            mgr.armors.Add(Gear("Chain_Mail", Solvenex.Equipment.EquipType.ARMOR));
+        }
+
+        /// <summary>The tip over a hero whose next buy is free.</summary>
+        public static void NotInNetwork(PrefabsNotInNetwork prefabs)
+        {
+            prefabs.FreeToBuyTip_prefab = Engine.BuildAsset(() => Obj("FreeToBuyTip", null, typeof(SpriteRenderer), typeof(FreeToBuyTipObj)));
+        }
+
+        /// <summary>The pop-up pool of the in-game UI root.</summary>
+        public static void InGameUI(Transform game)
+        {
+            Obj("MoneyValueMgr", game, typeof(MoneyValueMgr));
+        }
+
+        /// <summary>What a weapon or armour lying in the stage is picked up and dropped by.</summary>
+        public static void Item(GameObject item)
+        {
+            Item it = item.GetComponent<Item>();
+            it.itemNameForShow = Text(item.name.Replace('_', ' '));
+            it.intro = Text(item.name.Replace('_', ' '));
+            item.AddComponent<DropEntity>();
+            BoxCollider2D pickup = Obj("pickup", item.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>();
+            pickup.isTrigger = true;
+            pickup.size = new Vector2(1f, 3f);
+        }
+
+        /// <summary>The start's "said NAME" command: what the NPC of that name, or the local hero
+        /// ("hero"), shows in its dialog box.</summary>
+        public static void Said(string name)
+        {
+            GameObject who = name == "hero" ? DDSystem.Instance.GetLocalPlayer()?.gameObject : GameObject.Find(name);
+            DialogBox box = who?.GetComponent<Solvenex.Npc>()?.dialogBox ?? who?.GetComponent<Creature>()?.dialogBox;
+            string text = box != null && box.gameObject.activeInHierarchy ? box.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text : "(nothing)";
+            System.Console.WriteLine("[said] " + name + ": " + text);
+        }
+
+        /// <summary>The height of the hall's floor the heroes walk along from the gates.</summary>
+        const float Hall = 13f;
+
+        public static void StartStage(GameStage stage)
+        {
+            Transform other = stage.transform.Find("entity/other");
+            Talker(other, new Vector3(4f, Hall, 0f));
+            Chest(other, new Vector3(0f, Hall, 0f));
+            Shop(other, new Vector3(-4f, Hall, 0f));
+            EvilMage(other, new Vector3(-20f, Hall, 0f));
+        }
+
+        /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
+        static GameObject Talker(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("Prisoner", parent, at, 901);
+            go.AddComponent<NpcFunction>();
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("They locked me up too.", "The stairs are to the right.");
+            return go;
+        }
+
+        /// <summary>The evil mage, who is only there once a record has finished a round: he asks
+        /// whether the run should turn to nightmare.</summary>
+        static GameObject EvilMage(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("EvilMage", parent, at, 903);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
+            EvilMageNpcFunction mage = go.AddComponent<EvilMageNpcFunction>();
+            mage.m_introDialog = Lines("So you came back.");
+            mage.m_choiceDiaolog = Text("Do you want the nightmare?");
+            mage.m_selectionDialog = Lines("Nightmare", "Normal");
+            mage.m_nightmareDialog = Text("Then suffer.");
+            mage.m_refuseDialog = Text("Coward.");
+            mage.choiceObj = Engine.BuildAsset(() => Obj("DialogBoxSelection"));
+            return go;
+        }
+
+        /// <summary>The two-choice box an NPC's question is answered in.</summary>
+        static GameObject DialogBoxSelection()
+        {
+            DialogBoxSelection box = Obj("DialogBoxSelection", null, typeof(RectTransform), typeof(DialogBoxSelection)).GetComponent<DialogBoxSelection>();
+            box.menu_list = new List<UnityEngine.UI.Image>();
+            box.bg_image = new List<UnityEngine.UI.Image>();
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject option = Obj("select_" + i, box.transform, typeof(UnityEngine.UI.Image));
+                box.menu_list.Add(option.GetComponent<UnityEngine.UI.Image>());
+                box.bg_image.Add(Obj("bg", option.transform, typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>());
+                Obj("select_text", option.transform, typeof(TMPro.TextMeshProUGUI));
+            }
+            box.keyTips = Prefabs.KeyTips("KeyTips", box.transform, InputController.KeyType.PickUp);
+            return box.gameObject;
+        }
+
+        /// <summary>An NPC: its body, shadow and the spot over its head its dialog box is shown at, its
+        /// body and the trigger range it notices heroes in.</summary>
+        static GameObject NpcBody(string name, Transform parent, Vector3 at, int viewID)
+        {
+            GameObject go = View(Obj(name, parent), viewID);
+            go.transform.position = at;
+            go.AddComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer)).transform;
+            Obj("dialogBox", noumenon, typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 1.5f, 0);
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            BoxCollider2D range = Obj("detection", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            range.isTrigger = true;
+            range.size = new Vector2(2f, 3f);
+            range.gameObject.AddComponent<NpcCollideDetector>();
+            go.AddComponent<Entity>();
+            go.AddComponent<Solvenex.Npc>().Name = name;
+            return go;
+        }
+
+        /// <summary>A chest that drops gear: closed, opening and opened looks, and the range a hero
+        /// opens it from.</summary>
+        static Chest Chest(Transform parent, Vector3 at)
+        {
+            GameObject go = View(Obj("chest", parent), 902);
+            go.transform.position = at;
+            Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            BoxCollider2D range = Obj("chest_collide", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            range.isTrigger = true;
+            range.size = new Vector2(1f, 3f);
+            range.gameObject.AddComponent<SceneItemCollideDetector>();
+            Anim(go, "closed", "open", "opened");
+            Chest chest = go.AddComponent<Chest>();
+            chest.itemName = Text("Chest");
+            chest.itemIntro = Text("A wooden chest.");
+            chest.chestType = ChestType.Basis;
+            chest.equip_num = 4;
+            chest.drop_equip_prob = 100;
+            return chest;
+        }
+
+        /// <summary>The shop: four stands under "shop", which its manager finds by that name; every
+        /// stand sells gear.</summary>
+        static void Shop(Transform parent, Vector3 at)
+        {
+            GameObject shop = Obj("shop", parent);
+            shop.transform.position = at;
+            shop.AddComponent<ShopItemMgr>();
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject stand = View(Obj("ShopItemPedestal", shop.transform), 910 + i);
+                stand.transform.position = at + new Vector3(-3f * i, 0f, 0f);
+                // The goods stand on its top.
+                Obj("noumenon", stand.transform, typeof(SpriteRenderer));
+                ShopItemPedestal pedestal = stand.AddComponent<ShopItemPedestal>();
+                pedestal.priceText = Obj("price", stand.transform).AddComponent<TextMesh>();
+                pedestal.Potion_prob = 0;
+                pedestal.equip_prob = 100;
+                pedestal.props_prob = 0;
+                pedestal.supply_prob = 0;
+                pedestal.act_props_prob = 0;
+            }
+        }
+
+        static GameObject MoneyEffect()
+        {
+            GameObject go = Obj("MoneyEffect", null, typeof(RectTransform));
+            GameObject value = Obj("value", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(MoneyValue));
+            Anim(value, "drop_money_right:0.5@DestroySelf", "drop_money_left:0.5@DestroySelf");
+            return go;
+        }
+    }
+}
