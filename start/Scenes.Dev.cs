@@ -31,6 +31,26 @@ namespace Start
 
             Obj("ShowFPS", null, typeof(ShowFPS));
 
+            // The test start's settings: Debug output back on (the loading screen turns it off), and
+            // its file writer aimed at a folder of this run instead of the project's Assets.
+            TestGameSetting setting = Obj("TestGameSetting", null, typeof(TestGameSetting)).GetComponent<TestGameSetting>();
+            setting.isEnableLog = true;
+            setting.file_path = global::System.IO.Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test");
+
+            // The other helpers a test scene holds: the scene walker, the show join, the old UNet
+            // stage jump, the layer setter (aimed at the hero) and the editor's markers.
+            Obj("TestSceneBatch", null, typeof(TestSceneBatch));
+            Obj("TestJoinPlayerForShow", null, typeof(TestJoinPlayerForShow));
+            Obj("TestSceneInNet", null, typeof(TestSceneInNet)).GetComponent<TestSceneInNet>().isTestScene = true;
+            TestSetEntityLayer layer = Obj("TestSetEntityLayer", null, typeof(TestSetEntityLayer)).GetComponent<TestSetEntityLayer>();
+            layer.target = DDSystem.Instance.GetLocalPlayer()?.gameObject;
+            layer.layer_name = "Entity";
+            Obj("TestInitialStageLib", null, typeof(TestInitialStageLib));
+            Obj("TestInitialStageListFile", null, typeof(TestInitialStageListFile));
+            Obj("TestSetStagePrefab", null, typeof(TestSetStagePrefab));
+            Obj("TestRebindPrefab", null, typeof(TestRebindPrefab));
+            Obj("GamePlayTimeChecker", null, typeof(GamePlayTimeChecker));
+
             // A test stage's way out, which the stage jump sends the heroes through (the start's
             // stages have none of their own yet).
             GameStage stage = Object.FindObjectOfType<GameStage>();
@@ -40,6 +60,16 @@ namespace Start
                 exit.inputToMove = DIR.RIGHT;
                 stage.exit_ways.Add(exit);
             }
+        }
+
+        /// <summary>The test start's loader (`load TestLoad`): the master counts the loaded clients, loads
+        /// the records for the test and then the scene the editor's picker stored under
+        /// "Test_SceneName" (StartStage here).</summary>
+        static void TestLoad()
+        {
+            PlayerPrefs.SetString("Test_SceneName", "StartStage");
+            Obj("TestGameSetting", null, typeof(TestGameSetting)).GetComponent<TestGameSetting>().file_path = global::System.IO.Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test");
+            View(Obj("TestLoadScene"), 6).AddComponent<TestLoadScene>();
         }
 
         /// <summary>The support scene (`load Support`): the save restore for the accounts support listed,

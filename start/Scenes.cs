@@ -29,6 +29,10 @@ namespace Start
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("Dev", Dev);
             SceneManager.Register("Support", Support);
+            SceneManager.Register("TestLoad", TestLoad);
+            SceneManager.Register("Trailer1", Trailer1);
+            SceneManager.Register("VideoGoblinTank", VideoGoblinTank);
+            SceneManager.Register("VideoPrisoner", VideoPrisoner);
             SceneManager.Register("StatisticUI", Statistics);
             Prefabs.Register();
             RegisterDev();

@@ -131,7 +131,7 @@ namespace Start
 
         /// <summary>An NPC: its body, shadow and the spot over its head its dialog box is shown at, its
         /// body and the trigger range it notices heroes in.</summary>
-        static GameObject NpcBody(string name, Transform parent, Vector3 at, int viewID)
+        internal static GameObject NpcBody(string name, Transform parent, Vector3 at, int viewID)
         {
             GameObject go = View(Obj(name, parent), viewID);
             go.transform.position = at;
