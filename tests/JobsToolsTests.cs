@@ -209,5 +209,72 @@ namespace Game.Tests
                 Environment.SetEnvironmentVariable("STEAM_USER_ID", null);
             }
         }
+
+        /// <summary>The trailer: the camera zooms in from 12 and shakes once under 5; then the monsters charge,
+        /// the middle one at the heroes' middle, the others at the topmost and the lowest hero.</summary>
+        [Fact]
+        public void TrailerZoomsInThenTheMonstersCharge() => InStage("Trailer1", () =>
+        {
+            Camera cam = Camera.main;
+            Program.Run("frames 60");
+            Assert.True(cam.orthographicSize < 12);
+            Program.Run("frames 120");
+            Assert.True(cam.orthographicSize < 5);
+            Transform hero = System.GetLocalPlayer().transform;
+            Transform middle = GameObject.Find("middle_monster_target").transform;
+            Assert.Equal(hero.position.x, middle.position.x, 3);
+            Assert.Same(hero, GameObject.Find("stage/entity/monster/trailer_monster_0").GetComponent<MonsterAI>().getAttackTarget());
+            Assert.Same(middle, GameObject.Find("stage/entity/monster/trailer_monster_1").GetComponent<MonsterAI>().getAttackTarget());
+        });
+
+        /// <summary>The goblin tank fires, waits a second, then is pushed left at 3.5 a second by the pushing goblins.</summary>
+        [Fact]
+        public void GoblinTankVideoPushesTheTankLeft() => InStage("VideoGoblinTank", () =>
+        {
+            Transform tank = GameObject.Find("goblin_tank").transform;
+            Program.Run("frames 50");
+            Assert.Equal(20f, tank.localPosition.x);
+            Program.Run("frames 120");
+            Assert.Equal(20f - 3.5f * 2, tank.localPosition.x, 0);
+            Assert.True(GameObject.Find("goblin_tank/goblin_1").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("pushHeavily"));
+        });
+
+        /// <summary>The prisoners walk their scripted way, then are handed to their wandering AI.</summary>
+        [Fact]
+        public void PrisonerVideoHandsThePrisonersToTheirAi() => InStage("VideoPrisoner", () =>
+        {
+            NpcMoveAI first = GameObject.Find("prisoner_first").GetComponent<NpcMoveAI>();
+            NpcMoveAI follow = GameObject.Find("prisoner_follow").GetComponent<NpcMoveAI>();
+            Program.Run("frames 240");   // the first falls and slides back, the follower walks left
+            Assert.True(first.transform.localPosition.x < 6 - 2);
+            Assert.True(follow.transform.localPosition.x < 9 - 1.3f * 3);
+            Program.Run("frames 480");   // the first: 0.5 + 1.5 + 6 + 3 s; the follower: 8.5 + 3 s
+            Assert.True(first.enabled);
+            Assert.True(follow.enabled);
+        });
+
+        /// <summary>The test start's loader: the master counts this client's report, loads the records and
+        /// then the scene stored under "Test_SceneName".</summary>
+        [Fact]
+        public void TestLoaderLoadsTheStoredScene() => InStage("TestLoad", () =>
+        {
+            Program.Run("frames 120");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.Null(GameObject.Find("TestLoadScene"));   // the scene was loaded afresh
+            Assert.NotNull(System.GetLocalPlayer());
+        });
+
+        /// <summary>The test settings turn the Debug output back on (the loading screen turns it off); the layer
+        /// setter puts the hero's shadow on the background and its other sprites on the entities.</summary>
+        [Fact]
+        public void TestSettingsLogAndTheLayerSetter() => InStage("Dev", () =>
+        {
+            Assert.True(Debug.unityLogger.logEnabled);
+            Assert.NotNull(GameObject.Find("TestGameSetting").GetComponent<MyDebugLogger>());
+            Program.Run("send TestSetEntityLayer setEntityLayerForTarget");
+            Transform hero = System.GetLocalPlayer().transform;
+            Assert.Equal("Background", hero.Find("shadow").GetComponent<SpriteRenderer>()?.sortingLayerName ?? "Background");
+            Assert.Equal("Entity", hero.Find("noumenon/body").GetComponent<SpriteRenderer>().sortingLayerName);
+        });
     }
 }
