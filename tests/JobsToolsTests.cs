@@ -276,5 +276,58 @@ namespace Game.Tests
             Assert.Equal("Background", hero.Find("shadow").GetComponent<SpriteRenderer>()?.sortingLayerName ?? "Background");
             Assert.Equal("Entity", hero.Find("noumenon/body").GetComponent<SpriteRenderer>().sortingLayerName);
         });
+
+        /// <summary>Online, with a second client's hero in the room: a local hero whose attack keeps being
+        /// raised past what its gear and talents give is counted once a second; the red tip shows after
+        /// the 100th mismatch, in Chinese only.</summary>
+        static string CheatTipAfter(int seconds, GameLanguage language, bool online = true)
+        {
+            ToStartStage();
+            try
+            {
+                GameSettingMgr.singleton.SpecialSetLanguage(language);   // as set in the main menu before the run
+                if (online)
+                {
+                    // The other client's hero arrives as PUN makes it: owned by that player.
+                    PhotonPlayer other = PhotonNetwork.JoinOtherClient("Other");
+                    HeroToken token = new HeroToken { unique_id = "Steam_2", sync_seed = 2 };
+                    GameObject otherHero = PhotonNetwork.Instantiate(System.prefabsInNet.character_prefab_name, new Vector3(4, 0, 0), Quaternion.identity, 0, token.data);
+                    foreach (PhotonView view in otherHero.GetComponentsInChildren<PhotonView>())
+                        view.ownerId = other.ID;
+                    Program.Run("frames 60");
+                    Assert.Equal(2, System.heros.Count);
+                }
+                Hero hero = System.GetLocalPlayer();
+                for (int i = 0; i < seconds; i++)
+                {
+                    hero.PickUpRectfyProper();
+                    hero.propertiesInspector.attack += 50;   // a memory editor raises the attack again
+                    Program.Run("frames 60");
+                }
+                GameObject tip = UIMgr.Instance.sceneChange.transform.Find("TipsText").gameObject;
+                return tip.activeInHierarchy ? tip.GetComponent<TMPro.TextMeshProUGUI>().text : "";
+            }
+            finally
+            {
+                GameSettingMgr.singleton.SpecialSetLanguage(GameLanguage.English);
+                foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                    UnityEngine.Object.Destroy(go);
+                Engine.Step();
+            }
+        }
+
+        [Fact]
+        public void CheatCheckerTipsAfterAHundredMismatches()
+        {
+            Assert.Equal("", CheatTipAfter(98, GameLanguage.SimplifiedChinese));
+            Assert.Equal("Cheating detected", CheatTipAfter(101, GameLanguage.SimplifiedChinese));
+        }
+
+        [Fact]
+        public void CheatCheckerShowsNoTipOutsideChinese() => Assert.Equal("", CheatTipAfter(101, GameLanguage.English));
+
+        /// <summary>A hero alone (single player) is not checked.</summary>
+        [Fact]
+        public void CheatCheckerLeavesSinglePlayerAlone() => Assert.Equal("", CheatTipAfter(101, GameLanguage.SimplifiedChinese, online: false));
     }
 }
