@@ -30,6 +30,9 @@ namespace Start
             // What PhotonNetwork.Instantiate makes, by name.
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
+            Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
+            Resources.Register("UI/MoneyEffect", MoneyEffect);
+            Resources.Register("COIN", CoinPrefab);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
@@ -252,6 +255,13 @@ namespace Start
         public static GameObject RecordUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            RecordPanel(menu);
+            return root;
+        });
+
+        /// <summary>The record slots panel, in the record scene's root and the lobby's.</summary>
+        static RecordUI RecordPanel(Transform menu)
+        {
             RecordUI record = Obj("RecordUI", menu, typeof(RecordUI)).GetComponent<RecordUI>();
             Transform t = record.transform;
             record.item_list = new List<GameObject>();
@@ -279,8 +289,8 @@ namespace Start
             foreach (string entry in new[] { "delete", "back", "play" })
                 selected.menu_list.Add(Obj("select", Text(entry, selected.transform).transform));
             selected.sameKeyTips = YesNo("SameKeyTips", selected.transform);
-            return root;
-        });
+            return record;
+        }
 
         /// <summary>The UI root of the genius scene: a grid for each genius tree, the 31 genius cells the
         /// keys move through (cell 31 is the finish entry), the texts and the death spirit's talk.</summary>
@@ -330,6 +340,18 @@ namespace Start
             Text("tips_text", genius.ready_tips_obj.transform);
             Text("countdown_text", genius.ready_tips_obj.transform);
             return root;
+        });
+
+        /// <summary>The tutorial's tip: the key and pad button for an action, and what it does.</summary>
+        public static GameObject TutorUI() => Engine.BuildAsset(() =>
+        {
+            TutorUI tutor = Obj("TutorUI", null, typeof(RectTransform), typeof(TutorUI)).GetComponent<TutorUI>();
+            GameObject key = Obj("keyboard_buttom", tutor.transform);
+            Text("keyboard_text", key.transform);
+            tutor.keyboard_image = key.AddComponent<Image>();
+            tutor.joystick_image = Obj("joystick_buttom", tutor.transform).AddComponent<Image>();
+            Text("do_text", tutor.transform);
+            return tutor.gameObject;
         });
 
         /// <summary>The speech bubble a creature talks in, with the key that goes on.</summary>

@@ -9,10 +9,11 @@ namespace Start
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
     /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
-    /// prefs KEY (prints a saved value) | load SCENE (loads a scene on top, as the editor adds a dev
-    /// scene) | send PATH METHOD (a message by name, as an inspector event) | type PATH TEXT (an input
-    /// field's text, ended with Enter) | gui (prints the labels drawn last frame) | said NAME (prints
-    /// what a hero or NPC says) | quit ("#" starts a comment).
+    /// prefs KEY (prints a saved value) | type TEXT (into the focused input field) |
+    /// show PATH (prints every text under an object) | drop (the connection is lost) | load SCENE (loads
+    /// a scene on top, as the editor adds a dev scene) | send PATH METHOD (a message by name, as an
+    /// inspector event) | enter PATH TEXT (an input field's text, ended with Enter) | gui (prints the
+    /// labels drawn last frame) | said NAME (prints what a hero or NPC says) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -72,6 +73,17 @@ namespace Start
                     Click(rest);
                     Engine.Step();
                     return true;
+                case "type":
+                    OnlineCommands.Type(rest);
+                    Engine.Step();
+                    return true;
+                case "drop":
+                    OnlineCommands.Drop();
+                    Engine.Step();
+                    return true;
+                case "show":
+                    OnlineCommands.Show(rest);
+                    return true;
                 case "text":
                     GameObject shown = GameObject.Find(rest);
                     Console.WriteLine("[text] " + rest + " = " + (shown == null ? "(not shown)" : (shown.GetComponent<TMPro.TextMeshProUGUI>()?.text ?? shown.GetComponent<Text>()?.text)));
@@ -95,7 +107,7 @@ namespace Start
                         receiver.SendMessage(sent[1]);
                     Engine.Step();
                     return true;
-                case "type":
+                case "enter":
                     string[] typed = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
                     InputField field = GameObject.Find(typed[0])?.GetComponent<InputField>();
                     if (field == null)

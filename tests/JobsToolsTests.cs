@@ -116,10 +116,10 @@ namespace Game.Tests
         {
             int round = System.gameDataMgr.GetGameRound();
             Program.Run("press F5");
-            Program.Run("type UI_Root/TestSceneUI(Clone)/gameRound five");
+            Program.Run("enter UI_Root/TestSceneUI(Clone)/gameRound five");
             Program.Run("send UI_Root/TestSceneUI(Clone) SetGameMode");
             Assert.Equal(round, System.gameDataMgr.GetGameRound());
-            Program.Run("type UI_Root/TestSceneUI(Clone)/gameRound 5");
+            Program.Run("enter UI_Root/TestSceneUI(Clone)/gameRound 5");
             Program.Run("send UI_Root/TestSceneUI(Clone) SetGameMode");
             Assert.Equal(5, System.gameDataMgr.GetGameRound());
         });
@@ -131,7 +131,7 @@ namespace Game.Tests
         static void TypeCode(string code)
         {
             Program.Run("send TestCheat ShowChestUI");
-            Program.Run("type UI_Root/CheatInput(Clone) " + code);
+            Program.Run("enter UI_Root/CheatInput(Clone) " + code);
             Program.Run("send TestCheat CheckCode");
             Program.Run("send TestCheat HideChestUI");
         }
