@@ -53,7 +53,7 @@ namespace Game.Tests
 
         static int Count<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().Length;
 
-        /// <summary>F1 money, F2 souls, F7, F9, F10 item spawns, Alpha0 the DLC readout, F5 the stage picker.</summary>
+        /// <summary>F1 money, F2 souls, F7, F9, F10 item spawns, F4 a daily task, Alpha0 the DLC readout, F5 the stage picker.</summary>
         [Fact]
         public void HotkeysGiveMoneySoulsItemsAndTheReadout() => InStage("Dev", () =>
         {
@@ -71,6 +71,9 @@ namespace Game.Tests
             Program.Run("press F10");   // an active prop
             Assert.Equal(props + 2, Count<Props>());
             Assert.Equal(equips + 1, Count<Equipment>());
+
+            Program.Run("press F4");
+            Assert.NotEmpty(DailyTaskMgr.Instance.GetLocalTaskList());
 
             Program.Run("press Alpha0");
             Assert.Contains("Owner DLC: False", GUI.drawn);
