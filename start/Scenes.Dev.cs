@@ -85,7 +85,8 @@ namespace Start
             };
         }
 
-        /// <summary>The developers' prefabs the dev objects load.</summary>
+        /// <summary>The developers' prefabs the dev objects load (registered before the game's prefabs, which
+        /// take the place of the two item prefabs here once they are made there).</summary>
         internal static void RegisterDev()
         {
             Resources.Register("UI/Game/CheatInput", () => Obj("CheatInput", null, typeof(RectTransform), typeof(InputField)));

@@ -39,8 +39,8 @@ namespace Start
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
             RegisterLobby();
-            Prefabs.Register();
             RegisterDev();
+            Prefabs.Register();
         }
 
         /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>

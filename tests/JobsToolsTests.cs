@@ -147,8 +147,7 @@ namespace Game.Tests
             Assert.Contains(ActiveGenius(record), g => g.Level < g.MaxLevel);
             TypeCode("DontCheatMe");
             Assert.All(ActiveGenius(record), g => Assert.Equal(g.MaxLevel, g.Level));
-            Assert.Empty(System.equipMgr.LockList);
-            Assert.Empty(System.propsMgr.LockList);
+            Assert.True(System.gameDataMgr.GetIsHadUnLockEntity("Slime"));
             Assert.True(System.manualDataMgr.monster_list["Slime"] > 0);
             Assert.True(System.manualDataMgr.boss_list["Evil_Earl_P3"] > 0);
             Assert.Contains("Short_Sword", System.manualDataMgr.equip_list);
@@ -162,7 +161,29 @@ namespace Game.Tests
             int[] levels = ActiveGenius(record).Select(g => g.Level).ToArray();
             TypeCode("dontcheatme");
             Assert.Equal(levels, ActiveGenius(record).Select(g => g.Level).ToArray());
+            Assert.False(System.gameDataMgr.GetIsHadUnLockEntity("Slime"));
             Assert.False(System.manualDataMgr.monster_list?.ContainsKey("Slime") == true);
+        });
+
+        /// <summary>"UnLockItem" unlocks the items alone, "FullLevel" fills the talents alone; the hotkeys are
+        /// hidden while the code field is open.</summary>
+        [Fact]
+        public void EachCheatCodeDoesItsOwnPart() => InStage("Dev", () =>
+        {
+            RecordMgr record = System.gameDataMgr.recordMgr_list[0];
+            Assert.False(System.gameDataMgr.GetIsHadUnLockEntity("Slime"));
+            Program.Run("send TestCheat ShowChestUI");
+            Assert.Null(GameObject.Find("testThings"));
+            Program.Run("enter UI_Root/CheatInput(Clone) UnLockItem");
+            Program.Run("send TestCheat CheckCode");
+            Assert.True(System.gameDataMgr.GetIsHadUnLockEntity("Slime"));   // the scene's locked entity list
+            Assert.Contains(ActiveGenius(record), g => g.Level < g.MaxLevel);
+            Program.Run("enter UI_Root/CheatInput(Clone) FullLevel");
+            Program.Run("send TestCheat CheckCode");
+            Assert.All(ActiveGenius(record), g => Assert.Equal(g.MaxLevel, g.Level));
+            Assert.False(System.manualDataMgr.monster_list?.ContainsKey("Slime") == true);
+            Program.Run("send TestCheat HideChestUI");
+            Assert.NotNull(GameObject.Find("testThings"));
         });
 
         /// <summary>F12 held for three seconds unlocks as the code does; released earlier, nothing.</summary>
