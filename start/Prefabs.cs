@@ -40,7 +40,7 @@ namespace Start
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
-            Resources.Register("UI/DMR/DMR_AD", () => Obj("DMR_AD", null, typeof(RectTransform)));
+            Resources.Register("UI/DMR/DMR_AD", WishlistBanner);
         }
 
         /// <summary>A manager prefab: an object of the manager's name with it and its inspector data.</summary>
@@ -173,7 +173,7 @@ namespace Start
         /// what it puts on the hero who wears it.</summary>
         internal static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
-            GameObject go = Obj(name, null, typeof(PhotonView));
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(DropEntity));
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
             Obj("shadow", go.transform, typeof(BoxCollider2D));
             Equipment equip = go.AddComponent<Equipment>();
@@ -381,6 +381,8 @@ namespace Start
         public static GameObject InGameUI() => Engine.BuildAsset(() =>
         {
             GameObject root = UIRoot(out Transform menu);
+            // It stays from stage to stage until the next UI root takes its place (UIMgr.Awake).
+            root.AddComponent<DontDestroyChangedScene>();
             UIMgr mgr = root.GetComponent<UIMgr>();
             Transform game = root.transform.Find("Game_Canvas");
             mgr.gameUICanvas = game;

@@ -25,6 +25,9 @@ namespace Start
             SceneManager.Register("MainMenu", MainMenu);
             SceneManager.Register("LoadData", LoadData);
             SceneManager.Register("chapter0_scene1_dukeSecretRoom", Story1);
+            SceneManager.Register("chapter2_scene1_tutor", Tutor);
+            SceneManager.Register("LoadProfile", LoadProfile);
+            SceneManager.Register("level1_hall_1", Hall);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
             SceneManager.Register("Dev", Dev);
@@ -33,11 +36,11 @@ namespace Start
             SceneManager.Register("Trailer1", Trailer1);
             SceneManager.Register("VideoGoblinTank", VideoGoblinTank);
             SceneManager.Register("VideoPrisoner", VideoPrisoner);
-            SceneManager.Register("chapter2_scene1_tutor", Tutor);
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             RegisterLobby();
             RegisterDev();
             Prefabs.Register();
@@ -153,6 +156,7 @@ namespace Start
             Obj("story_text", story.transform).SetActive(false);
             Anim(story, "storyAnim:10@AnimOver");
             Obj("Chapter0_SkipAnim", null, typeof(Chapter0_SkipAnim));
+            EvilEarl();
         }
 
         /// <summary>Where a returning record starts: the first death's animation once, then the genius trees
