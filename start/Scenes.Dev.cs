@@ -14,7 +14,7 @@ namespace Start
     public static partial class Scenes
     {
         /// <summary>The stage jump's list: the stages the start has.</summary>
-        static readonly string[] DevStages = { "StartStage" };
+        static readonly string[] DevStages = { "level1_hall_1", "StartStage" };
 
         static void Dev()
         {

@@ -106,11 +106,12 @@ namespace Game.Tests
             Program.Run("press F5");
             Program.Run("send UI_Root/TestSceneUI(Clone) Comfirm");
             Program.Run("frames 14");   // the picker's and the jump's delays, a tenth of a second each
-            Assert.Equal("StartStage", before.exit_ways[0].to_scene_name);   // the way out leads to the chosen stage
+            Assert.Equal("level1_hall_1", before.exit_ways[0].to_scene_name);   // the way out leads to the chosen stage
             Program.Run("frames 300");
-            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
-            Assert.NotSame(before, System.stageCtrl.cur_stage);
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Assert.Equal("level1_hall_1", System.stageCtrl.cur_stage.stageName);
             Assert.NotNull(System.GetLocalPlayer());
+            Assert.Equal(60f, FPSChecker.Instance.AverageFPS, 1);   // the new stage starts the frame-rate checker
         });
 
         /// <summary>The picker's round field sets the game round only when it holds a number.</summary>
