@@ -135,8 +135,22 @@ namespace Start.Tests
         public void PotionPickedUpIsUnknownUntilDrunk()
         {
             Hero hero = ToStartStage();
-            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Potion potion = PickUpThePotion(hero, bag);
+            Assert.NotEqual("Lesser Healing Potion", potion.GetItemName());
+            Assert.False(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+
+            Program.Run("press I");
+            Program.Run("frames 60");
+            Assert.True(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+            Assert.Equal("Lesser Healing Potion", potion.GetItemName());
+            Assert.NotSame(potion, bag.GetCurrentItem());
+        }
+
+        /// <summary>Walks the hero onto the potion in the first room and picks it up with the key.</summary>
+        static Potion PickUpThePotion(Hero hero, BagSystem bag)
+        {
+            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
             for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
             {
                 Vector3 d = potion.transform.position - hero.transform.position;
@@ -149,14 +163,24 @@ namespace Start.Tests
                 Program.Run("frames 10");
             }
             Assert.Same(potion, bag.GetCurrentItem());
-            Assert.NotEqual("Lesser Healing Potion", potion.GetItemName());
-            Assert.False(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+            return potion;
+        }
 
-            Program.Run("press I");
+        /// <summary>Job 3: the drop key puts the bag's item back on the floor by the hero, where it can
+        /// be picked up again.</summary>
+        [Fact]
+        public void BagItemDroppedLiesOnTheFloorAgain()
+        {
+            Hero hero = ToStartStage();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Potion potion = PickUpThePotion(hero, bag);
+            Program.Run("press R");
             Program.Run("frames 60");
-            Assert.True(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
-            Assert.Equal("Lesser Healing Potion", potion.GetItemName());
-            Assert.NotSame(potion, bag.GetCurrentItem());
+            Assert.Null(bag.GetCurrentItem());
+            Assert.False(potion.isPickup);
+            Assert.True(potion.gameObject.activeInHierarchy);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, potion.transform.parent);
+            Assert.True((potion.transform.position - hero.transform.position).magnitude < 3f);
         }
 
         /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
