@@ -24,7 +24,8 @@ namespace Start
         }
 
         /// <summary>The hero's clips of using a bag item: drinking a potion, setting off an active prop
-        /// (or a trap): the item takes effect midway, then the hero stands again.</summary>
+        /// (or a trap): the item takes effect midway, then the hero stands again; and of praying over a
+        /// fallen teammate.</summary>
         public static IEnumerable<AnimationClip> HeroClips()
         {
             foreach (string state in new[] { "drinkPotion", "activeItem", "trapped" })
@@ -34,6 +35,8 @@ namespace Start
                 clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 yield return clip;
             }
+            // Praying over a fallen teammate lasts as long as the revive bar's run (5 s).
+            yield return new AnimationClip { name = "pray", length = 5f };
         }
 
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
@@ -126,6 +129,14 @@ namespace Start
             food.pickupDialog = Build.Text(type.ToString());
             return go;
         }
+
+        /// <summary>The glow over a hero being revived.</summary>
+        public static GameObject SavingEffect() => Engine.BuildAsset(() =>
+        {
+            GameObject go = Obj("character_saving_effect", null, typeof(SpriteRenderer));
+            Anim(go, "revive");
+            return go;
+        });
 
         /// <summary>A damage number: its text, and the clips that show it rising on either side and then
         /// free it for reuse.</summary>

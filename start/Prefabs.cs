@@ -99,7 +99,7 @@ namespace Start
         public static RuntimeAnimatorController HeroController()
         {
             var clips = new List<AnimationClip>();
-            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "pray", "revive" })
+            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "revive" })
                 clips.Add(new AnimationClip { name = state, length = 0.5f });
             foreach (string state in new[] { "fellDown:1", "beAttackedA:0.3", "beAttackedB:0.3" })
             {
@@ -155,6 +155,10 @@ namespace Start
             Obj("Rfoot", noumenon, typeof(SpriteRenderer));
             GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D), typeof(MoveCollideDetector));
             shadow.tag = "hero_shadow";
+            // The reach in which it finds a fallen teammate to revive.
+            BoxCollider2D reach = Obj("checkAnotherHero", hero.transform, typeof(BoxCollider2D), typeof(HeroCheckAnotherHero)).GetComponent<BoxCollider2D>();
+            reach.isTrigger = true;
+            reach.size = new Vector2(2f, 1f);
             Hero h = hero.AddComponent<Hero>();
             hero.AddComponent<HeroAnim>();
             hero.AddComponent<HumanAppearance>();
@@ -163,6 +167,7 @@ namespace Start
             h.initial_hp_max = 120;
             h.initial_attack = 10;
             h.initial_defence = 5;
+            h.character_saving_effect_prefab = Play.SavingEffect();
             h.initialWeaponList = new List<string> { "Short_Sword" };
             h.initialArmorList = new List<string> { "Leather_Armor" };
             return hero;

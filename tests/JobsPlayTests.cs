@@ -183,6 +183,81 @@ namespace Start.Tests
             Assert.True((potion.transform.position - hero.transform.position).magnitude < 3f);
         }
 
+        /// <summary>Two local players (the keyboard and a pad) start a run; the second hero falls; the
+        /// first walks up to it and starts praying with the pickup key: the revive bar's marker runs.</summary>
+        static (Hero, Hero, ReviveUI) ToReviveBar()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "play-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "coop", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string command in new[] { "pad 1", "frames 600", "press Return", "frames 30", "press DownArrow", "frames 10", "press Return", "frames 30",
+                "press Return", "frames 60", "press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 600",
+                "press Return", "frames 30", "press Return", "frames 60", "pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 600",
+                "press Escape", "frames 30", "press Return", "frames 60", "pad 1 RightTrigger", "frames 30", "pad 1 LeftTrigger", "frames 900" })
+                Program.Run(command);
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
+            second.die();
+            Program.Run("frames 120");
+            Assert.False(second.IsAlive);
+            for (int i = 0; i < 100 && first.AnotherDyingHero != second; i++)
+            {
+                Vector3 d = second.transform.position - first.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Assert.Same(second, first.AnotherDyingHero);
+            Program.Run("frames 30");
+            Program.Run("press Return");
+            ReviveUI revive = UIMgr.Instance.reviveUIMgr.GetReviveUI(second.name);
+            Assert.True(revive.IsSaving);
+            return (first, second, revive);
+        }
+
+        static void DetachPads()
+        {
+            foreach (InControl.InputDevice pad in InControl.InputManager.Devices.ToArray())
+                InControl.InputManager.DetachDevice(pad);
+        }
+
+        /// <summary>Job 7: the key pressed while the marker is in the zone gets the fallen hero up with
+        /// part of its life.</summary>
+        [Fact]
+        public void FirstHeroRevivesTheFallenSecond()
+        {
+            try
+            {
+                (Hero first, Hero second, ReviveUI revive) = ToReviveBar();
+                for (int i = 0; i < 300 && revive.GetReveiveResult() < 0.3f; i++)
+                    Engine.Step();
+                Program.Run("press Return");
+                Program.Run("frames 120");
+                Assert.True(second.IsAlive);
+                Assert.InRange(second.propertiesInspector.CurrentHp, 1, second.propertiesInspector.maxHp - 1);
+            }
+            finally { DetachPads(); }
+        }
+
+        /// <summary>Job 7: the key pressed before the marker reaches the zone fails: the fallen hero
+        /// stays down.</summary>
+        [Fact]
+        public void ReviveMissedLeavesTheHeroDown()
+        {
+            try
+            {
+                (Hero first, Hero second, ReviveUI revive) = ToReviveBar();
+                Assert.Equal(0f, revive.GetReveiveResult());
+                Program.Run("press Return");
+                Program.Run("frames 120");
+                Assert.False(second.IsAlive);
+                Assert.False(revive.IsSaving);
+            }
+            finally { DetachPads(); }
+        }
+
         /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
         /// hides it.</summary>
         [Fact]
