@@ -37,6 +37,7 @@ namespace Start
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
             Stations.Register();
+            Play.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -99,7 +100,7 @@ namespace Start
         public static RuntimeAnimatorController HeroController()
         {
             var clips = new List<AnimationClip>();
-            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "pray", "revive" })
+            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "revive" })
                 clips.Add(new AnimationClip { name = state, length = 0.5f });
             foreach (string state in new[] { "fellDown:1", "beAttackedA:0.3", "beAttackedB:0.3" })
             {
@@ -112,9 +113,12 @@ namespace Start
             {
                 AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
                 clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOn", time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOff", time = 0.3f });
                 clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 clips.Add(clip);
             }
+            clips.AddRange(Play.HeroClips());
             return new RuntimeAnimatorController("Character", clips.ToArray());
         }
 
@@ -127,12 +131,17 @@ namespace Start
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
             // The body that is hit, and the hit box its attacks strike with.
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
             hitBox.tag = "mDamage_collider";   // what enemies are hit by
             // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
             // has no curves, so it stays off.
             hitBox.enabled = false;
+            hitBox.gameObject.tag = "mDamage_collider";
+            hitBox.size = new Vector2(1.5f, 1f);
+            hitBox.offset = new Vector2(0.75f, 0f);
+            hero.AddComponent<Clips>();
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
@@ -147,6 +156,10 @@ namespace Start
             Obj("Rfoot", noumenon, typeof(SpriteRenderer));
             GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D), typeof(MoveCollideDetector));
             shadow.tag = "hero_shadow";
+            // The reach in which it finds a fallen teammate to revive.
+            BoxCollider2D reach = Obj("checkAnotherHero", hero.transform, typeof(BoxCollider2D), typeof(HeroCheckAnotherHero)).GetComponent<BoxCollider2D>();
+            reach.isTrigger = true;
+            reach.size = new Vector2(2f, 1f);
             Hero h = hero.AddComponent<Hero>();
             hero.AddComponent<HeroAnim>();
             hero.AddComponent<HumanAppearance>();
@@ -155,6 +168,7 @@ namespace Start
             h.initial_hp_max = 120;
             h.initial_attack = 10;
             h.initial_defence = 5;
+            h.character_saving_effect_prefab = Play.SavingEffect();
             h.initialWeaponList = new List<string> { "Short_Sword" };
             h.initialArmorList = new List<string> { "Leather_Armor" };
             return hero;
@@ -183,6 +197,8 @@ namespace Start
             equip.type = type;
             equip.category = category;
             equip.manual_intor = Build.Text(name.Replace('_', ' '));
+            equip.itemNameForShow = Build.Text(name.Replace('_', ' '));
+            equip.intro = Build.Text(name.Replace('_', ' '));
             equip.basicAttributes = new List<Solvenex.Equipment.EquipAttribute>
             {
                 new Solvenex.Equipment.EquipAttribute { type = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipAttributeType.ATTACK : Solvenex.Equipment.EquipAttributeType.DEFENCE, value = 5 },
@@ -394,6 +410,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Play.GameUI(game);
             Pause(menu);
             GameOver(menu, game);
             Stations.InGameUI(game);
@@ -409,7 +426,8 @@ namespace Start
             menuCanvas = Obj("Menu_Canvas", root.transform, typeof(Canvas)).transform;
             Obj("Game_Canvas", root.transform, typeof(Canvas));
             GameObject cover = Obj("SceneChangeAnim", forward, typeof(SceneChange));
-            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change");
+            // It plays on unscaled time: a paused game (time stopped) still covers the screen to leave.
+            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
             Text("TipsText", cover.transform);
             UIMgr mgr = root.AddComponent<UIMgr>();
             mgr.forwardCanvas = forward;

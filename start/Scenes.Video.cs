@@ -11,8 +11,8 @@ namespace Start
     /// </summary>
     public static partial class Scenes
     {
-        /// <summary>The trailer's clash: the main camera zooms in from far out, then three monsters of the
-        /// stage charge at the heroes (the middle one at the heroes' middle, the others at the topmost and
+        /// <summary>The trailer's clash: the main camera zooms in from far out, then three monsters (and the
+        /// stage's own) charge at the heroes (the middle one at the heroes' middle, the others at the topmost and
         /// the lowest hero).</summary>
         static void Trailer1()
         {
@@ -26,7 +26,11 @@ namespace Start
             ctrl.delay_monster_clash_time = 2;
             ctrl.middle_monster_target = Obj("middle_monster_target").transform;
 
+            // The stage's own monsters take part too, at the heroes' middle.
             Transform monsters = Object.FindObjectOfType<GameStage>().transform.Find("entity/monster");
+            foreach (Transform monster in monsters)
+                if (monster.GetComponent<MonsterAI>() != null)
+                    monster.gameObject.AddComponent<Trailer.Trailer1Monster>();
             int[] focus = { 1, 0, -1 };
             for (int i = 0; i < focus.Length; i++)
             {

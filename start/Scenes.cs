@@ -200,6 +200,7 @@ namespace Start
 
             SpawnPoints();
             Stations.StartStage(stage);
+            Play.StartStage(stage);
         }
 
         /// <summary>The tutorial a new record plays after the prologue: the heroes spawn with their

@@ -85,6 +85,17 @@ namespace Game.Tests
             Assert.Null(GameObject.Find("testThings"));
         });
 
+        /// <summary>F3 kills every monster of the stage.</summary>
+        [Fact]
+        public void F3KillsTheStagesMonsters() => InStage("Dev", () =>
+        {
+            Monster[] monsters = System.stageCtrl.cur_stage.monster_layer.GetComponentsInChildren<Monster>();
+            Assert.NotEmpty(monsters);
+            Assert.All(monsters, m => Assert.True(m.IsAlive));
+            Program.Run("press F3");
+            Assert.All(monsters, m => Assert.False(m.IsAlive));
+        });
+
         /// <summary>F11 and F12 switch the game's own DLC flag; the platform still answers not owned.</summary>
         [Fact]
         public void DlcSwitchKeysLeaveThePlatformAnswerNotOwned() => InStage("Dev", () =>
