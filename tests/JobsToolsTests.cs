@@ -32,11 +32,12 @@ namespace Game.Tests
         }
 
         /// <summary>Runs a test in StartStage with the given scene loaded on top; the world goes at the end.</summary>
-        static void InStage(string scene, Action test)
+        static void InStage(string scene, Action test, Action before = null)
         {
             ToStartStage();
             try
             {
+                before?.Invoke();
                 Program.Run("load " + scene);
                 Program.Run("frames 10");
                 test();
@@ -223,13 +224,21 @@ namespace Game.Tests
         public void RecoverRecordRestoresTheListedAccount() => InStage("Support", () =>
         {
             Assert.Equal(1, PlayerPrefs.GetInt("isHadRecoverRecord"));
-            string saved = GameDataPersistance.GetRecordData();
-            var record = ((System.Collections.Generic.List<object>)((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(saved))["record"])[0] as System.Collections.Generic.Dictionary<string, object>;
+            var record = SavedRecord();
             Assert.Equal(3L, Convert.ToInt64(record["gameRound"]));
             var genius = (System.Collections.Generic.Dictionary<string, object>)record["genius"];
             Assert.Equal(610L, Convert.ToInt64(genius["soul"]));   // level 10: 50*10 + 11*5*2
             Assert.True(System.manualDataMgr.monster_list["Slime"] > 0);
         });
+
+        static System.Collections.Generic.Dictionary<string, object> SavedRecord() =>
+            ((System.Collections.Generic.List<object>)((System.Collections.Generic.Dictionary<string, object>)MiniJSON.Json.Deserialize(GameDataPersistance.GetRecordData()))["record"])[0] as System.Collections.Generic.Dictionary<string, object>;
+
+        /// <summary>A save that was restored once is not restored again.</summary>
+        [Fact]
+        public void RecoverRecordRestoresOnlyOnce() => InStage("Support",
+            () => Assert.Equal(1L, Convert.ToInt64(SavedRecord()["gameRound"])),
+            before: () => PlayerPrefs.SetInt("isHadRecoverRecord", 1));
 
         /// <summary>Another account is not in the list: nothing is restored and the flag stays unset.</summary>
         [Fact]
