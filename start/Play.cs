@@ -32,7 +32,6 @@ namespace Start
             {
                 AnimationClip clip = new AnimationClip { name = state, length = 0.6f };
                 clip.AddEvent(new AnimationEvent { functionName = "UseItem", time = 0.3f });
-                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 yield return clip;
             }
             // Praying over a fallen teammate lasts as long as the revive bar's run (5 s).
@@ -185,10 +184,9 @@ namespace Start
             data.coinDropNum = 1;
             data.coinDropProp = 100;
             // "idle" first: the controller's entry state.
-            Anim(go, "idle", "move", "run", "rest", "attack0@HitBoxOff,ToIdle", "beAttackedA:0.3@ToIdle", "beAttackedB:0.3@ToIdle", "beKnockedDown:0.6@ToIdle", "die:0.6");
+            Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Slime>();
-            go.AddComponent<Clips>();
             return go;
         }
     }
