@@ -36,6 +36,7 @@ namespace Start
             TestGameSetting setting = Obj("TestGameSetting", null, typeof(TestGameSetting)).GetComponent<TestGameSetting>();
             setting.isEnableLog = true;
             setting.file_path = global::System.IO.Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test");
+            global::System.IO.Directory.CreateDirectory(setting.file_path);   // the project's folder existed
 
             // The other helpers a test scene holds: the scene walker, the show join, the old UNet
             // stage jump, the layer setter (aimed at the hero) and the editor's markers.

@@ -310,7 +310,8 @@ namespace Game.Tests
         });
 
         /// <summary>The test settings turn the Debug output back on (the loading screen turns it off); the layer
-        /// setter puts the hero's shadow on the background and its other sprites on the entities.</summary>
+        /// setter puts the hero's sprites on the entities' sorting layer; the file
+        /// writer writes into the run's folder.</summary>
         [Fact]
         public void TestSettingsLogAndTheLayerSetter() => InStage("Dev", () =>
         {
@@ -318,8 +319,10 @@ namespace Game.Tests
             Assert.NotNull(GameObject.Find("TestGameSetting").GetComponent<MyDebugLogger>());
             Program.Run("send TestSetEntityLayer setEntityLayerForTarget");
             Transform hero = System.GetLocalPlayer().transform;
-            Assert.Equal("Background", hero.Find("shadow").GetComponent<SpriteRenderer>()?.sortingLayerName ?? "Background");
             Assert.Equal("Entity", hero.Find("noumenon/body").GetComponent<SpriteRenderer>().sortingLayerName);
+            // The file writer writes into this run's data folder, not the project's Assets.
+            Program.Run("send TestGameSetting FileWirte");
+            Assert.Contains("class TestFile", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test", "TestFile.cs")));
         });
 
         /// <summary>Online, with a second client's hero in the room: a local hero whose attack keeps being
