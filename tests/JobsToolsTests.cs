@@ -317,8 +317,9 @@ namespace Game.Tests
         {
             Assert.True(Debug.unityLogger.logEnabled);
             Assert.NotNull(GameObject.Find("TestGameSetting").GetComponent<MyDebugLogger>());
-            Program.Run("send TestSetEntityLayer setEntityLayerForTarget");
             Transform hero = System.GetLocalPlayer().transform;
+            Assert.NotEqual("Entity", hero.Find("noumenon/body").GetComponent<SpriteRenderer>().sortingLayerName);
+            Program.Run("send TestSetEntityLayer setEntityLayerForTarget");
             Assert.Equal("Entity", hero.Find("noumenon/body").GetComponent<SpriteRenderer>().sortingLayerName);
             // The file writer writes into this run's data folder, not the project's Assets.
             Program.Run("send TestGameSetting FileWirte");
