@@ -30,6 +30,12 @@ namespace Start
             SceneManager.Register("level1_hall_1", Hall);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("Dev", Dev);
+            SceneManager.Register("Support", Support);
+            SceneManager.Register("TestLoad", TestLoad);
+            SceneManager.Register("Trailer1", Trailer1);
+            SceneManager.Register("VideoGoblinTank", VideoGoblinTank);
+            SceneManager.Register("VideoPrisoner", VideoPrisoner);
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
@@ -37,6 +43,7 @@ namespace Start
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
+            RegisterDev();
             Prefabs.Register();
         }
 
