@@ -100,16 +100,19 @@ namespace Start.Tests
             Program.Run("frames 60");
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
             int money = bag.GetMoney();
-            Coin coin = UnityEngine.Object.FindObjectsOfType<Coin>().First();
-            for (int i = 0; i < 100 && bag.GetMoney() == money; i++)
-            {
-                Vector3 d = coin.transform.position - hero.transform.position;
-                if (Mathf.Abs(d.y) > 0.2f)
-                    Program.Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
-                else
-                    Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
-            }
-            Assert.Equal(money + coin.value, bag.GetMoney());
+            // Coins that fell together are picked up together: each coin is walked to until it is gone.
+            Coin[] coins = UnityEngine.Object.FindObjectsOfType<Coin>();
+            int value = coins.Sum(c => c.value);
+            foreach (Coin coin in coins)
+                for (int i = 0; i < 100 && coin != null; i++)
+                {
+                    Vector3 d = coin.transform.position - hero.transform.position;
+                    if (Mathf.Abs(d.y) > 0.2f)
+                        Program.Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
+                    else
+                        Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
+                }
+            Assert.Equal(money + value, bag.GetMoney());
         }
 
         /// <summary>Job 5: the hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
