@@ -16,6 +16,7 @@ namespace Start
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
+            Resources.Register("Broad_Sword", () => Prefabs.Equip("Broad_Sword", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
@@ -40,7 +41,7 @@ namespace Start
         }
 
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
-        /// potion in the first room; and a slime in the hall.</summary>
+        /// potion and a sword in the first room; and a slime in the hall.</summary>
         public static void StartStage(GameStage stage)
         {
             // The stage's floor reaches up to the hall (monsters outside the floor are removed).
@@ -49,6 +50,9 @@ namespace Start
             // A potion on the floor of the first room, left of the spawn points.
             GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
+            // A sword on the floor of the first room, below the spawn points.
+            GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
+            sword.transform.SetParent(stage.transform.Find("entity/item"), true);
 
             // The master makes the stage's monsters over the network, so that every client has them.
             GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(16f, 12f, 0f), Quaternion.identity, 0);

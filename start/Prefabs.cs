@@ -184,11 +184,13 @@ namespace Start
 
         /// <summary>A weapon or armour lying in the stage: its body to pick it up by, its shadow, and
         /// what it puts on the hero who wears it.</summary>
-        static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
+        internal static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
-            GameObject go = Obj(name, null, typeof(PhotonView), typeof(DropEntity));
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(DropEntity), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
-            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            // A hero standing on it may pick it up with the key.
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
             Equipment equip = go.AddComponent<Equipment>();
             equip.itemName = name;
             equip.index_str = name;

@@ -166,6 +166,28 @@ namespace Start.Tests
             return potion;
         }
 
+        /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
+        /// it wields it, and the short sword it held lies on the floor.</summary>
+        [Fact]
+        public void HeroSwapsItsSwordForTheOneOnTheFloor()
+        {
+            Hero hero = ToStartStage();
+            Equipment old = hero.Weapon;
+            Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != sword; i++)
+            {
+                Vector3 d = sword.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Assert.Same(sword, hero.FocusItemOnGround);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Same(sword, hero.Weapon);
+            Assert.Equal("Short_Sword", old.itemName);
+            Assert.False(old.isPickup);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, old.transform.parent);
+        }
+
         /// <summary>Job 3: the drop key puts the bag's item back on the floor by the hero, where it can
         /// be picked up again.</summary>
         [Fact]
