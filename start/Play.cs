@@ -47,6 +47,18 @@ namespace Start
             // The stage's floor reaches up to the hall (monsters outside the floor are removed).
             stage.up_ground_y = 16f;
             stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 12f, 0f)));
+            // At the top of the hall, the gate to the endless DLC layer: it opens when the hall's
+            // monsters are all dead, if the DLC may be played.
+            StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f));
+            dlcWay.isToDLCLayer = true;
+            stage.exit_ways.Add(dlcWay);
+            GameObject gate = Obj("dlc_gate", stage.transform);
+            gate.transform.position = new Vector3(16f, 16f, 0f);
+            Anim(gate, "closed", "open", "opened", "close");
+            Gate dlcGate = gate.AddComponent<Gate>();
+            dlcGate.gateType = Gate.GateType.Closed;
+            dlcGate.stageWay = dlcWay;
+            gate.AddComponent<GateOpenWhenEnemiesOver>();
             // A potion on the floor of the first room, left of the spawn points.
             GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);

@@ -84,6 +84,44 @@ namespace Start.Tests
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
         }
 
+        /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
+        /// owned here, so its way takes no one.</summary>
+        [Fact]
+        public void DlcGateStaysShutWhenTheDlcIsNotOwned()
+        {
+            Gate gate = KillTheSlimeAtTheDlcGate(false);
+            Assert.False(gate.isOpen);
+            Assert.False(gate.stageWay.GetComponent<Collider2D>().enabled);
+        }
+
+        /// <summary>Job 5: the same gate opens its way once the DLC may be played (set by the test,
+        /// as a purchase would).</summary>
+        [Fact]
+        public void DlcGateOpensWhenTheDlcMayBePlayed()
+        {
+            Gate gate = KillTheSlimeAtTheDlcGate(true);
+            Assert.True(gate.isOpen);
+            Assert.True(gate.stageWay.GetComponent<Collider2D>().enabled);
+        }
+
+        static Gate KillTheSlimeAtTheDlcGate(bool owned)
+        {
+            Hero hero = ToHall();
+            ContentUnlockCtrl.Instance.UnlockDLCContent(owned);
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Assert.True(Approach(hero, slime.transform, 1.2f));
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.False(slime.IsAlive);
+            Program.Run("frames 600");
+            ContentUnlockCtrl.Instance.UnlockDLCContent(false);
+            Assert.True(DDSystem.Instance.stageCtrl.cur_stage.isAllMonserKill);
+            return GameObject.Find("dlc_gate").GetComponent<Gate>();
+        }
+
         /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
         /// hero's purse.</summary>
         [Fact]
