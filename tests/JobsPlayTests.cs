@@ -84,6 +84,23 @@ namespace Start.Tests
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
         }
 
+        /// <summary>Job 1: Space jumps: the hero's body leaves the ground and lands again.</summary>
+        [Fact]
+        public void SpaceJumpsAndTheHeroLands()
+        {
+            Hero hero = ToStartStage();
+            Transform body = hero.transform.Find("noumenon");
+            float ground = body.localPosition.y, top = ground;
+            Program.Run("press Space");
+            for (int i = 0; i < 60; i++)
+            {
+                Engine.Step();
+                top = Mathf.Max(top, body.localPosition.y);
+            }
+            Assert.True(top > ground + 0.3f, "the body rose to " + top);
+            Assert.Equal(ground, body.localPosition.y, 2);
+        }
+
         /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]
