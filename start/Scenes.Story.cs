@@ -52,7 +52,10 @@ namespace Start
             BoxCollider2D open = Obj("chest_collide", chest.transform, typeof(BoxCollider2D), typeof(SceneItemCollideDetector)).GetComponent<BoxCollider2D>();
             open.isTrigger = true;
             Anim(chest, "idle", "open", "opened");
-            chest.AddComponent<Chest>();
+            Chest box = chest.AddComponent<Chest>();
+            // The name and text its tip shows a hero standing by it.
+            box.itemName = Text("Chest");
+            box.itemIntro = Text("Open it.");
         }
     }
 }
