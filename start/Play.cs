@@ -25,8 +25,8 @@ namespace Start
         }
 
         /// <summary>The hero's clips of using a bag item: drinking a potion, setting off an active prop
-        /// (or a trap): the item takes effect midway, then the hero stands again; and of praying over a
-        /// fallen teammate.</summary>
+        /// (or a trap): the item takes effect midway, then the hero stands again; of praying over a
+        /// fallen teammate; of raising the shield.</summary>
         public static IEnumerable<AnimationClip> HeroClips()
         {
             foreach (string state in new[] { "drinkPotion", "activeItem", "trapped" })
@@ -37,6 +37,9 @@ namespace Start
             }
             // Praying over a fallen teammate lasts as long as the revive bar's run (5 s).
             yield return new AnimationClip { name = "pray", length = 5f };
+            // The special action of a one-handed sword: the shield goes up and stays up while the key
+            // is held (the hero's code sends it back to idle when the key is let go).
+            yield return new AnimationClip { name = "specialAction", length = 0.5f };
         }
 
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a

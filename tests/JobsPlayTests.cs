@@ -101,6 +101,21 @@ namespace Start.Tests
             Assert.Equal(ground, body.localPosition.y, 2);
         }
 
+        /// <summary>Job 1: the special attack of a one-handed sword: J held raises the shield, which
+        /// stays up while the key is held and goes down when it is let go.</summary>
+        [Fact]
+        public void HoldingJRaisesTheShieldUntilLetGo()
+        {
+            Hero hero = ToStartStage();
+            Assert.False(hero.isDefenseByShield);
+            Input.Press(KeyCode.J);
+            Engine.Step(60);
+            Assert.True(hero.isDefenseByShield);
+            Input.Release(KeyCode.J);
+            Engine.Step(30);
+            Assert.False(hero.isDefenseByShield);
+        }
+
         /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]
