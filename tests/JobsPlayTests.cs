@@ -179,7 +179,9 @@ namespace Start.Tests
                 else
                     Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
             }
-            Assert.Equal(money + coin.value, bag.GetMoney());
+            // Coins that fell together are picked up together.
+            Assert.True(coin.isPickup);
+            Assert.True(bag.GetMoney() >= money + coin.value, "money " + money + " -> " + bag.GetMoney());
         }
 
         /// <summary>Job 5: the hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
