@@ -84,6 +84,76 @@ namespace Start.Tests
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
         }
 
+        /// <summary>Job 1: Space jumps: the hero's body leaves the ground and lands again.</summary>
+        [Fact]
+        public void SpaceJumpsAndTheHeroLands()
+        {
+            Hero hero = ToStartStage();
+            Transform body = hero.transform.Find("noumenon");
+            float ground = body.localPosition.y, top = ground;
+            Program.Run("press Space");
+            for (int i = 0; i < 60; i++)
+            {
+                Engine.Step();
+                top = Mathf.Max(top, body.localPosition.y);
+            }
+            Assert.True(top > ground + 0.3f, "the body rose to " + top);
+            Assert.Equal(ground, body.localPosition.y, 2);
+        }
+
+        /// <summary>Job 1: the special attack of a one-handed sword: J held raises the shield, which
+        /// stays up while the key is held and goes down when it is let go.</summary>
+        [Fact]
+        public void HoldingJRaisesTheShieldUntilLetGo()
+        {
+            Hero hero = ToStartStage();
+            Assert.False(hero.isDefenseByShield);
+            Input.Press(KeyCode.J);
+            Engine.Step(60);
+            Assert.True(hero.isDefenseByShield);
+            Input.Release(KeyCode.J);
+            Engine.Step(30);
+            Assert.False(hero.isDefenseByShield);
+        }
+
+        /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
+        /// owned here, so its way takes no one.</summary>
+        [Fact]
+        public void DlcGateStaysShutWhenTheDlcIsNotOwned()
+        {
+            Gate gate = KillTheSlimeAtTheDlcGate(false);
+            Assert.False(gate.isOpen);
+            Assert.False(gate.stageWay.GetComponent<Collider2D>().enabled);
+        }
+
+        /// <summary>Job 5: the same gate opens its way once the DLC may be played (set by the test,
+        /// as a purchase would).</summary>
+        [Fact]
+        public void DlcGateOpensWhenTheDlcMayBePlayed()
+        {
+            Gate gate = KillTheSlimeAtTheDlcGate(true);
+            Assert.True(gate.isOpen);
+            Assert.True(gate.stageWay.GetComponent<Collider2D>().enabled);
+        }
+
+        static Gate KillTheSlimeAtTheDlcGate(bool owned)
+        {
+            Hero hero = ToHall();
+            ContentUnlockCtrl.Instance.UnlockDLCContent(owned);
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Assert.True(Approach(hero, slime.transform, 1.2f));
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.False(slime.IsAlive);
+            Program.Run("frames 600");
+            ContentUnlockCtrl.Instance.UnlockDLCContent(false);
+            Assert.True(DDSystem.Instance.stageCtrl.cur_stage.isAllMonserKill);
+            return GameObject.Find("dlc_gate").GetComponent<Gate>();
+        }
+
         /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
         /// hero's purse.</summary>
         [Fact]
@@ -167,6 +237,28 @@ namespace Start.Tests
             }
             Assert.Same(potion, bag.GetCurrentItem());
             return potion;
+        }
+
+        /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
+        /// it wields it, and the short sword it held lies on the floor.</summary>
+        [Fact]
+        public void HeroSwapsItsSwordForTheOneOnTheFloor()
+        {
+            Hero hero = ToStartStage();
+            Equipment old = hero.Weapon;
+            Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != sword; i++)
+            {
+                Vector3 d = sword.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Assert.Same(sword, hero.FocusItemOnGround);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Same(sword, hero.Weapon);
+            Assert.Equal("Short_Sword", old.itemName);
+            Assert.False(old.isPickup);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, old.transform.parent);
         }
 
         /// <summary>Job 3: the drop key puts the bag's item back on the floor by the hero, where it can
