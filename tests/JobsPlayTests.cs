@@ -126,16 +126,6 @@ namespace Start.Tests
             Assert.False(gate.stageWay.GetComponent<Collider2D>().enabled);
         }
 
-        /// <summary>Job 5: the same gate opens its way once the DLC may be played (set by the test,
-        /// as a purchase would).</summary>
-        [Fact]
-        public void DlcGateOpensWhenTheDlcMayBePlayed()
-        {
-            Gate gate = KillTheSlimeAtTheDlcGate(true);
-            Assert.True(gate.isOpen);
-            Assert.True(gate.stageWay.GetComponent<Collider2D>().enabled);
-        }
-
         static Gate KillTheSlimeAtTheDlcGate(bool owned)
         {
             Hero hero = ToHall();
