@@ -16,16 +16,8 @@ namespace Start.Tests
         [Fact]
         public void HeroGetsUpAndAttacksBackToIdleWithItsHitBoxOnDuringTheSwing()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "anim-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-            Engine.Reset();
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.First);
-            foreach (string command in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30",
-                "press Return", "frames 600", "press Escape", "frames 30", "press Return" })
-                Program.Run(command);
+            Launch.WithSave("returning");
+            Launch.Run(Launch.ToStartStage);
             HeroAnim anim = null;
             for (int i = 0; i < 900 && (anim == null || !anim.IsFellDown()); i++)
             {

@@ -17,15 +17,9 @@ namespace Start.Tests
         /// record, then right to the challenge NPC; the talk runs up to the choice screen.</summary>
         static NpcChallengeIntroUI ToChoice(params DailyTaskMgr.DailyTaskType[] today)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "daily-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-            Engine.Reset();
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.First);
-            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900", "press RightArrow 150", "frames 180" })
-                Program.Run(c);
+            Launch.WithSave("returning");
+            Launch.Run(Launch.ToStartStage);
+            Launch.Run("frames 900", "press RightArrow 150", "frames 180");
             if (today.Length > 0)
                 // The day is one whose tasks are these (the manager picks them from the date).
                 typeof(DailyTaskMgr).GetField("task_list", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)

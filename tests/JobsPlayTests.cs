@@ -15,16 +15,9 @@ namespace Start.Tests
         /// <summary>From the loading screen to the hero standing in the start stage.</summary>
         static Hero ToStartStage()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "play-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-            Engine.Reset();
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.First);
-            foreach (string command in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30",
-                "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
-                Program.Run(command);
+            Launch.WithSave("returning");
+            Launch.Run(Launch.ToStartStage);
+            Launch.Run("frames 900");
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
             return DDSystem.Instance.GetLocalPlayer();
         }

@@ -5,6 +5,7 @@ using Solvenex;
 using Start;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Start.Tests;
 using Xunit;
 
 namespace Game.Tests
@@ -18,16 +19,9 @@ namespace Game.Tests
         /// <summary>A fresh data folder with the returning save, and the start up to the hero in StartStage.</summary>
         static void ToStartStage()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "jobs-tools-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
-            Engine.Reset();
-            Scenes.Register();
-            SceneManager.LoadScene(Scenes.First);
-            foreach (string command in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600",
-                "press Return", "frames 30", "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
-                Program.Run(command);
+            Launch.WithSave("returning");
+            Launch.Run(Launch.ToStartStage);
+            Launch.Run("frames 900");
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
         }
 
