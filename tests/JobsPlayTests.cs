@@ -153,11 +153,12 @@ namespace Start.Tests
             Program.Run("frames 60");
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
             int money = bag.GetMoney();
-            // Coins that fell together are picked up together: each coin is walked to until it is gone.
+            // Coins that fell together are picked up together: each coin is walked to until it is picked up
+            // (a picked coin is moved far away before it is destroyed).
             Coin[] coins = UnityEngine.Object.FindObjectsOfType<Coin>();
             int value = coins.Sum(c => c.value);
             foreach (Coin coin in coins)
-                for (int i = 0; i < 100 && coin != null; i++)
+                for (int i = 0; i < 100 && coin != null && !coin.isWatingDestroySelf; i++)
                 {
                     Vector3 d = coin.transform.position - hero.transform.position;
                     if (Mathf.Abs(d.y) > 0.2f)
