@@ -42,6 +42,21 @@ namespace Start
             yield return new AnimationClip { name = "specialAction", length = 0.5f };
         }
 
+        /// <summary>The actions of a hero whose hand is empty (HeroBase.EmptyHand): the hero's animator,
+        /// and punches.</summary>
+        public static void EmptyHand(Transform actionMgr)
+        {
+            CategoryInfo fist = Obj("EMPTY_HAND", actionMgr, typeof(CategoryInfo)).GetComponent<CategoryInfo>();
+            fist.ovrdCtrl = new AnimatorOverrideController(Prefabs.HeroController()) { name = "EMPTY_HAND" };
+            ActionInfo punch = Obj("attackA", fist.transform, typeof(ActionInfo)).GetComponent<ActionInfo>();
+            punch.anim_clip_name = "attackA";
+            punch.damage_size = new Vector2(1f, 1f);
+            punch.skillName = Build.Text("Punch");
+            punch.icon = Resources.Load<Sprite>("Actions/punch");
+            punch.Damage = 5f;
+            punch.Damage_Factor = 1f;
+        }
+
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
         /// potion and a sword in the first room; and a slime in the hall.</summary>
         public static void StartStage(GameStage stage)

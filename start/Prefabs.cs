@@ -74,6 +74,7 @@ namespace Start
                 action.Damage = damage[i];
                 action.Damage_Factor = 1f;
             }
+            Play.EmptyHand(mgr.transform);
             return mgr;
         }
 

@@ -185,6 +185,25 @@ namespace Start.Tests
             Assert.Contains(scene, GameDataPersistance.GetProfile());
         }
 
+        /// <summary>Job 5: a hero whose hand is empty (HeroBase.EmptyHand, as the final chapter empties it)
+        /// walks into the start stage's exit: the way takes no one, and the hero says why.</summary>
+        [Fact]
+        public void HeroWithoutWeaponIsRefusedAtTheExit()
+        {
+            Hero hero = ToStartStage();
+            hero.EmptyHand();
+            Assert.Null(hero.Weapon);
+            Func<string> said = () => hero.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text;
+            for (int i = 0; i < 20 && said() != "get out secret room"; i++)
+                Program.Run("press RightArrow 30");
+            Assert.Equal("get out secret room", said());
+            Program.Run("press RightArrow 60");
+            Program.Run("frames 300");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.False(DDSystem.Instance.stageCtrl.IsStageChanging);
+            Assert.Null(hero.focusStageWay);
+        }
+
         /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
         /// spawn with the pickup key; in the bag it goes by an unknown name until drunk; the use key
         /// drinks it: its kind is known from then on and it leaves the bag.</summary>
