@@ -524,6 +524,12 @@ namespace Solvenex
 		public void ChangeStateClip(string state, AnimationClip clip)
 		{
 			stateClips[state] = clip;
+			// The state plays the clip given (the weapon's skill) through the animator's override controller.
+			AnimatorOverrideController ovrdCtrl = animator.runtimeAnimatorController as AnimatorOverrideController;
+			if (ovrdCtrl != null)
+			{
+				ovrdCtrl[state] = clip;
+			}
 		}
 
 		#endregion

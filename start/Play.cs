@@ -16,7 +16,7 @@ namespace Start
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
-            Resources.Register("Broad_Sword", () => Prefabs.Equip("Broad_Sword", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("Broad_Sword", BroadSword);
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
@@ -37,9 +37,35 @@ namespace Start
             }
             // Praying over a fallen teammate lasts as long as the revive bar's run (5 s).
             yield return new AnimationClip { name = "pray", length = 5f };
+            // The weapon's skill: the weapon's own clip takes the place of this one.
+            yield return new AnimationClip { name = "skill", length = 0.5f };
             // The special action of a one-handed sword: the shield goes up and stays up while the key
             // is held (the hero's code sends it back to idle when the key is let go).
             yield return new AnimationClip { name = "specialAction", length = 0.5f };
+        }
+
+        /// <summary>The broad sword: a one-handed sword with a skill, a whirling cut (the skill key) that
+        /// strikes three times as hard as the first attack and then takes 10 seconds to come back.</summary>
+        static GameObject BroadSword()
+        {
+            GameObject go = Prefabs.Equip("Broad_Sword", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE);
+            Equipment sword = go.GetComponent<Equipment>();
+            sword.skill = "Whirlwind";
+            AnimationClip clip = new AnimationClip { name = "Broad_Sword_skill", length = 0.6f };
+            clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = "skill", time = 0.2f });
+            clip.AddEvent(new AnimationEvent { functionName = "hadUsedSkill", time = 0.2f });
+            clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+            ActionInfo skill = go.AddComponent<ActionInfo>();
+            skill.anim_clip = clip;
+            skill.anim_clip_name = "skill";
+            skill.damage_size = new Vector2(2f, 1f);
+            skill.skillName = Build.Text("Whirlwind");
+            skill.icon = Resources.Load<Sprite>("Actions/Whirlwind");
+            skill.Damage = 30f;
+            skill.Damage_Factor = 1f;
+            skill.chargeType = ActionInfo.ChargeType.Time;
+            skill.CD_Base = 10f;
+            return go;
         }
 
         /// <summary>The actions of a hero whose hand is empty (HeroBase.EmptyHand): the hero's animator,

@@ -117,7 +117,7 @@ namespace Start
             }
             clips.AddRange(Play.HeroClips());
             var controller = new RuntimeAnimatorController("Character", clips.ToArray());
-            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped" })
+            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped", "skill" })
                 controller.AddTransition(state, "idle");
             return controller;
         }

@@ -249,6 +249,15 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             Equipment old = hero.Weapon;
+            Equipment sword = PickUpTheBroadSword(hero);
+            Assert.Equal("Short_Sword", old.itemName);
+            Assert.False(old.isPickup);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, old.transform.parent);
+        }
+
+        /// <summary>Walks the hero onto the broad sword in the first room and takes it up with the key.</summary>
+        static Equipment PickUpTheBroadSword(Hero hero)
+        {
             Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
             for (int i = 0; i < 100 && hero.FocusItemOnGround != sword; i++)
             {
@@ -259,9 +268,32 @@ namespace Start.Tests
             Program.Run("press Return");
             Program.Run("frames 60");
             Assert.Same(sword, hero.Weapon);
-            Assert.Equal("Short_Sword", old.itemName);
-            Assert.False(old.isPickup);
-            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, old.transform.parent);
+            return sword;
+        }
+
+        /// <summary>Job 1: the weapon's skill: with the broad sword in hand the skill key (L) by the
+        /// slime strikes it with the sword's whirling cut; the skill is then spent, and the key again
+        /// does nothing until it has come back.</summary>
+        [Fact]
+        public void SkillKeyStrikesWithTheWeaponsSkillThenItCoolsDown()
+        {
+            Hero hero = ToStartStage();
+            PickUpTheBroadSword(hero);
+            Assert.True(hero.Skill.IsCanUsed);
+            for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
+                Program.Run("press RightArrow 20");
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            int hp = slime.propertiesInspector.CurrentHp;
+            Assert.True(Approach(hero, slime.transform, 1.5f));
+            Program.Run("press L");
+            Program.Run("frames 60");
+            Assert.True(slime.propertiesInspector.CurrentHp < hp, "the skill's cut took life");
+            Assert.False(hero.Skill.IsCanUsed);
+            hp = slime.propertiesInspector.CurrentHp;
+            Assert.True(Approach(hero, slime.transform, 1.5f));
+            Program.Run("press L");
+            Program.Run("frames 60");
+            Assert.Equal(hp, slime.propertiesInspector.CurrentHp);
         }
 
         /// <summary>Job 3: the drop key puts the bag's item back on the floor by the hero, where it can
