@@ -17,6 +17,7 @@ namespace Start
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
             Resources.Register("Broad_Sword", BroadSword);
+            Resources.Register("Frost_Blade", () => Prefabs.Equip("Frost_Blade", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
@@ -42,6 +43,18 @@ namespace Start
             // The special action of a one-handed sword: the shield goes up and stays up while the key
             // is held (the hero's code sends it back to idle when the key is let go).
             yield return new AnimationClip { name = "specialAction", length = 0.5f };
+        }
+
+        /// <summary>The weapon of the DLC's stages: it drops with the level-2 weapons, only where the DLC may be played.</summary>
+        public static void DlcGear(EquipmentMgr mgr)
+        {
+            mgr.weapons.Add(new EquipmentInfo
+            {
+                itemName = "Frost_Blade", typeIndex = "Frost_Blade", isCanDrop = true, icon_name = "Frost_Blade",
+                itemNameForShow = Build.Text("Frost Blade"), intro = Build.Text("Frost Blade"), manual_intor = Build.Text("Frost Blade"),
+                dropConditions = new DropConditions { stageLevel = StageLevel.level_2, stageType = StageType.DLC },
+                type = Equipment.EquipType.WEAPON, category = Equipment.EquipCategory.SINGLE_HANDED_MELEE,
+            });
         }
 
         /// <summary>The broad sword: a one-handed sword with a skill, a whirling cut (the skill key) that

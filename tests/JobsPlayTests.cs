@@ -137,6 +137,23 @@ namespace Start.Tests
             return GameObject.Find("dlc_gate").GetComponent<Gate>();
         }
 
+        /// <summary>Job 2: the DLC-stage drop filter: the DLC not owned, the level-2 weapons a drop in the
+        /// first level draws from hold the normal sword but not the DLC's blade, and none of the gear the
+        /// drop system lets fall is the blade.</summary>
+        [Fact]
+        public void DlcWeaponDoesNotDropWhenTheDlcIsNotOwned()
+        {
+            ToStartStage();
+            var pool = DDSystem.Instance.equipMgr.GetEquipmentListEqualStageLevel(Equipment.EquipType.WEAPON, StageLevel.level_2);
+            Assert.Contains(pool, e => e.itemName == "Iron_Sword");
+            Assert.DoesNotContain(pool, e => e.itemName == "Frost_Blade");
+            for (int i = 0; i < 40; i++)
+            {
+                Equipment dropped = DDSystem.Instance.itemDropSys.equip_dropSys.GetAllEquipment(new Vector3(0f, -4f, 0f), ConditionLevel.StageLevel);
+                Assert.NotEqual("Frost_Blade", dropped.itemName);
+            }
+        }
+
         /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
         /// hero's purse.</summary>
         [Fact]
