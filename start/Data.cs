@@ -45,7 +45,7 @@ namespace Start
             mgr.outcrop_armors = new List<EquipmentInfo>();
             mgr.mysteriousSmithInShop_weapons = new List<EquipmentInfo>();
             Stations.SecondLevelGear(mgr);
-            Play.DlcGear(mgr);
+            Play.Gear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
         }

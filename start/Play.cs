@@ -18,6 +18,13 @@ namespace Start
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
             Resources.Register("Broad_Sword", BroadSword);
             Resources.Register("Frost_Blade", () => Prefabs.Equip("Frost_Blade", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("War_Axe", () => Prefabs.Equip("War_Axe", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("goldChest", GoldChest);
+            Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
+            Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
+            Resources.Register("Goblin_Berserker", () => Goblin("Goblin_Berserker", typeof(AI_Goblin_Berserker)));
+            Resources.Register("UnlockAnim", UnlockAnim);
+            Resources.Register("UI/Game/BossStatus", BossStatus);
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
@@ -45,16 +52,76 @@ namespace Start
             yield return new AnimationClip { name = "specialAction", length = 0.5f };
         }
 
-        /// <summary>The weapon of the DLC's stages: it drops with the level-2 weapons, only where the DLC may be played.</summary>
-        public static void DlcGear(EquipmentMgr mgr)
+        /// <summary>The weapons of the drop tables a run adds: the DLC stages' blade, which drops with the
+        /// level-2 weapons only where the DLC may be played; and the Goblin King's war axe, locked until
+        /// he is killed, then among the level-1 weapons.</summary>
+        public static void Gear(EquipmentMgr mgr)
         {
-            mgr.weapons.Add(new EquipmentInfo
+            EquipmentInfo Weapon(string name, StageLevel level, StageType type, bool isCanDrop) => new EquipmentInfo
             {
-                itemName = "Frost_Blade", typeIndex = "Frost_Blade", isCanDrop = true, icon_name = "Frost_Blade",
-                itemNameForShow = Build.Text("Frost Blade"), intro = Build.Text("Frost Blade"), manual_intor = Build.Text("Frost Blade"),
-                dropConditions = new DropConditions { stageLevel = StageLevel.level_2, stageType = StageType.DLC },
+                itemName = name, typeIndex = name, isCanDrop = isCanDrop, icon_name = name,
+                itemNameForShow = Build.Text(name.Replace('_', ' ')), intro = Build.Text(name.Replace('_', ' ')), manual_intor = Build.Text(name.Replace('_', ' ')),
+                dropConditions = new DropConditions { stageLevel = level, stageType = type },
                 type = Equipment.EquipType.WEAPON, category = Equipment.EquipCategory.SINGLE_HANDED_MELEE,
-            });
+            };
+            mgr.weapons.Add(Weapon("Frost_Blade", StageLevel.level_2, StageType.DLC, true));
+            mgr.weapons.Add(Weapon("War_Axe", StageLevel.level_1, StageType.Normal, false));
+        }
+
+        /// <summary>The boss parts of the game UI: the boss's intro and painting, whose clip ends the
+        /// entrance (PaintingEnd).</summary>
+        public static void BossUI(GameObject bossUI)
+        {
+            BossUICtrl ctrl = bossUI.GetComponent<BossUICtrl>();
+            ctrl.boss_intro = Obj("boss_intro", bossUI.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<RectTransform>();
+            ctrl.boss_painting = Obj("boss_painting", bossUI.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<RectTransform>();
+            Anim(bossUI, "default", "actived:2@PaintingEnd");
+            // The tip that the entrance may be skipped, with the key that skips it.
+            Transform skip = bossUI.transform.Find("SkipTips");
+            Obj("tips_text", skip, typeof(TMPro.TextMeshProUGUI));
+            KeySpriteUI key = Obj("key", skip, typeof(KeySpriteUI)).GetComponent<KeySpriteUI>();
+            key.key_image = key.gameObject.AddComponent<UnityEngine.UI.Image>();
+            Obj("key_name", key.transform, typeof(TMPro.TextMeshProUGUI));
+            skip.GetComponent<AnimSkip>().key_obj = key.transform;
+        }
+
+        /// <summary>The boss's status: its life bar, its portrait and the line it shouts when it changes.</summary>
+        static GameObject BossStatus()
+        {
+            GameObject go = Obj("BossStatus", null, typeof(RectTransform), typeof(BossStatusUI));
+            BossStatusUI status = go.GetComponent<BossStatusUI>();
+            status.hpBar_list = new List<UnityEngine.UI.Image> { Obj("hp_bar", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>() };
+            status.head_portrait = Obj("head_portrait", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            Obj("dialog", Obj("dialog_bg", go.transform, typeof(RectTransform)).transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).SetActive(true);
+            status.change_stage_dialog = new List<Sprite> { Resources.Load<Sprite>("UI/Boss/dialog") };
+            return go;
+        }
+
+        /// <summary>The reward chest a boss drops: it waits out of view until the boss falls.</summary>
+        static GameObject GoldChest()
+        {
+            GameObject chest = Obj("goldChest", null, typeof(PhotonView), typeof(Rigidbody2D));
+            chest.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", chest.transform, typeof(SpriteRenderer));
+            Obj("shadow", chest.transform, typeof(BoxCollider2D));
+            Obj("chest_collide", chest.transform, typeof(BoxCollider2D), typeof(SceneItemCollideDetector)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Anim(chest, "idle", "fall:0.5>idle", "open", "opened");
+            Chest box = chest.AddComponent<Chest>();
+            box.itemName = Build.Text("Gold Chest");
+            box.itemIntro = Build.Text("The boss's treasure.");
+            return chest;
+        }
+
+        /// <summary>The "unlocked" show: the icons of the items a first kill unlocked.</summary>
+        static GameObject UnlockAnim()
+        {
+            GameObject go = Obj("UnlockAnim");
+            Anim(go, "unlock:3@AnimEnd");
+            UnLockItemEvent show = go.AddComponent<UnLockItemEvent>();
+            show.icon_list = new List<SpriteRenderer>();
+            for (int i = 0; i < 3; i++)
+                show.icon_list.Add(Obj("icon_" + i, go.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+            return go;
         }
 
         /// <summary>The broad sword: a one-handed sword with a skill, a whirling cut (the skill key) that
@@ -227,6 +294,36 @@ namespace Start
             }
             Anim(go, states.ToArray());
             go.AddComponent<Solvenex.DamageValue>();
+            return go;
+        }
+
+        /// <summary>A goblin of the king's army (his cart calls them in): its body, hit box, shadow, table
+        /// data, animator and AI.</summary>
+        static GameObject Goblin(string name, System.Type ai)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
+            hitBox.gameObject.tag = "eDamage_collider";
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Monster monster = go.AddComponent<Monster>();
+            monster.unLockPropsList = new List<Props>();
+            monster.unLockEquipList = new List<Equipment>();
+            MonsterData data = go.AddComponent<MonsterData>();
+            data.Name = name;
+            data.Manual_Name = name;
+            data.hp = 200;
+            data.attack = 5;
+            data.Speed = 150;
+            data.Attack_Dis = 100;
+            Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            go.AddComponent<MonsterAnim>();
+            go.AddComponent(ai);
             return go;
         }
 

@@ -409,6 +409,7 @@ namespace Start
             GameObject boss = Obj("BossUICtrl", game, typeof(BossUICtrl));
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
+            Play.BossUI(boss);
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Play.GameUI(game);
             Pause(menu);

@@ -109,6 +109,46 @@ namespace Start.Tests
             Assert.False(hero.isDefenseByShield);
         }
 
+        /// <summary>A saved run continued in the first level's boss stage: the boss's entrance plays
+        /// (the painting), then the fight begins.</summary>
+        static (Hero, Monster) ToBossFight()
+        {
+            Launch.WithSave("boss");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && (DDSystem.Instance.bossStageCtrl == null || !DDSystem.Instance.bossStageCtrl.IsEndPainting); i++)
+                Engine.Step();
+            Assert.Equal(Scenes.GoblinKingStageName, SceneManager.GetActiveScene().name);
+            Assert.True(DDSystem.Instance.bossStageCtrl.IsEndPainting);
+            Program.Run("frames 120");
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            return (DDSystem.Instance.GetLocalPlayer(), GameObject.Find("GoblinKing").GetComponent<Monster>());
+        }
+
+        /// <summary>Job 6: the hero strikes the Goblin King's cart until it breaks: the boss stage sees
+        /// the boss fall; the war axe it held locked joins the level's drop table and is saved in the
+        /// record as unlocked; the king goes into the manual; the achievement King Slayer is given.</summary>
+        [Fact]
+        public void KillingTheGoblinKingUnlocksHisAxeRecordsHimAndGivesTheAchievement()
+        {
+            (Hero hero, Monster boss) = ToBossFight();
+            Func<bool> axeDrops = () => DDSystem.Instance.equipMgr.GetEquipmentListEqualStageLevel(Equipment.EquipType.WEAPON, StageLevel.level_1).Any(e => e.itemName == "War_Axe");
+            Assert.False(axeDrops());
+            for (int i = 0; i < 60 && boss.IsAlive; i++)
+            {
+                Assert.True(Approach(hero, boss.transform, 1.5f));
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.False(boss.IsAlive);
+            Program.Run("frames 600");
+            Assert.True(axeDrops());
+            Assert.True(DDSystem.Instance.gameDataMgr.GetIsHadUnLockEntity("Goblin_King"));
+            Assert.Contains("War_Axe", (System.Collections.Generic.List<string>)Assert.Single(DDSystem.Instance.gameDataMgr.recordMgr_list).GetUnLockEquip());
+            Assert.True(DDSystem.Instance.manualDataMgr.monster_list.ContainsKey("Goblin_King_Rider"));
+            Steamworks.SteamUserStats.GetAchievement(AchievementType.King_Slayer.ToString(), out bool gained);
+            Assert.True(gained);
+        }
+
         /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]

@@ -1,0 +1,116 @@
+using System.Collections.Generic;
+using Solvenex;
+using UnityEngine;
+using UnityEngine.UI;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// The boss stage of the first level (GameStageCtrl sorts a scene named "level1" and "boss" into the
+    /// level's boss list, chosen once the level's normal stages are done): the Goblin King on his war
+    /// cart, pushed by three goblin slaves, and the boss stage controller that plays the entrance, sees
+    /// the boss fall, drops the reward chest, unlocks the boss's items and gives the achievement.
+    /// </summary>
+    public static partial class Scenes
+    {
+        public const string GoblinKingStageName = "level1_boss_goblinKing";
+
+        static void GoblinKingStage()
+        {
+            GameObject cam = StageCamera();
+            // The "run!" tip the king's fight shows while his cart rolls.
+            Obj("ui_run", cam.transform).SetActive(false);
+            GameStage stage = Stage(GoblinKingStageName, "Goblin King's Tower");
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.inputToMove = DIR.LEFT;
+            stage.entry_way = entry;
+            // Before the boss (a root of the scene, which the monster puts in the stage's monster layer
+            // as it is born): the stage is the current one when the boss's Start reads its entry.
+            Obj("GameSceneChange", null, typeof(GameSceneChange));
+
+            Monster boss = GoblinKing();
+
+            GameObject ctrlGo = Obj("BossStageCtrl");
+            BossStageUI ui = ctrlGo.AddComponent<BossStageUI>();
+            ui.boss_list = new List<Monster> { boss };
+            ui.boss_portrait_list = Resources.Load<Sprite>("Boss/GoblinKing_portrait");
+            ui.boss_painting = Resources.Load<Sprite>("Boss/GoblinKing_painting");
+            ui.boss_intro_sprite_dict = new DictionaryOfGameLanguageAndSprite();
+            for (int i = 0; i < (int)GameLanguage.None; i++)
+                ui.boss_intro_sprite_dict[(GameLanguage)i] = Resources.Load<Sprite>("Boss/GoblinKing_intro_" + (GameLanguage)i);
+            BossStageCtrl ctrl = ctrlGo.AddComponent<BossStageCtrl>();
+            ctrl.boss_list = new List<Monster> { boss };
+            ctrl.born_gold_chest_pos = Obj("chest_pos", stage.transform).transform;
+            ctrl.born_gold_chest_pos.position = new Vector3(10f, 0f, 0f);
+            ctrl.gold_chest_prefab = Resources.Load<GameObject>("goldChest");
+            ctrl.isNeed_boss_enter_InputCtrl = true;
+            ctrl.cam_boss_offset = new Vector3(-4f, 0f, 0f);
+            ctrl.can_show_boss_start_anim_timer = 1f;
+            ctrl.can_show_boss_painting_timer = 2f;
+            ctrl.cam_reset_timer = 1f;
+            ctrl.recover_input_timer = 1f;
+            ctrl.can_skip_anim_timer = 1f;
+            ctrl.isNeed_boss_die_InputCtrl = true;
+            ctrl.boss_die_recover_input_timer = 2f;
+            ctrl.born_gold_chest_timer = 3f;
+        }
+
+        /// <summary>The king's cart: the body the heroes strike (the cart), its table data (a boss that
+        /// does not fall over), the king and the slaves with their animators, and the fight's numbers.
+        /// Killing it unlocks the war axe.</summary>
+        static Monster GoblinKing()
+        {
+            GameObject go = View(Obj("GoblinKing", null, typeof(Rigidbody2D)), 50);
+            go.transform.position = new Vector3(16f, -1.5f, 0f);
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BoxCollider2D>().size = new Vector2(3f, 2f);
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
+            hitBox.gameObject.tag = "eDamage_collider";
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Monster monster = go.AddComponent<Monster>();
+            monster.m_isBoss = true;
+            monster.m_isCanFellDown = false;
+            monster.unLockPropsList = new List<Props>();
+            monster.unLockEquipList = new List<Equipment> { Resources.Load<GameObject>("War_Axe").GetComponent<Equipment>() };
+            MonsterData data = go.AddComponent<MonsterData>();
+            data.Name = "Goblin_King";
+            data.Manual_Name = "Goblin_King";
+            data.hp = 600;
+            data.attack = 10;
+            data.Speed = 100;
+            data.Attack_Dis = 100;
+            Anim(go, "idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "die:0.6");
+            go.AddComponent<MonsterAnim>();
+
+            GoblinKing_AI ai = go.AddComponent<GoblinKing_AI>();
+            ai.tank = Obj("tank", go.transform).transform;
+            Anim(ai.tank.gameObject, "idle", "move", "fire", "break");
+            ai.king = Obj("Goblin_King_Rider", ai.tank).transform;
+            Anim(ai.king.gameObject, "idle", "fire", "angry", "discover", "excited", "silence", "shocked", "die");
+            Transform[] slaves = new Transform[3];
+            for (int i = 0; i < 3; i++)
+            {
+                slaves[i] = Obj("Goblin_Slave", go.transform).transform;
+                slaves[i].localPosition = new Vector3(1.5f + i, 0f, 0f);
+                Anim(slaves[i].gameObject, "idle", "push", "pushHeavily", "exhausted", "shocked", "fire", "beKnockedDown");
+            }
+            ai.drudgery0 = slaves[0];
+            ai.drudgery1 = slaves[1];
+            ai.drudgery2 = slaves[2];
+            ai.tank_move_speed = 1f;
+            ai.tank_dash_speed = 2f;
+            ai.tank_axe_damage = 10;
+            ai.tank_bomb_damage = 10;
+            ai.goblin_soldier_prefab = Resources.Load<GameObject>("Goblin_Soldier");
+            ai.goblin_shooter_prefab = Resources.Load<GameObject>("Goblin_Shooter");
+            ai.goblin_berserker_prefab = Resources.Load<GameObject>("Goblin_Berserker");
+            return monster;
+        }
+    }
+}
