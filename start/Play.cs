@@ -172,7 +172,9 @@ namespace Start
             stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 12f, 0f)));
             // At the top of the hall, the gate to the endless DLC layer: it opens when the hall's
             // monsters are all dead, if the DLC may be played.
-            StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f));
+            // Its way lies along the top of the hall, where a hero walks up into it (not across the
+            // hall's depth, where the heroes fight).
+            StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f), new Vector2(2f, 1f));
             dlcWay.isToDLCLayer = true;
             stage.exit_ways.Add(dlcWay);
             GameObject gate = Obj("dlc_gate", stage.transform);
@@ -197,14 +199,15 @@ namespace Start
             slime.GetComponent<Animator>().Play("idle");
         }
 
-        /// <summary>A way between stages: a trigger across the whole depth of the stage, at pos.</summary>
-        static StageWay Way(string name, Transform parent, DIR dir, Vector3 pos)
+        /// <summary>A way between stages: a trigger at pos, across the whole depth of the stage unless
+        /// a size is given.</summary>
+        static StageWay Way(string name, Transform parent, DIR dir, Vector3 pos, Vector2? size = null)
         {
             GameObject go = Obj(name, parent);
             go.transform.position = pos;
             BoxCollider2D box = go.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
-            box.size = new Vector2(2f, 100f);
+            box.size = size ?? new Vector2(2f, 100f);
             StageWay way = go.AddComponent<StageWay>();
             way.inputToMove = dir;
             return way;

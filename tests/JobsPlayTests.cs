@@ -159,20 +159,35 @@ namespace Start.Tests
             Assert.False(gate.stageWay.GetComponent<Collider2D>().enabled);
         }
 
+        /// <summary>Job 5: the same gate opens its way once the DLC may be played (set by the test,
+        /// as a purchase would).</summary>
+        [Fact]
+        public void DlcGateOpensWhenTheDlcMayBePlayed()
+        {
+            Gate gate = KillTheSlimeAtTheDlcGate(true);
+            Assert.True(gate.isOpen);
+            Assert.True(gate.stageWay.GetComponent<Collider2D>().enabled);
+        }
+
         static Gate KillTheSlimeAtTheDlcGate(bool owned)
         {
             Hero hero = ToHall();
+            // The flag lives in a static singleton that outlives the launch: it is put back whatever happens.
             ContentUnlockCtrl.Instance.UnlockDLCContent(owned);
-            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
-            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            try
             {
-                Assert.True(Approach(hero, slime.transform, 1.2f));
-                Program.Run("press K");
-                Program.Run("frames 30");
+                Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+                for (int i = 0; i < 40 && slime.IsAlive; i++)
+                {
+                    Assert.True(Approach(hero, slime.transform, 1.2f));
+                    Program.Run("press K");
+                    Program.Run("frames 30");
+                }
+                Assert.False(slime.IsAlive);
+                Program.Run("frames 600");
             }
-            Assert.False(slime.IsAlive);
-            Program.Run("frames 600");
-            ContentUnlockCtrl.Instance.UnlockDLCContent(false);
+            finally { ContentUnlockCtrl.Instance.UnlockDLCContent(false); }
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
             Assert.True(DDSystem.Instance.stageCtrl.cur_stage.isAllMonserKill);
             return GameObject.Find("dlc_gate").GetComponent<Gate>();
         }
