@@ -5,10 +5,11 @@ using UnityEngine;
 namespace Start
 {
     /// <summary>
-    /// "pad N [CONTROL [frames]]": presses a control (an InputControlType name) of gamepad N (1 for the
-    /// first), plugging in pads up to N first; with no control it only plugs them in (the menus bind
-    /// the pads there are when they open). The game binds a pad seat's keys from InputMapping's pad
-    /// half (e.g. LeftBumper attacks, LeftTrigger confirms in menus).
+    /// "pad N [CONTROL[+CONTROL...] [frames]]": presses a control (an InputControlType name; several
+    /// joined by + are held together) of gamepad N (1 for the first), plugging in pads up to N first;
+    /// with no control it only plugs them in (the menus bind the pads there are when they open). The
+    /// game binds a pad seat's keys from InputMapping's pad half (e.g. LeftBumper attacks, LeftTrigger
+    /// confirms in menus).
     /// </summary>
     static class PadCommands
     {
@@ -20,11 +21,13 @@ namespace Start
                 InputManager.AttachDevice(new InputDevice("Pad " + (InputManager.Devices.Count + 1), "Joystick" + (InputManager.Devices.Count + 1)));
             if (parts.Length < 2)
                 return;
-            InputControlType control = (InputControlType)Enum.Parse(typeof(InputControlType), parts[1], true);
             InputDevice pad = InputManager.Devices[number - 1];
-            pad.Press(control);
+            string[] controls = parts[1].Split('+');
+            foreach (string control in controls)
+                pad.Press((InputControlType)Enum.Parse(typeof(InputControlType), control, true));
             Engine.Step(parts.Length > 2 ? int.Parse(parts[2]) : 1);
-            pad.Release(control);
+            foreach (string control in controls)
+                pad.Release((InputControlType)Enum.Parse(typeof(InputControlType), control, true));
             Engine.Step();
         }
     }

@@ -320,6 +320,58 @@ namespace Game.Tests
             Assert.Contains("class TestFile", File.ReadAllText(Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test", "TestFile.cs")));
         });
 
+        /// <summary>The scene walker's start hands its scene's football to the first hero, who keeps it at his
+        /// feet until his attack kicks it away the way he faces.</summary>
+        [Fact]
+        public void SceneBatchStartHandsTheBallToTheFirstHero() => InStage("Dev", () =>
+        {
+            Hero hero = System.heros[0];
+            Football ball = GameObject.Find("socker").GetComponentInChildren<Football>();
+            Program.Run("send TestSceneBatch startTestBatch");
+            Program.Run("frames 2");
+            Assert.Same(ball, hero.football);
+            Assert.Equal(hero.transform.position.x + 0.4f * hero.getDir(), ball.transform.position.x, 2);
+            float dir = hero.getDir(), kept = ball.transform.position.x;
+            Program.Run("press K");
+            Program.Run("frames 120");
+            Assert.False(hero.isKeepFootball);
+            Assert.True((ball.transform.position.x - kept) * dir > 4f);   // 8 a second, slowing by 6 a second
+        });
+
+        /// <summary>The show join, from pads (pad 1 is the first hero's controller): two of the three buttons on a
+        /// free pad do nothing; all three (X, Y, LB) join a hero on that pad with the next record; the same pad's
+        /// A, B, LB take it out again, back to single player.</summary>
+        [Fact]
+        public void ShowJoinAddsAndRemovesAPadsHero() => InStage("Dev", () =>
+        {
+            try
+            {
+                Program.Run("pad 2 Action3+Action4");
+                Program.Run("frames 10");
+                Assert.Single(System.heros);
+                Program.Run("pad 2 Action3+Action4+LeftBumper");
+                Program.Run("frames 90");
+                Assert.Equal(2, System.heros.Count);
+                Assert.Equal(2, System.gameDataMgr.recordMgr_list.Count);
+                Assert.Equal(2, GameSettingMgr.singleton.player_num);
+                Assert.Equal(GameType.LocalMutilPlayer, GameSettingMgr.singleton.gameType);
+                Assert.Equal(ControllerType.Controller_2, System.inputCtrl.input_map[1]);
+
+                Program.Run("pad 2 Action1+Action2+LeftBumper");
+                Program.Run("frames 10");
+                Assert.Single(System.heros);
+                Assert.Single(System.gameDataMgr.recordMgr_list);
+                Assert.Equal(1, GameSettingMgr.singleton.player_num);
+                Assert.Equal(GameType.SingelPlayer, GameSettingMgr.singleton.gameType);
+                Assert.DoesNotContain(ControllerType.Controller_2, System.inputCtrl.input_map);
+            }
+            finally
+            {
+                foreach (InControl.InputDevice pad in InControl.InputManager.Devices.ToArray())
+                    InControl.InputManager.DetachDevice(pad);
+            }
+        });
+
         /// <summary>Online, with a second client's hero in the room: a local hero whose attack keeps being
         /// raised past what its gear and talents give is counted once a second; the red tip shows after
         /// the 100th mismatch, in Chinese only.</summary>
