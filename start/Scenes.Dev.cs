@@ -39,7 +39,7 @@ namespace Start
             global::System.IO.Directory.CreateDirectory(setting.file_path);   // the project's folder existed
 
             // The other helpers a test scene holds: the scene walker, the show join, the old UNet
-            // stage jump, the layer setter (aimed at the hero), the editor's markers and the play-state setter.
+            // stage jump, the layer setter (aimed at the hero), and the editor's markers.
             Obj("TestSceneBatch", null, typeof(TestSceneBatch));
             // The scene walker's test scene holds a football (`socker`, the ball a child) that its start
             // hands to the first hero; it lies below the hall, off every path, until then.
@@ -56,7 +56,6 @@ namespace Start
             Obj("TestSetStagePrefab", null, typeof(TestSetStagePrefab));
             Obj("TestRebindPrefab", null, typeof(TestRebindPrefab));
             Obj("GamePlayTimeChecker", null, typeof(GamePlayTimeChecker));
-            Obj("TestSetPlay", null, typeof(TestSetPlay));
 
             // A test stage's way out, which the stage jump sends the heroes through (the start's
             // stages have none of their own yet).
