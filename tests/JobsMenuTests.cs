@@ -301,6 +301,38 @@ namespace Game.Tests
             Assert.Null(DiscordRpc.CurrentPresence);                          // Discord shut down
         }
 
+        /// <summary>A fresh data folder holding the start's save of that name (start/Saves/NAME).</summary>
+        static string SaveDir(string save)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            return dir;
+        }
+
+        /// <summary>
+        /// Issue 12, job 2: Continue on a saved run whose bag holds two healing potions and an apple,
+        /// and whose hall's enchanter had reached his third price (start/Saves/bag): the load puts the
+        /// items back in the hero's bag, and the enchanter asks his third price again.
+        /// </summary>
+        [Fact]
+        public void ContinueRestoresTheBagAndTheEnchantersPrice()
+        {
+            Launch(SaveDir("bag"));                                           // the menu opens on Continue
+            Keys("Return");
+            ProfileMgr profile = DDSystem.Instance.profileMgr;
+            for (int i = 0; i < 1800 && !profile.IsLoadEnd; i++)
+                Engine.Step();
+            Assert.True(profile.IsLoadEnd);
+            Hero hero = Assert.Single(DDSystem.Instance.heros);
+            var bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetAllItemList();
+            Assert.Equal(2, bag["Lesser_Healing_Potion"]);
+            Assert.Equal(1, bag["Apple"]);
+            Assert.Equal(2, bag.Count);
+            EquipEnchantingNpcFuntion enchanter = UnityEngine.Object.FindObjectOfType<EquipEnchantingNpcFuntion>();
+            Assert.Equal(2, enchanter.PriceIndex);
+        }
+
         /// <summary>A fresh data folder with a returning player's save, and the start into a run's first stage.</summary>
         static string LaunchIntoARun()
         {
