@@ -333,6 +333,40 @@ namespace Game.Tests
             Assert.Equal(2, enchanter.PriceIndex);
         }
 
+        /// <summary>
+        /// Issue 12, job 5, with two local players: the skip counts the clients of an online room
+        /// (DDSystem.RpcSkipChapter0_Anim), and local players share one client, so in local co-op one
+        /// player's skip is everyone's. The keyboard and a pad take seats on fresh records, the
+        /// prologue plays for both, and the pad player's back key alone goes on to the tutorial.
+        /// </summary>
+        [Fact]
+        public void LocalCoopPrologueSkippedByEitherPlayer()
+        {
+            try
+            {
+                Launch();
+                Program.Run("pad 1");
+                foreach (string command in new[] { "press DownArrow", "frames 10", "press Return", "frames 30", // start game
+                    "press Return", "frames 60",                                                      // local co-op
+                    "press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 600", // two seats, start
+                    "press Return", "frames 30", "press Return", "frames 60",                        // the keyboard's record
+                    "pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 300" }) // the pad's
+                    Program.Run(command);
+                Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
+                Assert.Equal(GameType.LocalMutilPlayer, GameSettingMgr.singleton.gameType);
+                Assert.Equal(2, GameSettingMgr.singleton.player_num);
+                Program.Run("frames 130");                                          // past the first two seconds (the story lasts ten)
+                Program.Run("pad 1 Start");                                         // the pad's back key
+                Program.Run("frames 120");
+                Assert.Equal("chapter2_scene1_tutor", SceneManager.GetActiveScene().name);
+            }
+            finally
+            {
+                foreach (InputDevice pad in InputManager.Devices.ToArray())
+                    InputManager.DetachDevice(pad);
+            }
+        }
+
         /// <summary>A fresh data folder with a returning player's save, and the start into a run's first stage.</summary>
         static string LaunchIntoARun()
         {
