@@ -253,17 +253,58 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Killing 85 kinds of creature gains Biologist: it is stored in the platform's stats and,
-        /// once the platform confirms, in the local mirror; in a versus match nothing is gained.
+        /// Issue 16, job 4, through play: a record with nine talent levels (start/Saves/talents) buys
+        /// its tenth in the talent trees on the way to a run. Rookie Treasure Hunter (ten levels) is
+        /// reached: its progress is kept locally and sent to the platform's stats; Senior Treasure
+        /// Hunter (thirty) keeps its progress locally only, until a stage change sends it.
         /// </summary>
         [Fact]
-        public void AchievementGainedThroughPlayIsStoredOnThePlatformAndLocally()
+        public void TenthTalentLevelReachesRookieTreasureHunter()
         {
-            Launch();
+            Launch(SaveDir("talents"));
+            Keys("Return");                                                   // single player
+            Program.Run("frames 600");
+            Keys("Return");                                                   // the first slot
+            Program.Run("frames 30");
+            Keys("Return");                                                   // play: the talent trees
+            Program.Run("frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            Keys("LeftArrow", "Return");                                      // the first talent
+            Program.Run("frames 5");
+            Assert.Equal(10, DDSystem.Instance.gameDataMgr.recordMgr_list[0].geniusMgr.level);
+
+            SteamUserStats.GetStat("Rookie_Treasure_Hunter_progress", out int rookie);
+            SteamUserStats.GetStat("Senior_Treasure_Hunter_progress", out int senior);
+            Assert.Equal(10, rookie);
+            Assert.Equal(10, PlayerPrefs.GetInt("Rookie_Treasure_Hunter_progress"));
+            Assert.Equal(0, senior);
+            Assert.Equal(10, PlayerPrefs.GetInt("Senior_Treasure_Hunter_progress"));
+
+            Keys("Escape", "Return");                                         // finish: the start stage
+            Program.Run("frames 900");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            SteamUserStats.GetStat("Senior_Treasure_Hunter_progress", out senior);
+            Assert.Equal(10, senior);
+        }
+
+        /// <summary>
+        /// The 85th kind of creature killed (as the manual counts them) gains Biologist: it is stored
+        /// in the platform's stats and, once the platform confirms, in the local mirror. The platform
+        /// keeps it: after a restart (the local mirror not written), the game reads it back from there.
+        /// </summary>
+        [Fact]
+        public void AchievementGainedIsStoredOnThePlatformAndLocallyAndKept()
+        {
+            string dir = Launch();
             for (int i = 0; i < ManualDataMgr.BiologistNum; i++)
                 DDSystem.Instance.manualDataMgr.AddKilledMonster("Creature_" + i);
             Program.Run("frames 2");                                         // the platform's callbacks
             SteamUserStats.GetAchievement(AchievementType.Biologist.ToString(), out bool achieved);
+            Assert.True(achieved);
+            Assert.Equal(1, PlayerPrefs.GetInt("Biologist_finish"));
+
+            Launch(dir);
+            SteamUserStats.GetAchievement(AchievementType.Biologist.ToString(), out achieved);
             Assert.True(achieved);
             Assert.Equal(1, PlayerPrefs.GetInt("Biologist_finish"));
         }

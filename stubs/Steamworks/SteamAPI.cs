@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: the Steam client API on this machine, one local user (id and name from the
-// environment variables STEAM_USER_ID and STEAM_USER_NAME, its language from STEAM_LANGUAGE, "english" by default), lobbies, stats and remote files kept here; DLC not owned.
+// environment variables STEAM_USER_ID and STEAM_USER_NAME, its language from STEAM_LANGUAGE, "english" by default), lobbies kept here, stats and remote files kept under the data folder; DLC not owned.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,10 +13,11 @@ namespace Steamworks
         private static ulong lastCall;
         internal static readonly List<Action> onShutdown = new List<Action>();
 
-        /// <summary>Starts a session with nothing in it yet.</summary>
+        /// <summary>Starts a session with nothing in it yet but the account's stored stats.</summary>
         public static bool Init()
         {
             Shutdown();
+            SteamUserStats.Load();
             return true;
         }
 
@@ -164,6 +165,7 @@ namespace Steamworks
 
         public static bool StoreStats()
         {
+            Save();
             SteamAPI.Post(new UserStatsStored_t { m_eResult = EResult.k_EResultOK });
             foreach (string name in unlockedSinceStore)
             {
