@@ -106,6 +106,8 @@ namespace Start
             props.itemName = name;
             props.index_str = name;
             props.props_type = type;
+            props.itemNameForShow = Text(name);
+            props.intro = Text(name);
             props.icon = Resources.Load<Sprite>("Props/" + name);
             return go;
         }

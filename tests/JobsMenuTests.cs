@@ -352,9 +352,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Issue 12, job 2: Continue on a saved run whose bag holds two healing potions and an apple,
-        /// and whose hall's enchanter had reached his third price (start/Saves/bag): the load puts the
-        /// items back in the hero's bag, and the enchanter asks his third price again.
+        /// Issue 12, job 2: Continue on a saved run whose bag holds a hunter's trap, two healing potions
+        /// and an apple, and whose hall's enchanter had reached his third price (start/Saves/bag): the
+        /// load puts the items back in the hero's bag, and the enchanter asks his third price again.
         /// </summary>
         [Fact]
         public void ContinueRestoresTheBagAndTheEnchantersPrice()
@@ -367,9 +367,10 @@ namespace Game.Tests
             Assert.True(profile.IsLoadEnd);
             Hero hero = Assert.Single(DDSystem.Instance.heros);
             var bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetAllItemList();
+            Assert.Equal(1, bag["HunterTrap"]);
             Assert.Equal(2, bag["Lesser_Healing_Potion"]);
             Assert.Equal(1, bag["Apple"]);
-            Assert.Equal(2, bag.Count);
+            Assert.Equal(3, bag.Count);
             EquipEnchantingNpcFuntion enchanter = UnityEngine.Object.FindObjectOfType<EquipEnchantingNpcFuntion>();
             Assert.Equal(2, enchanter.PriceIndex);
         }
