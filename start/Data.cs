@@ -57,6 +57,7 @@ namespace Start
             mgr.potion_prefab_list = new List<PotionInfo> { healing };
             mgr.positive_prefab_list = new List<PotionInfo> { healing };
             mgr.negative_prefab_list = new List<PotionInfo>();
+            Play.Potions(mgr);
         }
 
         public static void Props(PropsMgr mgr)

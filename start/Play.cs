@@ -20,6 +20,9 @@ namespace Start
             Resources.Register("Frost_Blade", () => Prefabs.Equip("Frost_Blade", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("War_Axe", () => Prefabs.Equip("War_Axe", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("goldChest", GoldChest);
+            Resources.Register("Ferity_Potion", FerityPotion);
+            Resources.Register("Character_Werewolf", Werewolf);
+            Resources.Register("Character_Dog", Dog);
             Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
             Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
             Resources.Register("Goblin_Berserker", () => Goblin("Goblin_Berserker", typeof(AI_Goblin_Berserker)));
@@ -187,6 +190,9 @@ namespace Start
             // A potion on the floor of the first room, left of the spawn points.
             GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
+            // A ferity potion on the floor of the first room, below the healing potion.
+            GameObject ferity = PhotonNetwork.Instantiate("Ferity_Potion", new Vector3(-3f, -2f, 0f), Quaternion.identity, 0);
+            ferity.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A sword on the floor of the first room, below the spawn points.
             GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
             sword.transform.SetParent(stage.transform.Find("entity/item"), true);
@@ -226,6 +232,96 @@ namespace Start
         }
 
         static TMPro.TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TMPro.TextMeshProUGUI>();
+
+        /// <summary>The potions besides the healing one: the ferity potion (its kind unknown until drunk).</summary>
+        public static void Potions(PotionMgr mgr)
+        {
+            mgr.potion_prefab_list.Add(new PotionInfo
+            {
+                itemName = "Ferity_Potion", typeIndex = "Ferity_Potion", isCanDrop = true, icon_name = "Ferity_Potion",
+                itemNameForShow = Build.Text("Ferity Potion"), intro = Build.Text("Ferity Potion"),
+                dropConditions = new DropConditions { stageLevel = StageLevel.level_1, stageType = StageType.Normal },
+                type = Potion.PotionType.Ferity_Potion,
+            });
+        }
+
+        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf and the dog.</summary>
+        public static void InNetwork(PrefabsInNetwork inNet)
+        {
+            inNet.character_werewolf_prefab_name = "Character_Werewolf";
+            inNet.character_dog_prefab_name = "Character_Dog";
+        }
+
+        /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
+        /// and says so in that form.</summary>
+        static GameObject FerityPotion()
+        {
+            GameObject go = Obj("Ferity_Potion", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            FerityPotion potion = go.AddComponent<FerityPotion>();
+            potion.itemName = "Ferity_Potion";
+            potion.icon = Resources.Load<Sprite>("Potions/Ferity_Potion");
+            potion.type = Potion.PotionType.Ferity_Potion;
+            potion.effectName = string.Empty;
+            potion.drink_audio = string.Empty;
+            potion.itemNameForShow = Build.Text("Ferity Potion");
+            potion.intro = Build.Text("Wakes the beast within.");
+            potion.pickupDialog = Build.Text("A strange potion.");
+            // The wolf's line, then the dog's, each after its form's name.
+            potion.useDialog = Build.Text("(wolf)Awooo!/(dog)Woof!");
+            potion.drink_tips = Build.Text("Ferity");
+            potion.resist_drink_tips = Build.Text("Resisted");
+            return go;
+        }
+
+        /// <summary>A beast form's body: its view, body (with its hit box and sprite) and shadow, and the
+        /// animator with the form's states.</summary>
+        static GameObject Beast(string name, bool strikes, params string[] states)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D)).transform;
+            if (strikes)
+            {
+                BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+                hitBox.isTrigger = true;
+                hitBox.enabled = false;
+                hitBox.gameObject.tag = "mDamage_collider";
+            }
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Anim(go, states);
+            return go;
+        }
+
+        /// <summary>The werewolf a hero turns into for 20 seconds: it moves with the hero and strikes hard.</summary>
+        static GameObject Werewolf()
+        {
+            GameObject go = Beast("Character_Werewolf", true, "idle", "move", "run", "jump", "jump_attack>idle", "attackA>idle", "dashAttack>idle", "specialAction>idle",
+                "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "fellDown:1>idle", "beKnockedDown:0.6>idle", "revive>idle", "die");
+            CharacterWereWolf wolf = go.AddComponent<CharacterWereWolf>();
+            wolf.duration = 20f;
+            wolf.wolf_damage = 2f;
+            wolf.wolf_move_speed = 5f;
+            return go;
+        }
+
+        /// <summary>The dog a hero turns into for a while (halved for heroes): it runs about and barks.</summary>
+        static GameObject Dog()
+        {
+            GameObject go = Beast("Character_Dog", false, "idle", "move", "jump", "shout>idle", "beAttacked:0.3>idle", "beKnockedDown:0.6>idle", "die");
+            BecomeAnimalCtrl ctrl = go.AddComponent<BecomeAnimalCtrl>();
+            ctrl.duration = 20f;
+            ctrl.shout_intercal = 3f;
+            ctrl.animal_move_speed = 4f;
+            CharacterAnimal dog = go.AddComponent<CharacterAnimal>();
+            dog.animType = CharaAnimType.CharaDog;
+            dog.pickUpDialog = Build.Text("Woof?");
+            return go;
+        }
 
         /// <summary>A lesser healing potion lying in the stage: a hero standing by it picks it up with the
         /// key; drunk, it gives back 30% of the hero's life at once.</summary>

@@ -90,6 +90,7 @@ namespace Start
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
+            Play.InNetwork(inNet);
             Stations.NotInNetwork(Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork)).GetComponent<PrefabsNotInNetwork>());
             return single;
         }

@@ -298,7 +298,7 @@ namespace Start.Tests
         /// <summary>Walks the hero onto the potion in the first room and picks it up with the key.</summary>
         static Potion PickUpThePotion(Hero hero, BagSystem bag)
         {
-            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
+            Potion potion = GameObject.Find("Lesser_Healing_Potion").GetComponent<Potion>();
             for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
             {
                 Vector3 d = potion.transform.position - hero.transform.position;
@@ -312,6 +312,32 @@ namespace Start.Tests
             }
             Assert.Same(potion, bag.GetCurrentItem());
             return potion;
+        }
+
+        /// <summary>Job 3: a potion that transforms: the hero picks up the ferity potion in the first room
+        /// and drinks it from the bag (the use key): it takes a beast's form, a werewolf or, less often,
+        /// a dog, and the potion leaves the bag.</summary>
+        [Fact]
+        public void FerityPotionDrunkTurnsTheHeroIntoABeast()
+        {
+            Hero hero = ToStartStage();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Potion potion = GameObject.Find("Ferity_Potion").GetComponent<Potion>();
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
+            {
+                Vector3 d = potion.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.Same(potion, bag.GetCurrentItem());
+            Assert.Same(hero.transform, hero.ShowTransform);
+
+            Program.Run("press I");
+            Program.Run("frames 240");
+            Component form = hero.ShowTransform.GetComponent<CharacterWereWolf>() ?? (Component)hero.ShowTransform.GetComponent<CharacterAnimal>();
+            Assert.NotNull(form);
+            Assert.NotSame(potion, bag.GetCurrentItem());
         }
 
         /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
