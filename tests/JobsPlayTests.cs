@@ -124,6 +124,24 @@ namespace Start.Tests
             return (DDSystem.Instance.GetLocalPlayer(), GameObject.Find("GoblinKing").GetComponent<Monster>());
         }
 
+        /// <summary>Job 6: the boss's entrance, once its skip tip shows, is cut short by the exit key: the
+        /// painting ends at once and the heroes have the keys again.</summary>
+        [Fact]
+        public void ExitKeySkipsTheBossEntrance()
+        {
+            Launch.WithSave("boss");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && DDSystem.Instance.inputCtrl.inputLayer != InputController.InputLayer.Listener; i++)
+                Engine.Step();
+            Assert.Equal(InputController.InputLayer.Listener, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.False(DDSystem.Instance.bossStageCtrl.IsEndPainting);
+            Program.Run("press Escape");
+            Program.Run("frames 10");
+            Assert.True(DDSystem.Instance.bossStageCtrl.IsEndPainting);
+            Program.Run("frames 60");
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+        }
+
         /// <summary>Job 6: the hero strikes the Goblin King's cart until it breaks: the boss stage sees
         /// the boss fall; the war axe it held locked joins the level's drop table and is saved in the
         /// record as unlocked; the king goes into the manual; the achievement King Slayer is given.</summary>
@@ -133,6 +151,8 @@ namespace Start.Tests
             (Hero hero, Monster boss) = ToBossFight();
             Func<bool> axeDrops = () => DDSystem.Instance.equipMgr.GetEquipmentListEqualStageLevel(Equipment.EquipType.WEAPON, StageLevel.level_1).Any(e => e.itemName == "War_Axe");
             Assert.False(axeDrops());
+            Steamworks.SteamUserStats.GetAchievement(AchievementType.King_Slayer.ToString(), out bool gained);
+            Assert.False(gained);
             for (int i = 0; i < 60 && boss.IsAlive; i++)
             {
                 Assert.True(Approach(hero, boss.transform, 1.5f));
@@ -145,7 +165,7 @@ namespace Start.Tests
             Assert.True(DDSystem.Instance.gameDataMgr.GetIsHadUnLockEntity("Goblin_King"));
             Assert.Contains("War_Axe", (System.Collections.Generic.List<string>)Assert.Single(DDSystem.Instance.gameDataMgr.recordMgr_list).GetUnLockEquip());
             Assert.True(DDSystem.Instance.manualDataMgr.monster_list.ContainsKey("Goblin_King_Rider"));
-            Steamworks.SteamUserStats.GetAchievement(AchievementType.King_Slayer.ToString(), out bool gained);
+            Steamworks.SteamUserStats.GetAchievement(AchievementType.King_Slayer.ToString(), out gained);
             Assert.True(gained);
         }
 
