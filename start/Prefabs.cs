@@ -426,7 +426,7 @@ namespace Start
             Obj("Game_Canvas", root.transform, typeof(Canvas));
             GameObject cover = Obj("SceneChangeAnim", forward, typeof(SceneChange));
             // It plays on unscaled time: a paused game (time stopped) still covers the screen to leave.
-            Anim(cover, "empty", "cover@OnCover,LoadStage", "default", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
+            Anim(cover, "empty", "cover>default@OnCover,LoadStage", "default", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
             Text("TipsText", cover.transform);
             UIMgr mgr = root.AddComponent<UIMgr>();
             mgr.forwardCanvas = forward;

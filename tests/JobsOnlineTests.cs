@@ -208,6 +208,10 @@ namespace Game.Tests
             // The friend's room is on the friend's side; this server holds only this player.
             Assert.Equal("eu", PhotonNetwork.CloudRegion.ToString());
             Assert.Equal(string.Format(UITextCtrl.Instance.without_room_str[GameSettingMgr.singleton.language], "Friend Room"), CoverTips());
+
+            // Two seconds on, the cover (down since the record was picked) takes the player back to the menu.
+            Run("frames 300");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -261,6 +265,37 @@ namespace Game.Tests
             Assert.False(GameDataPersistance.IsHadSaveDialog());
         }
     
+        [Fact]
+        public void ThePadsVoiceButtonTurnsTheMicOnAndOffInTheRoom()
+        {
+            OpenLobby();
+            CreateRoom("Room One");
+            Run("pad 1", "frames 2");
+
+            // The first seat of the room's menu input is the first pad; its voice button is control 55.
+            Run("pad 1 Control55", "frames 2");
+            Assert.True(GameSettingMgr.singleton.isOpenMic);
+            Assert.True(GameSettingMgr.singleton.isReceiveVoiceChat);
+            Assert.Contains("\"isOpenMic\":true", GameDataPersistance.GetGameSetting());
+
+            Run("pad 1 Control55", "frames 2");
+            Assert.False(GameSettingMgr.singleton.isOpenMic);
+            Assert.Contains("\"isOpenMic\":false", GameDataPersistance.GetGameSetting());
+        }
+
+        [Fact]
+        public void AConnectionLostInTheLobbyIsMadeAgainByTheNextJoin()
+        {
+            OpenLobby();
+
+            Run("drop", "frames 10");
+            Assert.False(PhotonNetwork.connected);
+
+            Run("press DownArrow", "press Return", "frames 120");
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
+        }
+
         [Fact]
         public void ALostConnectionInTheRoomGoesBackToTheLobbyAndReconnects()
         {

@@ -37,5 +37,8 @@ namespace InControl
 		Menu = 30,
 		Share = 31,
 		View = 33,
+		/// <summary>The pad button InputMapping binds to voice chat by default (its name in InControl is not
+		/// known from the callers, which use only the number).</summary>
+		Control55 = 55,
 	}
 }
