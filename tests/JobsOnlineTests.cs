@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Solvenex;
 using TMPro;
 using UnityEngine;
@@ -11,8 +12,15 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
-    public class JobsOnlineTests
+    public class JobsOnlineTests : IDisposable
     {
+        /// <summary>Pads plugged in stay plugged in across the engine's reset: the next test finds none.</summary>
+        public void Dispose()
+        {
+            foreach (InControl.InputDevice pad in InControl.InputManager.Devices.ToArray())
+                InControl.InputManager.DetachDevice(pad);
+        }
+
         /// <summary>From a fresh start to the online lobby with a record picked: main menu → start game →
         /// online co-op; the regions are pinged, the best one joined, then the first record is played.</summary>
         static UIGameLobby OpenLobby(string recentPlayers = null)
@@ -33,6 +41,8 @@ namespace Game.Tests
             Engine.Reset();
             // The world goes without OnDestroy, so the input subject would still hold the last test's menus.
             typeof(InputListeningSub).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // The settings too are a plain static: a new launch reads them from its own (empty) data folder.
+            typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             if (recentPlayers != null)
                 PlayerPrefs.SetString("RecentPlayerList", recentPlayers);
             Start.Scenes.Register();
