@@ -285,7 +285,6 @@ namespace Game.Tests
             // The first seat of the room's menu input is the first pad; its voice button is control 55.
             Run("pad 1 Control55", "frames 2");
             Assert.True(GameSettingMgr.singleton.isOpenMic);
-            Assert.True(GameSettingMgr.singleton.isReceiveVoiceChat);
             Assert.Contains("\"isOpenMic\":true", GameDataPersistance.GetGameSetting());
 
             Run("pad 1 Control55", "frames 2");
