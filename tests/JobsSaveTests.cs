@@ -325,22 +325,60 @@ namespace Start.Tests
 
         // ---- job: game over and statistics ----
 
-        [Fact]
-        public void WhenEveryHeroIsDeadTheStatisticsThenTheTalentsFollow()
+        /// <summary>A returning record's run: from the start stage's hall through its way out into the
+        /// next stage, a hall of the first level.</summary>
+        static Hero ToTheFirstLevelsHall()
         {
-            WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100)));
-            Launch();
-            ToTalents();
-            Run("press Escape", "press Return", "frames 900");
+            Start.Tests.Launch.WithSave("returning");
+            Run(Start.Tests.Launch.ToStartStage);
+            Run("frames 900");
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
-            DDSystem.Instance.GetLocalPlayer().die();   // (no monster in the start stage yet: the hero dies as a blow would end it)
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
+                Run("press RightArrow 20");     // through the first room's gate into the hall
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Run("press RightArrow 20");     // along the hall to its way out
+            Run("frames 300");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            return DDSystem.Instance.GetLocalPlayer();
+        }
+
+        /// <summary>One step of the arrow keys towards target (depth first); false once the hero stands on it.</summary>
+        static bool StepTowards(Hero hero, Transform target)
+        {
+            Vector3 d = target.position - hero.transform.position;
+            if (Mathf.Abs(d.y) > 0.2f)
+                Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
+            else if (Mathf.Abs(d.x) > 0.2f)
+                Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
+            else
+                return false;
+            return true;
+        }
+
+        [Fact]
+        public void AHeroKilledByTheHallsSpearTrapEndsTheRunWithItsCardThenTheTalents()
+        {
+            Hero hero = ToTheFirstLevelsHall();
+            Transform trap = GameObject.Find("spear_trap").transform;
+            bool hurtButGoingOn = false;
+            for (int i = 0; i < 200 && hero.IsAlive; i++)
+            {
+                if (!StepTowards(hero, trap))
+                    Run("frames 10");           // standing over it while its spears strike every 3 s
+                hurtButGoingOn |= hero.IsAlive && hero.propertiesInspector.CurrentHp < hero.propertiesInspector.maxHp && !UIMgr.Instance.gameOverMenu.isGameOver;
+            }
+            Assert.True(hurtButGoingOn, "a strike took life and the run went on");
+            Assert.False(hero.IsAlive);
+            Assert.Equal(0, hero.propertiesInspector.CurrentHp);
             Run("frames 600");
             Assert.True(UIMgr.Instance.gameOverMenu.isGameOver);
             Run("press Return", "frames 600");
             Assert.Equal("StatisticUI", SceneManager.GetActiveScene().name);
             Run("frames 120");
             var cards = UIMgr.Instance.statisticsUI.personal_data_list;
-            Assert.Equal("0", cards[0].transform.Find("kill_monster/kill_monster").GetComponent<TMPro.TextMeshProUGUI>().text);   // one card: the one player's
+            // One card, the one player's: the life the spears took (counted up to the life left after each blow), the time played.
+            Assert.InRange(int.Parse(cards[0].transform.Find("received_damage/received_damage").GetComponent<TMPro.TextMeshProUGUI>().text), 1, hero.propertiesInspector.maxHp);
             Assert.NotEqual("", cards[0].transform.Find("time/time").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.False(cards[1].gameObject.activeSelf);
             Run("press Return", "frames 600");
