@@ -507,6 +507,7 @@ namespace Solvenex
         /// </summary>
         public void ToNextLevelCallBack()
         {
+            bool isLastLevelOver = level == StageLevel.level_5 && type == StageType.Normal;
             if (level < StageLevel.level_hidden)
             {
                 level = level + 1;
@@ -515,9 +516,24 @@ namespace Solvenex
             DIR exit_dir = active_way != null ? active_way.inputToMove : DIR.RIGHT;
             NewStageChangeSub.GetInstance().NewStageChanged(active_way);
             KeepOldStage();
-            pending_scene_name = PickScene("scenes", exit_dir);
+            // The last level's way out leads to the Duke's secret room of the round played, where
+            // the round ends; the third round's room leads on into the hidden level.
+            pending_scene_name = isLastLevelOver ? FinalChapterScene() : PickScene("scenes", exit_dir);
             pending_stage_index = 1;
             ddSystem.photonView.RPC("RpcGetReadyForLoadScene", PhotonTargets.MasterClient);
+        }
+
+        /// <summary>
+        /// The final chapter of the round the party plays (the lowest round of its records).
+        /// </summary>
+        private string FinalChapterScene()
+        {
+            int round = ddSystem.gameDataMgr.GetGameRound();
+            if (round <= 1)
+            {
+                return "chapterFinal_dukeSecretRoom_firstRound";
+            }
+            return round == 2 ? "chapterFinal_dukeSecretRoom_secondRound" : "chapterFinal_dukeSecretRoom_thirdRound";
         }
 
         public void UpdateStageLevelAndIndex(int stage_level, int stage_index)

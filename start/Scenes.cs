@@ -44,6 +44,7 @@ namespace Start
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
             RegisterDev();
+            RegisterFinal();
             Prefabs.Register();
         }
 

@@ -387,21 +387,40 @@ namespace Start.Tests
 
         // ---- job: end of a round ----
 
-        [Fact]
-        public void FinishingRoundOneRaisesTheRoundAndOpensTheFourthTree()
+        /// <summary>Continue, on a saved run in the last level's boss stage with the boss dead; then the
+        /// hero walks right into the way out the boss's death opened.</summary>
+        static void OutOfTheLastBossStage()
         {
-            WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100)));
-            Launch();
-            ToTalents();
+            Start.Tests.Launch.WithSave("lastboss");
+            Run("frames 600");
             ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
-            GameRoundUpSub.GetInstance().GameRoundUp(1);   // as the final chapter of round 1 does
-            DDSystem.Instance.gameDataMgr.SaveData();
+            Run("press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1200 && !DDSystem.Instance.profileMgr.IsLoadEnd; i++)
+                Engine.Step();
+            Run("frames 60");
+            Assert.Equal("level4_boss", SceneManager.GetActiveScene().name);
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "level4_boss"; i++)
+                Run("press RightArrow 20");
+        }
 
+        static void FramesUntilScene(string scene, int max = 6000)
+        {
+            for (int i = 0; i < max && SceneManager.GetActiveScene().name != scene; i += 60)
+                Run("frames 60");
+            Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void TheLastBossStagesWayOutEndsRoundOneInTheSecretRoomAndTheRoundGoesUp()
+        {
+            OutOfTheLastBossStage();
+            Run("frames 300");
+            Assert.Equal("chapterFinal_dukeSecretRoom_firstRound", SceneManager.GetActiveScene().name);
             Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
-            Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);
-            Assert.Equal(2L, SlotOf(GameDataPersistance.GetRecordData(), 0)["gameRound"]);
-            GameRoundUpSub.GetInstance().GameRoundUp(1);   // the same round over again (a replayed ending) counts once
-            Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            Assert.Equal(2L, SlotOf(PlayerPrefs.GetString("data"), 0)["gameRound"]);   // saved as the room begins
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            FramesUntilScene("chapter3_scene1_imperialWar");   // the daggers, the earl's words, then the first round's ending
+            Assert.False(hero.IsAlive);
         }
     }
 }

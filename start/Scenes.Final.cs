@@ -1,0 +1,89 @@
+using Solvenex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using static Start.Build;
+
+namespace Start
+{
+    /// <summary>
+    /// The end of a round: the last level's boss stage (the Evil Earl beaten, his way out open at the
+    /// right) and the Duke's secret room of the first round it leads to, where the round ends: the
+    /// heroes walk in, daggers strike them, a stranger comes and turns into the earl, who speaks;
+    /// then the first round's ending.
+    /// </summary>
+    public static partial class Scenes
+    {
+        /// <summary>The scenes of a round's end (one line in Register).</summary>
+        static void RegisterFinal()
+        {
+            SceneManager.Register("level4_boss", LastBossStage);
+            SceneManager.Register("chapterFinal_dukeSecretRoom_firstRound", SecretRoomFirstRound);
+        }
+
+        /// <summary>The last level's boss stage, as a saved run comes back to it once the boss is
+        /// dead: the way out where the Earl's death puts it, to the next layer.</summary>
+        static void LastBossStage()
+        {
+            StageCamera();
+            GameStage stage = Stage("level4_boss", "Throne Room");
+            stage.level = StageLevel.level_5;
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.inputToMove = DIR.LEFT;
+            stage.entry_way = entry;
+            GameObject way = Obj("exit_way", stage.transform);
+            way.transform.position = new Vector3(18f, 0f, 0f);
+            BoxCollider2D trigger = way.AddComponent<BoxCollider2D>();
+            trigger.isTrigger = true;
+            trigger.size = new Vector2(2f, 100f);
+            StageWay exit = way.AddComponent<StageWay>();
+            exit.inputToMove = DIR.RIGHT;
+            exit.isToNextLayer = true;
+            stage.exit_ways.Add(exit);
+            Obj("GameSceneChange", null, typeof(GameSceneChange));
+            SpawnPoints();
+        }
+
+        /// <summary>The Duke's secret room of the first round: its controller, the stranger and the
+        /// earl (off stage until their turn), the dagger thrown at each hero.</summary>
+        static void SecretRoomFirstRound()
+        {
+            StageCamera();
+            GameStage stage = Stage("chapterFinal_dukeSecretRoom_firstRound", "Secret Room");
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.inputToMove = DIR.LEFT;
+            stage.entry_way = entry;
+            Obj("GameSceneChange", null, typeof(GameSceneChange));
+            SpawnPoints();
+
+            Transform other = stage.transform.Find("entity/other");
+            GameObject stranger = ChapterCreature("npcMysterious", other, 61, "idle", "move");
+            GameObject earl = ChapterCreature("npcEarl", other, 62, "idle", "talking");
+            ChapterFinal_DukeSecretRoom_FirstRound room = View(Obj("ChapterFinalCtrl"), 60).AddComponent<ChapterFinal_DukeSecretRoom_FirstRound>();
+            room.npcMysterious = stranger;
+            room.npcEarl = earl;
+            room.earl_dialog = Lines("At last. The Duke's secret is mine.");
+            room.flying_dagger = Engine.BuildAsset(() =>
+            {
+                GameObject dagger = Obj("flying_dagger", null, typeof(SpriteRenderer));
+                Anim(dagger, "fly", "hit");
+                return dagger;
+            });
+        }
+
+        /// <summary>A figure of a chapter's cutscene: its body with the dialog box, its shadow, its
+        /// clips; far off stage until the cutscene brings it in.</summary>
+        static GameObject ChapterCreature(string name, Transform parent, int viewID, params string[] clips)
+        {
+            GameObject go = View(Obj(name, parent, typeof(Rigidbody2D)), viewID);
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            go.transform.position = new Vector3(50f, 30f, 0f);
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer)).transform;
+            Obj("damageObject", noumenon, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().enabled = false;
+            Obj("dialogBox", noumenon);
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Anim(go, clips).Play(clips[0]);
+            go.AddComponent<Creature>();
+            return go;
+        }
+    }
+}
