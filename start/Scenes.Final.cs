@@ -18,6 +18,7 @@ namespace Start
         {
             SceneManager.Register("level4_boss", LastBossStage);
             SceneManager.Register("chapterFinal_dukeSecretRoom_firstRound", SecretRoomFirstRound);
+            SceneManager.Register("chapter3_scene1_imperialWar", ImperialWar);
         }
 
         /// <summary>The last level's boss stage, as a saved run comes back to it once the boss is
@@ -68,6 +69,49 @@ namespace Start
                 Anim(dagger, "fly", "hit");
                 return dagger;
             });
+        }
+
+        /// <summary>The first round's ending, the imperial war: the paladins charge the earl, his
+        /// beetles throw them back; its camera is moved by the cutscene. Then the statistics.</summary>
+        static void ImperialWar()
+        {
+            StageCamera().AddComponent<Chapter3_Camera>();
+            GameStage stage = Stage("chapter3_scene1_imperialWar", "Imperial War");
+            Transform other = stage.transform.Find("entity/other");
+            Chapter3_ImperialWarCtrl war = View(Obj("Chapter3_ImperialWarCtrl"), 63).AddComponent<Chapter3_ImperialWarCtrl>();
+            war.evil_earl = ChapterCreature("evil_earl", other, 64, "idle", "talking", "attack0").GetComponent<Creature>();
+            war.evil_earl.transform.position = new Vector3(12f, 0f, 0f);
+            war.monster_1 = ChapterCreature("monster_1", other, 65, "idle").GetComponent<Creature>();
+            war.monster_1.transform.position = new Vector3(14f, 1f, 0f);
+            war.beettariusC = ChapterCreature("beettariusC", other, 66, "idle", "born", "attack1").transform;
+            war.beettariusD = ChapterCreature("beettariusD", other, 67, "idle", "born", "attack1").transform;
+            war.npc_leader = Paladin("npc_leader", other, 68, new Vector3(-10f, 0f, 0f));
+            war.defeated_leader = Paladin("defeated_leader", other, 69, new Vector3(1000f, 1000f, 0f));
+            war.npc_list = new System.Collections.Generic.List<PaladinNpc>();
+            for (int i = 0; i < 8; i++)
+                war.npc_list.Add(Paladin("paladin_" + i, other, 70 + i, new Vector3(-12f - i % 2, 1.5f - i * 0.4f, 0f)));
+            war.leaderDialog_list = Lines("Earl! Your treason ends here.");
+            war.evilEarlDialog_list = Lines("The empire is mine already.");
+            war.leader_rush_dialog = Text("Charge!");
+            war.leader_beDefeated_dialog = Text("Fall back! Fall back!");
+            war.evilEarl_last_dialog = Text("Run, little knights.");
+            war.monster_1_dialog = Text("Grrr...");
+        }
+
+        /// <summary>A paladin of the imperial war: an NPC with its body, dialog box and clips.</summary>
+        static PaladinNpc Paladin(string name, Transform parent, int viewID, Vector3 at)
+        {
+            GameObject go = View(Obj(name, parent, typeof(Rigidbody2D)), viewID);
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            go.transform.position = at;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer)).transform;
+            Obj("dialogBox", noumenon);
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Anim(go, "idle", "run", "itemActivate").Play("idle");
+            go.AddComponent<Entity>();
+            PaladinNpc paladin = go.AddComponent<PaladinNpc>();
+            paladin.Name = name;
+            return paladin;
         }
 
         /// <summary>A figure of a chapter's cutscene: its body with the dialog box, its shadow, its

@@ -240,12 +240,13 @@ namespace Start
         }
 
         /// <summary>A stage camera: the camera control follows the heroes, the effects fade it.</summary>
-        static void StageCamera()
+        static GameObject StageCamera()
         {
             GameObject cam = Camera();
             Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
+            return cam;
         }
 
         /// <summary>A playable stage: its layers for heroes, monsters, items and effects.</summary>

@@ -356,6 +356,9 @@ namespace Start.Tests
             return true;
         }
 
+        /// <summary>Job 33: the hero stands over the first level hall's spear trap until its strikes take
+        /// all its life; the run goes on while life is left; at zero the game is over: the statistics
+        /// card of the one player, then the talents.</summary>
         [Fact]
         public void AHeroKilledByTheHallsSpearTrapEndsTheRunWithItsCardThenTheTalents()
         {
@@ -410,6 +413,9 @@ namespace Start.Tests
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
         }
 
+        /// <summary>Job 35: the last level's way out leads to the first round's secret room, which ends the
+        /// round (saved at once); its cutscene, the first round's ending, the statistics; the talents
+        /// of round 2 have their fourth tree.</summary>
         [Fact]
         public void TheLastBossStagesWayOutEndsRoundOneInTheSecretRoomAndTheRoundGoesUp()
         {
@@ -421,6 +427,10 @@ namespace Start.Tests
             Hero hero = DDSystem.Instance.GetLocalPlayer();
             FramesUntilScene("chapter3_scene1_imperialWar");   // the daggers, the earl's words, then the first round's ending
             Assert.False(hero.IsAlive);
+            FramesUntilScene("StatisticUI");
+            Run("frames 120", "press Return", "frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);   // round 2: the fourth tree
         }
     }
 }
