@@ -343,6 +343,9 @@ namespace Start.Tests
             return DDSystem.Instance.GetLocalPlayer();
         }
 
+        static bool CanContinue() =>
+            (bool)((Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(GameDataPersistance.GetProfile()))["profile"])["isCanLoadProfile"];
+
         /// <summary>One step of the arrow keys towards target (depth first); false once the hero stands on it.</summary>
         static bool StepTowards(Hero hero, Transform target)
         {
@@ -363,6 +366,7 @@ namespace Start.Tests
         public void AHeroKilledByTheHallsSpearTrapEndsTheRunWithItsCardThenTheTalents()
         {
             Hero hero = ToTheFirstLevelsHall();
+            Assert.True(CanContinue());                    // the stage's checkpoint: a run to continue
             Transform trap = GameObject.Find("spear_trap").transform;
             bool hurtButGoingOn = false;
             for (int i = 0; i < 200 && hero.IsAlive; i++)
@@ -376,6 +380,7 @@ namespace Start.Tests
             Assert.Equal(0, hero.propertiesInspector.CurrentHp);
             Run("frames 600");
             Assert.True(UIMgr.Instance.gameOverMenu.isGameOver);
+            Assert.False(CanContinue());                   // a run that is over can't be continued
             Run("press Return", "frames 600");
             Assert.Equal("StatisticUI", SceneManager.GetActiveScene().name);
             Run("frames 120");
@@ -431,6 +436,21 @@ namespace Start.Tests
             Run("frames 120", "press Return", "frames 600");
             Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
             Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);   // round 2: the fourth tree
+        }
+
+        /// <summary>The end of a round raises only the records that have not passed that round yet:
+        /// a record of round 2 seeing the first round's ending again stays in round 2.</summary>
+        [Fact]
+        public void ARoundAlreadyPassedIsNotCountedAgain()
+        {
+            WriteLocal(Record("1", Slot("2026/12/10 20:00", round: 2)));
+            Launch();
+            ToTalents();
+            ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
+            GameRoundUpSub.GetInstance().GameRoundUp(1);   // what the first round's secret room sends
+            Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            GameRoundUpSub.GetInstance().GameRoundUp(2);   // the second round's room
+            Assert.Equal(3, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
         }
     }
 }
