@@ -47,6 +47,7 @@ namespace Start
             Stations.SecondLevelGear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
+            Scenes.ChallengeGear(mgr);
         }
 
         public static void Potions(PotionMgr mgr)

@@ -172,7 +172,7 @@ namespace Start
             manual.tips_obj = Obj("tips", go.transform);
             Text("tips_str", manual.tips_obj.transform);
 
-            UIEquipManual equip = Page<UIEquipManual>("Equipment_Manual", go.transform, 4, "Canvas/progress_text", cell =>
+            UIEquipManual equip = Page<UIEquipManual>("Equipment_Manual", go.transform, 6, "Canvas/progress_text", cell =>
             {
                 UIEquipManualUnit unit = cell.AddComponent<UIEquipManualUnit>();
                 unit.icon_transform = Obj("icon", cell.transform).transform;

@@ -19,6 +19,31 @@ namespace Start
             SceneManager.Register("level4_boss", LastBossStage);
             SceneManager.Register("chapterFinal_dukeSecretRoom_firstRound", SecretRoomFirstRound);
             SceneManager.Register("chapter3_scene1_imperialWar", ImperialWar);
+            // What a round finished in a daily challenge unlocks, and the animation that shows it.
+            foreach (string armor in ChallengeArmors)
+                Resources.Register(armor, () => Prefabs.Equip(armor, Equipment.EquipType.ARMOR, Equipment.EquipCategory.LIGHT));
+            Resources.Register("UnlockAnim", () =>
+            {
+                GameObject anim = Obj("UnlockAnim", null, typeof(UnLockItemEvent));
+                Anim(anim, "idle", "unlock:2@AnimEnd");
+                return anim;
+            });
+        }
+
+        static readonly string[] ChallengeArmors = { "Challenger Armor", "Challenger Golden Armor" };
+
+        /// <summary>The challenger's armours, locked until a round is finished in a daily challenge
+        /// (one line in Data.Equipment).</summary>
+        public static void ChallengeGear(EquipmentMgr mgr)
+        {
+            foreach (string armor in ChallengeArmors)
+                mgr.armors.Add(new EquipmentInfo
+                {
+                    itemName = armor, typeIndex = armor, isCanDrop = false, icon_name = armor,
+                    itemNameForShow = Text(armor), intro = Text(armor), manual_intor = Text(armor),
+                    dropConditions = new DropConditions { stageLevel = StageLevel.level_5, stageType = StageType.Normal },
+                    type = Equipment.EquipType.ARMOR, category = Equipment.EquipCategory.LIGHT,
+                });
         }
 
         /// <summary>The last level's boss stage, as a saved run comes back to it once the boss is

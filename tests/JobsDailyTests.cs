@@ -38,7 +38,8 @@ namespace Start.Tests
         [Fact]
         public void AgreedChallengeStartsTheDaysTasks()
         {
-            NpcChallengeIntroUI ui = ToChoice();
+            // A day of two tasks that change only prices, so no date's tasks can hurt the walk there.
+            NpcChallengeIntroUI ui = ToChoice(DailyTaskMgr.DailyTaskType.KindMerchant, DailyTaskMgr.DailyTaskType.PriceFluctuation);
             List<int> tasks = DailyTaskMgr.Instance.GetLocalTaskList();
             Assert.Equal(DailyTaskMgr.Instance.dailyTaskInfoList[tasks[0]].intro[GameLanguage.English], Shown(ui, "intro/intro/intro_1/intro_text"));
             Assert.Equal("Accept", Shown(ui, "Save/action_name"));

@@ -397,11 +397,14 @@ namespace Start.Tests
 
         /// <summary>Continue, on a saved run in the last level's boss stage with the boss dead; then the
         /// hero walks right into the way out the boss's death opened.</summary>
-        static void OutOfTheLastBossStage()
+        static void OutOfTheLastBossStage(string save = "lastboss")
         {
-            Start.Tests.Launch.WithSave("lastboss");
+            Start.Tests.Launch.WithSave(save);
             Run("frames 600");
             ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
+            // The day is one whose only task changes prices (the manager picks the tasks from the date).
+            typeof(DailyTaskMgr).GetField("task_list", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(DailyTaskMgr.Instance, new List<int> { (int)DailyTaskMgr.DailyTaskType.KindMerchant });
             Run("press Return", "frames 30", "press Return");
             for (int i = 0; i < 1200 && !DDSystem.Instance.profileMgr.IsLoadEnd; i++)
                 Engine.Step();
@@ -436,6 +439,21 @@ namespace Start.Tests
             Run("frames 120", "press Return", "frames 600");
             Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
             Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);   // round 2: the fourth tree
+            Assert.False(DDSystem.Instance.equipMgr.IsUnLock("Challenger Golden Armor"));   // no challenge, no challenger's armour
+        }
+
+        /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
+        /// room unlocks the challenger's armours, kept in the record.</summary>
+        [Fact]
+        public void ARoundFinishedInADailyChallengeUnlocksTheChallengersArmours()
+        {
+            OutOfTheLastBossStage("lastbosschallenge");
+            Assert.True(DailyTaskMgr.Instance.IsDailyTask);
+            FramesUntilScene("chapter3_scene1_imperialWar");
+            Assert.True(DDSystem.Instance.equipMgr.IsUnLock("Challenger Armor"));
+            Assert.True(DDSystem.Instance.equipMgr.IsUnLock("Challenger Golden Armor"));
+            Quit();   // the record is saved on quitting
+            Assert.Contains("Challenger Golden Armor", ((List<object>)SlotOf(PlayerPrefs.GetString("data"), 0)["unLockEquip"]).Select(Convert.ToString));
         }
 
         /// <summary>The end of a round raises only the records that have not passed that round yet:
