@@ -57,6 +57,7 @@ namespace Start
             box.itemName = Text("Chest");
             box.itemIntro = Text("Open it.");
             SpearTrap(stage, new Vector3(2f, -4f, 0f));
+            HallEnchanter(stage);
         }
     }
 }

@@ -253,17 +253,58 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Killing 85 kinds of creature gains Biologist: it is stored in the platform's stats and,
-        /// once the platform confirms, in the local mirror; in a versus match nothing is gained.
+        /// Issue 16, job 4, through play: a record with nine talent levels (start/Saves/talents) buys
+        /// its tenth in the talent trees on the way to a run. Rookie Treasure Hunter (ten levels) is
+        /// reached: its progress is kept locally and sent to the platform's stats; Senior Treasure
+        /// Hunter (thirty) keeps its progress locally only, until a stage change sends it.
         /// </summary>
         [Fact]
-        public void AchievementGainedThroughPlayIsStoredOnThePlatformAndLocally()
+        public void TenthTalentLevelReachesRookieTreasureHunter()
         {
-            Launch();
+            Launch(SaveDir("talents"));
+            Keys("Return");                                                   // single player
+            Program.Run("frames 600");
+            Keys("Return");                                                   // the first slot
+            Program.Run("frames 30");
+            Keys("Return");                                                   // play: the talent trees
+            Program.Run("frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            Keys("LeftArrow", "Return");                                      // the first talent
+            Program.Run("frames 5");
+            Assert.Equal(10, DDSystem.Instance.gameDataMgr.recordMgr_list[0].geniusMgr.level);
+
+            SteamUserStats.GetStat("Rookie_Treasure_Hunter_progress", out int rookie);
+            SteamUserStats.GetStat("Senior_Treasure_Hunter_progress", out int senior);
+            Assert.Equal(10, rookie);
+            Assert.Equal(10, PlayerPrefs.GetInt("Rookie_Treasure_Hunter_progress"));
+            Assert.Equal(0, senior);
+            Assert.Equal(10, PlayerPrefs.GetInt("Senior_Treasure_Hunter_progress"));
+
+            Keys("Escape", "Return");                                         // finish: the start stage
+            Program.Run("frames 900");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            SteamUserStats.GetStat("Senior_Treasure_Hunter_progress", out senior);
+            Assert.Equal(10, senior);
+        }
+
+        /// <summary>
+        /// The 85th kind of creature killed (as the manual counts them) gains Biologist: it is stored
+        /// in the platform's stats and, once the platform confirms, in the local mirror. The platform
+        /// keeps it: after a restart (the local mirror not written), the game reads it back from there.
+        /// </summary>
+        [Fact]
+        public void AchievementGainedIsStoredOnThePlatformAndLocallyAndKept()
+        {
+            string dir = Launch();
             for (int i = 0; i < ManualDataMgr.BiologistNum; i++)
                 DDSystem.Instance.manualDataMgr.AddKilledMonster("Creature_" + i);
             Program.Run("frames 2");                                         // the platform's callbacks
             SteamUserStats.GetAchievement(AchievementType.Biologist.ToString(), out bool achieved);
+            Assert.True(achieved);
+            Assert.Equal(1, PlayerPrefs.GetInt("Biologist_finish"));
+
+            Launch(dir);
+            SteamUserStats.GetAchievement(AchievementType.Biologist.ToString(), out achieved);
             Assert.True(achieved);
             Assert.Equal(1, PlayerPrefs.GetInt("Biologist_finish"));
         }
@@ -299,6 +340,73 @@ namespace Game.Tests
             Program.Shutdown();
             Assert.Null(UnityEngine.Object.FindObjectOfType<DDSystem>());
             Assert.Null(DiscordRpc.CurrentPresence);                          // Discord shut down
+        }
+
+        /// <summary>A fresh data folder holding the start's save of that name (start/Saves/NAME).</summary>
+        static string SaveDir(string save)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "jobs-menu-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            return dir;
+        }
+
+        /// <summary>
+        /// Issue 12, job 2: Continue on a saved run whose bag holds a hunter's trap, two healing potions
+        /// and an apple, and whose hall's enchanter had reached his third price (start/Saves/bag): the
+        /// load puts the items back in the hero's bag, and the enchanter asks his third price again.
+        /// </summary>
+        [Fact]
+        public void ContinueRestoresTheBagAndTheEnchantersPrice()
+        {
+            Launch(SaveDir("bag"));                                           // the menu opens on Continue
+            Keys("Return");
+            ProfileMgr profile = DDSystem.Instance.profileMgr;
+            for (int i = 0; i < 1800 && !profile.IsLoadEnd; i++)
+                Engine.Step();
+            Assert.True(profile.IsLoadEnd);
+            Hero hero = Assert.Single(DDSystem.Instance.heros);
+            var bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetAllItemList();
+            Assert.Equal(1, bag["HunterTrap"]);
+            Assert.Equal(2, bag["Lesser_Healing_Potion"]);
+            Assert.Equal(1, bag["Apple"]);
+            Assert.Equal(3, bag.Count);
+            EquipEnchantingNpcFuntion enchanter = UnityEngine.Object.FindObjectOfType<EquipEnchantingNpcFuntion>();
+            Assert.Equal(2, enchanter.PriceIndex);
+        }
+
+        /// <summary>
+        /// Issue 12, job 5, with two local players: the skip counts the clients of an online room
+        /// (DDSystem.RpcSkipChapter0_Anim), and local players share one client, so in local co-op one
+        /// player's skip is everyone's. The keyboard and a pad take seats on fresh records, the
+        /// prologue plays for both, and the pad player's back key alone goes on to the tutorial.
+        /// </summary>
+        [Fact]
+        public void LocalCoopPrologueSkippedByEitherPlayer()
+        {
+            try
+            {
+                Launch();
+                Program.Run("pad 1");
+                foreach (string command in new[] { "press DownArrow", "frames 10", "press Return", "frames 30", // start game
+                    "press Return", "frames 60",                                                      // local co-op
+                    "press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 600", // two seats, start
+                    "press Return", "frames 30", "press Return", "frames 60",                        // the keyboard's record
+                    "pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 300" }) // the pad's
+                    Program.Run(command);
+                Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
+                Assert.Equal(GameType.LocalMutilPlayer, GameSettingMgr.singleton.gameType);
+                Assert.Equal(2, GameSettingMgr.singleton.player_num);
+                Program.Run("frames 130");                                          // past the first two seconds (the story lasts ten)
+                Program.Run("pad 1 Start");                                         // the pad's back key
+                Program.Run("frames 120");
+                Assert.Equal("chapter2_scene1_tutor", SceneManager.GetActiveScene().name);
+            }
+            finally
+            {
+                foreach (InputDevice pad in InputManager.Devices.ToArray())
+                    InputManager.DetachDevice(pad);
+            }
         }
 
         /// <summary>A fresh data folder with a returning player's save, and the start into a run's first stage.</summary>

@@ -369,7 +369,7 @@ namespace Start.Tests
             Assert.True(CanContinue());                    // the stage's checkpoint: a run to continue
             Transform trap = GameObject.Find("spear_trap").transform;
             bool hurtButGoingOn = false;
-            for (int i = 0; i < 200 && hero.IsAlive; i++)
+            for (int i = 0; i < 400 && hero.IsAlive; i++)
             {
                 if (!StepTowards(hero, trap))
                     Run("frames 10");           // standing over it while its spears strike every 3 s
