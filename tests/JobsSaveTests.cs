@@ -397,9 +397,15 @@ namespace Start.Tests
 
         /// <summary>Continue, on a saved run in the last level's boss stage with the boss dead; then the
         /// hero walks right into the way out the boss's death opened.</summary>
-        static void OutOfTheLastBossStage(string save = "lastboss")
+        static void OutOfTheLastBossStage(string save = "lastboss", int round = 1)
         {
             Start.Tests.Launch.WithSave(save);
+            if (round != 1)
+            {
+                // The same run on a record of a later round.
+                string data = PlayerPrefs.GetString("data").Replace("\"gameRound\":1,\"isFirstTime\":false", "\"gameRound\":" + round + ",\"isFirstTime\":false");
+                PlayerPrefs.SetString("data", data);
+            }
             Run("frames 600");
             ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
             // The day is one whose only task changes prices (the manager picks the tasks from the date).
@@ -440,6 +446,17 @@ namespace Start.Tests
             Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
             Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);   // round 2: the fourth tree
             Assert.False(DDSystem.Instance.equipMgr.IsUnLock("Challenger Golden Armor"));   // no challenge, no challenger's armour
+        }
+
+        /// <summary>The secret room is the round's: a party in round 2 is taken to the second round's room
+        /// (not built here), not through the first round's ending again.</summary>
+        [Fact]
+        public void ARoundTwoPartyGoesToTheSecondRoundsRoom()
+        {
+            OutOfTheLastBossStage(round: 2);
+            Run("frames 300");
+            Assert.Equal("chapterFinal_dukeSecretRoom_secondRound", SceneManager.GetActiveScene().name);
+            Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
         }
 
         /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
