@@ -74,6 +74,7 @@ namespace Start
                 action.Damage = damage[i];
                 action.Damage_Factor = 1f;
             }
+            Scenes.EmptyHandActions(mgr.transform);
             return mgr;
         }
 
@@ -189,6 +190,7 @@ namespace Start
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
             // A hero standing on it may pick it up with the key.
             Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Obj("item_effect", go.transform);   // the glow of an item lying in the stage (off in a bag)
             Equipment equip = go.AddComponent<Equipment>();
             equip.itemName = name;
             equip.index_str = name;

@@ -19,6 +19,7 @@ namespace Start
             SceneManager.Register("level4_boss", LastBossStage);
             SceneManager.Register("chapterFinal_dukeSecretRoom_firstRound", SecretRoomFirstRound);
             SceneManager.Register("chapter3_scene1_imperialWar", ImperialWar);
+            SceneManager.Register("chapterFinal_dukeSecretRoom_secondRound", SecretRoomSecondRound);
             // What a round finished in a daily challenge unlocks, and the animation that shows it.
             foreach (string armor in ChallengeArmors)
                 Resources.Register(armor, () => Prefabs.Equip(armor, Equipment.EquipType.ARMOR, Equipment.EquipCategory.LIGHT));
@@ -96,6 +97,46 @@ namespace Start
             });
         }
 
+        /// <summary>The Duke's secret room of the second round: Death comes through a portal, talks with
+        /// the heroes and takes them over; the end film follows.</summary>
+        static void SecretRoomSecondRound()
+        {
+            StageCamera();
+            GameStage stage = Stage("chapterFinal_dukeSecretRoom_secondRound", "Secret Room");
+            StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
+            entry.inputToMove = DIR.LEFT;
+            stage.entry_way = entry;
+            Obj("GameSceneChange", null, typeof(GameSceneChange));
+            SpawnPoints();
+
+            Transform other = stage.transform.Find("entity/other");
+            GameObject death = View(Obj("Death", other, typeof(Rigidbody2D)), 79);
+            death.GetComponent<Rigidbody2D>().gravityScale = 0;
+            death.transform.position = new Vector3(6f, 0.3f, 0f);
+            Transform noumenon = Obj("noumenon", death.transform, typeof(BoxCollider2D), typeof(SpriteRenderer)).transform;
+            Obj("dialogBox", noumenon, typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 1.5f, 0);
+            Obj("damageObject", noumenon);
+            Obj("shadow", death.transform, typeof(BoxCollider2D));
+            Anim(death, "idle", "attack0").Play("idle");
+            death.AddComponent<Entity>();
+            GameObject portal = Obj("portal", other);
+            portal.transform.position = new Vector3(7f, 0.3f, 0f);
+            Anim(portal, "idle", "portalAppear", "portalDisappear");
+            ChapterFinal_DukeSecretRoom_SecondRound room = View(Obj("ChapterFinalCtrl"), 78).AddComponent<ChapterFinal_DukeSecretRoom_SecondRound>();
+            room.npc_death = death.AddComponent<ChapterFinal_DeathNpc>();
+            room.npc_death.Name = "Death";
+            room.portal = portal;
+            room.astonish_tip_prefab = Engine.BuildAsset(() =>
+            {
+                GameObject tip = Obj("astonish_tip", null, typeof(SpriteRenderer));
+                Anim(tip, "dialogBox_appear", "dialogBox_disappear");
+                return tip;
+            });
+            room.death_dialog = Lines("You came back.", "The Duke is dead, and so are you.", "Now you serve me.");
+            room.hero_dialog = Lines("Who are you?", "Never!");
+            room.becontrol_anim_clip = new AnimationClip { name = "beControlled", length = 1f };
+        }
+
         /// <summary>The first round's ending, the imperial war: the paladins charge the earl, his
         /// beetles throw them back; its camera is moved by the cutscene. Then the statistics.</summary>
         static void ImperialWar()
@@ -121,6 +162,21 @@ namespace Start
             war.leader_beDefeated_dialog = Text("Fall back! Fall back!");
             war.evilEarl_last_dialog = Text("Run, little knights.");
             war.monster_1_dialog = Text("Grrr...");
+        }
+
+        /// <summary>The actions of a hero whose hands are empty (as Death's control leaves them): the
+        /// hero's animator and a punch (one line in Prefabs.ActionMgr).</summary>
+        public static void EmptyHandActions(Transform mgr)
+        {
+            CategoryInfo hands = Obj("EMPTY_HAND", mgr, typeof(CategoryInfo)).GetComponent<CategoryInfo>();
+            hands.ovrdCtrl = new AnimatorOverrideController(Prefabs.HeroController()) { name = "EMPTY_HAND" };
+            ActionInfo punch = Obj("attackA", hands.transform, typeof(ActionInfo)).GetComponent<ActionInfo>();
+            punch.anim_clip_name = "attackA";
+            punch.damage_size = new Vector2(1f, 1f);
+            punch.skillName = Text("attackA");
+            punch.icon = Resources.Load<Sprite>("Actions/attackA");
+            punch.Damage = 5f;
+            punch.Damage_Factor = 1f;
         }
 
         /// <summary>A paladin of the imperial war: an NPC with its body, dialog box and clips.</summary>

@@ -449,14 +449,16 @@ namespace Start.Tests
         }
 
         /// <summary>The secret room is the round's: a party in round 2 is taken to the second round's room
-        /// (not built here), not through the first round's ending again.</summary>
+        /// (not through the first round's ending again), which ends round 2; Death takes the heroes
+        /// over, and the statistics follow.</summary>
         [Fact]
-        public void ARoundTwoPartyGoesToTheSecondRoundsRoom()
+        public void ARoundTwoPartyEndsItsRoundInTheSecondRoundsRoom()
         {
             OutOfTheLastBossStage(round: 2);
             Run("frames 300");
             Assert.Equal("chapterFinal_dukeSecretRoom_secondRound", SceneManager.GetActiveScene().name);
-            Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            Assert.Equal(3, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            FramesUntilScene("StatisticUI");
         }
 
         /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
