@@ -48,6 +48,7 @@ namespace Start
             Play.Gear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
+            Scenes.ChallengeGear(mgr);
         }
 
         public static void Potions(PotionMgr mgr)
@@ -137,7 +138,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "blood_spread_effect" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {
