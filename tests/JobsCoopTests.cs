@@ -141,11 +141,34 @@ namespace Game.Tests
             return DDSystem.Instance.pvpMgr.pvpMode;
         }
 
+        /// <summary>The attacker (0: the keyboard's hero, N: pad N's) walks up to the target by the
+        /// live positions and strikes with its player's attack until the target is down.</summary>
+        static void StrikeUntilDown(Hero attacker, Hero target, int pad)
+        {
+            string p = "pad " + pad + " ";
+            string left = pad == 0 ? "press LeftArrow" : p + "DPadLeft", right = pad == 0 ? "press RightArrow" : p + "DPadRight";
+            string up = pad == 0 ? "press UpArrow" : p + "DPadUp", down = pad == 0 ? "press DownArrow" : p + "DPadDown";
+            for (int i = 0; i < 300 && target.IsAlive; i++)
+            {
+                Vector3 d = target.transform.position - attacker.transform.position;
+                if (Mathf.Abs(d.y) > 0.3f)
+                    Run((d.y > 0 ? up : down) + " 3");
+                else if (Mathf.Abs(d.x) > 1.2f || Mathf.Abs(d.x) < 0.3f)
+                    Run((d.x > 0 ? right : left) + " 3");
+                else
+                {
+                    if (attacker.getDir() != (d.x > 0 ? 1 : -1))
+                        Run(d.x > 0 ? right : left);
+                    Run(pad == 0 ? "press K" : p + "LeftBumper", "frames 30");
+                }
+            }
+        }
+
         /// <summary>
         /// Two players start the arena: each has a hero on his own team in the first match, armed by
-        /// the match's rules and moved by his own keys; the last
-        /// hero standing wins it and the end-of-match screen waits for Continue or Back; the records
-        /// are not saved, and no achievement progress is kept.
+        /// the match's rules and moved by his own keys; the second player's hero strikes the first's
+        /// down with its sword, so the last hero standing wins the match and the end-of-match screen
+        /// waits for Continue or Back; the records are not saved, and no achievement progress is kept.
         /// </summary>
         [Fact]
         public void ArenaMatchIsWonByTheLastHeroStandingAndNothingIsSaved()
@@ -159,14 +182,13 @@ namespace Game.Tests
             Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
             Assert.NotNull(first.Weapon);
             Assert.NotNull(second.Weapon);
-            float x = second.transform.position.x;
-            Run("pad 1 DPadLeft 30");   // the second player's hero walks towards the first
-            Assert.True(second.transform.position.x < x - 1);
 
-            second.die();
+            StrikeUntilDown(second, first, 1);
+            Assert.True(first.IsDie);
+            Assert.Equal(0, first.propertiesInspector.CurrentHp);
             Run("frames 600");
             Assert.True(mode.IsEndMode);
-            Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Assert.Equal(second.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
             Assert.Equal(InputController.InputLayer.Listener, DDSystem.Instance.inputCtrl.inputLayer);
 
             DDSystem.Instance.achievementMgr.SaveAchievementDataInPrefs(AchievementType.Rescue_Expert, 1);
@@ -204,7 +226,7 @@ namespace Game.Tests
             Assert.Null(DDSystem.Instance.pvpMgr.pvpMode);
         }
 
-        /// <summary>The wealth arena: a hero who falls while others stand drops half his gold as
+        /// <summary>The wealth arena: a hero struck down while others stand drops half his gold as
         /// coins and the match goes on; the last one standing wins.</summary>
         [Fact]
         public void WealthArenaFallenHeroDropsHalfHisGold()
@@ -222,11 +244,10 @@ namespace Game.Tests
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(fallen.NetId);
             bag.AddMoneyOnServer(7 - bag.GetMoney(), true);
 
-            fallen.die();
-            Run("frames 60");
+            StrikeUntilDown(DDSystem.Instance.heros[1], fallen, 1);
             Assert.Equal(4, bag.GetMoney());
             Assert.False(mode.IsEndMode);
-            DDSystem.Instance.heros[1].die();
+            StrikeUntilDown(DDSystem.Instance.heros[0], DDSystem.Instance.heros[1], 0);
             Run("frames 60");
             Assert.True(mode.IsEndMode);
             Assert.Equal(DDSystem.Instance.heros[0].MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
