@@ -31,6 +31,7 @@ namespace Start
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
             Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
+            Resources.Register("Character_Werewolf", WereWolf);
             Resources.Register("UI/MoneyEffect", MoneyEffect);
             Resources.Register("COIN", CoinPrefab);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
@@ -89,6 +90,7 @@ namespace Start
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
+            inNet.character_werewolf_prefab_name = "Character_Werewolf";
             Stations.NotInNetwork(Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork)).GetComponent<PrefabsNotInNetwork>());
             return single;
         }

@@ -33,6 +33,9 @@ namespace Start
 
         static void SurvivalArena() => Arena("pvp_survival_1", typeof(PVPSurvivalMode));
 
+        /// <summary>The special-status arena: its mode turns every hero into the status it draws.</summary>
+        static void SpecialStatusArena() => Arena("pvp_specialstatus_1", typeof(PVPSpecialStatusMode));
+
         static void WealthyArena()
         {
             PVPWealthyMode mode = (PVPWealthyMode)Arena("pvp_wealthy_1", typeof(PVPWealthyMode));
@@ -166,6 +169,40 @@ namespace Start
             Anim(god, "idle");
             god.AddComponent<PVP_GodOFWealthyCtrl>();
             return god;
+        }
+
+        /// <summary>The werewolf a hero turns into (made by name beside its hero, whose moves and hits it
+        /// follows): its claws strike with the hit box its attack clips switch on, after the clip's
+        /// event has set the blow's damage.</summary>
+        static GameObject WereWolf()
+        {
+            GameObject wolf = Obj("Character_Werewolf", null, typeof(PhotonView));
+            Transform noumenon = Obj("noumenon", wolf.transform, typeof(SpriteRenderer)).transform;
+            BoxCollider2D claws = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            claws.isTrigger = true;
+            claws.enabled = false;
+            claws.gameObject.tag = "mDamage_collider";
+            claws.size = new Vector2(1.5f, 1f);
+            claws.offset = new Vector2(0.75f, 0f);
+            var clips = new List<AnimationClip>();
+            foreach (string state in new[] { "idle", "move", "run", "jump", "jump_attack", "jump_attack_end", "fellDown", "beAttackedA", "beAttackedB", "die", "revive", "specialAction", "dashAttack" })
+                clips.Add(new AnimationClip { name = state, length = 0.4f });
+            foreach (string attack in new[] { "attackA", "attackAA", "attackAAA" })
+            {
+                AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
+                clip.AddEvent(new AnimationEvent { functionName = "setDamageInfo", time = 0.1f });
+                clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.15f, 0.3f));
+                clips.Add(clip);
+            }
+            var controller = new RuntimeAnimatorController("Character_Werewolf", clips.ToArray());
+            foreach (string state in new[] { "attackA", "attackAA", "attackAAA", "dashAttack", "specialAction", "jump_attack_end", "fellDown", "beAttackedA", "beAttackedB", "revive" })
+                controller.AddTransition(state, "idle");
+            wolf.AddComponent<Animator>().runtimeAnimatorController = controller;
+            CharacterWereWolf werewolf = wolf.AddComponent<CharacterWereWolf>();
+            werewolf.duration = 30f;
+            werewolf.wolf_damage = 20f;
+            werewolf.wolf_move_speed = 5.5f;
+            return wolf;
         }
 
         /// <summary>The figure the end-of-match screen copies for each hero: its look and animator.</summary>

@@ -40,6 +40,7 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            SceneManager.Register("pvp_specialstatus_1", SpecialStatusArena);
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
@@ -89,6 +90,7 @@ namespace Start
             dialogs.start_player_dialog = Lines("Where am I?");
             dialogs.not_enough_money_dialog = Lines("I don't have enough money.");
             Data.Dialogs(dialogs);
+            dialogs.wolf_pick_dialog = Lines("These paws can't pick that up.");
             UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());

@@ -141,6 +141,20 @@ namespace Game.Tests
             return DDSystem.Instance.pvpMgr.pvpMode;
         }
 
+        /// <summary>Starts the arena with the keyboard and that many pads and goes on to the next match
+        /// (as Continue does) until the match is one of mode T.</summary>
+        static T ArenaMatch<T>(int pads) where T : PVPMode
+        {
+            PVPMode mode = StartArena(pads);
+            for (int i = 0; i < 4 && !(mode is T); i++)
+            {
+                UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LoadPVPScene);
+                Run("frames 900");
+                mode = DDSystem.Instance.pvpMgr.pvpMode;
+            }
+            return Assert.IsType<T>(mode);
+        }
+
         /// <summary>The attacker (0: the keyboard's hero, N: pad N's) walks up to the target by the
         /// live positions and strikes with its player's attack until the target is down.</summary>
         static void StrikeUntilDown(Hero attacker, Hero target, int pad)
@@ -231,14 +245,7 @@ namespace Game.Tests
         [Fact]
         public void WealthArenaFallenHeroDropsHalfHisGold()
         {
-            PVPMode mode = StartArena(2);
-            if (!(mode is PVPWealthyMode))
-            {
-                UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LoadPVPScene);   // the next match
-                Run("frames 900");
-                mode = DDSystem.Instance.pvpMgr.pvpMode;
-            }
-            Assert.IsType<PVPWealthyMode>(mode);
+            PVPWealthyMode mode = ArenaMatch<PVPWealthyMode>(2);
             Assert.Equal(3, DDSystem.Instance.heros.Count);
             Hero fallen = DDSystem.Instance.heros[2];
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(fallen.NetId);
@@ -251,6 +258,26 @@ namespace Game.Tests
             Run("frames 60");
             Assert.True(mode.IsEndMode);
             Assert.Equal(DDSystem.Instance.heros[0].MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+        }
+
+        /// <summary>The special-status arena: as the match starts every hero turns werewolf for the
+        /// whole match; the werewolves' claws strike heroes down, and the last one standing wins.</summary>
+        [Fact]
+        public void SpecialStatusArenaTurnsEveryHeroWerewolfAndTheLastStandingWins()
+        {
+            PVPSpecialStatusMode mode = ArenaMatch<PVPSpecialStatusMode>(2);
+            Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1], third = DDSystem.Instance.heros[2];
+            Assert.Equal(PVPSpecialStatusMode.StatusType.Wolf, mode.GetStatusType());
+            Assert.All(DDSystem.Instance.heros, hero => Assert.True(hero.isBecomeWolf()));
+
+            StrikeUntilDown(second, third, 1);
+            Assert.True(third.IsDie);
+            Assert.False(mode.IsEndMode);
+            StrikeUntilDown(first, second, 0);
+            Assert.True(second.IsDie);
+            Run("frames 60");
+            Assert.True(mode.IsEndMode);
+            Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
         }
     }
 }
