@@ -279,5 +279,29 @@ namespace Game.Tests
             Assert.True(mode.IsEndMode);
             Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
         }
+
+        /// <summary>The wealth arena's Gods of Wealth: one that has come into the match drops gold
+        /// (on the ground or already picked up) and leaves when its time is up.</summary>
+        [Fact]
+        public void WealthArenaGodOfWealthDropsGoldAndLeavesWhenItsTimeIsUp()
+        {
+            ArenaMatch<PVPWealthyMode>(1);
+            PVP_GodOFWealthyCtrl god = null;
+            for (int i = 0; i < 40 * 60 && god == null; i++)
+            {
+                Run("frames 1");
+                god = UnityEngine.Object.FindObjectsOfType<PVP_GodOFWealthyCtrl>().FirstOrDefault(g => g.duration > 4);
+            }
+            Assert.NotNull(god);
+            int gold = Gold();
+            Run("frames 150");
+            Assert.True(Gold() > gold, "gold " + gold + " then " + Gold());
+            Run("frames " + (int)((god.duration + 4) * 60));   // its time, its going and the removal after it
+            Assert.True(god == null);
+        }
+
+        /// <summary>The coins on the ground and in the heroes' bags.</summary>
+        static int Gold() => UnityEngine.Object.FindObjectsOfType<Coin>().Count(c => c.gameObject.activeInHierarchy)
+            + DDSystem.Instance.heros.Sum(h => DDSystem.Instance.bagMgr.GetBagSystem(h.NetId).GetMoney());
     }
 }
