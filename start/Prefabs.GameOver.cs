@@ -78,15 +78,17 @@ namespace Start
             Transform compare = Obj("CompareBox", box.transform).transform;
             foreach (string row in new[] { "Hp", "Atk", "Def", "Speed", "Critical", "CD" })
                 Text("content", Obj(row, compare).transform);
-            box.AddComponent<TipBox>().index_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Game/TipBox/index_1") };
+            box.AddComponent<TipBox>().index_sprite_list = new List<Sprite> { Resources.Load<Sprite>("UI/Game/TipBox/index_1"), Resources.Load<Sprite>("UI/Game/TipBox/index_2"),
+                Resources.Load<Sprite>("UI/Game/TipBox/index_3"), Resources.Load<Sprite>("UI/Game/TipBox/index_4") };   // the number of the player it shows
             return box;
         }
 
-        /// <summary>The tip boxes the tip box manager loads, one pair a language.</summary>
+        /// <summary>The tip boxes the tip box manager loads for each language: left and right (one or
+        /// two players), and one a player (three or four, "_PVP").</summary>
         static void RegisterTipBoxes()
         {
             for (int i = 0; i < (int)GameLanguage.None; i++)
-                foreach (string side in new[] { "Left", "Right" })
+                foreach (string side in new[] { "Left", "Right", "_PVP" })
                 {
                     string path = "UI/Game/TipBox/TipBox" + side + "_" + (GameLanguage)i;
                     Resources.Register(path, () => TipBox(path));

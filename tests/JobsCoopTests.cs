@@ -57,7 +57,8 @@ namespace Game.Tests
         /// <summary>
         /// The keyboard (attack: Space) and a pad (attack: LeftBumper) join, each rerolls its face,
         /// Start; each claims a record, the genius trees, the start stage: two heroes, the second
-        /// driven by the pad's keys that InputMapping gives its controller.
+        /// driven by the pad's keys that InputMapping gives its controller, and shown the tip of an
+        /// item it stands on in a tip box of its own.
         /// </summary>
         [Fact]
         public void TwoPlayersJoinAndStartTheRunWithAHeroEach()
@@ -84,6 +85,20 @@ namespace Game.Tests
             Run("pad 1 DPadRight 60");
             Assert.True(second.transform.position.x > x + 1, "the second hero walked from " + x + " to " + second.transform.position.x);
             Assert.Equal(firstX, first.transform.position.x);
+
+            // The second player's hero walks onto the sword on the floor: its tip shows in his own
+            // box (the right one), with his number.
+            Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
+            for (int i = 0; i < 100 && second.FocusItemOnGround != sword; i++)
+            {
+                Vector3 d = sword.transform.position - second.transform.position;
+                Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "pad 1 DPadUp 3" : "pad 1 DPadDown 3") : (d.x > 0 ? "pad 1 DPadRight 3" : "pad 1 DPadLeft 3"));
+            }
+            Assert.Same(sword, second.FocusItemOnGround);
+            Transform box = UnityEngine.Object.FindObjectOfType<TipBoxMgr>().transform.GetChild(second.PlayerIndex);
+            Assert.Equal(new Vector3(400, -391, 0), box.localPosition);
+            Assert.Equal(sword.GetItemName(), box.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("index_2", box.Find("index_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
         }
         /// <summary>The back key leaves: the other player moves down to the first seat; when the
         /// last one leaves, the screen closes back to the start-game menu.</summary>
