@@ -102,6 +102,12 @@ namespace Solvenex
                     positionDataMgr.SetPlayerBornTransfrom(hero, hero.PlayerIndex);
                 }
             }
+            // Rules may change the heroes' equipment once the match's own has reached them (each
+            // hero's RpcPVPGetWeaponOver, half a second after its equipment was sent).
+            while (ddSystem.heros.Exists(hero => hero != null && !hero.IsPVPGetWeaponOver))
+            {
+                yield return null;
+            }
             isCanResetParam = true;
             if (ddSystem.camCtrl != null)
             {

@@ -31,10 +31,24 @@ namespace Start
             Obj("PVPStatisticsCtrl", null, typeof(PVPStatisticCtrl)).GetComponent<PVPStatisticCtrl>().ui_statistics_list = PerLanguage(Prefabs.StatisticsUI());
         }
 
-        static void SurvivalArena() => Arena("pvp_survival_1", typeof(PVPSurvivalMode));
+        /// <summary>The survival arena: its room hands every hero one of its weapons (here the broad
+        /// sword) once the match is set.</summary>
+        static void SurvivalArena()
+        {
+            Arena("pvp_survival_1", typeof(PVPSurvivalMode), room =>
+            {
+                PVP_ChangeWeapon weapons = Obj("PVP_ChangeWeapon", room).AddComponent<PVP_ChangeWeapon>();
+                weapons.weaponPrefabList = new List<Equipment> { Resources.Load<GameObject>("Broad_Sword").GetComponent<Equipment>() };
+            });
+        }
 
-        /// <summary>The special-status arena: its mode turns every hero into the status it draws.</summary>
-        static void SpecialStatusArena() => Arena("pvp_specialstatus_1", typeof(PVPSpecialStatusMode));
+        /// <summary>The special-status arena: its mode turns every hero into the status it draws; its
+        /// room is dark but around the heroes.</summary>
+        static void SpecialStatusArena()
+        {
+            Arena("pvp_specialstatus_1", typeof(PVPSpecialStatusMode), room =>
+                Obj("PVP_Blind_Room", room).AddComponent<PVP_Blind_Room>().blind_cover_prefab = Prefabs.BlindCover());
+        }
 
         static void WealthyArena()
         {
@@ -44,8 +58,8 @@ namespace Start
 
         /// <summary>An arena: the stage with its entity layers, the stage controller, the heroes'
         /// spawn points, the mode, the room with its rules and points, and the in-game UI with the
-        /// match clock and the end-of-match screen.</summary>
-        static PVPMode Arena(string name, System.Type mode)
+        /// match clock and the end-of-match screen; furnish adds the pieces of its room.</summary>
+        static PVPMode Arena(string name, System.Type mode, System.Action<Transform> furnish = null)
         {
             GameObject cam = Camera();
             cam.AddComponent<CameraEffectCtrl>();
@@ -85,6 +99,7 @@ namespace Start
             Points(room.transform, "PlayerRebornPositionList", 4, 0);
             Points(room.transform, "TreasureBornPositionList", 3, 4);
             Points(room.transform, "CameraPositionList", 1, 0);
+            furnish?.Invoke(room.transform);
             return pvpMode;
         }
 
@@ -204,6 +219,16 @@ namespace Start
             werewolf.wolf_move_speed = 5.5f;
             return wolf;
         }
+
+        /// <summary>The dark of a blind room: a cover over the screen whose material leaves a window
+        /// around each hero.</summary>
+        public static GameObject BlindCover() => Engine.BuildAsset(() =>
+        {
+            GameObject cover = Obj("BlindCover");
+            Obj("noumenon", cover.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null);
+            cover.AddComponent<BlindCoverCtrl>();
+            return cover;
+        });
 
         /// <summary>The figure the end-of-match screen copies for each hero: its look and animator.</summary>
         static GameObject ArenaFigure() => Engine.BuildAsset(() =>

@@ -276,7 +276,8 @@ namespace Game.Tests
         }
 
         /// <summary>The special-status arena: as the match starts every hero turns werewolf for the
-        /// whole match; the werewolves' claws strike heroes down, and the last one standing wins.</summary>
+        /// whole match, in the dark of a blind room; the werewolves' claws strike heroes down, the
+        /// last one standing wins, and the dark lifts.</summary>
         [Fact]
         public void SpecialStatusArenaTurnsEveryHeroWerewolfAndTheLastStandingWins()
         {
@@ -284,6 +285,8 @@ namespace Game.Tests
             Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1], third = DDSystem.Instance.heros[2];
             Assert.Equal(PVPSpecialStatusMode.StatusType.Wolf, mode.GetStatusType());
             Assert.All(DDSystem.Instance.heros, hero => Assert.True(hero.isBecomeWolf()));
+            BlindCoverCtrl dark = UnityEngine.Object.FindObjectOfType<BlindCoverCtrl>();   // the blind room's dark, on the local player
+            Assert.Equal(first.transform.position, dark.transform.position);
 
             StrikeUntilDown(second, third, 1);
             Assert.True(third.IsDie);
@@ -293,10 +296,19 @@ namespace Game.Tests
             Run("frames 60");
             Assert.True(mode.IsEndMode);
             Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Assert.True(dark == null);   // it lifts as the match ends
+        }
+
+        /// <summary>The survival arena's room hands every hero its weapon once the match is set.</summary>
+        [Fact]
+        public void SurvivalArenaRoomHandsEveryHeroItsWeapon()
+        {
+            ArenaMatch<PVPSurvivalMode>(1);
+            Assert.All(DDSystem.Instance.heros, hero => Assert.Equal("Broad_Sword", hero.Weapon.itemName));
         }
 
         /// <summary>The wealth arena's Gods of Wealth: one that has come into the match drops gold
-        /// (on the ground or already picked up) and leaves when its time is up.</summary>
+        /// (new coins on the ground, or gold already picked up) and leaves when its time is up.</summary>
         [Fact]
         public void WealthArenaGodOfWealthDropsGoldAndLeavesWhenItsTimeIsUp()
         {
@@ -308,15 +320,15 @@ namespace Game.Tests
                 god = UnityEngine.Object.FindObjectsOfType<PVP_GodOFWealthyCtrl>().FirstOrDefault(g => g.duration > 4);
             }
             Assert.NotNull(god);
-            int gold = Gold();
-            Run("frames 150");
-            Assert.True(Gold() > gold, "gold " + gold + " then " + Gold());
+            var coins = new System.Collections.Generic.HashSet<Coin>(UnityEngine.Object.FindObjectsOfType<Coin>());
+            int money = Money();
+            Run("frames 150");   // it drops every one to two seconds
+            Assert.True(UnityEngine.Object.FindObjectsOfType<Coin>().Any(c => !coins.Contains(c)) || Money() > money);
             Run("frames " + (int)((god.duration + 4) * 60));   // its time, its going and the removal after it
             Assert.True(god == null);
         }
 
-        /// <summary>The coins on the ground and in the heroes' bags.</summary>
-        static int Gold() => UnityEngine.Object.FindObjectsOfType<Coin>().Count(c => c.gameObject.activeInHierarchy)
-            + DDSystem.Instance.heros.Sum(h => DDSystem.Instance.bagMgr.GetBagSystem(h.NetId).GetMoney());
+        /// <summary>The gold in the heroes' bags.</summary>
+        static int Money() => DDSystem.Instance.heros.Sum(h => DDSystem.Instance.bagMgr.GetBagSystem(h.NetId).GetMoney());
     }
 }
