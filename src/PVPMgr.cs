@@ -43,7 +43,9 @@ namespace Solvenex
         /// </summary>
         public void StartGame(int seed)
         {
-            System.Random random = new System.Random(seed);
+            // Drawn with the engine's random, which DDSystem seeds with the master's seed around
+            // this call (System.Random's first draws follow near seeds closely).
+            UnityEngine.Random.InitState(seed);
             List<GameMode> modes = new List<GameMode>();
             foreach (GameMode mode in Enum.GetValues(typeof(GameMode)))
             {
@@ -56,12 +58,12 @@ namespace Solvenex
             match_scene_list.Clear();
             while (modes.Count > 0)
             {
-                int index = random.Next(0, modes.Count);
+                int index = UnityEngine.Random.Range(0, modes.Count);
                 List<string> scenes = GetModeScenes(modes[index], false);
                 if (scenes.Count > 0)
                 {
                     match_mode_list.Add(modes[index]);
-                    match_scene_list.Add(scenes[random.Next(0, scenes.Count)]);
+                    match_scene_list.Add(scenes[UnityEngine.Random.Range(0, scenes.Count)]);
                 }
                 modes.RemoveAt(index);
             }
@@ -73,7 +75,7 @@ namespace Solvenex
         /// </summary>
         public void StartGameTest(int seed)
         {
-            System.Random random = new System.Random(seed);
+            UnityEngine.Random.InitState(seed);
             GameMode mode = GameSettingMgr.singleton.gameMode;
             List<string> scenes = GetModeScenes(mode, true);
             match_mode_list.Clear();
@@ -81,7 +83,7 @@ namespace Solvenex
             if (scenes.Count > 0)
             {
                 match_mode_list.Add(mode);
-                match_scene_list.Add(scenes[random.Next(0, scenes.Count)]);
+                match_scene_list.Add(scenes[UnityEngine.Random.Range(0, scenes.Count)]);
             }
             match_index = 0;
         }

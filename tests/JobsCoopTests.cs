@@ -196,7 +196,7 @@ namespace Game.Tests
         /// <summary>
         /// Two players start the arena: each has a hero on his own team in the first match, armed by
         /// the match's rules and moved by his own keys; the second player's hero strikes the first's
-        /// down with its sword, so the last hero standing wins the match and the end-of-match screen
+        /// down with its attack key, so the last hero standing wins the match and the end-of-match screen
         /// waits for Continue or Back; the records are not saved, and no achievement progress is kept.
         /// </summary>
         [Fact]
