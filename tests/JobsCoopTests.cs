@@ -157,7 +157,7 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the arena with the keyboard and that many pads and goes on to the next match
-        /// (as Continue does) until the match is one of mode T.</summary>
+        /// of the drawn order (SceneChange's LoadPVPScene) until the match is one of mode T.</summary>
         static T ArenaMatch<T>(int pads) where T : PVPMode
         {
             PVPMode mode = StartArena(pads);
