@@ -21,7 +21,6 @@ namespace Start
             Resources.Register("War_Axe", () => Prefabs.Equip("War_Axe", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("goldChest", GoldChest);
             Resources.Register("Ferity_Potion", FerityPotion);
-            Resources.Register("Character_Werewolf", Werewolf);
             Resources.Register("Character_Dog", Dog);
             Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
             Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
@@ -277,42 +276,23 @@ namespace Start
             return go;
         }
 
-        /// <summary>A beast form's body: its view, body (with its hit box and sprite) and shadow, and the
-        /// animator with the form's states.</summary>
-        static GameObject Beast(string name, bool strikes, params string[] states)
+        /// <summary>A beast form's body: its view, body (with its sprite) and shadow, and the animator
+        /// with the form's states.</summary>
+        static GameObject Beast(string name, params string[] states)
         {
             GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
             Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D)).transform;
-            if (strikes)
-            {
-                BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
-                hitBox.isTrigger = true;
-                hitBox.enabled = false;
-                hitBox.gameObject.tag = "mDamage_collider";
-            }
             Obj("body", noumenon, typeof(SpriteRenderer));
             Obj("shadow", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
             Anim(go, states);
             return go;
         }
 
-        /// <summary>The werewolf a hero turns into for 20 seconds: it moves with the hero and strikes hard.</summary>
-        static GameObject Werewolf()
-        {
-            GameObject go = Beast("Character_Werewolf", true, "idle", "move", "run", "jump", "jump_attack>idle", "attackA>idle", "dashAttack>idle", "specialAction>idle",
-                "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "fellDown:1>idle", "beKnockedDown:0.6>idle", "revive>idle", "die");
-            CharacterWereWolf wolf = go.AddComponent<CharacterWereWolf>();
-            wolf.duration = 20f;
-            wolf.wolf_damage = 2f;
-            wolf.wolf_move_speed = 5f;
-            return go;
-        }
-
         /// <summary>The dog a hero turns into for a while (halved for heroes): it runs about and barks.</summary>
         static GameObject Dog()
         {
-            GameObject go = Beast("Character_Dog", false, "idle", "move", "jump", "shout>idle", "beAttacked:0.3>idle", "beKnockedDown:0.6>idle", "die");
+            GameObject go = Beast("Character_Dog", "idle", "move", "jump", "shout>idle", "beAttacked:0.3>idle", "beKnockedDown:0.6>idle", "die");
             BecomeAnimalCtrl ctrl = go.AddComponent<BecomeAnimalCtrl>();
             ctrl.duration = 20f;
             ctrl.shout_intercal = 3f;
