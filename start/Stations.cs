@@ -85,6 +85,8 @@ namespace Start
             Chest(other, new Vector3(0f, Hall, 0f));
             Shop(other, new Vector3(-4f, Hall, 0f));
             EvilMage(other, new Vector3(-20f, Hall, 0f));
+            CatMerchant(other, new Vector3(-26f, Hall, 0f));
+            Smith(other, new Vector3(-32f, Hall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -110,6 +112,43 @@ namespace Start
             mage.m_refuseDialog = Text("Coward.");
             mage.choiceObj = Engine.BuildAsset(() => Obj("DialogBoxSelection"));
             return go;
+        }
+
+        /// <summary>The cat merchant: for a price that grows with each purchase he throws out
+        /// something of his (here always gear).</summary>
+        static GameObject CatMerchant(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("CatMerchant", parent, at, 904);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
+            CattinessMerchantNpcFunction cat = go.AddComponent<CattinessMerchantNpcFunction>();
+            Trader(cat);
+            cat.m_itemPriceList = new List<int> { 10, 20, 30 };
+            cat.itemKindPrice = 5;
+            cat.drop_potion_prob = cat.drop_supply_prob = cat.drop_passive_common_prob = cat.drop_passive_treature_prob = cat.drop_active_props_prob = 0;
+            cat.drop_equip_prob = 100;
+            return go;
+        }
+
+        /// <summary>The mysterious smith: sells a weapon, dearer with each one.</summary>
+        static GameObject Smith(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("Smith", parent, at, 905);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
+            Trader(go.AddComponent<MysteriousSmithNpcFunction>());
+            return go;
+        }
+
+        /// <summary>A trader's lines (a greeting, the offer and its two answers, the sale, the refusal,
+        /// too little money) and the choice box it asks in.</summary>
+        static void Trader(NpcFunction trader)
+        {
+            Set(trader, "m_firstMeetDialog", Lines("Welcome, stranger."));
+            Set(trader, "m_choiceDiaolog", Text("Want to buy something?"));
+            Set(trader, "m_selectionDialog", Lines("Buy", "No"));
+            Set(trader, "m_buyItemDialog", Lines("Here you go."));
+            Set(trader, "m_refuseDialog", Text("Maybe next time."));
+            Set(trader, "m_notEnoughMoneyDialog", Text("You can't pay for it."));
+            Set(trader, "choiceObj", Engine.BuildAsset(() => Obj("DialogBoxSelection")));
         }
 
         /// <summary>The two-choice box an NPC's question is answered in.</summary>

@@ -153,5 +153,68 @@ namespace Start.Tests
             Assert.Null(hero.FocusNpc);
             Assert.Equal(GameDifficultyMode.DifficultyMode.Normal, GameDifficultyMode.getSingleton().Mode);
         }
+
+        /// <summary>Talks to a trader and answers its offer: greeting, offer, the choice box, then buy
+        /// (Up picks the first answer) or not, and the closing line.</summary>
+        static void AnswerOffer(Hero hero, bool buy)
+        {
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30" })
+                Program.Run(c);
+            if (buy)
+                Program.Run("press UpArrow");
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+        }
+
+        /// <summary>Job 3: the cat merchant sells for the first price of his list; the price goes up
+        /// and the gear he throws out lies by him.</summary>
+        [Fact]
+        public void BuyFromCatMerchant()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            Program.Run("press LeftArrow 405");
+            Assert.StartsWith("CatMerchant", hero.FocusNpc?.name);
+            CattinessMerchantNpcFunction cat = hero.FocusNpc.GetComponent<CattinessMerchantNpcFunction>();
+            int gear = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            AnswerOffer(hero, true);
+            Assert.Equal(40, Money(hero));
+            Assert.Equal(1, cat.PriceIndex);
+            Assert.Equal(gear + 1, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+        }
+
+        /// <summary>Short of the price, the merchant says so and sells nothing.</summary>
+        [Fact]
+        public void CatMerchantRefusesWhenMoneyIsShort()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press LeftArrow 405");
+            Solvenex.Npc cat = hero.FocusNpc;
+            int gear = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("You can't pay for it.", Said(cat.dialogBox));
+            Assert.Equal(0, cat.GetComponent<NpcFunction>().PriceIndex);
+            Assert.Equal(gear, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+        }
+
+        /// <summary>Job 3: the mysterious smith sells a weapon; on the first level (level index 0) his
+        /// price stays at its base, 10, purchase after purchase.</summary>
+        [Fact]
+        public void BuyWeaponsFromSmith()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(60);
+            Program.Run("press LeftArrow 475");
+            Assert.StartsWith("Smith", hero.FocusNpc?.name);
+            int weapons = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            AnswerOffer(hero, true);
+            Assert.Equal(50, Money(hero));
+            Assert.Equal(weapons + 1, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+            // A second talk goes straight to the offer.
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal(40, Money(hero));
+        }
     }
 }
