@@ -85,7 +85,7 @@ namespace Start
         {
             GameObject system = View(Obj("system"), 1);
             Transform t = system.transform;
-            Obj("AttributesMgr", t, typeof(AttributesMgr));
+            Stations.Attributes(Obj("AttributesMgr", t, typeof(AttributesMgr)).GetComponent<AttributesMgr>());
             Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
             Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());

@@ -47,6 +47,13 @@ namespace Start
             prefabs.FreeToBuyTip_prefab = Engine.BuildAsset(() => Obj("FreeToBuyTip", null, typeof(SpriteRenderer), typeof(FreeToBuyTipObj)));
         }
 
+        /// <summary>The enchantments the enchanter draws from.</summary>
+        public static void Attributes(AttributesMgr mgr)
+        {
+            Equipment.EquipAttribute Attr(Equipment.EquipAttributeType type, int value) => new Equipment.EquipAttribute { type = type, value = value };
+            mgr.attribute_enchant = new[] { Attr(Equipment.EquipAttributeType.ATTACK, 3), Attr(Equipment.EquipAttributeType.DEFENCE, 3), Attr(Equipment.EquipAttributeType.HP, 10) };
+        }
+
         /// <summary>The pop-up pool of the in-game UI root.</summary>
         public static void InGameUI(Transform game)
         {
@@ -87,6 +94,7 @@ namespace Start
             EvilMage(other, new Vector3(-20f, Hall, 0f));
             CatMerchant(other, new Vector3(-26f, Hall, 0f));
             Smith(other, new Vector3(-32f, Hall, 0f));
+            Enchanter(other, new Vector3(-38f, Hall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -138,14 +146,31 @@ namespace Start
             return go;
         }
 
+        /// <summary>The enchanter: for a price from his list (the next one each time) he puts an
+        /// enchantment on the hero's weapon.</summary>
+        static GameObject Enchanter(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("Enchanter", parent, at, 906);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
+            EquipEnchantingNpcFuntion enchanter = go.AddComponent<EquipEnchantingNpcFuntion>();
+            Trader(enchanter);
+            enchanter.m_enchantDiaolog = Text("Shall I enchant your weapon?");
+            enchanter.m_enchantEndDialog = Text("It is done.");
+            enchanter.m_priceList = new List<int> { 15, 30 };
+            return go;
+        }
+
         /// <summary>A trader's lines (a greeting, the offer and its two answers, the sale, the refusal,
         /// too little money) and the choice box it asks in.</summary>
         static void Trader(NpcFunction trader)
         {
             Set(trader, "m_firstMeetDialog", Lines("Welcome, stranger."));
-            Set(trader, "m_choiceDiaolog", Text("Want to buy something?"));
-            Set(trader, "m_selectionDialog", Lines("Buy", "No"));
-            Set(trader, "m_buyItemDialog", Lines("Here you go."));
+            Set(trader, "m_selectionDialog", Lines("Yes", "No"));
+            if (!(trader is EquipEnchantingNpcFuntion))
+            {
+                Set(trader, "m_choiceDiaolog", Text("Want to buy something?"));
+                Set(trader, "m_buyItemDialog", Lines("Here you go."));
+            }
             Set(trader, "m_refuseDialog", Text("Maybe next time."));
             Set(trader, "m_notEnoughMoneyDialog", Text("You can't pay for it."));
             Set(trader, "choiceObj", Engine.BuildAsset(() => Obj("DialogBoxSelection")));

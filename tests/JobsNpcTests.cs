@@ -216,5 +216,22 @@ namespace Start.Tests
                 Program.Run(c);
             Assert.Equal(40, Money(hero));
         }
+
+        /// <summary>Job 4: the enchanter puts an enchantment on the hero's weapon for the first price of
+        /// his list; the next one costs the second.</summary>
+        [Fact]
+        public void EnchantWeapon()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            Program.Run("press LeftArrow 545");
+            Assert.StartsWith("Enchanter", hero.FocusNpc?.name);
+            Solvenex.Npc enchanter = hero.FocusNpc;
+            Assert.Equal(-1, hero.Weapon.EnchantAttributeIndex);
+            AnswerOffer(hero, true);
+            Assert.Equal(35, Money(hero));
+            Assert.NotEqual(-1, hero.Weapon.EnchantAttributeIndex);
+            Assert.Equal(1, enchanter.GetComponent<NpcFunction>().PriceIndex);
+        }
     }
 }
