@@ -130,7 +130,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "dropMoney_effect" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "dropMoney_effect", "blood_spread_effect", "colorExplodeEffect" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {

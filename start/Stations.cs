@@ -95,6 +95,8 @@ namespace Start
             CatMerchant(other, new Vector3(-26f, Hall, 0f));
             Smith(other, new Vector3(-32f, Hall, 0f));
             Enchanter(other, new Vector3(-38f, Hall, 0f));
+            Altar(other, new Vector3(12f, Hall, 0f));
+            FacialMachine(other, new Vector3(16f, Hall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -232,6 +234,43 @@ namespace Start
             chest.equip_num = 4;
             chest.drop_equip_prob = 100;
             return chest;
+        }
+
+        /// <summary>A scene machine a hero uses with the confirm key: its body, shadow and the range
+        /// it is used from.</summary>
+        static GameObject Machine(string name, Transform parent, Vector3 at, int viewID)
+        {
+            GameObject go = View(Obj(name, parent), viewID);
+            go.transform.position = at;
+            Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            BoxCollider2D range = Obj("collide", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            range.isTrigger = true;
+            range.size = new Vector2(1f, 3f);
+            range.gameObject.AddComponent<SceneItemCollideDetector>();
+            return go;
+        }
+
+        /// <summary>The blood altar: 50 HP for 2 attack, once; with less HP the hero says he can't.</summary>
+        static Altar Altar(Transform parent, Vector3 at)
+        {
+            Altar altar = Machine("Altar", parent, at, 920).AddComponent<Altar>();
+            altar.alterType = Solvenex.Altar.AltarType.HpToAtk;
+            altar.itemName = Text("Blood altar");
+            altar.itemIntro = Text("{0} HP for {1} attack");
+            altar.cannot_use_dialog = Text("I would die.");
+            altar.use_effect_prefab = Engine.BuildAsset(() => Obj("altar_used", null, typeof(SpriteRenderer)));
+            return altar;
+        }
+
+        /// <summary>The face-change machine: for its price the hero gets a new look.</summary>
+        static FacialMachine FacialMachine(Transform parent, Vector3 at)
+        {
+            FacialMachine machine = Machine("FacialMachine", parent, at, 921).AddComponent<FacialMachine>();
+            machine.price = 5;
+            machine.itemName = Text("Face-change machine");
+            machine.itemIntro = Text("A new face for ${0}");
+            return machine;
         }
 
         /// <summary>The shop: four stands under "shop", which its manager finds by that name; every

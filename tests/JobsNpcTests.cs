@@ -233,5 +233,52 @@ namespace Start.Tests
             Assert.NotEqual(-1, hero.Weapon.EnchantAttributeIndex);
             Assert.Equal(1, enchanter.GetComponent<NpcFunction>().PriceIndex);
         }
+
+        /// <summary>Job 8: the blood altar takes 50 HP for 2 attack, once.</summary>
+        [Fact]
+        public void AltarTradesHpForAttack()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press RightArrow 50");
+            Altar altar = hero.FocusSceneItem as Altar;
+            Assert.NotNull(altar);
+            int hp = hero.propertiesInspector.CurrentHp, attack = hero.propertiesInspector.attack;
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal(hp - 50, hero.propertiesInspector.CurrentHp);
+            Assert.Equal(attack + 2, hero.propertiesInspector.attack);
+            Assert.False(altar.IsCanInteraction());
+        }
+
+        /// <summary>With less HP than the altar's price it stays unused and the hero says so.</summary>
+        [Fact]
+        public void AltarRefusesWhenHpIsShort()
+        {
+            Hero hero = ToStartStage();
+            hero.propertiesInspector.CurrentHp = 40;
+            Program.Run("press RightArrow 50");
+            Altar altar = hero.FocusSceneItem as Altar;
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal(40, hero.propertiesInspector.CurrentHp);
+            Assert.True(altar.IsCanInteraction());
+            Assert.Equal("I would die.", Said(hero.dialogBox));
+        }
+
+        /// <summary>Job 8: the face-change machine takes its price and gives the hero a new look.</summary>
+        [Fact]
+        public void FacialMachineChangesLookForMoney()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(12);
+            Program.Run("press RightArrow 98");
+            Assert.IsType<FacialMachine>(hero.FocusSceneItem);
+            HumanAppearance look = hero.GetComponent<HumanAppearance>();
+            int dna = look.DNA;
+            Program.Run("press Return");
+            Program.Run("frames 90");
+            Assert.Equal(7, Money(hero));
+            Assert.NotEqual(dna, look.DNA);
+        }
     }
 }
