@@ -9,7 +9,8 @@ namespace Start
     /// The console start: registers the scene and prefab builders, loads the first scene and runs
     /// the frame loop, reading one command a line from standard input:
     /// frames N | press KEY [frames] | click PATH | text PATH (prints a shown text) |
-    /// prefs KEY (prints a saved value) | said NAME (prints what a hero or NPC says) | quit ("#" starts a comment).
+    /// prefs KEY (prints a saved value) | said NAME (prints what a hero or NPC says) | type TEXT (into the focused input field) |
+    /// show PATH (prints every text under an object) | drop (the connection is lost) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -68,6 +69,17 @@ namespace Start
                 case "click":
                     Click(rest);
                     Engine.Step();
+                    return true;
+                case "type":
+                    OnlineCommands.Type(rest);
+                    Engine.Step();
+                    return true;
+                case "drop":
+                    OnlineCommands.Drop();
+                    Engine.Step();
+                    return true;
+                case "show":
+                    OnlineCommands.Show(rest);
                     return true;
                 case "text":
                     GameObject shown = GameObject.Find(rest);

@@ -14,8 +14,6 @@ namespace Start
     {
         public static void Register()
         {
-            // The money a hero pays pops up over it.
-            Resources.Register("UI/MoneyEffect", MoneyEffect);
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBoxSelection_" + (GameLanguage)i, DialogBoxSelection);
             Resources.Register("Iron_Sword", () => Prefabs.Equip("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
@@ -54,7 +52,7 @@ namespace Start
             mgr.attribute_enchant = new[] { Attr(Equipment.EquipAttributeType.ATTACK, 3), Attr(Equipment.EquipAttributeType.DEFENCE, 3), Attr(Equipment.EquipAttributeType.HP, 10) };
         }
 
-        /// <summary>The pop-up pool of the in-game UI root.</summary>
+        /// <summary>The in-game UI root's pool of the pop-ups of money paid.</summary>
         public static void InGameUI(Transform game)
         {
             Obj("MoneyValueMgr", game, typeof(MoneyValueMgr));
@@ -296,12 +294,5 @@ namespace Start
             }
         }
 
-        static GameObject MoneyEffect()
-        {
-            GameObject go = Obj("MoneyEffect", null, typeof(RectTransform));
-            GameObject value = Obj("value", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Text), typeof(MoneyValue));
-            Anim(value, "drop_money_right:0.5@DestroySelf", "drop_money_left:0.5@DestroySelf");
-            return go;
-        }
     }
 }
