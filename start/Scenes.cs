@@ -188,6 +188,7 @@ namespace Start
             stage.entry_way = entry;
 
             SpawnPoints();
+            Stations.StartStage(stage);
         }
 
         /// <summary>The tutorial a new record plays after the prologue: the heroes spawn with their
@@ -256,7 +257,6 @@ namespace Start
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
-            Stations.StartStage(stage);
         }
 
         static Animator Gate(string name, Transform parent, Vector3 position)
