@@ -95,6 +95,7 @@ namespace Start
             Enchanter(other, new Vector3(-38f, Hall, 0f));
             Altar(other, new Vector3(12f, Hall, 0f));
             FacialMachine(other, new Vector3(16f, Hall, 0f));
+            Guard(other, new Vector3(22f, Hall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -160,6 +161,19 @@ namespace Start
             return go;
         }
 
+        /// <summary>The guard, there in the second round: meeting him heals a hero up to half his HP
+        /// (his supplies and props are left out: their prefabs are not built).</summary>
+        static GameObject Guard(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("Guard", parent, at, 907);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Stay safe.");
+            GuardNpcFunction guard = go.AddComponent<GuardNpcFunction>();
+            guard.m_firstMeetDialog = Lines("You look hurt. Let me help.");
+            guard.supply_num = 0;
+            guard.act_props_num = 0;
+            return go;
+        }
+
         /// <summary>A trader's lines (a greeting, the offer and its two answers, the sale, the refusal,
         /// too little money) and the choice box it asks in.</summary>
         static void Trader(NpcFunction trader)
@@ -207,6 +221,8 @@ namespace Start
             range.isTrigger = true;
             range.size = new Vector2(2f, 3f);
             range.gameObject.AddComponent<NpcCollideDetector>();
+            Anim(go, "idle", "move", "run", "talking", "afraid");
+            go.AddComponent<NpcAnim>();
             go.AddComponent<Entity>();
             go.AddComponent<Solvenex.Npc>().Name = name;
             return go;

@@ -280,5 +280,28 @@ namespace Start.Tests
             Assert.Equal(7, Money(hero));
             Assert.NotEqual(dna, look.DNA);
         }
+
+        /// <summary>Job 6: in the second round, meeting the guard heals a hero up to half his HP, once.</summary>
+        [Fact]
+        public void GuardHealsOnFirstMeeting()
+        {
+            Hero hero = ToStartStage("roundup");
+            hero.propertiesInspector.CurrentHp = 10;
+            Program.Run("press RightArrow 170");
+            Assert.StartsWith("Guard", hero.FocusNpc?.name);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal((int)(0.5f * hero.propertiesInspector.maxHp), hero.propertiesInspector.CurrentHp);
+            Assert.True(hero.FocusNpc.GetComponent<GuardNpcFunction>().m_isMeet);
+        }
+
+        /// <summary>In the first round the guard is not there.</summary>
+        [Fact]
+        public void GuardAbsentInFirstRound()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press RightArrow 170");
+            Assert.Null(hero.FocusNpc);
+        }
     }
 }
