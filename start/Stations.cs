@@ -32,6 +32,8 @@ namespace Start
                     dropConditions = new DropConditions { stageLevel = StageLevel.level_2, stageType = StageType.Normal },
                     type = type, category = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE : Solvenex.Equipment.EquipCategory.LIGHT,
                     manual_intor = Text(name.Replace('_', ' ')),
+                    // Out of the manual until found.
+                    visible = false,
                 };
                 return info;
             }
