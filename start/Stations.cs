@@ -98,6 +98,7 @@ namespace Start
             Altar(other, new Vector3(12f, Hall, 0f));
             FacialMachine(other, new Vector3(16f, Hall, 0f));
             Guard(other, new Vector3(22f, Hall, 0f));
+            Pedestals(other);
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -287,6 +288,35 @@ namespace Start
             machine.itemName = Text("Face-change machine");
             machine.itemIntro = Text("A new face for ${0}");
             return machine;
+        }
+
+        /// <summary>Rewards on pedestals, free to take: the award pedestal's (gear, drawn by its seed),
+        /// the boss pedestal's (one of its list: an iron sword) and the one that grows an armour.</summary>
+        static void Pedestals(Transform parent)
+        {
+            GameObject award = View(Obj("PedestalForAward", parent), 930);
+            award.transform.position = new Vector3(28f, Hall, 0f);
+            Obj("noumenon", award.transform, typeof(SpriteRenderer));
+            Anim(award, "idle", "fall");
+            PedestalForAward forAward = award.AddComponent<PedestalForAward>();
+            forAward.equip_weight = 100;
+            forAward.itemName = Text("Pedestal");
+            forAward.itemIntro = Text("");
+
+            GameObject boss = View(Obj("PedestalForBoss", parent), 931);
+            boss.transform.position = new Vector3(32f, Hall, 0f);
+            Obj("noumenon", boss.transform, typeof(SpriteRenderer));
+            Anim(boss, "idle", "fall");
+            PedestalForBoss forBoss = boss.AddComponent<PedestalForBoss>();
+            Set(forBoss, "itemList", new List<string> { "Iron_Sword" });
+            forBoss.itemName = Text("Pedestal");
+            forBoss.itemIntro = Text("");
+
+            GameObject born = Obj("PedestalItemBorn", parent);
+            born.transform.position = new Vector3(36f, Hall, 0f);
+            PedestalItemBorn itemBorn = born.AddComponent<PedestalItemBorn>();
+            itemBorn.pickup_transform = Obj("pickup", born.transform).transform;
+            itemBorn.itemType = PedestalItemBorn.PedestalItemType.Armor;
         }
 
         /// <summary>The shop: four stands under "shop", which its manager finds by that name; every

@@ -303,5 +303,32 @@ namespace Start.Tests
             Program.Run("press RightArrow 170");
             Assert.Null(hero.FocusNpc);
         }
+
+        /// <summary>Job 8: the boss pedestal holds one of its list (the iron sword); the hero takes it
+        /// for nothing and wields it.</summary>
+        [Fact]
+        public void TakeWeaponFromBossPedestal()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press RightArrow 290");
+            Assert.Equal("Iron_Sword", hero.FocusItemOnGround?.name);
+            Assert.False(hero.FocusItemOnGround.IsForSale);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal("Iron_Sword", hero.Weapon.itemName);
+            Assert.Equal(0, Money(hero));
+        }
+
+        /// <summary>The award pedestal and the armour pedestal each hold gear to take for free.</summary>
+        [Fact]
+        public void AwardAndArmourPedestalsHoldGear()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press RightArrow 240");
+            Assert.IsType<Equipment>(hero.FocusItemOnGround);
+            Assert.False(hero.FocusItemOnGround.IsForSale);
+            Program.Run("press RightArrow 96");
+            Assert.Equal(Equipment.EquipType.ARMOR, (hero.FocusItemOnGround as Equipment)?.type);
+        }
     }
 }
