@@ -90,6 +90,7 @@ namespace Start
             mgr.passive_common_list = new List<PropsInfo> { common };
             mgr.passive_elf_list = new List<PropsInfo> { elf };
             mgr.passive_treasure_list = new List<PropsInfo> { treasure };
+            Stations.Treasures(mgr);
         }
 
         public static void Supplies(SuppliesMgr mgr)

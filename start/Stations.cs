@@ -16,8 +16,75 @@ namespace Start
         {
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBoxSelection_" + (GameLanguage)i, DialogBoxSelection);
+            Resources.Register("DiscountCard", DiscountCard);
+            Resources.Register("GoldTooth", GoldTooth);
             Resources.Register("Iron_Sword", () => Prefabs.Equip("Iron_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Chain_Mail", () => Prefabs.Equip("Chain_Mail", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
+        }
+
+        /// <summary>The shop's treasures a hero can find: the discount card and the gold tooth (out
+        /// of the manual until found).</summary>
+        public static void Treasures(PropsMgr mgr)
+        {
+            foreach (Props.TreasureCategory category in new[] { Props.TreasureCategory.DiscountCard, Props.TreasureCategory.GoldTooth })
+            {
+                string name = category.ToString();
+                mgr.passive_treasure_list.Add(new PropsInfo
+                {
+                    itemName = name, typeIndex = name, isCanDrop = true, icon_name = name, visible = false,
+                    itemNameForShow = Text(name), intro = Text(name),
+                    dropConditions = new DropConditions { stageLevel = StageLevel.level_1, stageType = StageType.Normal },
+                    props_type = Props.PropsType.Passive, passive_type = Props.PassiveType.Treasure, treasure_category = category,
+                    drop_num = 1, drop_allow_player_num = 1,
+                });
+            }
+        }
+
+        /// <summary>A treasure lying in the stage: its body, shadow, pickup range and what it does.</summary>
+        static GameObject Treasure(Props.TreasureCategory category, System.Type effect)
+        {
+            string name = category.ToString();
+            GameObject go = Obj(name, null, typeof(PhotonView));
+            Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Props props = go.AddComponent<Props>();
+            props.itemName = name;
+            props.index_str = name;
+            props.icon = Resources.Load<Sprite>("Props/" + name);
+            props.props_type = Props.PropsType.Passive;
+            props.passive_type = Props.PassiveType.Treasure;
+            props.treasure_category = category;
+            Item(go);
+            go.AddComponent(effect);
+            return go;
+        }
+
+        static GameObject DiscountCard()
+        {
+            GameObject go = Treasure(Props.TreasureCategory.DiscountCard, typeof(ShopVIPCard));
+            go.GetComponent<ShopVIPCard>().disCountTips_prefab = Engine.BuildAsset(() =>
+            {
+                GameObject tips = Obj("DiscountTips", null, typeof(RectTransform), typeof(DiscountCardEffect));
+                Obj("price_text", tips.transform, typeof(TMPro.TextMeshProUGUI));
+                return tips;
+            });
+            return go;
+        }
+
+        static GameObject GoldTooth()
+        {
+            GameObject go = Treasure(Props.TreasureCategory.GoldTooth, typeof(ShopGoldTooth));
+            ShopGoldTooth tooth = go.GetComponent<ShopGoldTooth>();
+            // Sure to give the first level's goods free.
+            tooth.free_percent_by_level = new List<int> { 100, 50, 40, 30, 20, 10 };
+            Set(tooth, "gold_tooth", Engine.BuildAsset(() => Obj("gold_tooth", null, typeof(SpriteRenderer))));
+            Set(tooth, "gold_tooth_effect", Engine.BuildAsset(() =>
+            {
+                GameObject shine = Obj("gold_tooth_shine", null, typeof(PhysicalSimulate));
+                Obj("noumenon", shine.transform, typeof(SpriteRenderer));
+                return shine;
+            }));
+            return go;
         }
 
         /// <summary>The gear of the second level, which shops and chests of the first may offer.</summary>

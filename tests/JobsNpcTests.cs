@@ -330,5 +330,54 @@ namespace Start.Tests
             Program.Run("press RightArrow 96");
             Assert.Equal(Equipment.EquipType.ARMOR, (hero.FocusItemOnGround as Equipment)?.type);
         }
+
+        /// <summary>A treasure dropped at the hero's feet, as a monster drops it, and picked up.</summary>
+        static void FindTreasure(Hero hero, Props.TreasureCategory category)
+        {
+            Props found = DDSystem.Instance.itemDropSys.props_dropSys.GetTreaturePropsByType(hero.transform.position, category);
+            Program.Run("frames 90");
+            // It springs out a step or two: the hero steps to it.
+            for (int i = 0; i < 60 && hero.FocusItemOnGround != found; i++)
+            {
+                Vector3 d = found.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.x) > 0.3f ? (d.x < 0 ? "press LeftArrow 3" : "press RightArrow 3") : (d.y < 0 ? "press DownArrow 3" : "press UpArrow 3"));
+            }
+            Assert.Equal(category.ToString(), hero.FocusItemOnGround?.name);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+        }
+
+        /// <summary>With the discount card a shop stand's goods cost 80%: 16 for 20.</summary>
+        [Fact]
+        public void DiscountCardCutsShopPrice()
+        {
+            Hero hero = ToStartStage();
+            FindTreasure(hero, Props.TreasureCategory.DiscountCard);
+            Assert.NotNull(hero.vip_card);
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(34, Money(hero));
+            Assert.True(goods.isPickup);
+        }
+
+        /// <summary>With the gold tooth (sure on the first level) the goods are free and the hero loses a
+        /// tenth of his most HP instead.</summary>
+        [Fact]
+        public void GoldToothTradesLifeForGoods()
+        {
+            Hero hero = ToStartStage();
+            FindTreasure(hero, Props.TreasureCategory.GoldTooth);
+            Assert.NotNull(hero.gold_tooth);
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            int hp = hero.propertiesInspector.CurrentHp;
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(50, Money(hero));
+            Assert.True(goods.isPickup);
+            Assert.Equal(hp - (int)(hero.propertiesInspector.maxHp * 0.1f), hero.propertiesInspector.CurrentHp);
+        }
     }
 }
