@@ -36,6 +36,7 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Play.Register();
             Stations.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
@@ -112,9 +113,12 @@ namespace Start
             {
                 AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
                 clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = attack, time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOn", time = 0.15f });
+                clip.AddEvent(new AnimationEvent { functionName = "HitBoxOff", time = 0.3f });
                 clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 clips.Add(clip);
             }
+            clips.AddRange(Play.HeroClips());
             return new RuntimeAnimatorController("Character", clips.ToArray());
         }
 
@@ -127,12 +131,17 @@ namespace Start
             hero.GetComponent<Rigidbody2D>().gravityScale = 0;
             // The body that is hit, and the hit box its attacks strike with.
             Transform noumenon = Obj("noumenon", hero.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
             BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             hitBox.isTrigger = true;
             hitBox.tag = "mDamage_collider";   // what enemies are hit by
             // Unity's attack clips turn it on during the swing with a curve; the Animator stand-in
             // has no curves, so it stays off.
             hitBox.enabled = false;
+            hitBox.gameObject.tag = "mDamage_collider";
+            hitBox.size = new Vector2(1.5f, 1f);
+            hitBox.offset = new Vector2(0.75f, 0f);
+            hero.AddComponent<Clips>();
             // Where its dialog box is shown.
             Obj("dialogBox", noumenon);
             Transform body = Obj("body", noumenon, typeof(SpriteRenderer)).transform;
@@ -183,6 +192,8 @@ namespace Start
             equip.type = type;
             equip.category = category;
             equip.manual_intor = Build.Text(name.Replace('_', ' '));
+            equip.itemNameForShow = Build.Text(name.Replace('_', ' '));
+            equip.intro = Build.Text(name.Replace('_', ' '));
             equip.basicAttributes = new List<Solvenex.Equipment.EquipAttribute>
             {
                 new Solvenex.Equipment.EquipAttribute { type = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipAttributeType.ATTACK : Solvenex.Equipment.EquipAttributeType.DEFENCE, value = 5 },
@@ -392,6 +403,7 @@ namespace Start
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
+            Play.GameUI(game);
             Pause(menu);
             GameOver(menu, game);
             Stations.InGameUI(game);
@@ -407,7 +419,8 @@ namespace Start
             menuCanvas = Obj("Menu_Canvas", root.transform, typeof(Canvas)).transform;
             Obj("Game_Canvas", root.transform, typeof(Canvas));
             GameObject cover = Obj("SceneChangeAnim", forward, typeof(SceneChange));
-            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change");
+            // It plays on unscaled time: a paused game (time stopped) still covers the screen to leave.
+            Anim(cover, "cover@OnCover,LoadStage", "default", "empty", "change").updateMode = AnimatorUpdateMode.UnscaledTime;
             Text("TipsText", cover.transform);
             UIMgr mgr = root.AddComponent<UIMgr>();
             mgr.forwardCanvas = forward;

@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Linq;
+using Solvenex;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Start.Tests
+{
+    /// <summary>Playing a run (issue 13), from the start as it joins the game: a returning record's
+    /// run in the start stage, driven with the keys.</summary>
+    public class JobsPlayTests
+    {
+        /// <summary>From the loading screen to the hero standing in the start stage.</summary>
+        static Hero ToStartStage()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "play-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", "returning", "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string command in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 600", "press Return", "frames 30",
+                "press Return", "frames 600", "press Escape", "frames 30", "press Return", "frames 900" })
+                Program.Run(command);
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            return DDSystem.Instance.GetLocalPlayer();
+        }
+
+        /// <summary>Walks the hero with the arrow keys until it stands beside the target (dx between
+        /// 0.3 and reach, the same depth), facing it. False if it never got there.</summary>
+        static bool Approach(Hero hero, Transform target, float reach)
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                Vector3 d = target.position - hero.transform.position;
+                if (Mathf.Abs(d.y) > 0.3f)
+                    Program.Run(d.y > 0 ? "press UpArrow 5" : "press DownArrow 5");
+                else if (Mathf.Abs(d.x) > reach || Mathf.Abs(d.x) < 0.3f)
+                    Program.Run(d.x > 0 ? "press RightArrow 5" : "press LeftArrow 5");
+                else
+                {
+                    if (hero.getDir() != (d.x > 0 ? 1 : -1))
+                        Program.Run(d.x > 0 ? "press RightArrow" : "press LeftArrow");
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Job 1: the hero walks up to the start stage's slime and strikes it with K until it
+        /// dies: a blow that lands takes life, and it dies at zero; its death drops coins through the drop systems.</summary>
+        [Fact]
+        public void HeroStrikesSlimeUntilItDiesAndDropsCoins()
+        {
+            Hero hero = ToStartStage();
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            int hp = slime.propertiesInspector.CurrentHp;
+            bool hurtButAlive = false;
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Assert.True(Approach(hero, slime.transform, 1.2f));
+                Program.Run("press K");
+                Program.Run("frames 30");
+                hurtButAlive |= slime.IsAlive && slime.propertiesInspector.CurrentHp < hp;
+            }
+            Assert.True(hurtButAlive, "a blow took life without killing");
+            Assert.False(slime.IsAlive);
+            Assert.Equal(0, slime.propertiesInspector.CurrentHp);
+            Program.Run("frames 60");
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
+        }
+
+        /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
+        /// hero's purse.</summary>
+        [Fact]
+        public void HeroWalksOverDroppedCoinAndItsMoneyGoesUp()
+        {
+            Hero hero = ToStartStage();
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Approach(hero, slime.transform, 1.2f);
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Program.Run("frames 60");
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            int money = bag.GetMoney();
+            Coin coin = UnityEngine.Object.FindObjectsOfType<Coin>().First();
+            for (int i = 0; i < 100 && bag.GetMoney() == money; i++)
+            {
+                Vector3 d = coin.transform.position - hero.transform.position;
+                if (Mathf.Abs(d.y) > 0.2f)
+                    Program.Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
+                else
+                    Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
+            }
+            Assert.Equal(money + coin.value, bag.GetMoney());
+        }
+
+        /// <summary>Job 5: the hero holding its weapon walks right into the start stage's exit: the next
+        /// stage loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
+        [Fact]
+        public void HeroWithWeaponWalksIntoTheExitAndTheNextStageLoadsAndIsSaved()
+        {
+            Hero hero = ToStartStage();
+            for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal(Play.Level1Stage, SceneManager.GetActiveScene().name);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.hero_layer, hero.transform.parent);
+            Assert.Equal(Play.Level1Stage, DDSystem.Instance.profileMgr.StageName);
+            Assert.Contains(Play.Level1Stage, GameDataPersistance.GetProfile());
+        }
+
+        /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
+        /// spawn with the pickup key; in the bag it goes by an unknown name until drunk; the use key
+        /// drinks it: its kind is known from then on and it leaves the bag.</summary>
+        [Fact]
+        public void PotionPickedUpIsUnknownUntilDrunk()
+        {
+            Hero hero = ToStartStage();
+            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
+            {
+                Vector3 d = potion.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Assert.Same(potion, hero.FocusItemOnGround);
+            for (int i = 0; i < 10 && bag.GetCurrentItem() != potion; i++)
+            {
+                Program.Run("press Return");
+                Program.Run("frames 10");
+            }
+            Assert.Same(potion, bag.GetCurrentItem());
+            Assert.NotEqual("Lesser Healing Potion", potion.GetItemName());
+            Assert.False(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+
+            Program.Run("press I");
+            Program.Run("frames 60");
+            Assert.True(DDSystem.Instance.potionMgr.IsHadUsed(Potion.PotionType.Lesser_Healing_Potion));
+            Assert.Equal("Lesser Healing Potion", potion.GetItemName());
+            Assert.NotSame(potion, bag.GetCurrentItem());
+        }
+
+        /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
+        /// hides it.</summary>
+        [Fact]
+        public void TabShowsTheHerosStatsAndHidesThem()
+        {
+            Hero hero = ToStartStage();
+            Program.Run("press Tab");
+            Program.Run("frames 60");
+            Assert.True(hero.IsShowProperties);
+            Transform grid = UnityEngine.Object.FindObjectOfType<PropertiesInspectorUI>().transform.Find("scroll_rect/grid");
+            Assert.StartsWith(((int)hero.propertiesInspector.attack).ToString(), grid.Find("Attack/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.StartsWith(((int)hero.propertiesInspector.defence).ToString(), grid.Find("Defend/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Contains("Short", grid.Find("Weapon/content").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Program.Run("press Tab");
+            Program.Run("frames 60");
+            Assert.False(hero.IsShowProperties);
+        }
+
+        /// <summary>Job 8: Escape pauses a run offline: time stops (the slime stands still, the hero
+        /// doesn't walk); resume (the first entry) lets it go on.</summary>
+        [Fact]
+        public void PauseStopsTimeOfflineAndResumeGoesOn()
+        {
+            Hero hero = ToStartStage();
+            Transform slime = GameObject.Find("Slime").transform;
+            Program.Run("press Escape");
+            Program.Run("frames 10");
+            Assert.Equal(0f, MyTime.timeScale);
+            Assert.Equal(InputController.InputLayer.PauseMenu, DDSystem.Instance.inputCtrl.inputLayer);
+            Vector3 slimeAt = slime.position, heroAt = hero.transform.position;
+            Program.Run("frames 120");
+            Program.Run("press RightArrow 30");
+            Assert.Equal(slimeAt, slime.position);
+            Assert.Equal(heroAt, hero.transform.position);
+
+            Program.Run("press Return");      // resume
+            Program.Run("frames 30");
+            Assert.Equal(1f, MyTime.timeScale);
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            Program.Run("press RightArrow 30");
+            Assert.NotEqual(heroAt, hero.transform.position);
+        }
+
+        /// <summary>Job 8: back to the main menu is asked first; no keeps the run paused, yes goes
+        /// to the main menu.</summary>
+        [Fact]
+        public void PauseBackToMainMenuAsksThenGoes()
+        {
+            ToStartStage();
+            Program.Run("press Escape");
+            Program.Run("frames 10");
+            Program.Run("press DownArrow");   // main menu
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Program.Run("press Return");      // no (the question starts on no)
+            Program.Run("frames 60");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.Equal(0f, MyTime.timeScale);
+            Program.Run("press Return");      // main menu again
+            Program.Run("frames 10");
+            Program.Run("press RightArrow");  // yes
+            Program.Run("press Return");
+            Program.Run("frames 600");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        }
+    }
+}
