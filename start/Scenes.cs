@@ -189,6 +189,7 @@ namespace Start
             stage.entry_way = entry;
 
             SpawnPoints();
+            Play.StartStage(stage);
             Stations.StartStage(stage);
         }
 
@@ -258,7 +259,6 @@ namespace Start
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
                 Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
-            Play.StartStage(stage);
         }
 
         static Animator Gate(string name, Transform parent, Vector3 position)
