@@ -6,9 +6,10 @@ using static Start.Build;
 namespace Start
 {
     /// <summary>
-    /// What the start stage's hall holds, left of where the first room's gate lets the heroes in:
-    /// an NPC to talk to, a chest, the shop with its four stands and, after a finished round, the
-    /// evil mage; each as its prefab and the place the stage gives it.
+    /// What the start stage's hall holds, along its floor where the first room's gate lets the heroes
+    /// in (y 13) and along its back (y 17): NPCs to talk to, trade with and be given things by, a
+    /// chest, the shop with its four stands, scene machines and reward pedestals; each as its prefab
+    /// and the place the stage gives it.
     /// </summary>
     public static class Stations
     {
@@ -151,6 +152,8 @@ namespace Start
 
         /// <summary>The height of the hall's floor the heroes walk along from the gates.</summary>
         const float Hall = 13f;
+        /// <summary>And of its back, further up.</summary>
+        const float UpperHall = 17f;
 
         public static void StartStage(GameStage stage)
         {
@@ -158,13 +161,13 @@ namespace Start
             Talker(other, new Vector3(4f, Hall, 0f));
             Chest(other, new Vector3(0f, Hall, 0f));
             Shop(other, new Vector3(-4f, Hall, 0f));
-            EvilMage(other, new Vector3(-20f, Hall, 0f));
-            CatMerchant(other, new Vector3(-26f, Hall, 0f));
-            Smith(other, new Vector3(-32f, Hall, 0f));
-            Enchanter(other, new Vector3(-38f, Hall, 0f));
+            EvilMage(other, new Vector3(-18f, Hall, 0f));
+            CatMerchant(other, new Vector3(-24f, Hall, 0f));
             Altar(other, new Vector3(12f, Hall, 0f));
             FacialMachine(other, new Vector3(16f, Hall, 0f));
-            Guard(other, new Vector3(22f, Hall, 0f));
+            Guard(other, new Vector3(12f, UpperHall, 0f));
+            Enchanter(other, new Vector3(4f, UpperHall, 0f));
+            Smith(other, new Vector3(-2f, UpperHall, 0f));
             Pedestals(other);
         }
 
@@ -362,7 +365,7 @@ namespace Start
         static void Pedestals(Transform parent)
         {
             GameObject award = View(Obj("PedestalForAward", parent), 930);
-            award.transform.position = new Vector3(28f, Hall, 0f);
+            award.transform.position = new Vector3(-8f, UpperHall, 0f);
             Obj("noumenon", award.transform, typeof(SpriteRenderer));
             Anim(award, "idle", "fall");
             PedestalForAward forAward = award.AddComponent<PedestalForAward>();
@@ -371,7 +374,7 @@ namespace Start
             forAward.itemIntro = Text("");
 
             GameObject boss = View(Obj("PedestalForBoss", parent), 931);
-            boss.transform.position = new Vector3(32f, Hall, 0f);
+            boss.transform.position = new Vector3(-12f, UpperHall, 0f);
             Obj("noumenon", boss.transform, typeof(SpriteRenderer));
             Anim(boss, "idle", "fall");
             PedestalForBoss forBoss = boss.AddComponent<PedestalForBoss>();
@@ -380,7 +383,7 @@ namespace Start
             forBoss.itemIntro = Text("");
 
             GameObject born = Obj("PedestalItemBorn", parent);
-            born.transform.position = new Vector3(36f, Hall, 0f);
+            born.transform.position = new Vector3(-16f, UpperHall, 0f);
             PedestalItemBorn itemBorn = born.AddComponent<PedestalItemBorn>();
             itemBorn.pickup_transform = Obj("pickup", born.transform).transform;
             itemBorn.itemType = PedestalItemBorn.PedestalItemType.Armor;

@@ -10,7 +10,7 @@ using Xunit.Abstractions;
 namespace Start.Tests
 {
     /// <summary>Jobs of issue 14 (shops, NPCs, chests and scene machines), from the start to the start
-    /// stage, where the start places an NPC, a chest, the shop and the evil mage in the hall.</summary>
+    /// stage, where the start places NPCs, a chest, the shop, machines and pedestals in the hall.</summary>
     public class JobsNpcTests
     {
         readonly ITestOutputHelper output;
@@ -34,12 +34,22 @@ namespace Start.Tests
             return hero;
         }
 
+        /// <summary>Walks the hero with the arrow keys, up or down first, to about (x, y).</summary>
+        static void GoTo(Hero hero, float x, float y)
+        {
+            for (int i = 0; i < 400 && Mathf.Abs(hero.transform.position.y - y) > 0.2f; i++)
+                Program.Run(hero.transform.position.y < y ? "press UpArrow 2" : "press DownArrow 2");
+            for (int i = 0; i < 400 && Mathf.Abs(hero.transform.position.x - x) > 0.2f; i++)
+                Program.Run(hero.transform.position.x < x ? "press RightArrow 2" : "press LeftArrow 2");
+            Program.Run("frames 5");
+        }
+
         static int Money(Hero hero) => DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney();
 
         /// <summary>The first stand's goods: walking left from the gate onto it.</summary>
         static Item WalkToFirstStand(Hero hero)
         {
-            Program.Run("press LeftArrow 150");
+            GoTo(hero, -4, 13);
             Item goods = hero.FocusItemOnGround;
             Assert.NotNull(goods);
             Assert.True(goods.IsForSale);
@@ -97,7 +107,7 @@ namespace Start.Tests
         public void TalkToNpc()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 50");
+            GoTo(hero, 4.5f, 13);
             Solvenex.Npc npc = hero.FocusNpc;
             Assert.Equal("Prisoner", npc?.name);
             Program.Run("press Return");
@@ -117,7 +127,7 @@ namespace Start.Tests
         public void ChestOpensOnce()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 100");
+            GoTo(hero, 0.5f, 13);
             Chest chest = hero.FocusSceneItem as Chest;
             Assert.NotNull(chest);
             int before = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
@@ -137,7 +147,7 @@ namespace Start.Tests
         public void EvilMageSwitchesToNightmare()
         {
             Hero hero = ToStartStage("roundup");
-            Program.Run("press LeftArrow 330");
+            GoTo(hero, -17.5f, 13);
             Assert.Equal("EvilMage", hero.FocusNpc?.name);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "frames 10", "press Return", "frames 60" })
                 Program.Run(c);
@@ -149,7 +159,7 @@ namespace Start.Tests
         public void EvilMageAbsentInFirstRound()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 330");
+            GoTo(hero, -17.5f, 13);
             Assert.Null(hero.FocusNpc);
             Assert.Equal(GameDifficultyMode.DifficultyMode.Normal, GameDifficultyMode.getSingleton().Mode);
         }
@@ -173,7 +183,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
-            Program.Run("press LeftArrow 405");
+            GoTo(hero, -23.5f, 13);
             Assert.StartsWith("CatMerchant", hero.FocusNpc?.name);
             CattinessMerchantNpcFunction cat = hero.FocusNpc.GetComponent<CattinessMerchantNpcFunction>();
             int gear = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
@@ -188,7 +198,7 @@ namespace Start.Tests
         public void CatMerchantRefusesWhenMoneyIsShort()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 405");
+            GoTo(hero, -23.5f, 13);
             Solvenex.Npc cat = hero.FocusNpc;
             int gear = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120" })
@@ -205,7 +215,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(60);
-            Program.Run("press LeftArrow 475");
+            GoTo(hero, -1.5f, 17);
             Assert.StartsWith("Smith", hero.FocusNpc?.name);
             int weapons = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
             AnswerOffer(hero, true);
@@ -224,7 +234,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
-            Program.Run("press LeftArrow 545");
+            GoTo(hero, 4.5f, 17);
             Assert.StartsWith("Enchanter", hero.FocusNpc?.name);
             Solvenex.Npc enchanter = hero.FocusNpc;
             Assert.Equal(-1, hero.Weapon.EnchantAttributeIndex);
@@ -239,7 +249,7 @@ namespace Start.Tests
         public void AltarTradesHpForAttack()
         {
             Hero hero = ToStartStage();
-            Program.Run("press RightArrow 50");
+            GoTo(hero, 11.8f, 13);
             Altar altar = hero.FocusSceneItem as Altar;
             Assert.NotNull(altar);
             int hp = hero.propertiesInspector.CurrentHp, attack = hero.propertiesInspector.attack;
@@ -256,7 +266,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             hero.propertiesInspector.CurrentHp = 40;
-            Program.Run("press RightArrow 50");
+            GoTo(hero, 11.8f, 13);
             Altar altar = hero.FocusSceneItem as Altar;
             Program.Run("press Return");
             Program.Run("frames 60");
@@ -271,7 +281,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(12);
-            Program.Run("press RightArrow 98");
+            GoTo(hero, 15.8f, 13);
             Assert.IsType<FacialMachine>(hero.FocusSceneItem);
             HumanAppearance look = hero.GetComponent<HumanAppearance>();
             int dna = look.DNA;
@@ -287,7 +297,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage("roundup");
             hero.propertiesInspector.CurrentHp = 10;
-            Program.Run("press RightArrow 170");
+            GoTo(hero, 11.5f, 17);
             Assert.StartsWith("Guard", hero.FocusNpc?.name);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
                 Program.Run(c);
@@ -300,7 +310,7 @@ namespace Start.Tests
         public void GuardAbsentInFirstRound()
         {
             Hero hero = ToStartStage();
-            Program.Run("press RightArrow 170");
+            GoTo(hero, 11.5f, 17);
             Assert.Null(hero.FocusNpc);
         }
 
@@ -310,7 +320,7 @@ namespace Start.Tests
         public void TakeWeaponFromBossPedestal()
         {
             Hero hero = ToStartStage();
-            Program.Run("press RightArrow 290");
+            GoTo(hero, -12, 17);
             Assert.Equal("Iron_Sword", hero.FocusItemOnGround?.name);
             Assert.False(hero.FocusItemOnGround.IsForSale);
             Program.Run("press Return");
@@ -324,10 +334,10 @@ namespace Start.Tests
         public void AwardAndArmourPedestalsHoldGear()
         {
             Hero hero = ToStartStage();
-            Program.Run("press RightArrow 240");
+            GoTo(hero, -8, 17);
             Assert.IsType<Equipment>(hero.FocusItemOnGround);
             Assert.False(hero.FocusItemOnGround.IsForSale);
-            Program.Run("press RightArrow 96");
+            GoTo(hero, -16, 17);
             Assert.Equal(Equipment.EquipType.ARMOR, (hero.FocusItemOnGround as Equipment)?.type);
         }
 
