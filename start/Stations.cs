@@ -128,10 +128,12 @@ namespace Start
             Obj("MoneyValueMgr", game, typeof(MoneyValueMgr));
         }
 
-        /// <summary>What a weapon or armour lying in the stage is picked up and dropped by.</summary>
+        /// <summary>What a weapon, armour or treasure lying in the stage is picked up and dropped by,
+        /// and its price in a shop.</summary>
         public static void Item(GameObject item)
         {
             Item it = item.GetComponent<Item>();
+            it.price = 10;
             it.itemNameForShow = Text(item.name.Replace('_', ' '));
             it.intro = Text(item.name.Replace('_', ' '));
             item.AddComponent<DropEntity>();
@@ -301,7 +303,7 @@ namespace Start
             return go;
         }
 
-        /// <summary>A chest that drops gear: closed, opening and opened looks, and the range a hero
+        /// <summary>A chest that drops coins: closed, opening and opened looks, and the range a hero
         /// opens it from.</summary>
         static Chest Chest(Transform parent, Vector3 at)
         {
@@ -318,8 +320,7 @@ namespace Start
             chest.itemName = Text("Chest");
             chest.itemIntro = Text("A wooden chest.");
             chest.chestType = ChestType.Basis;
-            chest.equip_num = 4;
-            chest.drop_equip_prob = 100;
+            chest.coin_num = 30;
             return chest;
         }
 

@@ -64,10 +64,10 @@ namespace Start.Tests
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
             Item goods = WalkToFirstStand(hero);
-            Assert.Equal(20, goods.price);
+            Assert.Equal(10, goods.price);
             Program.Run("press Return");
             Program.Run("frames 30");
-            Assert.Equal(30, Money(hero));
+            Assert.Equal(40, Money(hero));
             Assert.True(goods.isPickup);
             Assert.False(goods.IsForSale);
         }
@@ -122,7 +122,7 @@ namespace Start.Tests
             Assert.False(npc.m_isTalking);
         }
 
-        /// <summary>Job 8: the confirm key at a chest opens it and it drops its gear; it opens only once.</summary>
+        /// <summary>Job 8: the confirm key at a chest opens it and it drops its coins; it opens only once.</summary>
         [Fact]
         public void ChestOpensOnce()
         {
@@ -130,15 +130,14 @@ namespace Start.Tests
             GoTo(hero, 0.5f, 13);
             Chest chest = hero.FocusSceneItem as Chest;
             Assert.NotNull(chest);
-            int before = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
             Program.Run("press Return");
             Program.Run("frames 120");
             Assert.False(chest.IsCanInteraction());
-            int dropped = UnityEngine.Object.FindObjectsOfType<Equipment>().Length - before;
-            Assert.True(dropped > 0);
+            int dropped = UnityEngine.Object.FindObjectsOfType<Coin>().Length;
+            Assert.True(dropped > 10);
             chest.Interaction(hero.NetId);
             Program.Run("frames 120");
-            Assert.Equal(before + dropped, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+            Assert.Equal(dropped, UnityEngine.Object.FindObjectsOfType<Coin>().Length);
         }
 
         /// <summary>Job 7: on a record that has finished a round, the evil mage asks; choosing nightmare
@@ -357,7 +356,7 @@ namespace Start.Tests
             Program.Run("frames 60");
         }
 
-        /// <summary>With the discount card a shop stand's goods cost 80%: 16 for 20.</summary>
+        /// <summary>With the discount card a shop stand's goods cost 80%: 8 for 10.</summary>
         [Fact]
         public void DiscountCardCutsShopPrice()
         {
@@ -368,7 +367,7 @@ namespace Start.Tests
             Item goods = WalkToFirstStand(hero);
             Program.Run("press Return");
             Program.Run("frames 30");
-            Assert.Equal(34, Money(hero));
+            Assert.Equal(42, Money(hero));
             Assert.True(goods.isPickup);
         }
 
