@@ -171,6 +171,7 @@ namespace Start
             Enchanter(other, new Vector3(4f, UpperHall, 0f));
             Smith(other, new Vector3(-2f, UpperHall, 0f));
             Pedestals(other);
+            Bandit(other, new Vector3(-27f, Hall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -359,6 +360,42 @@ namespace Start
             machine.itemName = Text("Face-change machine");
             machine.itemIntro = Text("A new face for ${0}");
             return machine;
+        }
+
+        /// <summary>The one-armed bandit: a spin costs 4 on the first level; here a win always pays back
+        /// twice the price in coins. Its three reels each show ten pictures.</summary>
+        static OneArmBandit Bandit(Transform parent, Vector3 at)
+        {
+            GameObject go = Machine("OneArmBandit", parent, at, 922);
+            Anim(go, "idle", "rolling", "open_mouth", "close_mouth");
+            MonsterData data = go.AddComponent<MonsterData>();
+            data.Name = data.Manual_Name = "OneArmBandit";
+            Transform reels = Obj("reels", go.transform).transform;
+            var bars = new List<RollingBar>();
+            for (int i = 0; i < 3; i++)
+            {
+                RollingBar bar = Obj("bar_" + i, reels, typeof(RollingBar)).GetComponent<RollingBar>();
+                bar.item_sprite_list = new List<Sprite>();
+                for (int p = 0; p < 10; p++)
+                    bar.item_sprite_list.Add(Resources.Load<Sprite>("Bandit/picture_" + p));
+                bar.obj_list = new List<SpriteRenderer>();
+                for (int k = 0; k < 3; k++)
+                {
+                    SpriteRenderer cell = Obj("cell_" + k, bar.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+                    cell.transform.localPosition = new Vector3(0, (k - 1) * bar.itemSize, 0);
+                    bar.obj_list.Add(cell);
+                }
+                bars.Add(bar);
+            }
+            OneArmBandit bandit = go.AddComponent<OneArmBandit>();
+            bandit.rollingBarList = bars;
+            bandit.itemName = Text("One-armed bandit");
+            bandit.itemIntro = Text("A spin for ${0}");
+            bandit.money_reback_rate = new List<float> { 2f };
+            bandit.had_award_prob = 100;
+            bandit.drop_money_prob = 100;
+            bandit.drop_potion_prob = bandit.drop_weapon_prob = bandit.drop_armor_prob = bandit.drop_punish_prob = bandit.drop_act_props_prob = bandit.drop_item_prob = bandit.drop_supply_prob = bandit.drop_cthulhu_prob = 0;
+            return bandit;
         }
 
         /// <summary>Rewards on pedestals, free to take: the award pedestal's (gear, drawn by its seed),

@@ -388,5 +388,37 @@ namespace Start.Tests
             Assert.True(goods.isPickup);
             Assert.Equal(hp - (int)(hero.propertiesInspector.maxHp * 0.1f), hero.propertiesInspector.CurrentHp);
         }
+
+        /// <summary>Job 8: a spin of the one-armed bandit costs 4; the reels turn and stop, and this
+        /// bandit pays back twice that in coins; the spin is counted.</summary>
+        [Fact]
+        public void OneArmBanditSpinsForMoney()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(20);
+            GoTo(hero, -26.8f, 13);
+            Assert.IsType<OneArmBandit>(hero.FocusSceneItem);
+            int coins = UnityEngine.Object.FindObjectsOfType<Coin>().Length;
+            int spins = StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num;
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(16, Money(hero));
+            Assert.Equal(spins + 1, StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num);
+            Program.Run("frames 600");
+            Assert.Equal(coins + 8, UnityEngine.Object.FindObjectsOfType<Coin>().Length);
+        }
+
+        /// <summary>Short of the price, the bandit does not spin and the hero says so.</summary>
+        [Fact]
+        public void OneArmBanditRefusesWhenMoneyIsShort()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -26.8f, 13);
+            int spins = StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num;
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal("I don't have enough money.", Said(hero.dialogBox));
+            Assert.Equal(spins, StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num);
+        }
     }
 }
