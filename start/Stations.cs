@@ -172,6 +172,7 @@ namespace Start
             Smith(other, new Vector3(-2f, UpperHall, 0f));
             Pedestals(other);
             Bandit(other, new Vector3(-27f, Hall, 0f));
+            Passerby(other, new Vector3(-20f, UpperHall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -247,6 +248,27 @@ namespace Start
             guard.m_firstMeetDialog = Lines("You look hurt. Let me help.");
             guard.supply_num = 0;
             guard.act_props_num = 0;
+            return go;
+        }
+
+        /// <summary>A passer-by: he asks for a short sword or 10 gold (or nothing), and gives gear back.</summary>
+        static GameObject Passerby(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("Passerby", parent, at, 908);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Safe travels.");
+            PasserbyNpcFunction passer = go.AddComponent<PasserbyNpcFunction>();
+            passer.m_firstMeetDialog = Lines("Hello there.");
+            passer.m_choiceDiaolog = Lines("Could you spare me a{0}?", "Could you spare me {0} gold?");
+            passer.m_withoutItemDialog = Lines("You have no{0}.", "You don't have {0} gold.");
+            passer.m_selectionDialog = Lines("Give", "No");
+            passer.m_giveItemDialog = Lines("Thank you! Take this.");
+            passer.m_AskedItemEndDialog = Text("Thank you.");
+            passer.m_refuseDialog = Text("Never mind.");
+            passer.choiceObj = Engine.BuildAsset(() => Obj("DialogBoxSelection"));
+            passer.askedItemList = new List<Item> { Resources.Load<GameObject>("Short_Sword").GetComponent<Item>() };
+            passer.askedMoneyValue = 10;
+            passer.drop_potion_prob = passer.drop_active_props_prob = passer.drop_passive_common_prob = passer.drop_passive_treature_prob = 0;
+            passer.drop_equip_prob = 100;
             return go;
         }
 

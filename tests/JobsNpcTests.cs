@@ -420,5 +420,42 @@ namespace Start.Tests
             Assert.Equal("I don't have enough money.", Said(hero.dialogBox));
             Assert.Equal(spins, StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num);
         }
+
+        static int GearNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Equipment>().Count(e => (e.transform.position - at).magnitude < 2);
+
+        /// <summary>Job 5: the passer-by (who, as this run rolls it, asks for a short sword) takes the
+        /// hero's sword when he gives it, then throws out gear for him.</summary>
+        [Fact]
+        public void TradeWithPasserby()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -19.5f, 17);
+            Solvenex.Npc passer = hero.FocusNpc;
+            Assert.StartsWith("Passerby", passer?.name);
+            int gear = GearNear(passer.transform.position);
+            // Greeting, the request (its name coloured, so it types out slowly), the choice box,
+            // give, the thanks, the gift.
+            foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 600" })
+                Program.Run(c);
+            Assert.Contains("Short Sword", Said(passer.dialogBox).Replace("<color=#CC0000FF>", "").Replace("</color>", ""));
+            foreach (string c in new[] { "press Return", "frames 30", "press UpArrow", "press Return", "frames 300", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.True(hero.Weapon == null, "the sword was given away");
+            Assert.Equal(gear + 1, GearNear(passer.transform.position));
+        }
+
+        /// <summary>Refused, the passer-by takes nothing and gives nothing.</summary>
+        [Fact]
+        public void PasserbyRefused()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -19.5f, 17);
+            Solvenex.Npc passer = hero.FocusNpc;
+            int gear = GearNear(passer.transform.position);
+            AnswerOffer(hero, false);
+            Assert.Equal("Never mind.", Said(passer.dialogBox));
+            Assert.Equal("Short_Sword", hero.Weapon?.itemName);
+            Assert.Equal(gear, GearNear(passer.transform.position));
+        }
     }
 }
