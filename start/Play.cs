@@ -11,14 +11,13 @@ namespace Start
     /// </summary>
     public static class Play
     {
-        /// <summary>The first normal stage of level 1, entered from its left.</summary>
-        public const string Level1Stage = "level1_stage1_LEFT";
-
         public static void Register()
         {
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
+            foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
+                Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
             Resources.Register("UI/Game/money", () => Obj("money", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyAnim)));
             Resources.Register("UI/Game/money_fly", () => Obj("money_fly", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyFlyAnim)));
@@ -32,29 +31,23 @@ namespace Start
             {
                 AnimationClip clip = new AnimationClip { name = state, length = 0.6f };
                 clip.AddEvent(new AnimationEvent { functionName = "UseItem", time = 0.3f });
-                clip.AddEvent(new AnimationEvent { functionName = "jump_to_idle", time = clip.length });
                 yield return clip;
             }
         }
 
-        /// <summary>The scenes of the run after the start stage (registered after it, as in the build list).</summary>
-        public static void RegisterScenes()
-        {
-            UnityEngine.SceneManagement.SceneManager.Register(Level1Stage, Level1);
-        }
-
-        /// <summary>The start stage's way in (where the heroes came from) and its way out to the right,
-        /// a trigger the heroes walk into; and its monsters: a slime a few steps right of the spawn points.</summary>
+        /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
+        /// potion in the first room; and a slime in the hall.</summary>
         public static void StartStage(GameStage stage)
         {
-            stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-30f, 0f, 0f));
-            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)));
-            // A potion on the floor left of the spawn points.
-            GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-4f, 0f, 0f), Quaternion.identity, 0);
+            // The stage's floor reaches up to the hall (monsters outside the floor are removed).
+            stage.up_ground_y = 16f;
+            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 12f, 0f)));
+            // A potion on the floor of the first room, left of the spawn points.
+            GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
 
             // The master makes the stage's monsters over the network, so that every client has them.
-            GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(5f, 0f, 0f), Quaternion.identity, 0);
+            GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(16f, 12f, 0f), Quaternion.identity, 0);
             slime.name = "Slime";
             slime.transform.SetParent(stage.transform.Find("entity/monster"), true);
             // The controller's entry state.
@@ -72,32 +65,6 @@ namespace Start
             StageWay way = go.AddComponent<StageWay>();
             way.inputToMove = dir;
             return way;
-        }
-
-        /// <summary>A normal stage of level 1: the stage with its entity layers and its ways, the
-        /// controller that brings the heroes in (and saves the checkpoint), and a slime.</summary>
-        static void Level1()
-        {
-            GameObject cam = Obj("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>().orthographic = true;
-            cam.AddComponent<CameraEffectCtrl>();
-            cam.AddComponent<CameraCtrl>();
-            Prefabs.ImageEffects(cam);
-            GameStage stage = Obj("stage").AddComponent<GameStage>();
-            stage.stageName = Level1Stage;
-            stage.level = StageLevel.level_1;
-            stage.stage_name = Build.Text("Goblin Tower");
-            stage.camera_min_x = -1000;
-            stage.camera_max_x = 1000;
-            stage.camera_min_y = -24;
-            Transform entity = Obj("entity", stage.transform).transform;
-            foreach (string layer in new[] { "hero", "monster", "other", "item", "effect", "props", "temp_objs" })
-                Obj(layer, entity);
-            stage.entry_way = Way("entry_way", stage.transform, DIR.LEFT, new Vector3(-10f, 0f, 0f));
-            stage.exit_ways = new List<StageWay> { Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(20f, 0f, 0f)) };
-            stage.entry_way_objects = new List<StageWayObjects>();
-            Obj("GameSceneChange", null, typeof(GameSceneChange));
         }
 
         /// <summary>The run's parts of the game UI: the potion tips. The game UI is kept from stage to stage (the next scene's objects
@@ -137,6 +104,25 @@ namespace Start
             potion.useDialog = Build.Text("I feel better.");
             potion.drink_tips = Build.Text("Healed");
             potion.resist_drink_tips = Build.Text("Resisted");
+            return go;
+        }
+
+        /// <summary>Food lying in the stage: picked up by key, eaten from the bag for some life.</summary>
+        static GameObject Food(Supply.SupplyType type)
+        {
+            GameObject go = Obj(type.ToString(), null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            Supply food = go.AddComponent<Supply>();
+            food.itemName = type.ToString();
+            food.supplyType = type;
+            food.value = type == Supply.SupplyType.Chicken || type == Supply.SupplyType.Dumpling ? 30 : 10;
+            food.icon = Resources.Load<Sprite>("Supplies/" + type);
+            food.itemNameForShow = Build.Text(type.ToString());
+            food.intro = Build.Text(type.ToString());
+            food.pickupDialog = Build.Text(type.ToString());
             return go;
         }
 
@@ -187,10 +173,9 @@ namespace Start
             data.coinDropNum = 1;
             data.coinDropProp = 100;
             // "idle" first: the controller's entry state.
-            Anim(go, "idle", "move", "run", "rest", "attack0@HitBoxOff,ToIdle", "beAttackedA:0.3@ToIdle", "beAttackedB:0.3@ToIdle", "beKnockedDown:0.6@ToIdle", "die:0.6");
+            Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Slime>();
-            go.AddComponent<Clips>();
             return go;
         }
     }
