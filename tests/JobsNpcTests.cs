@@ -423,24 +423,28 @@ namespace Start.Tests
 
         static int GearNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Equipment>().Count(e => (e.transform.position - at).magnitude < 2);
 
-        /// <summary>Job 5: the passer-by (who, as this run rolls it, asks for a short sword) takes the
-        /// hero's sword when he gives it, then throws out gear for him.</summary>
+        /// <summary>Job 5: the passer-by asks for what his roll gives (the short sword the hero holds, or
+        /// 10 gold); given it, he takes it and throws out gear for the hero.</summary>
         [Fact]
         public void TradeWithPasserby()
         {
             Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(20);
             GoTo(hero, -19.5f, 17);
             Solvenex.Npc passer = hero.FocusNpc;
             Assert.StartsWith("Passerby", passer?.name);
             int gear = GearNear(passer.transform.position);
-            // Greeting, the request (its name coloured, so it types out slowly), the choice box,
-            // give, the thanks, the gift.
+            // Greeting, the request (a coloured item name types out slowly), the choice box, give,
+            // the thanks, the gift.
             foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 600" })
                 Program.Run(c);
-            Assert.Contains("Short Sword", Said(passer.dialogBox).Replace("<color=#CC0000FF>", "").Replace("</color>", ""));
+            string request = Said(passer.dialogBox).Replace("<color=#CC0000FF>", "").Replace("</color>", "");
+            bool asksGold = request.Contains("10 gold");
+            Assert.True(asksGold || request.Contains("Short Sword"), request);
             foreach (string c in new[] { "press Return", "frames 30", "press UpArrow", "press Return", "frames 300", "press Return", "frames 60" })
                 Program.Run(c);
-            Assert.True(hero.Weapon == null, "the sword was given away");
+            Assert.Equal(asksGold ? 10 : 20, Money(hero));
+            Assert.Equal(asksGold, hero.Weapon != null);
             Assert.Equal(gear + 1, GearNear(passer.transform.position));
         }
 
