@@ -173,6 +173,7 @@ namespace Start
             Pedestals(other);
             Bandit(other, new Vector3(-27f, Hall, 0f));
             Passerby(other, new Vector3(-20f, UpperHall, 0f));
+            DefeatedPaladin(other, new Vector3(-25f, UpperHall, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -269,6 +270,15 @@ namespace Start
             passer.askedMoneyValue = 10;
             passer.drop_potion_prob = passer.drop_active_props_prob = passer.drop_passive_common_prob = passer.drop_passive_treature_prob = 0;
             passer.drop_equip_prob = 100;
+            return go;
+        }
+
+        /// <summary>The defeated paladin, there in the second round, who tells of his defeat.</summary>
+        static GameObject DefeatedPaladin(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("DefeatedPaladin", parent, at, 909);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Go on without me.");
+            go.AddComponent<DefeatedPaladinNpcFunction>().m_firstMeetDialog = Lines("The duke's men beat me.");
             return go;
         }
 

@@ -461,5 +461,23 @@ namespace Start.Tests
             Assert.Equal("Short_Sword", hero.Weapon?.itemName);
             Assert.Equal(gear, GearNear(passer.transform.position));
         }
+
+        /// <summary>Job 6: in the second round the defeated paladin is in the hall and tells his tale;
+        /// in the first he is not.</summary>
+        [Fact]
+        public void DefeatedPaladinOnlyInSecondRound()
+        {
+            Hero hero = ToStartStage("roundup");
+            GoTo(hero, -24.5f, 17);
+            Solvenex.Npc paladin = hero.FocusNpc;
+            Assert.StartsWith("DefeatedPaladin", paladin?.name);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("The duke's men beat me.", Said(paladin.dialogBox));
+
+            hero = ToStartStage();
+            GoTo(hero, -24.5f, 17);
+            Assert.Null(hero.FocusNpc);
+        }
     }
 }
