@@ -5,7 +5,6 @@ using Solvenex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Start.Tests
 {
@@ -13,9 +12,6 @@ namespace Start.Tests
     /// stage, where the start places NPCs, a chest, the shop, machines and pedestals in the hall.</summary>
     public class JobsNpcTests
     {
-        readonly ITestOutputHelper output;
-        public JobsNpcTests(ITestOutputHelper output) { this.output = output; }
-
         /// <summary>The start's way from the main menu to the start stage, on a returning record.</summary>
         static Hero ToStartStage(string save = "returning")
         {
