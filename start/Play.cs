@@ -16,6 +16,7 @@ namespace Start
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
+            Resources.Register("Broad_Sword", () => Prefabs.Equip("Broad_Sword", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
@@ -24,7 +25,8 @@ namespace Start
         }
 
         /// <summary>The hero's clips of using a bag item: drinking a potion, setting off an active prop
-        /// (or a trap): the item takes effect midway, then the hero stands again.</summary>
+        /// (or a trap): the item takes effect midway, then the hero stands again; of praying over a
+        /// fallen teammate; of raising the shield.</summary>
         public static IEnumerable<AnimationClip> HeroClips()
         {
             foreach (string state in new[] { "drinkPotion", "activeItem", "trapped" })
@@ -33,18 +35,38 @@ namespace Start
                 clip.AddEvent(new AnimationEvent { functionName = "UseItem", time = 0.3f });
                 yield return clip;
             }
+            // Praying over a fallen teammate lasts as long as the revive bar's run (5 s).
+            yield return new AnimationClip { name = "pray", length = 5f };
+            // The special action of a one-handed sword: the shield goes up and stays up while the key
+            // is held (the hero's code sends it back to idle when the key is let go).
+            yield return new AnimationClip { name = "specialAction", length = 0.5f };
         }
 
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
-        /// potion in the first room; and a slime in the hall.</summary>
+        /// potion and a sword in the first room; and a slime in the hall.</summary>
         public static void StartStage(GameStage stage)
         {
             // The stage's floor reaches up to the hall (monsters outside the floor are removed).
             stage.up_ground_y = 16f;
             stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 12f, 0f)));
+            // At the top of the hall, the gate to the endless DLC layer: it opens when the hall's
+            // monsters are all dead, if the DLC may be played.
+            StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f));
+            dlcWay.isToDLCLayer = true;
+            stage.exit_ways.Add(dlcWay);
+            GameObject gate = Obj("dlc_gate", stage.transform);
+            gate.transform.position = new Vector3(16f, 16f, 0f);
+            Anim(gate, "closed", "open", "opened", "close");
+            Gate dlcGate = gate.AddComponent<Gate>();
+            dlcGate.gateType = Gate.GateType.Closed;
+            dlcGate.stageWay = dlcWay;
+            gate.AddComponent<GateOpenWhenEnemiesOver>();
             // A potion on the floor of the first room, left of the spawn points.
             GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
+            // A sword on the floor of the first room, below the spawn points.
+            GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
+            sword.transform.SetParent(stage.transform.Find("entity/item"), true);
 
             // The master makes the stage's monsters over the network, so that every client has them.
             GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(16f, 12f, 0f), Quaternion.identity, 0);
@@ -125,6 +147,14 @@ namespace Start
             food.pickupDialog = Build.Text(type.ToString());
             return go;
         }
+
+        /// <summary>The glow over a hero being revived.</summary>
+        public static GameObject SavingEffect() => Engine.BuildAsset(() =>
+        {
+            GameObject go = Obj("character_saving_effect", null, typeof(SpriteRenderer));
+            Anim(go, "revive");
+            return go;
+        });
 
         /// <summary>A damage number: its text, and the clips that show it rising on either side and then
         /// free it for reuse.</summary>

@@ -38,6 +38,7 @@ namespace Start
             Hud.Register();
             Play.Register();
             Stations.Register();
+            Scenes.RegisterChallenge();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -99,7 +100,7 @@ namespace Start
         public static RuntimeAnimatorController HeroController()
         {
             var clips = new List<AnimationClip>();
-            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "pray", "revive" })
+            foreach (string state in new[] { "idle", "move", "run", "jump", "die", "revive" })
                 clips.Add(new AnimationClip { name = state, length = 0.5f });
             foreach (string state in new[] { "fellDown:1", "beAttackedA:0.3", "beAttackedB:0.3" })
             {
@@ -152,6 +153,10 @@ namespace Start
             Obj("Rfoot", noumenon, typeof(SpriteRenderer));
             GameObject shadow = Obj("shadow", hero.transform, typeof(BoxCollider2D), typeof(MoveCollideDetector));
             shadow.tag = "hero_shadow";
+            // The reach in which it finds a fallen teammate to revive.
+            BoxCollider2D reach = Obj("checkAnotherHero", hero.transform, typeof(BoxCollider2D), typeof(HeroCheckAnotherHero)).GetComponent<BoxCollider2D>();
+            reach.isTrigger = true;
+            reach.size = new Vector2(2f, 1f);
             Hero h = hero.AddComponent<Hero>();
             hero.AddComponent<HeroAnim>();
             hero.AddComponent<HumanAppearance>();
@@ -160,6 +165,7 @@ namespace Start
             h.initial_hp_max = 120;
             h.initial_attack = 10;
             h.initial_defence = 5;
+            h.character_saving_effect_prefab = Play.SavingEffect();
             h.initialWeaponList = new List<string> { "Short_Sword" };
             h.initialArmorList = new List<string> { "Leather_Armor" };
             return hero;
@@ -178,9 +184,11 @@ namespace Start
         /// what it puts on the hero who wears it.</summary>
         internal static GameObject Equip(string name, Equipment.EquipType type, Equipment.EquipCategory category)
         {
-            GameObject go = Obj(name, null, typeof(PhotonView), typeof(DropEntity));
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(DropEntity), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
-            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            // A hero standing on it may pick it up with the key.
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
             Equipment equip = go.AddComponent<Equipment>();
             equip.itemName = name;
             equip.index_str = name;

@@ -30,12 +30,20 @@ namespace Start
             SceneManager.Register("level1_hall_1", Hall);
             SceneManager.Register("GeniusUI", GeniusUI);
             SceneManager.Register("StartStage", StartStage);
+            SceneManager.Register("Dev", Dev);
+            SceneManager.Register("Support", Support);
+            SceneManager.Register("TestLoad", TestLoad);
+            SceneManager.Register("Trailer1", Trailer1);
+            SceneManager.Register("VideoGoblinTank", VideoGoblinTank);
+            SceneManager.Register("VideoPrisoner", VideoPrisoner);
             SceneManager.Register("StatisticUI", Statistics);
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
+            SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
+            RegisterDev();
             Prefabs.Register();
         }
 
@@ -192,8 +200,9 @@ namespace Start
             stage.entry_way = entry;
 
             SpawnPoints();
-            Play.StartStage(stage);
             Stations.StartStage(stage);
+            Play.StartStage(stage);
+            ChallengeNpc(stage);
         }
 
         /// <summary>The tutorial a new record plays after the prologue: the heroes spawn with their
