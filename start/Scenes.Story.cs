@@ -56,6 +56,7 @@ namespace Start
             // The name and text its tip shows a hero standing by it.
             box.itemName = Text("Chest");
             box.itemIntro = Text("Open it.");
+            Stations.HallStage(stage);
         }
     }
 }

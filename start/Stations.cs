@@ -100,8 +100,6 @@ namespace Start
                     dropConditions = new DropConditions { stageLevel = StageLevel.level_2, stageType = StageType.Normal },
                     type = type, category = type == Solvenex.Equipment.EquipType.WEAPON ? Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE : Solvenex.Equipment.EquipCategory.LIGHT,
                     manual_intor = Text(name.Replace('_', ' ')),
-                    // Out of the manual until found.
-                    visible = false,
                 };
                 return info;
             }
@@ -165,15 +163,21 @@ namespace Start
             Shop(other, new Vector3(-4f, Hall, 0f));
             EvilMage(other, new Vector3(-18f, Hall, 0f));
             CatMerchant(other, new Vector3(-24f, Hall, 0f));
-            Altar(other, new Vector3(12f, Hall, 0f));
-            FacialMachine(other, new Vector3(16f, Hall, 0f));
-            Guard(other, new Vector3(12f, UpperHall, 0f));
-            Enchanter(other, new Vector3(4f, UpperHall, 0f));
-            Smith(other, new Vector3(-2f, UpperHall, 0f));
-            Pedestals(other);
             Bandit(other, new Vector3(-27f, Hall, 0f));
-            Passerby(other, new Vector3(-20f, UpperHall, 0f));
+            Altar(other, new Vector3(-30f, Hall, 0f));
+            FacialMachine(other, new Vector3(-33f, Hall, 0f));
+            Pedestals(other);
             DefeatedPaladin(other, new Vector3(-25f, UpperHall, 0f));
+            Enchanter(other, new Vector3(-29f, UpperHall, 0f));
+            Smith(other, new Vector3(-33f, UpperHall, 0f));
+            Guard(other, new Vector3(-37f, UpperHall, 0f));
+        }
+
+        /// <summary>What a hall of the first level holds besides its chest: a passer-by, whose request
+        /// a saved run keeps in the stage's NPC states.</summary>
+        public static void HallStage(GameStage stage)
+        {
+            Passerby(stage.transform.Find("entity/other"), new Vector3(-4f, 0f, 0f));
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -205,7 +209,7 @@ namespace Start
         /// something of his (here always gear).</summary>
         static GameObject CatMerchant(Transform parent, Vector3 at)
         {
-            GameObject go = NpcBody("CatMerchant", parent, at, 904);
+            GameObject go = NpcBody("CatMerchant", parent, at, 940);
             go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines();
             CattinessMerchantNpcFunction cat = go.AddComponent<CattinessMerchantNpcFunction>();
             Trader(cat);
@@ -252,7 +256,7 @@ namespace Start
             return go;
         }
 
-        /// <summary>A passer-by: he asks for a short sword or 10 gold (or nothing), and gives gear back.</summary>
+        /// <summary>A passer-by: he asks for a healing potion or 10 gold (or nothing), and gives gear back.</summary>
         static GameObject Passerby(Transform parent, Vector3 at)
         {
             GameObject go = NpcBody("Passerby", parent, at, 908);
@@ -266,7 +270,7 @@ namespace Start
             passer.m_AskedItemEndDialog = Text("Thank you.");
             passer.m_refuseDialog = Text("Never mind.");
             passer.choiceObj = Engine.BuildAsset(() => Obj("DialogBoxSelection"));
-            passer.askedItemList = new List<Item> { Resources.Load<GameObject>("Short_Sword").GetComponent<Item>() };
+            passer.askedItemList = new List<Item> { Resources.Load<GameObject>("Lesser_Healing_Potion").GetComponent<Item>() };
             passer.askedMoneyValue = 10;
             passer.drop_potion_prob = passer.drop_active_props_prob = passer.drop_passive_common_prob = passer.drop_passive_treature_prob = 0;
             passer.drop_equip_prob = 100;

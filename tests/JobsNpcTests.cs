@@ -35,9 +35,24 @@ namespace Start.Tests
         {
             for (int i = 0; i < 400 && Mathf.Abs(hero.transform.position.y - y) > 0.2f; i++)
                 Program.Run(hero.transform.position.y < y ? "press UpArrow 2" : "press DownArrow 2");
-            for (int i = 0; i < 400 && Mathf.Abs(hero.transform.position.x - x) > 0.2f; i++)
+            for (int i = 0; i < 1000 && Mathf.Abs(hero.transform.position.x - x) > 0.2f; i++)
                 Program.Run(hero.transform.position.x < x ? "press RightArrow 2" : "press LeftArrow 2");
             Program.Run("frames 5");
+        }
+
+        /// <summary>Walks the hero to a spot by the NPC where it is in focus and no item lying
+        /// about is (the confirm key would pick that up first).</summary>
+        static void StandClearOfItems(Hero hero, Solvenex.Npc npc)
+        {
+            Program.Run("frames 120");
+            Vector3 at = npc.transform.position;
+            foreach (Vector2 spot in new[] { new Vector2(0.5f, 0), new Vector2(-0.5f, 0), new Vector2(0.9f, 0), new Vector2(-0.9f, 0), new Vector2(0.5f, 1.2f), new Vector2(0.5f, -1.2f) })
+            {
+                GoTo(hero, at.x + spot.x, at.y + spot.y);
+                if (hero.FocusNpc == npc && hero.FocusItemOnGround == null)
+                    return;
+            }
+            Assert.Fail("no spot by " + npc.name + " clear of items");
         }
 
         static int Money(Hero hero) => DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney();
@@ -210,13 +225,16 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(60);
-            GoTo(hero, -1.5f, 17);
+            GoTo(hero, -32.5f, 17);
             Assert.StartsWith("Smith", hero.FocusNpc?.name);
             int weapons = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
             AnswerOffer(hero, true);
             Assert.Equal(50, Money(hero));
             Assert.Equal(weapons + 1, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
-            // A second talk goes straight to the offer.
+            // A second talk goes straight to the offer; the hero stands by the smith clear of the
+            // weapon thrown out (it lands 1 to 3 steps away, where its roll sends it).
+            Solvenex.Npc smith = hero.FocusNpc;
+            StandClearOfItems(hero, smith);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120", "press Return", "frames 60" })
                 Program.Run(c);
             Assert.Equal(40, Money(hero));
@@ -229,7 +247,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
-            GoTo(hero, 4.5f, 17);
+            GoTo(hero, -28.5f, 17);
             Assert.StartsWith("Enchanter", hero.FocusNpc?.name);
             Solvenex.Npc enchanter = hero.FocusNpc;
             Assert.Equal(-1, hero.Weapon.EnchantAttributeIndex);
@@ -244,7 +262,7 @@ namespace Start.Tests
         public void AltarTradesHpForAttack()
         {
             Hero hero = ToStartStage();
-            GoTo(hero, 11.8f, 13);
+            GoTo(hero, -29.8f, 13);
             Altar altar = hero.FocusSceneItem as Altar;
             Assert.NotNull(altar);
             int hp = hero.propertiesInspector.CurrentHp, attack = hero.propertiesInspector.attack;
@@ -261,7 +279,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             hero.propertiesInspector.CurrentHp = 40;
-            GoTo(hero, 11.8f, 13);
+            GoTo(hero, -29.8f, 13);
             Altar altar = hero.FocusSceneItem as Altar;
             Program.Run("press Return");
             Program.Run("frames 60");
@@ -276,7 +294,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(12);
-            GoTo(hero, 15.8f, 13);
+            GoTo(hero, -32.8f, 13);
             Assert.IsType<FacialMachine>(hero.FocusSceneItem);
             HumanAppearance look = hero.GetComponent<HumanAppearance>();
             int dna = look.DNA;
@@ -292,7 +310,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage("roundup");
             hero.propertiesInspector.CurrentHp = 10;
-            GoTo(hero, 11.5f, 17);
+            GoTo(hero, -36.5f, 17);
             Assert.StartsWith("Guard", hero.FocusNpc?.name);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
                 Program.Run(c);
@@ -305,7 +323,7 @@ namespace Start.Tests
         public void GuardAbsentInFirstRound()
         {
             Hero hero = ToStartStage();
-            GoTo(hero, 11.5f, 17);
+            GoTo(hero, -36.5f, 17);
             Assert.Null(hero.FocusNpc);
         }
 
@@ -419,42 +437,103 @@ namespace Start.Tests
 
         static int GearNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Equipment>().Count(e => (e.transform.position - at).magnitude < 2);
 
-        /// <summary>Job 5: the passer-by asks for what his roll gives (the short sword the hero holds, or
-        /// 10 gold); given it, he takes it and throws out gear for the hero.</summary>
-        [Fact]
-        public void TradeWithPasserby()
+        /// <summary>Continue of the start's saved run (start/Saves/continue) into its first-level hall,
+        /// where the save's stage NPC states hold the passer-by's request (PasserbyNpcFunction packs
+        /// it: 1, the asked item's index, the kind of request, got it, gave back); then to him.</summary>
+        static Solvenex.Npc ContinueToPasserby(int request, bool potion = false)
         {
-            Hero hero = ToStartStage();
-            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(20);
-            GoTo(hero, -19.5f, 17);
-            Solvenex.Npc passer = hero.FocusNpc;
-            Assert.StartsWith("Passerby", passer?.name);
-            int gear = GearNear(passer.transform.position);
-            // Greeting, the request (a coloured item name types out slowly), the choice box, give,
-            // the thanks, the gift.
+            string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Saves", "continue", "PlayerPrefs.json")));
+            var profile = System.Text.Json.Nodes.JsonNode.Parse((string)prefs["string"]["profile"]);
+            profile["profile"]["stageNPCState"]["Passerby_other_level_1_1"] = request;
+            if (potion)
+                profile["profile"]["hero_list"][0]["item_dict"]["Lesser_Healing_Potion"] = 1;
+            prefs["string"]["profile"] = profile.ToJsonString();
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 900" })
+                Program.Run(c);
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            GoTo(hero, -3.5f, 0);
+            Assert.StartsWith("Passerby", hero.FocusNpc?.name);
+            return hero.FocusNpc;
+        }
+
+        /// <summary>Talks to the passer-by up to his request (a coloured item name types out slowly)
+        /// and gives it or not; then the thanks and his gift, or his answer.</summary>
+        static string AnswerPasserby(Solvenex.Npc passer, bool give)
+        {
             foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 600" })
                 Program.Run(c);
             string request = Said(passer.dialogBox).Replace("<color=#CC0000FF>", "").Replace("</color>", "");
-            bool asksGold = request.Contains("10 gold");
-            Assert.True(asksGold || request.Contains("Short Sword"), request);
-            foreach (string c in new[] { "press Return", "frames 30", "press UpArrow", "press Return", "frames 300", "press Return", "frames 60" })
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            if (give)
+                Program.Run("press UpArrow");
+            foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 60" })
                 Program.Run(c);
-            Assert.Equal(asksGold ? 10 : 20, Money(hero));
-            Assert.Equal(asksGold, hero.Weapon != null);
+            return request;
+        }
+
+        static Hero Hero => DDSystem.Instance.GetLocalPlayer();
+
+        /// <summary>Job 5: the passer-by who asks for 10 gold takes it when given and throws out gear
+        /// for the hero; the stage's NPC state keeps that he got it and gave back.</summary>
+        [Fact]
+        public void TradeWithPasserby()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10100);
+            int gear = GearNear(passer.transform.position);
+            Assert.Equal(150, Money(Hero));
+            Assert.Equal("Could you spare me 10 gold?", AnswerPasserby(passer, true));
+            Assert.Equal(140, Money(Hero));
+            Assert.Equal("Short_Sword", Hero.Weapon?.itemName);
             Assert.Equal(gear + 1, GearNear(passer.transform.position));
+            Assert.Equal(10111, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState(passer.name));
+        }
+
+        static BagSystem Bag => DDSystem.Instance.bagMgr.GetBagSystem(Hero.NetId);
+
+        /// <summary>The passer-by who asks for the first item of his list (a healing potion) takes it
+        /// from the hero's bag.</summary>
+        [Fact]
+        public void PasserbyTakesTheAskedItem()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10000, potion: true);
+            Assert.True(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
+            int gear = GearNear(passer.transform.position);
+            AnswerPasserby(passer, true);
+            Assert.False(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
+            Assert.Equal(150, Money(Hero));
+            Assert.Equal(gear + 1, GearNear(passer.transform.position));
+        }
+
+        /// <summary>Without the asked item the hero can't give it: the passer-by says so and gives nothing.</summary>
+        [Fact]
+        public void PasserbyWithoutTheAskedItem()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10000);
+            int gear = GearNear(passer.transform.position);
+            AnswerPasserby(passer, true);
+            Assert.StartsWith("You have no", Said(passer.dialogBox));
+            Assert.Equal(gear, GearNear(passer.transform.position));
+            Assert.Equal(10000, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState(passer.name));
         }
 
         /// <summary>Refused, the passer-by takes nothing and gives nothing.</summary>
         [Fact]
         public void PasserbyRefused()
         {
-            Hero hero = ToStartStage();
-            GoTo(hero, -19.5f, 17);
-            Solvenex.Npc passer = hero.FocusNpc;
+            Solvenex.Npc passer = ContinueToPasserby(10100);
             int gear = GearNear(passer.transform.position);
-            AnswerOffer(hero, false);
+            AnswerPasserby(passer, false);
             Assert.Equal("Never mind.", Said(passer.dialogBox));
-            Assert.Equal("Short_Sword", hero.Weapon?.itemName);
+            Assert.Equal(150, Money(Hero));
             Assert.Equal(gear, GearNear(passer.transform.position));
         }
 
