@@ -136,7 +136,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "blood_spread_effect", "colorExplodeEffect" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "blood_spread_effect", "colorExplodeEffect", "beHit", "attackImpact" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {

@@ -73,6 +73,7 @@ namespace Start
                 action.icon = Resources.Load<Sprite>("Actions/" + attacks[i]);
                 action.Damage = damage[i];
                 action.Damage_Factor = 1f;
+                action.attack_effect = string.Empty;   // no effect of its own: what is hit shows its plain one
             }
             return mgr;
         }

@@ -236,6 +236,7 @@ namespace Start
             trigger.isTrigger = true;
             trigger.size = new Vector2(1, 4);
             way.AddComponent<Chapter2_StageGateCollider>();
+            Stations.TutorStage(stage);
         }
 
         /// <summary>A stage camera: the camera control follows the heroes, the effects fade it.</summary>

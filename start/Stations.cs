@@ -171,6 +171,7 @@ namespace Start
             Enchanter(other, new Vector3(-29f, UpperHall, 0f));
             Smith(other, new Vector3(-33f, UpperHall, 0f));
             Guard(other, new Vector3(-37f, UpperHall, 0f));
+            CagedPrisoner(other, new Vector3(-41f, Hall, 0f));
         }
 
         /// <summary>What a hall of the first level holds besides its chest: a passer-by, whose request
@@ -178,6 +179,59 @@ namespace Start
         public static void HallStage(GameStage stage)
         {
             Passerby(stage.transform.Find("entity/other"), new Vector3(-4f, 0f, 0f));
+        }
+
+        /// <summary>What the tutorial holds past its gate: the mysterious man, who on a record's first
+        /// run opens the gate on once every hero has a weapon.</summary>
+        public static void TutorStage(GameStage stage)
+        {
+            Transform other = stage.transform.Find("entity/other");
+            GameObject door = Obj("mystery_gate", other);
+            door.transform.position = new Vector3(46f, 0f, 0f);
+            Anim(door, "closed", "open", "opened", "close");
+            Gate gate = door.AddComponent<Gate>();
+            gate.gateType = Solvenex.Gate.GateType.Closed;
+
+            GameObject go = NpcBody("MysteryMan", other, new Vector3(40f, 0f, 0f), 941);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Go on.");
+            MisteryNpcFunction mystery = go.AddComponent<MisteryNpcFunction>();
+            mystery.m_firstMeetDialog = Lines("Psst. Over here.");
+            mystery.m_withoutWeaponDialog = Lines("Not without a weapon.");
+            mystery.m_choiceDiaolog = Text("Shall I open the gate?");
+            mystery.m_selectionDialog = Lines("Yes", "No");
+            mystery.m_openDoorDialog = Text("There you go.");
+            mystery.m_refuseDialog = Text("As you wish.");
+            mystery.choiceObj = Engine.BuildAsset(() => Obj("DialogBoxSelection"));
+            mystery.gate = gate;
+        }
+
+        /// <summary>A prisoner locked in a wooden cage: while it stands he does not notice the heroes
+        /// and can't be talked to; a blow of a hero's weapon breaks it and frees him.</summary>
+        static void CagedPrisoner(Transform parent, Vector3 at)
+        {
+            Transform group = Obj("caged_prisoner", parent).transform;
+            group.position = at;
+            GameObject cage = View(Obj("cage", group), 942);
+            cage.transform.position = at;
+            Obj("noumenon", cage.transform, typeof(SpriteRenderer), typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 2f);
+            Obj("shadow", cage.transform, typeof(SpriteRenderer), typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.6f);
+            // The range the blows land in.
+            BoxCollider2D hit = Obj("hit", cage.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            hit.isTrigger = true;
+            hit.size = new Vector2(1.5f, 2f);
+            hit.gameObject.AddComponent<BreakableEntityCollideDetector>();
+            BreakableEntity wood = cage.AddComponent<BreakableEntity>();
+            wood.m_blood = 1;
+            wood.break_effect_name = string.Empty;
+            wood.m_breakFragmentList = new List<GameObject>();
+            wood.m_beAttackedFragmentList = new List<GameObject>();
+            CageCanBeAtk lock_ = cage.AddComponent<CageCanBeAtk>();
+
+            GameObject prisoner = NpcBody("CagedPrisoner", group, at, 943);
+            prisoner.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Thank you for freeing me!");
+            prisoner.AddComponent<NpcFunction>();
+            lock_.npc = prisoner.GetComponent<Solvenex.Npc>();
+            lock_.npc.cage_obj = lock_;
         }
 
         /// <summary>A prisoner who says two lines (Npc, its plain function and the range it notices heroes in).</summary>
@@ -244,14 +298,14 @@ namespace Start
         }
 
         /// <summary>The guard, there in the second round: meeting him heals a hero up to half his HP
-        /// (his supplies and props are left out: their prefabs are not built).</summary>
+        /// and he throws out two supplies (food); his active props are left out (none is built).</summary>
         static GameObject Guard(Transform parent, Vector3 at)
         {
             GameObject go = NpcBody("Guard", parent, at, 907);
             go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Stay safe.");
             GuardNpcFunction guard = go.AddComponent<GuardNpcFunction>();
             guard.m_firstMeetDialog = Lines("You look hurt. Let me help.");
-            guard.supply_num = 0;
+            guard.supply_num = 2;
             guard.act_props_num = 0;
             return go;
         }

@@ -304,17 +304,23 @@ namespace Start.Tests
             Assert.NotEqual(dna, look.DNA);
         }
 
-        /// <summary>Job 6: in the second round, meeting the guard heals a hero up to half his HP, once.</summary>
+        static int SuppliesNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Supply>().Count(e => (e.transform.position - at).magnitude < 4);
+
+        /// <summary>Job 6: in the second round, meeting the guard heals a hero up to half his HP, once,
+        /// and he throws out his supplies.</summary>
         [Fact]
         public void GuardHealsOnFirstMeeting()
         {
             Hero hero = ToStartStage("roundup");
             hero.propertiesInspector.CurrentHp = 10;
             GoTo(hero, -36.5f, 17);
-            Assert.StartsWith("Guard", hero.FocusNpc?.name);
+            Solvenex.Npc guard = hero.FocusNpc;
+            Assert.StartsWith("Guard", guard?.name);
+            int supplies = SuppliesNear(guard.transform.position);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
                 Program.Run(c);
             Assert.Equal((int)(0.5f * hero.propertiesInspector.maxHp), hero.propertiesInspector.CurrentHp);
+            Assert.Equal(supplies + 2, SuppliesNear(guard.transform.position));
             Assert.True(hero.FocusNpc.GetComponent<GuardNpcFunction>().m_isMeet);
         }
 
@@ -535,6 +541,85 @@ namespace Start.Tests
             Assert.Equal("Never mind.", Said(passer.dialogBox));
             Assert.Equal(150, Money(Hero));
             Assert.Equal(gear, GearNear(passer.transform.position));
+        }
+
+        /// <summary>A new record from a fresh data folder: the prologue, then the tutorial, through its
+        /// gate and on to the mysterious man past it.</summary>
+        static Solvenex.Npc NewRecordToMysteryMan()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            // Single player, the first slot, play; the prologue's ten seconds; the tutorial.
+            foreach (string c in new[] { "frames 300", "press Return", "frames 30", "press Return", "frames 300", "press Return", "frames 30", "press Return", "frames 120", "frames 660", "frames 480" })
+                Program.Run(c);
+            Assert.Equal("chapter2_scene1_tutor", SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            for (int i = 0; i < 20 && hero.transform.position.x < 25; i++)
+                Program.Run("press RightArrow 30");
+            GoTo(hero, 40.5f, 0);
+            Assert.Equal("MysteryMan", hero.FocusNpc?.name);
+            return hero.FocusNpc;
+        }
+
+        /// <summary>Job 6: on a record's first run the mysterious man offers to open the gate; with a
+        /// weapon in every hero's hand, yes opens it, and he keeps to his plain line after.</summary>
+        [Fact]
+        public void MysteryManOpensTheGate()
+        {
+            Solvenex.Npc man = NewRecordToMysteryMan();
+            Gate gate = man.GetComponent<MisteryNpcFunction>().gate;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "frames 10", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("There you go.", Said(man.dialogBox));
+            Assert.False(gate.isOpen);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.True(gate.isOpen);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("Go on.", Said(man.dialogBox));
+        }
+
+        /// <summary>Refused, he leaves the gate shut.</summary>
+        [Fact]
+        public void MysteryManRefused()
+        {
+            Solvenex.Npc man = NewRecordToMysteryMan();
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("As you wish.", Said(man.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.False(man.GetComponent<MisteryNpcFunction>().gate.isOpen);
+        }
+
+        /// <summary>Job 6: a caged prisoner can't be talked to; the hero strikes the cage with K, it
+        /// breaks and frees him, and then he talks.</summary>
+        [Fact]
+        public void BreakingTheCageFreesThePrisoner()
+        {
+            Hero hero = ToStartStage();
+            Solvenex.Npc prisoner = GameObject.Find("CagedPrisoner").GetComponent<Solvenex.Npc>();
+            BreakableEntity cage = prisoner.cage_obj.GetComponent<BreakableEntity>();
+            GoTo(hero, -40.5f, 13);
+            Assert.Null(hero.FocusNpc);
+            for (int i = 0; i < 10 && !cage.IsBreak; i++)
+            {
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.True(cage.IsBreak);
+            Program.Run("frames 30");
+            GoTo(hero, -38f, 13);
+            GoTo(hero, -40.5f, 13);
+            Assert.Same(prisoner, hero.FocusNpc);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("Thank you for freeing me!", Said(prisoner.dialogBox));
         }
 
         /// <summary>Job 6: in the second round the defeated paladin is in the hall and tells his tale;
