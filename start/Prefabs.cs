@@ -238,6 +238,7 @@ namespace Start
                 genius.child_list = new List<Genius>();
                 mgr.sync_genius_list.Add(genius);
             }
+            Stations.Geniuses(mgr);
             return record;
         });
 

@@ -172,6 +172,9 @@ namespace Start
             Smith(other, new Vector3(-33f, UpperHall, 0f));
             Guard(other, new Vector3(-37f, UpperHall, 0f));
             CagedPrisoner(other, new Vector3(-41f, Hall, 0f));
+            WeaponKeeper(other, new Vector3(-42f, UpperHall, 0f));
+            ItemsKeeper(other, new Vector3(-45f, Hall, 0f));
+            Alchemist(other, new Vector3(-54f, UpperHall, 0f));
         }
 
         /// <summary>What a hall of the first level holds besides its chest: a passer-by, whose request
@@ -179,6 +182,76 @@ namespace Start
         public static void HallStage(GameStage stage)
         {
             Passerby(stage.transform.Find("entity/other"), new Vector3(-4f, 0f, 0f));
+        }
+
+        /// <summary>The talents that bring the gift NPCs, the second to fourth geniuses of the first
+        /// tree: the weapon keeper (a pedestal of his a level), the thief (a chest of his a level) and
+        /// the alchemist (a potion from her crucible).</summary>
+        public static void Geniuses(GeniusMgr mgr)
+        {
+            Transform tree = mgr.transform.GetChild(0);
+            void Unlock(NPCType type, int index, string name, string intro)
+            {
+                NPCUnLockGenius genius = Obj(type + "Npc_Genius", tree, typeof(NPCUnLockGenius)).GetComponent<NPCUnLockGenius>();
+                genius.index = index;
+                genius.type = type;
+                genius.layer = GeniusLayer.Layer_1;
+                genius.genius_name = Text(name);
+                genius.genius_intro = Text(intro);
+                Set(genius, "max_level", (CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)3);
+                Set(genius, "levelup_soul_num", new List<CodeStage.AntiCheat.ObscuredTypes.ObscuredInt> { 10, 20, 30 });
+                genius.parent_list = new List<Genius>();
+                genius.child_list = new List<Genius>();
+                mgr.sync_genius_list.Add(genius);
+            }
+            Unlock(NPCType.Weapon, 1, "Blacksmith's friend", "{0} of the smith's pedestals hold a weapon\\n{1} now");
+            Unlock(NPCType.Treature, 2, "Thief's friend", "{0} of the thief's chests\\n{1} now");
+            Unlock(NPCType.Potion, 3, "Alchemist's friend", "The alchemist is there\\n{1} now");
+        }
+
+        /// <summary>The weapon keeper at the hall's far back with his three pedestals, as many of
+        /// them holding a first-level weapon as his talent's level says (none without it: then he
+        /// and they are out of the hall).</summary>
+        static void WeaponKeeper(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("npc_weaponKeeper", parent, at, 944);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Take one, friend.");
+            WeaponNpcFunction keeper = go.AddComponent<WeaponNpcFunction>();
+            keeper.m_firstMeetDialog = Lines("You helped me once. These are yours.");
+            keeper.m_pedestal = new List<GameObject>();
+            for (int i = 0; i < 3; i++)
+            {
+                GameObject stand = View(Obj("weapon_pedestal_" + i, parent), 945 + i);
+                stand.transform.position = at + new Vector3(-2.5f * (i + 1), 0f, 0f);
+                Obj("noumenon", stand.transform, typeof(SpriteRenderer));
+                keeper.m_pedestal.Add(stand);
+            }
+        }
+
+        /// <summary>The thief at the hall's far end with his two chests, as many of them there as his
+        /// talent's level says.</summary>
+        static void ItemsKeeper(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("npc_itemsKeeper", parent, at, 948);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Help yourself.");
+            ItemsNpcFunction keeper = go.AddComponent<ItemsNpcFunction>();
+            keeper.m_firstMeetDialog = Lines("I owe you. Open them.");
+            keeper.m_chestList = new List<Chest>();
+            for (int i = 0; i < 2; i++)
+                keeper.m_chestList.Add(Chest(parent, at + new Vector3(-2.5f * (i + 1), 0f, 0f), 949 + i));
+        }
+
+        /// <summary>The alchemist at the hall's far end by her crucible: when her talent is learned,
+        /// meeting her the first time makes the crucible throw out a potion for the hero.</summary>
+        static void Alchemist(Transform parent, Vector3 at)
+        {
+            GameObject go = NpcBody("npc_alchemist", parent, at, 951);
+            go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Drink wisely.");
+            AlchemistNpcFunction alchemist = go.AddComponent<AlchemistNpcFunction>();
+            alchemist.m_firstMeetDialog = Lines("A brew for my saviour.");
+            GameObject crucible = Obj("crucible", parent, typeof(SpriteRenderer));
+            crucible.transform.position = at + new Vector3(-2f, 0f, 0f);
+            alchemist.crucible = crucible;
         }
 
         /// <summary>What the tutorial holds past its gate: the mysterious man, who on a record's first
@@ -396,9 +469,9 @@ namespace Start
 
         /// <summary>A chest that drops coins: closed, opening and opened looks, and the range a hero
         /// opens it from.</summary>
-        static Chest Chest(Transform parent, Vector3 at)
+        static Chest Chest(Transform parent, Vector3 at, int viewID = 902)
         {
-            GameObject go = View(Obj("chest", parent), 902);
+            GameObject go = View(Obj("chest", parent), viewID);
             go.transform.position = at;
             Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(SpriteRenderer));
             Obj("shadow", go.transform, typeof(BoxCollider2D));

@@ -13,11 +13,19 @@ namespace Start.Tests
     public class JobsNpcTests
     {
         /// <summary>The start's way from the main menu to the start stage, on a returning record.</summary>
-        static Hero ToStartStage(string save = "returning")
+        static Hero ToStartStage(string save = "returning", Action<System.Text.Json.Nodes.JsonNode> editRecord = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            if (editRecord != null)
+            {
+                var prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "PlayerPrefs.json")));
+                var data = System.Text.Json.Nodes.JsonNode.Parse((string)prefs["string"]["data"]);
+                editRecord(data["record"][0]);
+                prefs["string"]["data"] = data.ToJsonString();
+                File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
+            }
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Engine.Reset();
             Scenes.Register();
@@ -620,6 +628,61 @@ namespace Start.Tests
             Program.Run("press Return");
             Program.Run("frames 120");
             Assert.Equal("Thank you for freeing me!", Said(prisoner.dialogBox));
+        }
+
+        /// <summary>Job 6: with his talent learned (level 1), the weapon keeper is in the hall and the
+        /// first of his pedestals holds a first-level weapon; the others are put away.</summary>
+        [Fact]
+        public void WeaponKeeperPutsOutAWeaponForHisTalent()
+        {
+            ToStartStage(editRecord: r => Talent(r, 1));
+            WeaponNpcFunction keeper = GameObject.Find("npc_weaponKeeper").GetComponent<WeaponNpcFunction>();
+            Assert.Equal(1, keeper.m_showPedestal_num);
+            Assert.Equal("Short_Sword", keeper.m_pedestal[0].GetComponentInChildren<Equipment>()?.itemName);
+            Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[1].transform.localPosition);
+            Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[2].transform.localPosition);
+            Assert.NotEqual(new Vector3(200, 200, 0), keeper.transform.localPosition);
+        }
+
+        /// <summary>Without the talent the weapon keeper and his pedestals are out of the hall.</summary>
+        [Fact]
+        public void WeaponKeeperAbsentWithoutHisTalent()
+        {
+            ToStartStage();
+            WeaponNpcFunction keeper = GameObject.Find("npc_weaponKeeper").GetComponent<WeaponNpcFunction>();
+            Assert.Equal(new Vector3(200, 200, 0), keeper.transform.localPosition);
+            Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[0].transform.localPosition);
+        }
+
+        static void Talent(System.Text.Json.Nodes.JsonNode record, int index) =>
+            record["genius"]["tree_list"][0]["genius_list"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"index\":" + index + ",\"level\":1}]");
+
+        /// <summary>Job 6: with his talent learned (level 1), the thief keeps one of his two chests in
+        /// the hall; the other is put away.</summary>
+        [Fact]
+        public void ThiefKeepsAChestForHisTalent()
+        {
+            ToStartStage(editRecord: r => Talent(r, 2));
+            ItemsNpcFunction thief = GameObject.Find("npc_itemsKeeper").GetComponent<ItemsNpcFunction>();
+            Assert.Equal(1, thief.m_showChest_num);
+            Assert.NotEqual(new Vector3(300, 300, 0), thief.m_chestList[0].transform.localPosition);
+            Assert.Equal(new Vector3(300, 300, 0), thief.m_chestList[1].transform.localPosition);
+        }
+
+        /// <summary>Job 6: with her talent learned, meeting the alchemist the first time makes her
+        /// crucible throw out a potion, once.</summary>
+        [Fact]
+        public void AlchemistGivesAPotionOnFirstMeeting()
+        {
+            Hero hero = ToStartStage(editRecord: r => Talent(r, 3));
+            GoTo(hero, -53.5f, 17);
+            Solvenex.Npc alchemist = hero.FocusNpc;
+            Assert.Equal("npc_alchemist", alchemist?.name);
+            int potions = UnityEngine.Object.FindObjectsOfType<Potion>().Length;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal(potions + 1, UnityEngine.Object.FindObjectsOfType<Potion>().Length);
+            Assert.True(alchemist.GetComponent<AlchemistNpcFunction>().m_isMeet);
         }
 
         /// <summary>Job 6: in the second round the defeated paladin is in the hall and tells his tale;
