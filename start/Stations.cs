@@ -184,12 +184,12 @@ namespace Start
             Passerby(stage.transform.Find("entity/other"), new Vector3(-4f, 0f, 0f));
         }
 
-        /// <summary>The talents that bring the gift NPCs, the second to fourth geniuses of the first
+        /// <summary>The talents that bring the gift NPCs, the second to fourth geniuses of the second
         /// tree: the weapon keeper (a pedestal of his a level), the thief (a chest of his a level) and
         /// the alchemist (a potion from her crucible).</summary>
         public static void Geniuses(GeniusMgr mgr)
         {
-            Transform tree = mgr.transform.GetChild(0);
+            Transform tree = mgr.transform.GetChild(1);
             void Unlock(NPCType type, int index, string name, string intro)
             {
                 NPCUnLockGenius genius = Obj(type + "Npc_Genius", tree, typeof(NPCUnLockGenius)).GetComponent<NPCUnLockGenius>();

@@ -655,7 +655,7 @@ namespace Start.Tests
         }
 
         static void Talent(System.Text.Json.Nodes.JsonNode record, int index) =>
-            record["genius"]["tree_list"][0]["genius_list"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"index\":" + index + ",\"level\":1}]");
+            record["genius"]["tree_list"][1]["genius_list"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"index\":" + index + ",\"level\":1}]");
 
         /// <summary>Job 6: with his talent learned (level 1), the thief keeps one of his two chests in
         /// the hall; the other is put away.</summary>
