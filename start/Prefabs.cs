@@ -37,9 +37,9 @@ namespace Start
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Play.Register();
             Stations.Register();
             Scenes.RegisterChallenge();
-            Play.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -74,6 +74,7 @@ namespace Start
                 action.icon = Resources.Load<Sprite>("Actions/" + attacks[i]);
                 action.Damage = damage[i];
                 action.Damage_Factor = 1f;
+                action.attack_effect = string.Empty;   // no effect of its own: what is hit shows its plain one
             }
             Play.EmptyHand(mgr.transform);
             return mgr;
@@ -241,6 +242,7 @@ namespace Start
                 genius.child_list = new List<Genius>();
                 mgr.sync_genius_list.Add(genius);
             }
+            Stations.Geniuses(mgr);
             return record;
         });
 

@@ -58,6 +58,7 @@ namespace Start
             box.itemIntro = Text("Open it.");
             SpearTrap(stage, new Vector3(2f, -4f, 0f));
             HallEnchanter(stage);
+            Stations.HallStage(stage);
         }
     }
 }

@@ -109,7 +109,7 @@ namespace Start
         {
             GameObject system = View(Obj("system"), 1);
             Transform t = system.transform;
-            Obj("AttributesMgr", t, typeof(AttributesMgr));
+            Stations.Attributes(Obj("AttributesMgr", t, typeof(AttributesMgr)).GetComponent<AttributesMgr>());
             Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
             Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
@@ -240,6 +240,7 @@ namespace Start
             trigger.isTrigger = true;
             trigger.size = new Vector2(1, 4);
             way.AddComponent<Chapter2_StageGateCollider>();
+            Stations.TutorStage(stage);
         }
 
         /// <summary>A stage camera: the camera control follows the heroes, the effects fade it.</summary>
