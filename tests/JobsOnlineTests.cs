@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Solvenex;
 using TMPro;
 using UnityEngine;
@@ -11,8 +12,15 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
-    public class JobsOnlineTests
+    public class JobsOnlineTests : IDisposable
     {
+        /// <summary>Pads plugged in stay plugged in across the engine's reset: the next test finds none.</summary>
+        public void Dispose()
+        {
+            foreach (InControl.InputDevice pad in InControl.InputManager.Devices.ToArray())
+                InControl.InputManager.DetachDevice(pad);
+        }
+
         /// <summary>From a fresh start to the online lobby with a record picked: main menu → start game →
         /// online co-op; the regions are pinged, the best one joined, then the first record is played.</summary>
         static UIGameLobby OpenLobby(string recentPlayers = null)
@@ -33,6 +41,8 @@ namespace Game.Tests
             Engine.Reset();
             // The world goes without OnDestroy, so the input subject would still hold the last test's menus.
             typeof(InputListeningSub).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // The settings too are a plain static: a new launch reads them from its own (empty) data folder.
+            typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             if (recentPlayers != null)
                 PlayerPrefs.SetString("RecentPlayerList", recentPlayers);
             Start.Scenes.Register();
@@ -208,6 +218,10 @@ namespace Game.Tests
             // The friend's room is on the friend's side; this server holds only this player.
             Assert.Equal("eu", PhotonNetwork.CloudRegion.ToString());
             Assert.Equal(string.Format(UITextCtrl.Instance.without_room_str[GameSettingMgr.singleton.language], "Friend Room"), CoverTips());
+
+            // Two seconds on, the cover (down since the record was picked) takes the player back to the menu.
+            Run("frames 300");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -261,6 +275,36 @@ namespace Game.Tests
             Assert.False(GameDataPersistance.IsHadSaveDialog());
         }
     
+        [Fact]
+        public void ThePadsVoiceButtonTurnsTheMicOnAndOffInTheRoom()
+        {
+            OpenLobby();
+            CreateRoom("Room One");
+            Run("pad 1", "frames 2");
+
+            // The first seat of the room's menu input is the first pad; its voice button is control 55.
+            Run("pad 1 Control55", "frames 2");
+            Assert.True(GameSettingMgr.singleton.isOpenMic);
+            Assert.Contains("\"isOpenMic\":true", GameDataPersistance.GetGameSetting());
+
+            Run("pad 1 Control55", "frames 2");
+            Assert.False(GameSettingMgr.singleton.isOpenMic);
+            Assert.Contains("\"isOpenMic\":false", GameDataPersistance.GetGameSetting());
+        }
+
+        [Fact]
+        public void AConnectionLostInTheLobbyIsMadeAgainByTheNextJoin()
+        {
+            OpenLobby();
+
+            Run("drop", "frames 10");
+            Assert.False(PhotonNetwork.connected);
+
+            Run("press DownArrow", "press Return", "frames 120");
+            Assert.True(PhotonNetwork.inRoom);
+            Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
+        }
+
         [Fact]
         public void ALostConnectionInTheRoomGoesBackToTheLobbyAndReconnects()
         {
