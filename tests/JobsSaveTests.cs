@@ -20,9 +20,6 @@ namespace Start.Tests
 
         public JobsSaveTests()
         {
-            // Another test's run still going ends first, saving into its own folder, not over the
-            // saves written here.
-            Program.Shutdown();
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Environment.SetEnvironmentVariable("STEAM_USER_ID", null);

@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Xunit;
+using Xunit.Sdk;
 
 // The engine stand-in keeps one world in static state: tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Game.Tests.EndRunAfterTest]
 
 namespace Game.Tests
 {
@@ -17,5 +20,13 @@ namespace Game.Tests
             if (Environment.GetEnvironmentVariable("GAME_DATA_DIR") == null)
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "solvenex-tests-" + Environment.ProcessId));
         }
+    }
+
+    /// <summary>A test's run ends with the test, saving into that test's own folder, not into the
+    /// next test's.</summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    sealed class EndRunAfterTestAttribute : BeforeAfterTestAttribute
+    {
+        public override void After(MethodInfo methodUnderTest) => Start.Program.Shutdown();
     }
 }
