@@ -39,14 +39,13 @@ namespace UnityEngine
             return list;
         }
 
-        static bool Meets(Collider2D a, Rigidbody2D ba, Collider2D b, Rigidbody2D bb)
+        static bool Meets(Collider2D a, Rigidbody2D ba, Bounds x, Collider2D b, Rigidbody2D bb, Bounds y)
         {
             if (!a.isTrigger && !b.isTrigger) return false;   // only trigger pairs send callbacks here
             if (ba == null && bb == null) return false;         // a pair needs one body
             if (ba != null && ReferenceEquals(ba, bb)) return false; // colliders of one body don't meet
             if ((ba != null && !ba.simulated) || (bb != null && !bb.simulated)) return false;
             if (ignoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31]) return false;
-            Bounds x = a.bounds, y = b.bounds;
             return x.min.x <= y.max.x && y.min.x <= x.max.x && x.min.y <= y.max.y && y.min.y <= x.max.y;
         }
 
@@ -61,13 +60,18 @@ namespace UnityEngine
 
             List<Collider2D> cols = LiveColliders();
             var bodies = new Rigidbody2D[cols.Count];
-            for (int i = 0; i < cols.Count; i++) bodies[i] = cols[i].attachedRigidbody;
+            var boxes = new Bounds[cols.Count];
+            for (int i = 0; i < cols.Count; i++)
+            {
+                bodies[i] = cols[i].attachedRigidbody;
+                boxes[i] = cols[i].bounds;
+            }
 
             var now = new List<Pair>();
             var nowSet = new HashSet<Pair>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
-                    if (Meets(cols[i], bodies[i], cols[j], bodies[j]))
+                    if (Meets(cols[i], bodies[i], boxes[i], cols[j], bodies[j], boxes[j]))
                     {
                         var p = new Pair(cols[i], cols[j]);
                         if (nowSet.Add(p)) now.Add(p);
