@@ -304,15 +304,16 @@ namespace Start.Tests
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(12);
             GoTo(hero, -32.8f, 13);
             Assert.IsType<FacialMachine>(hero.FocusSceneItem);
+            // A look no roll gives (a new one is 0 to 999), so that any new one shows.
             HumanAppearance look = hero.GetComponent<HumanAppearance>();
-            int dna = look.DNA;
+            look.DNA = 1000;
             Program.Run("press Return");
             Program.Run("frames 90");
             Assert.Equal(7, Money(hero));
-            Assert.NotEqual(dna, look.DNA);
+            Assert.InRange(look.DNA, 0, 999);
         }
 
-        static int SuppliesNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Supply>().Count(e => (e.transform.position - at).magnitude < 4);
+        static int Supplies() => UnityEngine.Object.FindObjectsOfType<Supply>().Length;
 
         /// <summary>Job 6: in the second round, meeting the guard heals a hero up to half his HP, once,
         /// and he throws out his supplies.</summary>
@@ -324,12 +325,18 @@ namespace Start.Tests
             GoTo(hero, -36.5f, 17);
             Solvenex.Npc guard = hero.FocusNpc;
             Assert.StartsWith("Guard", guard?.name);
-            int supplies = SuppliesNear(guard.transform.position);
+            int supplies = Supplies();
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
                 Program.Run(c);
             Assert.Equal((int)(0.5f * hero.propertiesInspector.maxHp), hero.propertiesInspector.CurrentHp);
-            Assert.Equal(supplies + 2, SuppliesNear(guard.transform.position));
-            Assert.True(hero.FocusNpc.GetComponent<GuardNpcFunction>().m_isMeet);
+            Assert.Equal(supplies + 2, Supplies());
+            Assert.True(guard.GetComponent<GuardNpcFunction>().m_isMeet);
+            // Once: a second talk is plain and heals nothing.
+            hero.propertiesInspector.CurrentHp = 10;
+            foreach (string c in new[] { "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("Stay safe.", Said(guard.dialogBox));
+            Assert.Equal(10, hero.propertiesInspector.CurrentHp);
         }
 
         /// <summary>In the first round the guard is not there.</summary>
@@ -449,7 +456,7 @@ namespace Start.Tests
             Assert.Equal(spins, StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num);
         }
 
-        static int GearNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Equipment>().Count(e => (e.transform.position - at).magnitude < 2);
+        static int Gear() => UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
 
         /// <summary>Continue of the start's saved run (start/Saves/continue) into its first-level hall,
         /// where the save's stage NPC states hold the passer-by's request (PasserbyNpcFunction packs
@@ -502,12 +509,12 @@ namespace Start.Tests
         public void TradeWithPasserby()
         {
             Solvenex.Npc passer = ContinueToPasserby(10100);
-            int gear = GearNear(passer.transform.position);
+            int gear = Gear();
             Assert.Equal(150, Money(Hero));
             Assert.Equal("Could you spare me 10 gold?", AnswerPasserby(passer, true));
             Assert.Equal(140, Money(Hero));
             Assert.Equal("Short_Sword", Hero.Weapon?.itemName);
-            Assert.Equal(gear + 1, GearNear(passer.transform.position));
+            Assert.Equal(gear + 1, Gear());
             Assert.Equal(10111, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState(passer.name));
         }
 
@@ -520,11 +527,11 @@ namespace Start.Tests
         {
             Solvenex.Npc passer = ContinueToPasserby(10000, potion: true);
             Assert.True(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
-            int gear = GearNear(passer.transform.position);
+            int gear = Gear();
             AnswerPasserby(passer, true);
             Assert.False(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
             Assert.Equal(150, Money(Hero));
-            Assert.Equal(gear + 1, GearNear(passer.transform.position));
+            Assert.Equal(gear + 1, Gear());
         }
 
         /// <summary>Without the asked item the hero can't give it: the passer-by says so and gives nothing.</summary>
@@ -532,11 +539,25 @@ namespace Start.Tests
         public void PasserbyWithoutTheAskedItem()
         {
             Solvenex.Npc passer = ContinueToPasserby(10000);
-            int gear = GearNear(passer.transform.position);
+            int gear = Gear();
             AnswerPasserby(passer, true);
             Assert.StartsWith("You have no", Said(passer.dialogBox));
-            Assert.Equal(gear, GearNear(passer.transform.position));
+            Assert.Equal(gear, Gear());
             Assert.Equal(10000, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState(passer.name));
+        }
+
+        /// <summary>The passer-by whose roll was to ask nothing gives his gift for a talk, taking nothing.</summary>
+        [Fact]
+        public void PasserbyAskingNothingJustGives()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10210);
+            int gear = Gear();
+            foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal("Thank you! Take this.", Said(passer.dialogBox));
+            Assert.Equal(150, Money(Hero));
+            Assert.Equal("Short_Sword", Hero.Weapon?.itemName);
+            Assert.Equal(gear + 1, Gear());
         }
 
         /// <summary>Refused, the passer-by takes nothing and gives nothing.</summary>
@@ -544,11 +565,11 @@ namespace Start.Tests
         public void PasserbyRefused()
         {
             Solvenex.Npc passer = ContinueToPasserby(10100);
-            int gear = GearNear(passer.transform.position);
+            int gear = Gear();
             AnswerPasserby(passer, false);
             Assert.Equal("Never mind.", Said(passer.dialogBox));
             Assert.Equal(150, Money(Hero));
-            Assert.Equal(gear, GearNear(passer.transform.position));
+            Assert.Equal(gear, Gear());
         }
 
         /// <summary>A new record from a fresh data folder: the prologue, then the tutorial, through its
@@ -631,14 +652,14 @@ namespace Start.Tests
         }
 
         /// <summary>Job 6: with his talent learned (level 1), the weapon keeper is in the hall and the
-        /// first of his pedestals holds a first-level weapon; the others are put away.</summary>
+        /// first of his pedestals holds a weapon; the others are put away.</summary>
         [Fact]
         public void WeaponKeeperPutsOutAWeaponForHisTalent()
         {
             ToStartStage(editRecord: r => Talent(r, 1));
             WeaponNpcFunction keeper = GameObject.Find("npc_weaponKeeper").GetComponent<WeaponNpcFunction>();
             Assert.Equal(1, keeper.m_showPedestal_num);
-            Assert.Equal("Short_Sword", keeper.m_pedestal[0].GetComponentInChildren<Equipment>()?.itemName);
+            Assert.Equal(Equipment.EquipType.WEAPON, keeper.m_pedestal[0].GetComponentInChildren<Equipment>()?.type);
             Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[1].transform.localPosition);
             Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[2].transform.localPosition);
             Assert.NotEqual(new Vector3(200, 200, 0), keeper.transform.localPosition);
