@@ -45,8 +45,10 @@ namespace Start
             mgr.outcrop_armors = new List<EquipmentInfo>();
             mgr.mysteriousSmithInShop_weapons = new List<EquipmentInfo>();
             Stations.SecondLevelGear(mgr);
+            Play.Gear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
+            Scenes.ChallengeGear(mgr);
         }
 
         public static void Potions(PotionMgr mgr)
@@ -56,6 +58,7 @@ namespace Start
             mgr.potion_prefab_list = new List<PotionInfo> { healing };
             mgr.positive_prefab_list = new List<PotionInfo> { healing };
             mgr.negative_prefab_list = new List<PotionInfo>();
+            Play.Potions(mgr);
         }
 
         public static void Props(PropsMgr mgr)
@@ -136,7 +139,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "blood_spread_effect", "colorExplodeEffect", "beHit", "attackImpact" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "beScratch", "blood_spread_effect", "colorExplodeEffect", "beHit", "attackImpact" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {

@@ -16,7 +16,17 @@ namespace Start
             Resources.Register("Slime", Slime);
             Resources.Register("UI/DamageValue", DamageValue);
             Resources.Register("Lesser_Healing_Potion", HealingPotion);
-            Resources.Register("Broad_Sword", () => Prefabs.Equip("Broad_Sword", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("Broad_Sword", BroadSword);
+            Resources.Register("Frost_Blade", () => Prefabs.Equip("Frost_Blade", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("War_Axe", () => Prefabs.Equip("War_Axe", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE));
+            Resources.Register("goldChest", GoldChest);
+            Resources.Register("Ferity_Potion", FerityPotion);
+            Resources.Register("Character_Dog", Dog);
+            Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
+            Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
+            Resources.Register("Goblin_Berserker", () => Goblin("Goblin_Berserker", typeof(AI_Goblin_Berserker)));
+            Resources.Register("UnlockAnim", UnlockAnim);
+            Resources.Register("UI/Game/BossStatus", BossStatus);
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
@@ -37,9 +47,122 @@ namespace Start
             }
             // Praying over a fallen teammate lasts as long as the revive bar's run (5 s).
             yield return new AnimationClip { name = "pray", length = 5f };
+            // The weapon's skill: the weapon's own clip takes the place of this one.
+            yield return new AnimationClip { name = "skill", length = 0.5f };
             // The special action of a one-handed sword: the shield goes up and stays up while the key
             // is held (the hero's code sends it back to idle when the key is let go).
             yield return new AnimationClip { name = "specialAction", length = 0.5f };
+        }
+
+        /// <summary>The weapons of the drop tables a run adds: the DLC stages' blade, which drops with the
+        /// level-2 weapons only where the DLC may be played; and the Goblin King's war axe, locked until
+        /// he is killed, then among the level-1 weapons.</summary>
+        public static void Gear(EquipmentMgr mgr)
+        {
+            EquipmentInfo Weapon(string name, StageLevel level, StageType type, bool isCanDrop) => new EquipmentInfo
+            {
+                itemName = name, typeIndex = name, isCanDrop = isCanDrop, icon_name = name,
+                itemNameForShow = Build.Text(name.Replace('_', ' ')), intro = Build.Text(name.Replace('_', ' ')), manual_intor = Build.Text(name.Replace('_', ' ')),
+                dropConditions = new DropConditions { stageLevel = level, stageType = type },
+                type = Equipment.EquipType.WEAPON, category = Equipment.EquipCategory.SINGLE_HANDED_MELEE,
+            };
+            mgr.weapons.Add(Weapon("Frost_Blade", StageLevel.level_2, StageType.DLC, true));
+            mgr.weapons.Add(Weapon("War_Axe", StageLevel.level_1, StageType.Normal, false));
+        }
+
+        /// <summary>The boss parts of the game UI: the boss's intro and painting, whose clip ends the
+        /// entrance (PaintingEnd).</summary>
+        public static void BossUI(GameObject bossUI)
+        {
+            BossUICtrl ctrl = bossUI.GetComponent<BossUICtrl>();
+            ctrl.boss_intro = Obj("boss_intro", bossUI.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<RectTransform>();
+            ctrl.boss_painting = Obj("boss_painting", bossUI.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<RectTransform>();
+            Anim(bossUI, "default", "actived:2@PaintingEnd");
+            // The tip that the entrance may be skipped, with the key that skips it.
+            Transform skip = bossUI.transform.Find("SkipTips");
+            Obj("tips_text", skip, typeof(TMPro.TextMeshProUGUI));
+            KeySpriteUI key = Obj("key", skip, typeof(KeySpriteUI)).GetComponent<KeySpriteUI>();
+            key.key_image = key.gameObject.AddComponent<UnityEngine.UI.Image>();
+            Obj("key_name", key.transform, typeof(TMPro.TextMeshProUGUI));
+            skip.GetComponent<AnimSkip>().key_obj = key.transform;
+        }
+
+        /// <summary>The boss's status: its life bar, its portrait and the line it shouts when it changes.</summary>
+        static GameObject BossStatus()
+        {
+            GameObject go = Obj("BossStatus", null, typeof(RectTransform), typeof(BossStatusUI));
+            BossStatusUI status = go.GetComponent<BossStatusUI>();
+            status.hpBar_list = new List<UnityEngine.UI.Image> { Obj("hp_bar", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>() };
+            status.head_portrait = Obj("head_portrait", go.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+            Obj("dialog", Obj("dialog_bg", go.transform, typeof(RectTransform)).transform, typeof(RectTransform), typeof(UnityEngine.UI.Image)).SetActive(true);
+            status.change_stage_dialog = new List<Sprite> { Resources.Load<Sprite>("UI/Boss/dialog") };
+            return go;
+        }
+
+        /// <summary>The reward chest a boss drops: it waits out of view until the boss falls.</summary>
+        static GameObject GoldChest()
+        {
+            GameObject chest = Obj("goldChest", null, typeof(PhotonView), typeof(Rigidbody2D));
+            chest.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", chest.transform, typeof(SpriteRenderer));
+            Obj("shadow", chest.transform, typeof(BoxCollider2D));
+            Obj("chest_collide", chest.transform, typeof(BoxCollider2D), typeof(SceneItemCollideDetector)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Anim(chest, "idle", "fall:0.5>idle", "open", "opened");
+            Chest box = chest.AddComponent<Chest>();
+            box.itemName = Build.Text("Gold Chest");
+            box.itemIntro = Build.Text("The boss's treasure.");
+            return chest;
+        }
+
+        /// <summary>The "unlocked" show: the icons of the items a first kill unlocked.</summary>
+        static GameObject UnlockAnim()
+        {
+            GameObject go = Obj("UnlockAnim");
+            Anim(go, "unlock:3@AnimEnd");
+            UnLockItemEvent show = go.AddComponent<UnLockItemEvent>();
+            show.icon_list = new List<SpriteRenderer>();
+            for (int i = 0; i < 3; i++)
+                show.icon_list.Add(Obj("icon_" + i, go.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+            return go;
+        }
+
+        /// <summary>The broad sword: a one-handed sword with a skill, a whirling cut (the skill key) that
+        /// strikes three times as hard as the first attack and then takes 10 seconds to come back.</summary>
+        static GameObject BroadSword()
+        {
+            GameObject go = Prefabs.Equip("Broad_Sword", Equipment.EquipType.WEAPON, Equipment.EquipCategory.SINGLE_HANDED_MELEE);
+            Equipment sword = go.GetComponent<Equipment>();
+            sword.skill = "Whirlwind";
+            AnimationClip clip = new AnimationClip { name = "Broad_Sword_skill", length = 0.6f };
+            clip.AddEvent(new AnimationEvent { functionName = "HeroDoAction", stringParameter = "skill", time = 0.2f });
+            clip.AddEvent(new AnimationEvent { functionName = "hadUsedSkill", time = 0.2f });
+            clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+            ActionInfo skill = go.AddComponent<ActionInfo>();
+            skill.anim_clip = clip;
+            skill.anim_clip_name = "skill";
+            skill.damage_size = new Vector2(2f, 1f);
+            skill.skillName = Build.Text("Whirlwind");
+            skill.icon = Resources.Load<Sprite>("Actions/Whirlwind");
+            skill.Damage = 30f;
+            skill.Damage_Factor = 1f;
+            skill.chargeType = ActionInfo.ChargeType.Time;
+            skill.CD_Base = 10f;
+            return go;
+        }
+
+        /// <summary>The actions of a hero whose hand is empty (HeroBase.EmptyHand): the hero's animator,
+        /// and punches.</summary>
+        public static void EmptyHand(Transform actionMgr)
+        {
+            CategoryInfo fist = Obj("EMPTY_HAND", actionMgr, typeof(CategoryInfo)).GetComponent<CategoryInfo>();
+            fist.ovrdCtrl = new AnimatorOverrideController(Prefabs.HeroController()) { name = "EMPTY_HAND" };
+            ActionInfo punch = Obj("attackA", fist.transform, typeof(ActionInfo)).GetComponent<ActionInfo>();
+            punch.anim_clip_name = "attackA";
+            punch.damage_size = new Vector2(1f, 1f);
+            punch.skillName = Build.Text("Punch");
+            punch.icon = Resources.Load<Sprite>("Actions/punch");
+            punch.Damage = 5f;
+            punch.Damage_Factor = 1f;
         }
 
         /// <summary>The start stage's way out, at the right of the hall, a trigger the heroes walk into; a
@@ -51,7 +174,9 @@ namespace Start
             stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 12f, 0f)));
             // At the top of the hall, the gate to the endless DLC layer: it opens when the hall's
             // monsters are all dead, if the DLC may be played.
-            StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f));
+            // Its way lies along the top of the hall, where a hero walks up into it (not across the
+            // hall's depth, where the heroes fight).
+            StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f), new Vector2(2f, 1f));
             dlcWay.isToDLCLayer = true;
             stage.exit_ways.Add(dlcWay);
             GameObject gate = Obj("dlc_gate", stage.transform);
@@ -64,6 +189,9 @@ namespace Start
             // A potion on the floor of the first room, left of the spawn points.
             GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
+            // A ferity potion on the floor of the first room, below the healing potion.
+            GameObject ferity = PhotonNetwork.Instantiate("Ferity_Potion", new Vector3(-3f, -2f, 0f), Quaternion.identity, 0);
+            ferity.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A sword on the floor of the first room, below the spawn points.
             GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
             sword.transform.SetParent(stage.transform.Find("entity/item"), true);
@@ -76,14 +204,15 @@ namespace Start
             slime.GetComponent<Animator>().Play("idle");
         }
 
-        /// <summary>A way between stages: a trigger across the whole depth of the stage, at pos.</summary>
-        static StageWay Way(string name, Transform parent, DIR dir, Vector3 pos)
+        /// <summary>A way between stages: a trigger at pos, across the whole depth of the stage unless
+        /// a size is given.</summary>
+        static StageWay Way(string name, Transform parent, DIR dir, Vector3 pos, Vector2? size = null)
         {
             GameObject go = Obj(name, parent);
             go.transform.position = pos;
             BoxCollider2D box = go.AddComponent<BoxCollider2D>();
             box.isTrigger = true;
-            box.size = new Vector2(2f, 100f);
+            box.size = size ?? new Vector2(2f, 100f);
             StageWay way = go.AddComponent<StageWay>();
             way.inputToMove = dir;
             return way;
@@ -102,6 +231,77 @@ namespace Start
         }
 
         static TMPro.TextMeshProUGUI Text(string name, Transform parent) => Obj(name, parent).AddComponent<TMPro.TextMeshProUGUI>();
+
+        /// <summary>The potions besides the healing one: the ferity potion (its kind unknown until drunk).</summary>
+        public static void Potions(PotionMgr mgr)
+        {
+            mgr.potion_prefab_list.Add(new PotionInfo
+            {
+                itemName = "Ferity_Potion", typeIndex = "Ferity_Potion", isCanDrop = true, icon_name = "Ferity_Potion",
+                itemNameForShow = Build.Text("Ferity Potion"), intro = Build.Text("Ferity Potion"),
+                dropConditions = new DropConditions { stageLevel = StageLevel.level_1, stageType = StageType.Normal },
+                type = Potion.PotionType.Ferity_Potion,
+            });
+        }
+
+        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf and the dog.</summary>
+        public static void InNetwork(PrefabsInNetwork inNet)
+        {
+            inNet.character_werewolf_prefab_name = "Character_Werewolf";
+            inNet.character_dog_prefab_name = "Character_Dog";
+        }
+
+        /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
+        /// and says so in that form.</summary>
+        static GameObject FerityPotion()
+        {
+            GameObject go = Obj("Ferity_Potion", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            FerityPotion potion = go.AddComponent<FerityPotion>();
+            potion.itemName = "Ferity_Potion";
+            potion.icon = Resources.Load<Sprite>("Potions/Ferity_Potion");
+            potion.type = Potion.PotionType.Ferity_Potion;
+            potion.effectName = string.Empty;
+            potion.drink_audio = string.Empty;
+            potion.itemNameForShow = Build.Text("Ferity Potion");
+            potion.intro = Build.Text("Wakes the beast within.");
+            potion.pickupDialog = Build.Text("A strange potion.");
+            // The wolf's line, then the dog's, each after its form's name.
+            potion.useDialog = Build.Text("(wolf)Awooo!/(dog)Woof!");
+            potion.drink_tips = Build.Text("Ferity");
+            potion.resist_drink_tips = Build.Text("Resisted");
+            return go;
+        }
+
+        /// <summary>A beast form's body: its view, body (with its sprite) and shadow, and the animator
+        /// with the form's states.</summary>
+        static GameObject Beast(string name, params string[] states)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D)).transform;
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Anim(go, states);
+            return go;
+        }
+
+        /// <summary>The dog a hero turns into for a while (halved for heroes): it runs about and barks.</summary>
+        static GameObject Dog()
+        {
+            GameObject go = Beast("Character_Dog", "idle", "move", "jump", "shout>idle", "beAttacked:0.3>idle", "beKnockedDown:0.6>idle", "die");
+            BecomeAnimalCtrl ctrl = go.AddComponent<BecomeAnimalCtrl>();
+            ctrl.duration = 20f;
+            ctrl.shout_intercal = 3f;
+            ctrl.animal_move_speed = 4f;
+            CharacterAnimal dog = go.AddComponent<CharacterAnimal>();
+            dog.animType = CharaAnimType.CharaDog;
+            dog.pickUpDialog = Build.Text("Woof?");
+            return go;
+        }
 
         /// <summary>A lesser healing potion lying in the stage: a hero standing by it picks it up with the
         /// key; drunk, it gives back 30% of the hero's life at once.</summary>
@@ -173,6 +373,36 @@ namespace Start
             }
             Anim(go, states.ToArray());
             go.AddComponent<Solvenex.DamageValue>();
+            return go;
+        }
+
+        /// <summary>A goblin of the king's army (his cart calls them in): its body, hit box, shadow, table
+        /// data, animator and AI.</summary>
+        static GameObject Goblin(string name, System.Type ai)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
+            hitBox.gameObject.tag = "eDamage_collider";
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Monster monster = go.AddComponent<Monster>();
+            monster.unLockPropsList = new List<Props>();
+            monster.unLockEquipList = new List<Equipment>();
+            MonsterData data = go.AddComponent<MonsterData>();
+            data.Name = name;
+            data.Manual_Name = name;
+            data.hp = 200;
+            data.attack = 5;
+            data.Speed = 150;
+            data.Attack_Dis = 100;
+            Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            go.AddComponent<MonsterAnim>();
+            go.AddComponent(ai);
             return go;
         }
 

@@ -31,6 +31,7 @@ namespace Start
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
             Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
+            Resources.Register("Character_Werewolf", WereWolf);
             Resources.Register("UI/MoneyEffect", MoneyEffect);
             Resources.Register("COIN", CoinPrefab);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
@@ -75,6 +76,7 @@ namespace Start
                 action.Damage_Factor = 1f;
                 action.attack_effect = string.Empty;   // no effect of its own: what is hit shows its plain one
             }
+            Play.EmptyHand(mgr.transform);
             return mgr;
         }
 
@@ -90,6 +92,7 @@ namespace Start
             Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
+            Play.InNetwork(inNet);
             Stations.NotInNetwork(Obj("PrefabsNotInNetwork", single.transform, typeof(PrefabsNotInNetwork)).GetComponent<PrefabsNotInNetwork>());
             return single;
         }
@@ -117,7 +120,7 @@ namespace Start
             }
             clips.AddRange(Play.HeroClips());
             var controller = new RuntimeAnimatorController("Character", clips.ToArray());
-            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped" })
+            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped", "skill" })
                 controller.AddTransition(state, "idle");
             return controller;
         }
@@ -190,6 +193,7 @@ namespace Start
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
             // A hero standing on it may pick it up with the key.
             Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Obj("item_effect", go.transform);   // the glow of an item lying in the stage (off in a bag)
             Equipment equip = go.AddComponent<Equipment>();
             equip.itemName = name;
             equip.index_str = name;
@@ -410,6 +414,7 @@ namespace Start
             GameObject boss = Obj("BossUICtrl", game, typeof(BossUICtrl));
             Anim(boss, "default");
             Obj("SkipTips", boss.transform, typeof(AnimSkip));
+            Play.BossUI(boss);
             Obj("StageName", game, typeof(TextMeshProUGUI), typeof(StageName));
             Play.GameUI(game);
             Pause(menu);

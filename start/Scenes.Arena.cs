@@ -31,7 +31,24 @@ namespace Start
             Obj("PVPStatisticsCtrl", null, typeof(PVPStatisticCtrl)).GetComponent<PVPStatisticCtrl>().ui_statistics_list = PerLanguage(Prefabs.StatisticsUI());
         }
 
-        static void SurvivalArena() => Arena("pvp_survival_1", typeof(PVPSurvivalMode));
+        /// <summary>The survival arena: its room hands every hero one of its weapons (here the broad
+        /// sword) once the match is set.</summary>
+        static void SurvivalArena()
+        {
+            Arena("pvp_survival_1", typeof(PVPSurvivalMode), room =>
+            {
+                PVP_ChangeWeapon weapons = Obj("PVP_ChangeWeapon", room).AddComponent<PVP_ChangeWeapon>();
+                weapons.weaponPrefabList = new List<Equipment> { Resources.Load<GameObject>("Broad_Sword").GetComponent<Equipment>() };
+            });
+        }
+
+        /// <summary>The special-status arena: its mode turns every hero into the status it draws; its
+        /// room is dark but around the heroes.</summary>
+        static void SpecialStatusArena()
+        {
+            Arena("pvp_specialstatus_1", typeof(PVPSpecialStatusMode), room =>
+                Obj("PVP_Blind_Room", room).AddComponent<PVP_Blind_Room>().blind_cover_prefab = Prefabs.BlindCover());
+        }
 
         static void WealthyArena()
         {
@@ -41,8 +58,8 @@ namespace Start
 
         /// <summary>An arena: the stage with its entity layers, the stage controller, the heroes'
         /// spawn points, the mode, the room with its rules and points, and the in-game UI with the
-        /// match clock and the end-of-match screen.</summary>
-        static PVPMode Arena(string name, System.Type mode)
+        /// match clock and the end-of-match screen; furnish adds the pieces of its room.</summary>
+        static PVPMode Arena(string name, System.Type mode, System.Action<Transform> furnish = null)
         {
             GameObject cam = Camera();
             cam.AddComponent<CameraEffectCtrl>();
@@ -82,6 +99,7 @@ namespace Start
             Points(room.transform, "PlayerRebornPositionList", 4, 0);
             Points(room.transform, "TreasureBornPositionList", 3, 4);
             Points(room.transform, "CameraPositionList", 1, 0);
+            furnish?.Invoke(room.transform);
             return pvpMode;
         }
 
@@ -167,6 +185,50 @@ namespace Start
             god.AddComponent<PVP_GodOFWealthyCtrl>();
             return god;
         }
+
+        /// <summary>The werewolf a hero turns into (made by name beside its hero, whose moves and hits it
+        /// follows): its claws strike with the hit box its attack clips switch on, after the clip's
+        /// event has set the blow's damage.</summary>
+        static GameObject WereWolf()
+        {
+            GameObject wolf = Obj("Character_Werewolf", null, typeof(PhotonView));
+            Transform noumenon = Obj("noumenon", wolf.transform, typeof(SpriteRenderer)).transform;
+            BoxCollider2D claws = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            claws.isTrigger = true;
+            claws.enabled = false;
+            claws.gameObject.tag = "mDamage_collider";
+            claws.size = new Vector2(1.5f, 1f);
+            claws.offset = new Vector2(0.75f, 0f);
+            var clips = new List<AnimationClip>();
+            foreach (string state in new[] { "idle", "move", "run", "jump", "jump_attack", "jump_attack_end", "fellDown", "beAttackedA", "beAttackedB", "die", "revive", "specialAction", "dashAttack" })
+                clips.Add(new AnimationClip { name = state, length = 0.4f });
+            foreach (string attack in new[] { "attackA", "attackAA", "attackAAA" })
+            {
+                AnimationClip clip = new AnimationClip { name = "attack." + attack, length = 0.4f };
+                clip.AddEvent(new AnimationEvent { functionName = "setDamageInfo", time = 0.1f });
+                clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.15f, 0.3f));
+                clips.Add(clip);
+            }
+            var controller = new RuntimeAnimatorController("Character_Werewolf", clips.ToArray());
+            foreach (string state in new[] { "attackA", "attackAA", "attackAAA", "dashAttack", "specialAction", "jump_attack_end", "fellDown", "beAttackedA", "beAttackedB", "revive" })
+                controller.AddTransition(state, "idle");
+            wolf.AddComponent<Animator>().runtimeAnimatorController = controller;
+            CharacterWereWolf werewolf = wolf.AddComponent<CharacterWereWolf>();
+            werewolf.duration = 30f;
+            werewolf.wolf_damage = 20f;
+            werewolf.wolf_move_speed = 5.5f;
+            return wolf;
+        }
+
+        /// <summary>The dark of a blind room: a cover over the screen whose material leaves a window
+        /// around each hero.</summary>
+        public static GameObject BlindCover() => Engine.BuildAsset(() =>
+        {
+            GameObject cover = Obj("BlindCover");
+            Obj("noumenon", cover.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null);
+            cover.AddComponent<BlindCoverCtrl>();
+            return cover;
+        });
 
         /// <summary>The figure the end-of-match screen copies for each hero: its look and animator.</summary>
         static GameObject ArenaFigure() => Engine.BuildAsset(() =>

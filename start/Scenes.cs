@@ -40,11 +40,14 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            SceneManager.Register("pvp_specialstatus_1", SpecialStatusArena);
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
             RegisterDev();
+            RegisterFinal();
             Prefabs.Register();
+            SceneManager.Register(GoblinKingStageName, GoblinKingStage);
         }
 
         /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>
@@ -89,6 +92,7 @@ namespace Start
             dialogs.start_player_dialog = Lines("Where am I?");
             dialogs.not_enough_money_dialog = Lines("I don't have enough money.");
             Data.Dialogs(dialogs);
+            dialogs.wolf_pick_dialog = Lines("These paws can't pick that up.");
             UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
@@ -240,12 +244,13 @@ namespace Start
         }
 
         /// <summary>A stage camera: the camera control follows the heroes, the effects fade it.</summary>
-        static void StageCamera()
+        static GameObject StageCamera()
         {
             GameObject cam = Camera();
             Prefabs.ImageEffects(cam);
             cam.AddComponent<CameraEffectCtrl>();
             cam.AddComponent<CameraCtrl>();
+            return cam;
         }
 
         /// <summary>A playable stage: its layers for heroes, monsters, items and effects.</summary>

@@ -57,7 +57,8 @@ namespace Game.Tests
         /// <summary>
         /// The keyboard (attack: Space) and a pad (attack: LeftBumper) join, each rerolls its face,
         /// Start; each claims a record, the genius trees, the start stage: two heroes, the second
-        /// driven by the pad's keys that InputMapping gives its controller.
+        /// driven by the pad's keys that InputMapping gives its controller, and shown the tip of an
+        /// item it stands on in a tip box of its own.
         /// </summary>
         [Fact]
         public void TwoPlayersJoinAndStartTheRunWithAHeroEach()
@@ -84,6 +85,20 @@ namespace Game.Tests
             Run("pad 1 DPadRight 60");
             Assert.True(second.transform.position.x > x + 1, "the second hero walked from " + x + " to " + second.transform.position.x);
             Assert.Equal(firstX, first.transform.position.x);
+
+            // The second player's hero walks onto the sword on the floor: its tip shows in his own
+            // box (the right one), with his number.
+            Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
+            for (int i = 0; i < 100 && second.FocusItemOnGround != sword; i++)
+            {
+                Vector3 d = sword.transform.position - second.transform.position;
+                Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "pad 1 DPadUp 3" : "pad 1 DPadDown 3") : (d.x > 0 ? "pad 1 DPadRight 3" : "pad 1 DPadLeft 3"));
+            }
+            Assert.Same(sword, second.FocusItemOnGround);
+            Transform box = UnityEngine.Object.FindObjectOfType<TipBoxMgr>().transform.GetChild(second.PlayerIndex);
+            Assert.Equal(new Vector3(400, -391, 0), box.localPosition);
+            Assert.Equal(sword.GetItemName(), box.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("index_2", box.Find("index_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
         }
         /// <summary>The back key leaves: the other player moves down to the first seat; when the
         /// last one leaves, the screen closes back to the start-game menu.</summary>
@@ -141,11 +156,48 @@ namespace Game.Tests
             return DDSystem.Instance.pvpMgr.pvpMode;
         }
 
+        /// <summary>Starts the arena with the keyboard and that many pads and goes on to the next match
+        /// of the drawn order (SceneChange's LoadPVPScene) until the match is one of mode T.</summary>
+        static T ArenaMatch<T>(int pads) where T : PVPMode
+        {
+            PVPMode mode = StartArena(pads);
+            for (int i = 0; i < 4 && !(mode is T); i++)
+            {
+                UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LoadPVPScene);
+                Run("frames 900");
+                mode = DDSystem.Instance.pvpMgr.pvpMode;
+            }
+            return Assert.IsType<T>(mode);
+        }
+
+        /// <summary>The attacker (0: the keyboard's hero, N: pad N's) walks up to the target by the
+        /// live positions and strikes with its player's attack until the target is down.</summary>
+        static void StrikeUntilDown(Hero attacker, Hero target, int pad)
+        {
+            string p = "pad " + pad + " ";
+            string left = pad == 0 ? "press LeftArrow" : p + "DPadLeft", right = pad == 0 ? "press RightArrow" : p + "DPadRight";
+            string up = pad == 0 ? "press UpArrow" : p + "DPadUp", down = pad == 0 ? "press DownArrow" : p + "DPadDown";
+            for (int i = 0; i < 300 && target.IsAlive; i++)
+            {
+                Vector3 d = target.transform.position - attacker.transform.position;
+                if (Mathf.Abs(d.y) > 0.3f)
+                    Run((d.y > 0 ? up : down) + " 3");
+                else if (Mathf.Abs(d.x) > 1.2f || Mathf.Abs(d.x) < 0.3f)
+                    Run((d.x > 0 ? right : left) + " 3");
+                else
+                {
+                    if (attacker.getDir() != (d.x > 0 ? 1 : -1))
+                        Run(d.x > 0 ? right : left);
+                    Run(pad == 0 ? "press K" : p + "LeftBumper", "frames 30");
+                }
+            }
+        }
+
         /// <summary>
         /// Two players start the arena: each has a hero on his own team in the first match, armed by
-        /// the match's rules and moved by his own keys; the last
-        /// hero standing wins it and the end-of-match screen waits for Continue or Back; the records
-        /// are not saved, and no achievement progress is kept.
+        /// the match's rules and moved by his own keys; the second player's hero strikes the first's
+        /// down with its attack key, so the last hero standing wins the match and the end-of-match screen
+        /// waits for Continue or Back; the records are not saved, and no achievement progress is kept.
         /// </summary>
         [Fact]
         public void ArenaMatchIsWonByTheLastHeroStandingAndNothingIsSaved()
@@ -159,14 +211,13 @@ namespace Game.Tests
             Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
             Assert.NotNull(first.Weapon);
             Assert.NotNull(second.Weapon);
-            float x = second.transform.position.x;
-            Run("pad 1 DPadLeft 30");   // the second player's hero walks towards the first
-            Assert.True(second.transform.position.x < x - 1);
 
-            second.die();
+            StrikeUntilDown(second, first, 1);
+            Assert.True(first.IsDie);
+            Assert.Equal(0, first.propertiesInspector.CurrentHp);
             Run("frames 600");
             Assert.True(mode.IsEndMode);
-            Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Assert.Equal(second.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
             Assert.Equal(InputController.InputLayer.Listener, DDSystem.Instance.inputCtrl.inputLayer);
 
             DDSystem.Instance.achievementMgr.SaveAchievementDataInPrefs(AchievementType.Rescue_Expert, 1);
@@ -204,32 +255,80 @@ namespace Game.Tests
             Assert.Null(DDSystem.Instance.pvpMgr.pvpMode);
         }
 
-        /// <summary>The wealth arena: a hero who falls while others stand drops half his gold as
+        /// <summary>The wealth arena: a hero struck down while others stand drops half his gold as
         /// coins and the match goes on; the last one standing wins.</summary>
         [Fact]
         public void WealthArenaFallenHeroDropsHalfHisGold()
         {
-            PVPMode mode = StartArena(2);
-            if (!(mode is PVPWealthyMode))
-            {
-                UIMgr.Instance.sceneChange.ChangeSceneOnServer(SceneChange.LoadScene.LoadPVPScene);   // the next match
-                Run("frames 900");
-                mode = DDSystem.Instance.pvpMgr.pvpMode;
-            }
-            Assert.IsType<PVPWealthyMode>(mode);
+            PVPWealthyMode mode = ArenaMatch<PVPWealthyMode>(2);
             Assert.Equal(3, DDSystem.Instance.heros.Count);
             Hero fallen = DDSystem.Instance.heros[2];
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(fallen.NetId);
             bag.AddMoneyOnServer(7 - bag.GetMoney(), true);
 
-            fallen.die();
-            Run("frames 60");
+            StrikeUntilDown(DDSystem.Instance.heros[1], fallen, 1);
             Assert.Equal(4, bag.GetMoney());
             Assert.False(mode.IsEndMode);
-            DDSystem.Instance.heros[1].die();
+            StrikeUntilDown(DDSystem.Instance.heros[0], DDSystem.Instance.heros[1], 0);
             Run("frames 60");
             Assert.True(mode.IsEndMode);
             Assert.Equal(DDSystem.Instance.heros[0].MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
         }
+
+        /// <summary>The special-status arena: as the match starts every hero turns werewolf for the
+        /// whole match, in the dark of a blind room; the werewolves' claws strike heroes down, the
+        /// last one standing wins, and the dark lifts.</summary>
+        [Fact]
+        public void SpecialStatusArenaTurnsEveryHeroWerewolfAndTheLastStandingWins()
+        {
+            PVPSpecialStatusMode mode = ArenaMatch<PVPSpecialStatusMode>(2);
+            Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1], third = DDSystem.Instance.heros[2];
+            Assert.Equal(PVPSpecialStatusMode.StatusType.Wolf, mode.GetStatusType());
+            Assert.All(DDSystem.Instance.heros, hero => Assert.True(hero.isBecomeWolf()));
+            BlindCoverCtrl dark = UnityEngine.Object.FindObjectOfType<BlindCoverCtrl>();   // the blind room's dark, on the local player
+            Assert.Equal(first.transform.position, dark.transform.position);
+
+            StrikeUntilDown(second, third, 1);
+            Assert.True(third.IsDie);
+            Assert.False(mode.IsEndMode);
+            StrikeUntilDown(first, second, 0);
+            Assert.True(second.IsDie);
+            Run("frames 60");
+            Assert.True(mode.IsEndMode);
+            Assert.Equal(first.MyTeamType, DDSystem.Instance.pvpMgr.GetWinnerTeam());
+            Assert.True(dark == null);   // it lifts as the match ends
+        }
+
+        /// <summary>The survival arena's room hands every hero its weapon once the match is set.</summary>
+        [Fact]
+        public void SurvivalArenaRoomHandsEveryHeroItsWeapon()
+        {
+            ArenaMatch<PVPSurvivalMode>(1);
+            Assert.All(DDSystem.Instance.heros, hero => Assert.Equal("Broad_Sword", hero.Weapon.itemName));
+        }
+
+        /// <summary>The wealth arena's Gods of Wealth: one that has come into the match drops gold
+        /// (new coins on the ground, or gold already picked up) and leaves when its time is up.</summary>
+        [Fact]
+        public void WealthArenaGodOfWealthDropsGoldAndLeavesWhenItsTimeIsUp()
+        {
+            ArenaMatch<PVPWealthyMode>(1);
+            PVP_GodOFWealthyCtrl god = null;
+            for (int i = 0; i < 40 * 60 && god == null; i++)
+            {
+                Run("frames 1");
+                god = UnityEngine.Object.FindObjectsOfType<PVP_GodOFWealthyCtrl>().FirstOrDefault(g => g.duration > 4);
+            }
+            Assert.NotNull(god);
+            var coins = new System.Collections.Generic.HashSet<Coin>(UnityEngine.Object.FindObjectsOfType<Coin>());
+            int money = Money();
+            Run("frames 150");   // it drops every one to two seconds
+            Assert.True(UnityEngine.Object.FindObjectsOfType<Coin>().Any(c => !coins.Contains(c)) || Money() > money);
+            Run("frames " + (int)((god.duration + 4) * 60));   // its time, its going and the removal after it
+            Assert.True(god == null);
+        }
+
+        /// <summary>The gold in the heroes' bags.</summary>
+        static int Money() => DDSystem.Instance.heros.Sum(h => DDSystem.Instance.bagMgr.GetBagSystem(h.NetId).GetMoney());
     }
 }

@@ -109,6 +109,66 @@ namespace Start.Tests
             Assert.False(hero.isDefenseByShield);
         }
 
+        /// <summary>A saved run continued in the first level's boss stage: the boss's entrance plays
+        /// (the painting), then the fight begins.</summary>
+        static (Hero, Monster) ToBossFight()
+        {
+            Launch.WithSave("boss");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && (DDSystem.Instance.bossStageCtrl == null || !DDSystem.Instance.bossStageCtrl.IsEndPainting); i++)
+                Engine.Step();
+            Assert.Equal(Scenes.GoblinKingStageName, SceneManager.GetActiveScene().name);
+            Assert.True(DDSystem.Instance.bossStageCtrl.IsEndPainting);
+            Program.Run("frames 120");
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            return (DDSystem.Instance.GetLocalPlayer(), GameObject.Find("GoblinKing").GetComponent<Monster>());
+        }
+
+        /// <summary>Job 6: the boss's entrance, once its skip tip shows, is cut short by the exit key: the
+        /// painting ends at once and the heroes have the keys again.</summary>
+        [Fact]
+        public void ExitKeySkipsTheBossEntrance()
+        {
+            Launch.WithSave("boss");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && DDSystem.Instance.inputCtrl.inputLayer != InputController.InputLayer.Listener; i++)
+                Engine.Step();
+            Assert.Equal(InputController.InputLayer.Listener, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.False(DDSystem.Instance.bossStageCtrl.IsEndPainting);
+            Program.Run("press Escape");
+            Program.Run("frames 10");
+            Assert.True(DDSystem.Instance.bossStageCtrl.IsEndPainting);
+            Program.Run("frames 60");
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+        }
+
+        /// <summary>Job 6: the hero strikes the Goblin King's cart until it breaks: the boss stage sees
+        /// the boss fall; the war axe it held locked joins the level's drop table and is saved in the
+        /// record as unlocked; the king goes into the manual; the achievement King Slayer is given.</summary>
+        [Fact]
+        public void KillingTheGoblinKingUnlocksHisAxeRecordsHimAndGivesTheAchievement()
+        {
+            (Hero hero, Monster boss) = ToBossFight();
+            Func<bool> axeDrops = () => DDSystem.Instance.equipMgr.GetEquipmentListEqualStageLevel(Equipment.EquipType.WEAPON, StageLevel.level_1).Any(e => e.itemName == "War_Axe");
+            Assert.False(axeDrops());
+            Steamworks.SteamUserStats.GetAchievement(AchievementType.King_Slayer.ToString(), out bool gained);
+            Assert.False(gained);
+            for (int i = 0; i < 60 && boss.IsAlive; i++)
+            {
+                Assert.True(Approach(hero, boss.transform, 1.5f));
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.False(boss.IsAlive);
+            Program.Run("frames 600");
+            Assert.True(axeDrops());
+            Assert.True(DDSystem.Instance.gameDataMgr.GetIsHadUnLockEntity("Goblin_King"));
+            Assert.Contains("War_Axe", (System.Collections.Generic.List<string>)Assert.Single(DDSystem.Instance.gameDataMgr.recordMgr_list).GetUnLockEquip());
+            Assert.True(DDSystem.Instance.manualDataMgr.monster_list.ContainsKey("Goblin_King_Rider"));
+            Steamworks.SteamUserStats.GetAchievement(AchievementType.King_Slayer.ToString(), out gained);
+            Assert.True(gained);
+        }
+
         /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]
@@ -119,22 +179,54 @@ namespace Start.Tests
             Assert.False(gate.stageWay.GetComponent<Collider2D>().enabled);
         }
 
+        /// <summary>Job 5: the same gate opens its way once the DLC may be played (set by the test,
+        /// as a purchase would).</summary>
+        [Fact]
+        public void DlcGateOpensWhenTheDlcMayBePlayed()
+        {
+            Gate gate = KillTheSlimeAtTheDlcGate(true);
+            Assert.True(gate.isOpen);
+            Assert.True(gate.stageWay.GetComponent<Collider2D>().enabled);
+        }
+
         static Gate KillTheSlimeAtTheDlcGate(bool owned)
         {
             Hero hero = ToHall();
+            // The flag lives in a static singleton that outlives the launch: it is put back whatever happens.
             ContentUnlockCtrl.Instance.UnlockDLCContent(owned);
-            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
-            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            try
             {
-                Assert.True(Approach(hero, slime.transform, 1.2f));
-                Program.Run("press K");
-                Program.Run("frames 30");
+                Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+                for (int i = 0; i < 40 && slime.IsAlive; i++)
+                {
+                    Assert.True(Approach(hero, slime.transform, 1.2f));
+                    Program.Run("press K");
+                    Program.Run("frames 30");
+                }
+                Assert.False(slime.IsAlive);
+                Program.Run("frames 600");
             }
-            Assert.False(slime.IsAlive);
-            Program.Run("frames 600");
-            ContentUnlockCtrl.Instance.UnlockDLCContent(false);
+            finally { ContentUnlockCtrl.Instance.UnlockDLCContent(false); }
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
             Assert.True(DDSystem.Instance.stageCtrl.cur_stage.isAllMonserKill);
             return GameObject.Find("dlc_gate").GetComponent<Gate>();
+        }
+
+        /// <summary>Job 2: the DLC-stage drop filter: the DLC not owned, the level-2 weapons a drop in the
+        /// first level draws from hold the normal sword but not the DLC's blade, and none of the gear the
+        /// drop system lets fall is the blade.</summary>
+        [Fact]
+        public void DlcWeaponDoesNotDropWhenTheDlcIsNotOwned()
+        {
+            ToStartStage();
+            var pool = DDSystem.Instance.equipMgr.GetEquipmentListEqualStageLevel(Equipment.EquipType.WEAPON, StageLevel.level_2);
+            Assert.Contains(pool, e => e.itemName == "Iron_Sword");
+            Assert.DoesNotContain(pool, e => e.itemName == "Frost_Blade");
+            for (int i = 0; i < 40; i++)
+            {
+                Equipment dropped = DDSystem.Instance.itemDropSys.equip_dropSys.GetAllEquipment(new Vector3(0f, -4f, 0f), ConditionLevel.StageLevel);
+                Assert.NotEqual("Frost_Blade", dropped.itemName);
+            }
         }
 
         /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
@@ -185,6 +277,25 @@ namespace Start.Tests
             Assert.Contains(scene, GameDataPersistance.GetProfile());
         }
 
+        /// <summary>Job 5: a hero whose hand is empty (HeroBase.EmptyHand, as the final chapter empties it)
+        /// walks into the start stage's exit: the way takes no one, and the hero says why.</summary>
+        [Fact]
+        public void HeroWithoutWeaponIsRefusedAtTheExit()
+        {
+            Hero hero = ToStartStage();
+            hero.EmptyHand();
+            Assert.Null(hero.Weapon);
+            Func<string> said = () => hero.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text;
+            for (int i = 0; i < 20 && said() != "get out secret room"; i++)
+                Program.Run("press RightArrow 30");
+            Assert.Equal("get out secret room", said());
+            Program.Run("press RightArrow 60");
+            Program.Run("frames 300");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.False(DDSystem.Instance.stageCtrl.IsStageChanging);
+            Assert.Null(hero.focusStageWay);
+        }
+
         /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
         /// spawn with the pickup key; in the bag it goes by an unknown name until drunk; the use key
         /// drinks it: its kind is known from then on and it leaves the bag.</summary>
@@ -207,7 +318,7 @@ namespace Start.Tests
         /// <summary>Walks the hero onto the potion in the first room and picks it up with the key.</summary>
         static Potion PickUpThePotion(Hero hero, BagSystem bag)
         {
-            Potion potion = UnityEngine.Object.FindObjectOfType<Potion>();
+            Potion potion = GameObject.Find("Lesser_Healing_Potion").GetComponent<Potion>();
             for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
             {
                 Vector3 d = potion.transform.position - hero.transform.position;
@@ -223,6 +334,32 @@ namespace Start.Tests
             return potion;
         }
 
+        /// <summary>Job 3: a potion that transforms: the hero picks up the ferity potion in the first room
+        /// and drinks it from the bag (the use key): it takes a beast's form, a werewolf or, less often,
+        /// a dog, and the potion leaves the bag.</summary>
+        [Fact]
+        public void FerityPotionDrunkTurnsTheHeroIntoABeast()
+        {
+            Hero hero = ToStartStage();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Potion potion = GameObject.Find("Ferity_Potion").GetComponent<Potion>();
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
+            {
+                Vector3 d = potion.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.Same(potion, bag.GetCurrentItem());
+            Assert.Same(hero.transform, hero.ShowTransform);
+
+            Program.Run("press I");
+            Program.Run("frames 240");
+            Component form = hero.ShowTransform.GetComponent<CharacterWereWolf>() ?? (Component)hero.ShowTransform.GetComponent<CharacterAnimal>();
+            Assert.NotNull(form);
+            Assert.NotSame(potion, bag.GetCurrentItem());
+        }
+
         /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
         /// it wields it, and the short sword it held lies on the floor.</summary>
         [Fact]
@@ -230,6 +367,15 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             Equipment old = hero.Weapon;
+            Equipment sword = PickUpTheBroadSword(hero);
+            Assert.Equal("Short_Sword", old.itemName);
+            Assert.False(old.isPickup);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, old.transform.parent);
+        }
+
+        /// <summary>Walks the hero onto the broad sword in the first room and takes it up with the key.</summary>
+        static Equipment PickUpTheBroadSword(Hero hero)
+        {
             Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
             for (int i = 0; i < 100 && hero.FocusItemOnGround != sword; i++)
             {
@@ -240,9 +386,32 @@ namespace Start.Tests
             Program.Run("press Return");
             Program.Run("frames 60");
             Assert.Same(sword, hero.Weapon);
-            Assert.Equal("Short_Sword", old.itemName);
-            Assert.False(old.isPickup);
-            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, old.transform.parent);
+            return sword;
+        }
+
+        /// <summary>Job 1: the weapon's skill: with the broad sword in hand the skill key (L) by the
+        /// slime strikes it with the sword's whirling cut; the skill is then spent, and the key again
+        /// does nothing until it has come back.</summary>
+        [Fact]
+        public void SkillKeyStrikesWithTheWeaponsSkillThenItCoolsDown()
+        {
+            Hero hero = ToStartStage();
+            PickUpTheBroadSword(hero);
+            Assert.True(hero.Skill.IsCanUsed);
+            for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
+                Program.Run("press RightArrow 20");
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            int hp = slime.propertiesInspector.CurrentHp;
+            Assert.True(Approach(hero, slime.transform, 1.5f));
+            Program.Run("press L");
+            Program.Run("frames 60");
+            Assert.True(slime.propertiesInspector.CurrentHp < hp, "the skill's cut took life");
+            Assert.False(hero.Skill.IsCanUsed);
+            hp = slime.propertiesInspector.CurrentHp;
+            Assert.True(Approach(hero, slime.transform, 1.5f));
+            Program.Run("press L");
+            Program.Run("frames 60");
+            Assert.Equal(hp, slime.propertiesInspector.CurrentHp);
         }
 
         /// <summary>Job 3: the drop key puts the bag's item back on the floor by the hero, where it can

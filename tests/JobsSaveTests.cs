@@ -325,22 +325,68 @@ namespace Start.Tests
 
         // ---- job: game over and statistics ----
 
-        [Fact]
-        public void WhenEveryHeroIsDeadTheStatisticsThenTheTalentsFollow()
+        /// <summary>A returning record's run: from the start stage's hall through its way out into the
+        /// next stage, a hall of the first level.</summary>
+        static Hero ToTheFirstLevelsHall()
         {
-            WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100)));
-            Launch();
-            ToTalents();
-            Run("press Escape", "press Return", "frames 900");
+            Start.Tests.Launch.WithSave("returning");
+            Run(Start.Tests.Launch.ToStartStage);
+            Run("frames 900");
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
-            DDSystem.Instance.GetLocalPlayer().die();   // (no monster in the start stage yet: the hero dies as a blow would end it)
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
+                Run("press RightArrow 20");     // through the first room's gate into the hall
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Run("press RightArrow 20");     // along the hall to its way out
+            Run("frames 300");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            return DDSystem.Instance.GetLocalPlayer();
+        }
+
+        static bool CanContinue() =>
+            (bool)((Dictionary<string, object>)((Dictionary<string, object>)Json.Deserialize(GameDataPersistance.GetProfile()))["profile"])["isCanLoadProfile"];
+
+        /// <summary>One step of the arrow keys towards target (depth first); false once the hero stands on it.</summary>
+        static bool StepTowards(Hero hero, Transform target)
+        {
+            Vector3 d = target.position - hero.transform.position;
+            if (Mathf.Abs(d.y) > 0.2f)
+                Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
+            else if (Mathf.Abs(d.x) > 0.2f)
+                Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
+            else
+                return false;
+            return true;
+        }
+
+        /// <summary>Job 33: the hero stands over the first level hall's spear trap until its strikes take
+        /// all its life; the run goes on while life is left; at zero the game is over: the statistics
+        /// card of the one player, then the talents.</summary>
+        [Fact]
+        public void AHeroKilledByTheHallsSpearTrapEndsTheRunWithItsCardThenTheTalents()
+        {
+            Hero hero = ToTheFirstLevelsHall();
+            Assert.True(CanContinue());                    // the stage's checkpoint: a run to continue
+            Transform trap = GameObject.Find("spear_trap").transform;
+            bool hurtButGoingOn = false;
+            for (int i = 0; i < 400 && hero.IsAlive; i++)
+            {
+                if (!StepTowards(hero, trap))
+                    Run("frames 10");           // standing over it while its spears strike every 3 s
+                hurtButGoingOn |= hero.IsAlive && hero.propertiesInspector.CurrentHp < hero.propertiesInspector.maxHp && !UIMgr.Instance.gameOverMenu.isGameOver;
+            }
+            Assert.True(hurtButGoingOn, "a strike took life and the run went on");
+            Assert.False(hero.IsAlive);
+            Assert.Equal(0, hero.propertiesInspector.CurrentHp);
             Run("frames 600");
             Assert.True(UIMgr.Instance.gameOverMenu.isGameOver);
+            Assert.False(CanContinue());                   // a run that is over can't be continued
             Run("press Return", "frames 600");
             Assert.Equal("StatisticUI", SceneManager.GetActiveScene().name);
             Run("frames 120");
             var cards = UIMgr.Instance.statisticsUI.personal_data_list;
-            Assert.Equal("0", cards[0].transform.Find("kill_monster/kill_monster").GetComponent<TMPro.TextMeshProUGUI>().text);   // one card: the one player's
+            // One card, the one player's: the life the spears took (counted up to the life left after each blow), the time played.
+            Assert.InRange(int.Parse(cards[0].transform.Find("received_damage/received_damage").GetComponent<TMPro.TextMeshProUGUI>().text), 1, hero.propertiesInspector.maxHp);
             Assert.NotEqual("", cards[0].transform.Find("time/time").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.False(cards[1].gameObject.activeSelf);
             Run("press Return", "frames 600");
@@ -349,21 +395,99 @@ namespace Start.Tests
 
         // ---- job: end of a round ----
 
-        [Fact]
-        public void FinishingRoundOneRaisesTheRoundAndOpensTheFourthTree()
+        /// <summary>Continue, on a saved run in the last level's boss stage with the boss dead; then the
+        /// hero walks right into the way out the boss's death opened.</summary>
+        static void OutOfTheLastBossStage(string save = "lastboss", int round = 1)
         {
-            WriteLocal(Record("1", Slot("2026/12/10 20:00", soul: 100)));
+            Start.Tests.Launch.WithSave(save);
+            if (round != 1)
+            {
+                // The same run on a record of a later round.
+                string data = PlayerPrefs.GetString("data").Replace("\"gameRound\":1,\"isFirstTime\":false", "\"gameRound\":" + round + ",\"isFirstTime\":false");
+                PlayerPrefs.SetString("data", data);
+            }
+            Run("frames 600");
+            ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
+            // The day is one whose only task changes prices (the manager picks the tasks from the date).
+            typeof(DailyTaskMgr).GetField("task_list", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(DailyTaskMgr.Instance, new List<int> { (int)DailyTaskMgr.DailyTaskType.KindMerchant });
+            Run("press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1200 && !DDSystem.Instance.profileMgr.IsLoadEnd; i++)
+                Engine.Step();
+            Run("frames 60");
+            Assert.Equal("level4_boss", SceneManager.GetActiveScene().name);
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "level4_boss"; i++)
+                Run("press RightArrow 20");
+        }
+
+        static void FramesUntilScene(string scene, int max = 6000)
+        {
+            for (int i = 0; i < max && SceneManager.GetActiveScene().name != scene; i += 60)
+                Run("frames 60");
+            Assert.Equal(scene, SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>Job 35: the last level's way out leads to the first round's secret room, which ends the
+        /// round (saved at once); its cutscene, the first round's ending, the statistics; the talents
+        /// of round 2 have their fourth tree.</summary>
+        [Fact]
+        public void TheLastBossStagesWayOutEndsRoundOneInTheSecretRoomAndTheRoundGoesUp()
+        {
+            OutOfTheLastBossStage();
+            Run("frames 300");
+            Assert.Equal("chapterFinal_dukeSecretRoom_firstRound", SceneManager.GetActiveScene().name);
+            Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            Assert.Equal(2L, SlotOf(PlayerPrefs.GetString("data"), 0)["gameRound"]);   // saved as the room begins
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            FramesUntilScene("chapter3_scene1_imperialWar");   // the daggers, the earl's words, then the first round's ending
+            Assert.False(hero.IsAlive);
+            FramesUntilScene("StatisticUI");
+            Run("frames 120", "press Return", "frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);   // round 2: the fourth tree
+            Assert.False(DDSystem.Instance.equipMgr.IsUnLock("Challenger Golden Armor"));   // no challenge, no challenger's armour
+        }
+
+        /// <summary>The secret room is the round's: a party in round 2 is taken to the second round's room
+        /// (not through the first round's ending again), which ends round 2; Death takes the heroes
+        /// over, and the statistics follow.</summary>
+        [Fact]
+        public void ARoundTwoPartyEndsItsRoundInTheSecondRoundsRoom()
+        {
+            OutOfTheLastBossStage(round: 2);
+            Run("frames 300");
+            Assert.Equal("chapterFinal_dukeSecretRoom_secondRound", SceneManager.GetActiveScene().name);
+            Assert.Equal(3, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            FramesUntilScene("StatisticUI");
+        }
+
+        /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
+        /// room unlocks the challenger's armours, kept in the record.</summary>
+        [Fact]
+        public void ARoundFinishedInADailyChallengeUnlocksTheChallengersArmours()
+        {
+            OutOfTheLastBossStage("lastbosschallenge");
+            Assert.True(DailyTaskMgr.Instance.IsDailyTask);
+            FramesUntilScene("chapter3_scene1_imperialWar");
+            Assert.True(DDSystem.Instance.equipMgr.IsUnLock("Challenger Armor"));
+            Assert.True(DDSystem.Instance.equipMgr.IsUnLock("Challenger Golden Armor"));
+            Quit();   // the record is saved on quitting
+            Assert.Contains("Challenger Golden Armor", ((List<object>)SlotOf(PlayerPrefs.GetString("data"), 0)["unLockEquip"]).Select(Convert.ToString));
+        }
+
+        /// <summary>The end of a round raises only the records that have not passed that round yet:
+        /// a record of round 2 seeing the first round's ending again stays in round 2.</summary>
+        [Fact]
+        public void ARoundAlreadyPassedIsNotCountedAgain()
+        {
+            WriteLocal(Record("1", Slot("2026/12/10 20:00", round: 2)));
             Launch();
             ToTalents();
             ForgetObserversOfEndedRuns(GameRoundUpSub.GetInstance());
-            GameRoundUpSub.GetInstance().GameRoundUp(1);   // as the final chapter of round 1 does
-            DDSystem.Instance.gameDataMgr.SaveData();
-
+            GameRoundUpSub.GetInstance().GameRoundUp(1);   // what the first round's secret room sends
             Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
-            Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);
-            Assert.Equal(2L, SlotOf(GameDataPersistance.GetRecordData(), 0)["gameRound"]);
-            GameRoundUpSub.GetInstance().GameRoundUp(1);   // the same round over again (a replayed ending) counts once
-            Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            GameRoundUpSub.GetInstance().GameRoundUp(2);   // the second round's room
+            Assert.Equal(3, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
         }
     }
 }
