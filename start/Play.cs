@@ -205,6 +205,13 @@ namespace Start
             slime.GetComponent<Animator>().Play("idle");
         }
 
+        /// <summary>The hall's way out, at its right past the enchanter: the game sends it to the next
+        /// stage it picks (the level's boss once its normal stages are played).</summary>
+        public static void Hall(GameStage stage)
+        {
+            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 0f, 0f)));
+        }
+
         /// <summary>A way between stages: a trigger at pos, across the whole depth of the stage unless
         /// a size is given.</summary>
         static StageWay Way(string name, Transform parent, DIR dir, Vector3 pos, Vector2? size = null)

@@ -57,6 +57,7 @@ namespace Start
             box.itemName = Text("Chest");
             box.itemIntro = Text("Open it.");
             HallEnchanter(stage);
+            Play.Hall(stage);
         }
     }
 }

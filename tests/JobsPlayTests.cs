@@ -277,6 +277,27 @@ namespace Start.Tests
             Assert.Contains(scene, GameDataPersistance.GetProfile());
         }
 
+        /// <summary>Job 5, onward: out of the start stage into the hall (the level's one normal stage, struck
+        /// off the run's list once entered), then right into the hall's way out: the normal stages used up,
+        /// the game sends that way to the level's boss stage, which loads with the hero in it and is saved.</summary>
+        [Fact]
+        public void WalkingOutOfTheHallLoadsTheBossStageAndSavesIt()
+        {
+            Hero hero = ToStartStage();
+            for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Assert.Equal(Scenes.GoblinKingStageName, DDSystem.Instance.stageCtrl.cur_stage.exit_ways[0].to_scene_name);
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "level1_hall_1"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal(Scenes.GoblinKingStageName, SceneManager.GetActiveScene().name);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.hero_layer, hero.transform.parent);
+            Assert.Equal(Scenes.GoblinKingStageName, DDSystem.Instance.profileMgr.StageName);
+            Assert.Contains(Scenes.GoblinKingStageName, GameDataPersistance.GetProfile());
+        }
+
         /// <summary>Job 5: a hero whose hand is empty (HeroBase.EmptyHand, as the final chapter empties it)
         /// walks into the start stage's exit: the way takes no one, and the hero says why.</summary>
         [Fact]
