@@ -23,6 +23,8 @@ namespace Start
             Resources.Register("Ferity_Potion", FerityPotion);
             Resources.Register("Character_Werewolf", Werewolf);
             Resources.Register("Character_Dog", Dog);
+            Resources.Register("DemonicPact", DemonicPact);
+            Resources.Register("Character_Demon", Demon);
             Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
             Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
             Resources.Register("Goblin_Berserker", () => Goblin("Goblin_Berserker", typeof(AI_Goblin_Berserker)));
@@ -193,6 +195,9 @@ namespace Start
             // A ferity potion on the floor of the first room, below the healing potion.
             GameObject ferity = PhotonNetwork.Instantiate("Ferity_Potion", new Vector3(-3f, -2f, 0f), Quaternion.identity, 0);
             ferity.transform.SetParent(stage.transform.Find("entity/item"), true);
+            // The demonic pact on the floor of the first room, above the healing potion.
+            GameObject pact = PhotonNetwork.Instantiate("DemonicPact", new Vector3(-3f, 2f, 0f), Quaternion.identity, 0);
+            pact.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A sword on the floor of the first room, below the spawn points.
             GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
             sword.transform.SetParent(stage.transform.Find("entity/item"), true);
@@ -252,11 +257,12 @@ namespace Start
             });
         }
 
-        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf and the dog.</summary>
+        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf, the dog and the demon.</summary>
         public static void InNetwork(PrefabsInNetwork inNet)
         {
             inNet.character_werewolf_prefab_name = "Character_Werewolf";
             inNet.character_dog_prefab_name = "Character_Dog";
+            inNet.character_demon_prefab_name = "Character_Demon";
         }
 
         /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
@@ -327,6 +333,37 @@ namespace Start
             CharacterAnimal dog = go.AddComponent<CharacterAnimal>();
             dog.animType = CharaAnimType.CharaDog;
             dog.pickUpDialog = Build.Text("Woof?");
+            return go;
+        }
+
+        /// <summary>The demonic pact lying in the stage, a treasure picked up by key: when its owner dies,
+        /// the owner rises again as a demon (at full life).</summary>
+        static GameObject DemonicPact()
+        {
+            GameObject go = Obj("DemonicPact", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            Props props = go.AddComponent<Props>();
+            props.itemName = "DemonicPact";
+            props.index_str = "DemonicPact";
+            props.props_type = Props.PropsType.Passive;
+            props.passive_type = Props.PassiveType.Treasure;
+            props.treasure_category = Props.TreasureCategory.DemonicPact;
+            props.icon = Resources.Load<Sprite>("Props/DemonicPact");
+            props.itemNameForShow = Build.Text("Demonic Pact");
+            props.intro = Build.Text("Die, and rise again as a demon.");
+            props.pickupDialog = Build.Text("A pact signed in blood.");
+            go.AddComponent<DemonicPact>();
+            return go;
+        }
+
+        /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
+        static GameObject Demon()
+        {
+            GameObject go = Beast("Character_Demon", true, "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
+            go.AddComponent<CharacterDemon>().duration = 15f;
             return go;
         }
 

@@ -381,6 +381,37 @@ namespace Start.Tests
             Assert.NotSame(potion, bag.GetCurrentItem());
         }
 
+        /// <summary>Job 3: the hero picks up the demonic pact lying in the first room with the key; it goes
+        /// among its treasures. The hero falls: three seconds later it rises at full life as a demon, whose
+        /// body is the one shown, and no game over comes.</summary>
+        [Fact]
+        public void HeroHoldingTheDemonicPactDiesAndRisesAsADemon()
+        {
+            Hero hero = ToStartStage();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Props pact = GameObject.Find("DemonicPact").GetComponent<Props>();
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != pact; i++)
+            {
+                Vector3 d = pact.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.True(pact.isPickup);
+            Assert.Same(pact, bag.GetTreasureByType(Props.TreasureCategory.DemonicPact));
+
+            hero.die();
+            Program.Run("frames 60");
+            Assert.False(hero.IsAlive);
+            Assert.False(hero.IsDemon);
+            Program.Run("frames 240");
+            Assert.True(hero.IsDemon);
+            Assert.True(hero.IsAlive);
+            Assert.Equal(hero.propertiesInspector.maxHp, hero.propertiesInspector.CurrentHp);
+            Assert.NotNull(hero.ShowTransform.GetComponent<CharacterDemon>());
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+        }
+
         /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
         /// it wields it, and the short sword it held lies on the floor.</summary>
         [Fact]
