@@ -25,6 +25,8 @@ namespace Start
             Resources.Register("Character_Dog", Dog);
             Resources.Register("DemonicPact", DemonicPact);
             Resources.Register("Character_Demon", Demon);
+            Resources.Register("spider_tumour_grume", TumourSpider);
+            Resources.Register("Character_Cocoon", Cocoon);
             Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
             Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
             Resources.Register("Goblin_Berserker", () => Goblin("Goblin_Berserker", typeof(AI_Goblin_Berserker)));
@@ -257,12 +259,13 @@ namespace Start
             });
         }
 
-        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf, the dog and the demon.</summary>
+        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf, the dog, the demon and the cocoon.</summary>
         public static void InNetwork(PrefabsInNetwork inNet)
         {
             inNet.character_werewolf_prefab_name = "Character_Werewolf";
             inNet.character_dog_prefab_name = "Character_Dog";
             inNet.character_demon_prefab_name = "Character_Demon";
+            inNet.character_cocoon_prefab_name = "Character_Cocoon";
         }
 
         /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
@@ -364,6 +367,60 @@ namespace Start
         {
             GameObject go = Beast("Character_Demon", true, "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
             go.AddComponent<CharacterDemon>().duration = 15f;
+            return go;
+        }
+
+        /// <summary>The cocoon a tumour spider's blast wraps a hero in: turning left and right, more than
+        /// ten times, breaks it; the tip over it shows the keys.</summary>
+        static GameObject Cocoon()
+        {
+            GameObject go = Beast("Character_Cocoon", false, "idle", "turn_left:0.3>idle", "turn_right:0.3>idle", "break:0.5");
+            go.AddComponent<CharacterCocoon>().tips_prefab = Engine.BuildAsset(() => Obj("CocoonTips", null, typeof(SpriteRenderer)));
+            return go;
+        }
+
+        /// <summary>The spider cave's stage: a tumour spider right of where the heroes come in.</summary>
+        public static void CaveStage(GameStage stage)
+        {
+            GameObject spider = PhotonNetwork.Instantiate("spider_tumour_grume", new Vector3(8f, 0f, 0f), Quaternion.identity, 0);
+            spider.name = "spider_tumour_grume";
+            spider.transform.SetParent(stage.transform.Find("entity/monster"), true);
+            spider.GetComponent<Animator>().Play("idle");
+        }
+
+        /// <summary>A tumour spider: it runs at the nearest hero, swells for two seconds and bursts
+        /// (attack0), its blast wide around it.</summary>
+        static GameObject TumourSpider()
+        {
+            GameObject go = Obj("spider_tumour_grume", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
+            hitBox.size = new Vector2(3f, 3f);
+            hitBox.gameObject.tag = "eDamage_collider";
+            // A burst, not a slash: no slash effect on the hero it hits.
+            hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Monster monster = go.AddComponent<Monster>();
+            monster.unLockPropsList = new List<Props>();
+            monster.unLockEquipList = new List<Equipment>();
+            MonsterData data = go.AddComponent<MonsterData>();
+            data.Name = "Spider_TumourGrume";
+            data.Manual_Name = "Spider_TumourGrume";
+            data.hp = 60;
+            data.attack = 5;
+            data.Speed = 150;
+            data.Attack_Dis = 100;
+            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
+                if (clip.name == "attack0")
+                    clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+            go.AddComponent<MonsterAnim>();
+            go.AddComponent<AI_Spider_TumourGrume>();
             return go;
         }
 

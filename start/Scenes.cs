@@ -46,6 +46,7 @@ namespace Start
             RegisterDev();
             Prefabs.Register();
             SceneManager.Register(GoblinKingStageName, GoblinKingStage);
+            SceneManager.Register(CaveStageName, CaveStage);
         }
 
         /// <summary>The first scene: the loading screen, the camera and the platform and network controllers.</summary>

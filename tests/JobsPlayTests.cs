@@ -412,6 +412,33 @@ namespace Start.Tests
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
         }
 
+        /// <summary>Job 3: a saved run continued in the spider cave: the tumour spider there runs at the hero,
+        /// swells and bursts on it, and the hero is wrapped in a cocoon, its own body hidden; the arrow keys
+        /// now turn the cocoon instead of walking the hero.</summary>
+        [Fact]
+        public void TumourSpidersBurstWrapsTheHeroInACocoon()
+        {
+            Launch.WithSave("cave");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<CharacterCocoon>() == null; i++)
+                Engine.Step();
+            Assert.Equal(Scenes.CaveStageName, SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            CharacterCocoon cocoon = UnityEngine.Object.FindObjectOfType<CharacterCocoon>();
+            Assert.NotNull(cocoon);
+            Program.Run("frames 10");
+            Assert.True(hero.IsAlive);
+            Assert.False(hero.transform.Find("noumenon/body").gameObject.activeSelf);
+            Assert.True((cocoon.transform.position - hero.transform.position).magnitude < 0.1f);
+            Vector3 at = hero.transform.position;
+            Input.Press(KeyCode.LeftArrow);
+            Engine.Step(5);
+            Assert.True(cocoon.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("turn_left"));
+            Engine.Step(25);
+            Input.Release(KeyCode.LeftArrow);
+            Assert.True((hero.transform.position - at).magnitude < 0.05f, "the hero did not walk");
+        }
+
         /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
         /// it wields it, and the short sword it held lies on the floor.</summary>
         [Fact]
