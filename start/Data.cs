@@ -48,6 +48,7 @@ namespace Start
             Play.Gear(mgr);
             mgr.dailyTaskRewardWeaponList = new List<EquipmentInfo>(mgr.weapons);
             mgr.dailyTaskRewardArmorList = new List<EquipmentInfo>(mgr.armors);
+            Scenes.ChallengeGear(mgr);
         }
 
         public static void Potions(PotionMgr mgr)
@@ -92,6 +93,7 @@ namespace Start
             mgr.passive_common_list = new List<PropsInfo> { common };
             mgr.passive_elf_list = new List<PropsInfo> { elf };
             mgr.passive_treasure_list = new List<PropsInfo> { treasure };
+            Stations.Treasures(mgr);
         }
 
         public static void Supplies(SuppliesMgr mgr)
@@ -137,7 +139,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "beScratch", "blood_spread_effect", "colorExplodeEffect", "beHit", "attackImpact" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {

@@ -31,14 +31,15 @@ namespace Start
             Resources.Register("Character", Character);
             Resources.Register("BagSystem", BagSystem);
             Resources.Register("PVP_GodOfWealthy", GodOfWealthy);
+            Resources.Register("Character_Werewolf", WereWolf);
             Resources.Register("UI/MoneyEffect", MoneyEffect);
             Resources.Register("COIN", CoinPrefab);
             Resources.Register("Short_Sword", () => Equip("Short_Sword", Solvenex.Equipment.EquipType.WEAPON, Solvenex.Equipment.EquipCategory.SINGLE_HANDED_MELEE));
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
+            Play.Register();
             Stations.Register();
             Scenes.RegisterChallenge();
-            Play.Register();
             for (int i = 0; i < (int)GameLanguage.None; i++)
                 Resources.Register("UI/DialogBox_" + (GameLanguage)i, DialogBox);
             // The advertisement the title screen shows under its tips.
@@ -73,6 +74,7 @@ namespace Start
                 action.icon = Resources.Load<Sprite>("Actions/" + attacks[i]);
                 action.Damage = damage[i];
                 action.Damage_Factor = 1f;
+                action.attack_effect = string.Empty;   // no effect of its own: what is hit shows its plain one
             }
             Play.EmptyHand(mgr.transform);
             return mgr;
@@ -191,6 +193,7 @@ namespace Start
             Obj("noumenon", go.transform, typeof(SpriteRenderer), typeof(BoxCollider2D));
             // A hero standing on it may pick it up with the key.
             Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            Obj("item_effect", go.transform);   // the glow of an item lying in the stage (off in a bag)
             Equipment equip = go.AddComponent<Equipment>();
             equip.itemName = name;
             equip.index_str = name;
@@ -239,6 +242,7 @@ namespace Start
                 genius.child_list = new List<Genius>();
                 mgr.sync_genius_list.Add(genius);
             }
+            Stations.Geniuses(mgr);
             return record;
         });
 

@@ -56,7 +56,9 @@ namespace Start
             // The name and text its tip shows a hero standing by it.
             box.itemName = Text("Chest");
             box.itemIntro = Text("Open it.");
+            SpearTrap(stage, new Vector3(2f, -4f, 0f));
             HallEnchanter(stage);
+            Stations.HallStage(stage);
             Play.Hall(stage);
         }
     }

@@ -40,10 +40,12 @@ namespace Start
             SceneManager.Register("LoadPVPScene", LoadPVPScene);
             SceneManager.Register("pvp_survival_1", SurvivalArena);
             SceneManager.Register("pvp_wealthy_1", WealthyArena);
+            SceneManager.Register("pvp_specialstatus_1", SpecialStatusArena);
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
             RegisterDev();
+            RegisterFinal();
             Prefabs.Register();
             SceneManager.Register(GoblinKingStageName, GoblinKingStage);
             SceneManager.Register(CaveStageName, CaveStage);
@@ -91,6 +93,7 @@ namespace Start
             dialogs.start_player_dialog = Lines("Where am I?");
             dialogs.not_enough_money_dialog = Lines("I don't have enough money.");
             Data.Dialogs(dialogs);
+            dialogs.wolf_pick_dialog = Lines("These paws can't pick that up.");
             UIChangeLanguageCtrl language = ui.GetComponent<UIChangeLanguageCtrl>();
             language.ui_mainMenu_list = PerLanguage(Prefabs.MainMenuUI());
             language.ui_inGame_list = PerLanguage(Prefabs.InGameUI());
@@ -107,7 +110,7 @@ namespace Start
         {
             GameObject system = View(Obj("system"), 1);
             Transform t = system.transform;
-            Obj("AttributesMgr", t, typeof(AttributesMgr));
+            Stations.Attributes(Obj("AttributesMgr", t, typeof(AttributesMgr)).GetComponent<AttributesMgr>());
             Data.Appearance(Obj("HumanAppearanceDataMgr", t, typeof(HumanAppearanceDataMgr)).GetComponent<HumanAppearanceDataMgr>());
             Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
@@ -238,6 +241,7 @@ namespace Start
             trigger.isTrigger = true;
             trigger.size = new Vector2(1, 4);
             way.AddComponent<Chapter2_StageGateCollider>();
+            Stations.TutorStage(stage);
         }
 
         /// <summary>A stage camera: the camera control follows the heroes, the effects fade it.</summary>

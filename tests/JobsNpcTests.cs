@@ -5,23 +5,27 @@ using Solvenex;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Start.Tests
 {
     /// <summary>Jobs of issue 14 (shops, NPCs, chests and scene machines), from the start to the start
-    /// stage, where the start places an NPC, a chest, the shop and the evil mage in the hall.</summary>
+    /// stage, where the start places NPCs, a chest, the shop, machines and pedestals in the hall.</summary>
     public class JobsNpcTests
     {
-        readonly ITestOutputHelper output;
-        public JobsNpcTests(ITestOutputHelper output) { this.output = output; }
-
         /// <summary>The start's way from the main menu to the start stage, on a returning record.</summary>
-        static Hero ToStartStage(string save = "returning")
+        static Hero ToStartStage(string save = "returning", Action<System.Text.Json.Nodes.JsonNode> editRecord = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
+            if (editRecord != null)
+            {
+                var prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "PlayerPrefs.json")));
+                var data = System.Text.Json.Nodes.JsonNode.Parse((string)prefs["string"]["data"]);
+                editRecord(data["record"][0]);
+                prefs["string"]["data"] = data.ToJsonString();
+                File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
+            }
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Engine.Reset();
             Scenes.Register();
@@ -34,12 +38,37 @@ namespace Start.Tests
             return hero;
         }
 
+        /// <summary>Walks the hero with the arrow keys, up or down first, to about (x, y).</summary>
+        static void GoTo(Hero hero, float x, float y)
+        {
+            for (int i = 0; i < 400 && Mathf.Abs(hero.transform.position.y - y) > 0.2f; i++)
+                Program.Run(hero.transform.position.y < y ? "press UpArrow 2" : "press DownArrow 2");
+            for (int i = 0; i < 1000 && Mathf.Abs(hero.transform.position.x - x) > 0.2f; i++)
+                Program.Run(hero.transform.position.x < x ? "press RightArrow 2" : "press LeftArrow 2");
+            Program.Run("frames 5");
+        }
+
+        /// <summary>Walks the hero to a spot by the NPC where it is in focus and no item lying
+        /// about is (the confirm key would pick that up first).</summary>
+        static void StandClearOfItems(Hero hero, Solvenex.Npc npc)
+        {
+            Program.Run("frames 120");
+            Vector3 at = npc.transform.position;
+            foreach (Vector2 spot in new[] { new Vector2(0.5f, 0), new Vector2(-0.5f, 0), new Vector2(0.9f, 0), new Vector2(-0.9f, 0), new Vector2(0.5f, 1.2f), new Vector2(0.5f, -1.2f) })
+            {
+                GoTo(hero, at.x + spot.x, at.y + spot.y);
+                if (hero.FocusNpc == npc && hero.FocusItemOnGround == null)
+                    return;
+            }
+            Assert.Fail("no spot by " + npc.name + " clear of items");
+        }
+
         static int Money(Hero hero) => DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).GetMoney();
 
         /// <summary>The first stand's goods: walking left from the gate onto it.</summary>
         static Item WalkToFirstStand(Hero hero)
         {
-            Program.Run("press LeftArrow 150");
+            GoTo(hero, -4, 13);
             Item goods = hero.FocusItemOnGround;
             Assert.NotNull(goods);
             Assert.True(goods.IsForSale);
@@ -54,10 +83,10 @@ namespace Start.Tests
             Hero hero = ToStartStage();
             DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
             Item goods = WalkToFirstStand(hero);
-            Assert.Equal(20, goods.price);
+            Assert.Equal(10, goods.price);
             Program.Run("press Return");
             Program.Run("frames 30");
-            Assert.Equal(30, Money(hero));
+            Assert.Equal(40, Money(hero));
             Assert.True(goods.isPickup);
             Assert.False(goods.IsForSale);
         }
@@ -97,7 +126,7 @@ namespace Start.Tests
         public void TalkToNpc()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 50");
+            GoTo(hero, 4.5f, 13);
             Solvenex.Npc npc = hero.FocusNpc;
             Assert.Equal("Prisoner", npc?.name);
             Program.Run("press Return");
@@ -112,23 +141,22 @@ namespace Start.Tests
             Assert.False(npc.m_isTalking);
         }
 
-        /// <summary>Job 8: the confirm key at a chest opens it and it drops its gear; it opens only once.</summary>
+        /// <summary>Job 8: the confirm key at a chest opens it and it drops its coins; it opens only once.</summary>
         [Fact]
         public void ChestOpensOnce()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 100");
+            GoTo(hero, 0.5f, 13);
             Chest chest = hero.FocusSceneItem as Chest;
             Assert.NotNull(chest);
-            int before = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
             Program.Run("press Return");
             Program.Run("frames 120");
             Assert.False(chest.IsCanInteraction());
-            int dropped = UnityEngine.Object.FindObjectsOfType<Equipment>().Length - before;
-            Assert.True(dropped > 0);
+            int dropped = UnityEngine.Object.FindObjectsOfType<Coin>().Length;
+            Assert.True(dropped > 10);
             chest.Interaction(hero.NetId);
             Program.Run("frames 120");
-            Assert.Equal(before + dropped, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+            Assert.Equal(dropped, UnityEngine.Object.FindObjectsOfType<Coin>().Length);
         }
 
         /// <summary>Job 7: on a record that has finished a round, the evil mage asks; choosing nightmare
@@ -137,7 +165,7 @@ namespace Start.Tests
         public void EvilMageSwitchesToNightmare()
         {
             Hero hero = ToStartStage("roundup");
-            Program.Run("press LeftArrow 330");
+            GoTo(hero, -17.5f, 13);
             Assert.Equal("EvilMage", hero.FocusNpc?.name);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "frames 10", "press Return", "frames 60" })
                 Program.Run(c);
@@ -149,9 +177,530 @@ namespace Start.Tests
         public void EvilMageAbsentInFirstRound()
         {
             Hero hero = ToStartStage();
-            Program.Run("press LeftArrow 330");
+            GoTo(hero, -17.5f, 13);
             Assert.Null(hero.FocusNpc);
             Assert.Equal(GameDifficultyMode.DifficultyMode.Normal, GameDifficultyMode.getSingleton().Mode);
+        }
+
+        /// <summary>Talks to a trader and answers its offer: greeting, offer, the choice box, then buy
+        /// (Up picks the first answer) or not, and the closing line.</summary>
+        static void AnswerOffer(Hero hero, bool buy)
+        {
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30" })
+                Program.Run(c);
+            if (buy)
+                Program.Run("press UpArrow");
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+        }
+
+        /// <summary>Job 3: the cat merchant sells for the first price of his list; the price goes up
+        /// and the gear he throws out lies by him.</summary>
+        [Fact]
+        public void BuyFromCatMerchant()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            GoTo(hero, -23.5f, 13);
+            Assert.StartsWith("CatMerchant", hero.FocusNpc?.name);
+            CattinessMerchantNpcFunction cat = hero.FocusNpc.GetComponent<CattinessMerchantNpcFunction>();
+            int gear = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            AnswerOffer(hero, true);
+            Assert.Equal(40, Money(hero));
+            Assert.Equal(1, cat.PriceIndex);
+            Assert.Equal(gear + 1, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+        }
+
+        /// <summary>Short of the price, the merchant says so and sells nothing.</summary>
+        [Fact]
+        public void CatMerchantRefusesWhenMoneyIsShort()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -23.5f, 13);
+            Solvenex.Npc cat = hero.FocusNpc;
+            int gear = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("You can't pay for it.", Said(cat.dialogBox));
+            Assert.Equal(0, cat.GetComponent<NpcFunction>().PriceIndex);
+            Assert.Equal(gear, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+        }
+
+        /// <summary>Job 3: the mysterious smith sells a weapon; on the first level (level index 0) his
+        /// price stays at its base, 10, purchase after purchase.</summary>
+        [Fact]
+        public void BuyWeaponsFromSmith()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(60);
+            GoTo(hero, -32.5f, 17);
+            Assert.StartsWith("Smith", hero.FocusNpc?.name);
+            int weapons = UnityEngine.Object.FindObjectsOfType<Equipment>().Length;
+            AnswerOffer(hero, true);
+            Assert.Equal(50, Money(hero));
+            Assert.Equal(weapons + 1, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
+            // A second talk goes straight to the offer; the hero stands by the smith clear of the
+            // weapon thrown out (it lands 1 to 3 steps away, where its roll sends it).
+            Solvenex.Npc smith = hero.FocusNpc;
+            StandClearOfItems(hero, smith);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal(40, Money(hero));
+        }
+
+        /// <summary>Job 4: the enchanter puts an enchantment on the hero's weapon for the first price of
+        /// his list; the next one costs the second.</summary>
+        [Fact]
+        public void EnchantWeapon()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            GoTo(hero, -28.5f, 17);
+            Assert.StartsWith("Enchanter", hero.FocusNpc?.name);
+            Solvenex.Npc enchanter = hero.FocusNpc;
+            Assert.Equal(-1, hero.Weapon.EnchantAttributeIndex);
+            AnswerOffer(hero, true);
+            Assert.Equal(35, Money(hero));
+            Assert.NotEqual(-1, hero.Weapon.EnchantAttributeIndex);
+            Assert.Equal(1, enchanter.GetComponent<NpcFunction>().PriceIndex);
+        }
+
+        /// <summary>Job 8: the blood altar takes 50 HP for 2 attack, once.</summary>
+        [Fact]
+        public void AltarTradesHpForAttack()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -29.8f, 13);
+            Altar altar = hero.FocusSceneItem as Altar;
+            Assert.NotNull(altar);
+            int hp = hero.propertiesInspector.CurrentHp, attack = hero.propertiesInspector.attack;
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal(hp - 50, hero.propertiesInspector.CurrentHp);
+            Assert.Equal(attack + 2, hero.propertiesInspector.attack);
+            Assert.False(altar.IsCanInteraction());
+        }
+
+        /// <summary>With less HP than the altar's price it stays unused and the hero says so.</summary>
+        [Fact]
+        public void AltarRefusesWhenHpIsShort()
+        {
+            Hero hero = ToStartStage();
+            hero.propertiesInspector.CurrentHp = 40;
+            GoTo(hero, -29.8f, 13);
+            Altar altar = hero.FocusSceneItem as Altar;
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal(40, hero.propertiesInspector.CurrentHp);
+            Assert.True(altar.IsCanInteraction());
+            Assert.Equal("I would die.", Said(hero.dialogBox));
+        }
+
+        /// <summary>Job 8: the face-change machine takes its price and gives the hero a new look.</summary>
+        [Fact]
+        public void FacialMachineChangesLookForMoney()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(12);
+            GoTo(hero, -32.8f, 13);
+            Assert.IsType<FacialMachine>(hero.FocusSceneItem);
+            HumanAppearance look = hero.GetComponent<HumanAppearance>();
+            int dna = look.DNA;
+            Program.Run("press Return");
+            Program.Run("frames 90");
+            Assert.Equal(7, Money(hero));
+            Assert.NotEqual(dna, look.DNA);
+        }
+
+        static int SuppliesNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Supply>().Count(e => (e.transform.position - at).magnitude < 4);
+
+        /// <summary>Job 6: in the second round, meeting the guard heals a hero up to half his HP, once,
+        /// and he throws out his supplies.</summary>
+        [Fact]
+        public void GuardHealsOnFirstMeeting()
+        {
+            Hero hero = ToStartStage("roundup");
+            hero.propertiesInspector.CurrentHp = 10;
+            GoTo(hero, -36.5f, 17);
+            Solvenex.Npc guard = hero.FocusNpc;
+            Assert.StartsWith("Guard", guard?.name);
+            int supplies = SuppliesNear(guard.transform.position);
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 60" })
+                Program.Run(c);
+            Assert.Equal((int)(0.5f * hero.propertiesInspector.maxHp), hero.propertiesInspector.CurrentHp);
+            Assert.Equal(supplies + 2, SuppliesNear(guard.transform.position));
+            Assert.True(hero.FocusNpc.GetComponent<GuardNpcFunction>().m_isMeet);
+        }
+
+        /// <summary>In the first round the guard is not there.</summary>
+        [Fact]
+        public void GuardAbsentInFirstRound()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -36.5f, 17);
+            Assert.Null(hero.FocusNpc);
+        }
+
+        /// <summary>Job 8: the boss pedestal holds one of its list (the iron sword); the hero takes it
+        /// for nothing and wields it.</summary>
+        [Fact]
+        public void TakeWeaponFromBossPedestal()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -12, 17);
+            Assert.Equal("Iron_Sword", hero.FocusItemOnGround?.name);
+            Assert.False(hero.FocusItemOnGround.IsForSale);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal("Iron_Sword", hero.Weapon.itemName);
+            Assert.Equal(0, Money(hero));
+        }
+
+        /// <summary>The award pedestal and the armour pedestal each hold gear to take for free.</summary>
+        [Fact]
+        public void AwardAndArmourPedestalsHoldGear()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -8, 17);
+            Assert.IsType<Equipment>(hero.FocusItemOnGround);
+            Assert.False(hero.FocusItemOnGround.IsForSale);
+            GoTo(hero, -16, 17);
+            Assert.Equal(Equipment.EquipType.ARMOR, (hero.FocusItemOnGround as Equipment)?.type);
+        }
+
+        /// <summary>A treasure dropped at the hero's feet, as a monster drops it, and picked up.</summary>
+        static void FindTreasure(Hero hero, Props.TreasureCategory category)
+        {
+            Props found = DDSystem.Instance.itemDropSys.props_dropSys.GetTreaturePropsByType(hero.transform.position, category);
+            Program.Run("frames 90");
+            // It springs out a step or two: the hero steps to it.
+            for (int i = 0; i < 60 && hero.FocusItemOnGround != found; i++)
+            {
+                Vector3 d = found.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.x) > 0.3f ? (d.x < 0 ? "press LeftArrow 3" : "press RightArrow 3") : (d.y < 0 ? "press DownArrow 3" : "press UpArrow 3"));
+            }
+            Assert.Equal(category.ToString(), hero.FocusItemOnGround?.name);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+        }
+
+        /// <summary>With the discount card a shop stand's goods cost 80%: 8 for 10.</summary>
+        [Fact]
+        public void DiscountCardCutsShopPrice()
+        {
+            Hero hero = ToStartStage();
+            FindTreasure(hero, Props.TreasureCategory.DiscountCard);
+            Assert.NotNull(hero.vip_card);
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(42, Money(hero));
+            Assert.True(goods.isPickup);
+        }
+
+        /// <summary>With the gold tooth (sure on the first level) the goods are free and the hero loses a
+        /// tenth of his most HP instead.</summary>
+        [Fact]
+        public void GoldToothTradesLifeForGoods()
+        {
+            Hero hero = ToStartStage();
+            FindTreasure(hero, Props.TreasureCategory.GoldTooth);
+            Assert.NotNull(hero.gold_tooth);
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(50);
+            int hp = hero.propertiesInspector.CurrentHp;
+            Item goods = WalkToFirstStand(hero);
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(50, Money(hero));
+            Assert.True(goods.isPickup);
+            Assert.Equal(hp - (int)(hero.propertiesInspector.maxHp * 0.1f), hero.propertiesInspector.CurrentHp);
+        }
+
+        /// <summary>Job 8: a spin of the one-armed bandit costs 4; the reels turn and stop, and this
+        /// bandit pays back twice that in coins; the spin is counted.</summary>
+        [Fact]
+        public void OneArmBanditSpinsForMoney()
+        {
+            Hero hero = ToStartStage();
+            DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId).AddMoneyOnServer(20);
+            GoTo(hero, -26.8f, 13);
+            Assert.IsType<OneArmBandit>(hero.FocusSceneItem);
+            int coins = UnityEngine.Object.FindObjectsOfType<Coin>().Length;
+            int spins = StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num;
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Assert.Equal(16, Money(hero));
+            Assert.Equal(spins + 1, StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num);
+            Program.Run("frames 600");
+            Assert.Equal(coins + 8, UnityEngine.Object.FindObjectsOfType<Coin>().Length);
+        }
+
+        /// <summary>Short of the price, the bandit does not spin and the hero says so.</summary>
+        [Fact]
+        public void OneArmBanditRefusesWhenMoneyIsShort()
+        {
+            Hero hero = ToStartStage();
+            GoTo(hero, -26.8f, 13);
+            int spins = StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num;
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.Equal("I don't have enough money.", Said(hero.dialogBox));
+            Assert.Equal(spins, StatisticsData.Instance.GetStatisticsPersonalData(hero.UserUniqueID).gamble_num);
+        }
+
+        static int GearNear(Vector3 at) => UnityEngine.Object.FindObjectsOfType<Equipment>().Count(e => (e.transform.position - at).magnitude < 2);
+
+        /// <summary>Continue of the start's saved run (start/Saves/continue) into its first-level hall,
+        /// where the save's stage NPC states hold the passer-by's request (PasserbyNpcFunction packs
+        /// it: 1, the asked item's index, the kind of request, got it, gave back); then to him.</summary>
+        static Solvenex.Npc ContinueToPasserby(int request, bool potion = false)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Saves", "continue", "PlayerPrefs.json")));
+            var profile = System.Text.Json.Nodes.JsonNode.Parse((string)prefs["string"]["profile"]);
+            profile["profile"]["stageNPCState"]["Passerby_other_level_1_1"] = request;
+            if (potion)
+                profile["profile"]["hero_list"][0]["item_dict"]["Lesser_Healing_Potion"] = 1;
+            prefs["string"]["profile"] = profile.ToJsonString();
+            File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            foreach (string c in new[] { "frames 600", "press Return", "frames 30", "press Return", "frames 900" })
+                Program.Run(c);
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            GoTo(hero, -3.5f, 0);
+            Assert.StartsWith("Passerby", hero.FocusNpc?.name);
+            return hero.FocusNpc;
+        }
+
+        /// <summary>Talks to the passer-by up to his request (a coloured item name types out slowly)
+        /// and gives it or not; then the thanks and his gift, or his answer.</summary>
+        static string AnswerPasserby(Solvenex.Npc passer, bool give)
+        {
+            foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 600" })
+                Program.Run(c);
+            string request = Said(passer.dialogBox).Replace("<color=#CC0000FF>", "").Replace("</color>", "");
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            if (give)
+                Program.Run("press UpArrow");
+            foreach (string c in new[] { "press Return", "frames 300", "press Return", "frames 60" })
+                Program.Run(c);
+            return request;
+        }
+
+        static Hero Hero => DDSystem.Instance.GetLocalPlayer();
+
+        /// <summary>Job 5: the passer-by who asks for 10 gold takes it when given and throws out gear
+        /// for the hero; the stage's NPC state keeps that he got it and gave back.</summary>
+        [Fact]
+        public void TradeWithPasserby()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10100);
+            int gear = GearNear(passer.transform.position);
+            Assert.Equal(150, Money(Hero));
+            Assert.Equal("Could you spare me 10 gold?", AnswerPasserby(passer, true));
+            Assert.Equal(140, Money(Hero));
+            Assert.Equal("Short_Sword", Hero.Weapon?.itemName);
+            Assert.Equal(gear + 1, GearNear(passer.transform.position));
+            Assert.Equal(10111, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState(passer.name));
+        }
+
+        static BagSystem Bag => DDSystem.Instance.bagMgr.GetBagSystem(Hero.NetId);
+
+        /// <summary>The passer-by who asks for the first item of his list (a healing potion) takes it
+        /// from the hero's bag.</summary>
+        [Fact]
+        public void PasserbyTakesTheAskedItem()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10000, potion: true);
+            Assert.True(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
+            int gear = GearNear(passer.transform.position);
+            AnswerPasserby(passer, true);
+            Assert.False(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
+            Assert.Equal(150, Money(Hero));
+            Assert.Equal(gear + 1, GearNear(passer.transform.position));
+        }
+
+        /// <summary>Without the asked item the hero can't give it: the passer-by says so and gives nothing.</summary>
+        [Fact]
+        public void PasserbyWithoutTheAskedItem()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10000);
+            int gear = GearNear(passer.transform.position);
+            AnswerPasserby(passer, true);
+            Assert.StartsWith("You have no", Said(passer.dialogBox));
+            Assert.Equal(gear, GearNear(passer.transform.position));
+            Assert.Equal(10000, DDSystem.Instance.profileMgr.profileHolder.GetCurStageNPCState(passer.name));
+        }
+
+        /// <summary>Refused, the passer-by takes nothing and gives nothing.</summary>
+        [Fact]
+        public void PasserbyRefused()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10100);
+            int gear = GearNear(passer.transform.position);
+            AnswerPasserby(passer, false);
+            Assert.Equal("Never mind.", Said(passer.dialogBox));
+            Assert.Equal(150, Money(Hero));
+            Assert.Equal(gear, GearNear(passer.transform.position));
+        }
+
+        /// <summary>A new record from a fresh data folder: the prologue, then the tutorial, through its
+        /// gate and on to the mysterious man past it.</summary>
+        static Solvenex.Npc NewRecordToMysteryMan()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+            Engine.Reset();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.First);
+            // Single player, the first slot, play; the prologue's ten seconds; the tutorial.
+            foreach (string c in new[] { "frames 300", "press Return", "frames 30", "press Return", "frames 300", "press Return", "frames 30", "press Return", "frames 120", "frames 660", "frames 480" })
+                Program.Run(c);
+            Assert.Equal("chapter2_scene1_tutor", SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            for (int i = 0; i < 20 && hero.transform.position.x < 25; i++)
+                Program.Run("press RightArrow 30");
+            GoTo(hero, 40.5f, 0);
+            Assert.Equal("MysteryMan", hero.FocusNpc?.name);
+            return hero.FocusNpc;
+        }
+
+        /// <summary>Job 6: on a record's first run the mysterious man offers to open the gate; with a
+        /// weapon in every hero's hand, yes opens it, and he keeps to his plain line after.</summary>
+        [Fact]
+        public void MysteryManOpensTheGate()
+        {
+            Solvenex.Npc man = NewRecordToMysteryMan();
+            Gate gate = man.GetComponent<MisteryNpcFunction>().gate;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "frames 10", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("There you go.", Said(man.dialogBox));
+            Assert.False(gate.isOpen);
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.True(gate.isOpen);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("Go on.", Said(man.dialogBox));
+        }
+
+        /// <summary>Refused, he leaves the gate shut.</summary>
+        [Fact]
+        public void MysteryManRefused()
+        {
+            Solvenex.Npc man = NewRecordToMysteryMan();
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 30", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal("As you wish.", Said(man.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 60");
+            Assert.False(man.GetComponent<MisteryNpcFunction>().gate.isOpen);
+        }
+
+        /// <summary>Job 6: a caged prisoner can't be talked to; the hero strikes the cage with K, it
+        /// breaks and frees him, and then he talks.</summary>
+        [Fact]
+        public void BreakingTheCageFreesThePrisoner()
+        {
+            Hero hero = ToStartStage();
+            Solvenex.Npc prisoner = GameObject.Find("CagedPrisoner").GetComponent<Solvenex.Npc>();
+            BreakableEntity cage = prisoner.cage_obj.GetComponent<BreakableEntity>();
+            GoTo(hero, -40.5f, 13);
+            Assert.Null(hero.FocusNpc);
+            for (int i = 0; i < 10 && !cage.IsBreak; i++)
+            {
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.True(cage.IsBreak);
+            Program.Run("frames 30");
+            GoTo(hero, -38f, 13);
+            GoTo(hero, -40.5f, 13);
+            Assert.Same(prisoner, hero.FocusNpc);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("Thank you for freeing me!", Said(prisoner.dialogBox));
+        }
+
+        /// <summary>Job 6: with his talent learned (level 1), the weapon keeper is in the hall and the
+        /// first of his pedestals holds a first-level weapon; the others are put away.</summary>
+        [Fact]
+        public void WeaponKeeperPutsOutAWeaponForHisTalent()
+        {
+            ToStartStage(editRecord: r => Talent(r, 1));
+            WeaponNpcFunction keeper = GameObject.Find("npc_weaponKeeper").GetComponent<WeaponNpcFunction>();
+            Assert.Equal(1, keeper.m_showPedestal_num);
+            Assert.Equal("Short_Sword", keeper.m_pedestal[0].GetComponentInChildren<Equipment>()?.itemName);
+            Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[1].transform.localPosition);
+            Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[2].transform.localPosition);
+            Assert.NotEqual(new Vector3(200, 200, 0), keeper.transform.localPosition);
+        }
+
+        /// <summary>Without the talent the weapon keeper and his pedestals are out of the hall.</summary>
+        [Fact]
+        public void WeaponKeeperAbsentWithoutHisTalent()
+        {
+            ToStartStage();
+            WeaponNpcFunction keeper = GameObject.Find("npc_weaponKeeper").GetComponent<WeaponNpcFunction>();
+            Assert.Equal(new Vector3(200, 200, 0), keeper.transform.localPosition);
+            Assert.Equal(new Vector3(200, 200, 0), keeper.m_pedestal[0].transform.localPosition);
+        }
+
+        static void Talent(System.Text.Json.Nodes.JsonNode record, int index) =>
+            record["genius"]["tree_list"][1]["genius_list"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"index\":" + index + ",\"level\":1}]");
+
+        /// <summary>Job 6: with his talent learned (level 1), the thief keeps one of his two chests in
+        /// the hall; the other is put away.</summary>
+        [Fact]
+        public void ThiefKeepsAChestForHisTalent()
+        {
+            ToStartStage(editRecord: r => Talent(r, 2));
+            ItemsNpcFunction thief = GameObject.Find("npc_itemsKeeper").GetComponent<ItemsNpcFunction>();
+            Assert.Equal(1, thief.m_showChest_num);
+            Assert.NotEqual(new Vector3(300, 300, 0), thief.m_chestList[0].transform.localPosition);
+            Assert.Equal(new Vector3(300, 300, 0), thief.m_chestList[1].transform.localPosition);
+        }
+
+        /// <summary>Job 6: with her talent learned, meeting the alchemist the first time makes her
+        /// crucible throw out a potion, once.</summary>
+        [Fact]
+        public void AlchemistGivesAPotionOnFirstMeeting()
+        {
+            Hero hero = ToStartStage(editRecord: r => Talent(r, 3));
+            GoTo(hero, -53.5f, 17);
+            Solvenex.Npc alchemist = hero.FocusNpc;
+            Assert.Equal("npc_alchemist", alchemist?.name);
+            int potions = UnityEngine.Object.FindObjectsOfType<Potion>().Length;
+            foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 120" })
+                Program.Run(c);
+            Assert.Equal(potions + 1, UnityEngine.Object.FindObjectsOfType<Potion>().Length);
+            Assert.True(alchemist.GetComponent<AlchemistNpcFunction>().m_isMeet);
+        }
+
+        /// <summary>Job 6: in the second round the defeated paladin is in the hall and tells his tale;
+        /// in the first he is not.</summary>
+        [Fact]
+        public void DefeatedPaladinOnlyInSecondRound()
+        {
+            Hero hero = ToStartStage("roundup");
+            GoTo(hero, -24.5f, 17);
+            Solvenex.Npc paladin = hero.FocusNpc;
+            Assert.StartsWith("DefeatedPaladin", paladin?.name);
+            Program.Run("press Return");
+            Program.Run("frames 120");
+            Assert.Equal("The duke's men beat me.", Said(paladin.dialogBox));
+
+            hero = ToStartStage();
+            GoTo(hero, -24.5f, 17);
+            Assert.Null(hero.FocusNpc);
         }
     }
 }
