@@ -345,7 +345,11 @@ namespace Start
         /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
         static GameObject Demon()
         {
-            GameObject go = Beast("Character_Demon", true, "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
+            GameObject go = Beast("Character_Demon", "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
+            BoxCollider2D claws = Obj("damageObject", go.transform.Find("noumenon"), typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            claws.isTrigger = true;
+            claws.enabled = false;
+            claws.gameObject.tag = "mDamage_collider";
             go.AddComponent<CharacterDemon>().duration = 15f;
             return go;
         }
@@ -354,7 +358,7 @@ namespace Start
         /// ten times, breaks it; the tip over it shows the keys.</summary>
         static GameObject Cocoon()
         {
-            GameObject go = Beast("Character_Cocoon", false, "idle", "turn_left:0.3>idle", "turn_right:0.3>idle", "break:0.5");
+            GameObject go = Beast("Character_Cocoon", "idle", "turn_left:0.3>idle", "turn_right:0.3>idle", "break:0.5");
             go.AddComponent<CharacterCocoon>().tips_prefab = Engine.BuildAsset(() => Obj("CocoonTips", null, typeof(SpriteRenderer)));
             return go;
         }
