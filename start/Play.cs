@@ -22,6 +22,10 @@ namespace Start
             Resources.Register("goldChest", GoldChest);
             Resources.Register("Ferity_Potion", FerityPotion);
             Resources.Register("Character_Dog", Dog);
+            Resources.Register("DemonicPact", DemonicPact);
+            Resources.Register("Character_Demon", Demon);
+            Resources.Register("spider_tumour_grume", TumourSpider);
+            Resources.Register("Character_Cocoon", Cocoon);
             Resources.Register("Goblin_Soldier", () => Goblin("Goblin_Soldier", typeof(AI_Goblin)));
             Resources.Register("Goblin_Shooter", () => Goblin("Goblin_Shooter", typeof(AI_Goblin_Shooter)));
             Resources.Register("Goblin_Berserker", () => Goblin("Goblin_Berserker", typeof(AI_Goblin_Berserker)));
@@ -192,6 +196,9 @@ namespace Start
             // A ferity potion on the floor of the first room, below the healing potion.
             GameObject ferity = PhotonNetwork.Instantiate("Ferity_Potion", new Vector3(-3f, -2f, 0f), Quaternion.identity, 0);
             ferity.transform.SetParent(stage.transform.Find("entity/item"), true);
+            // The demonic pact on the floor of the first room, above the healing potion.
+            GameObject pact = PhotonNetwork.Instantiate("DemonicPact", new Vector3(-3f, 2f, 0f), Quaternion.identity, 0);
+            pact.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A sword on the floor of the first room, below the spawn points.
             GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
             sword.transform.SetParent(stage.transform.Find("entity/item"), true);
@@ -202,6 +209,13 @@ namespace Start
             slime.transform.SetParent(stage.transform.Find("entity/monster"), true);
             // The controller's entry state.
             slime.GetComponent<Animator>().Play("idle");
+        }
+
+        /// <summary>The hall's way out, at its right past the enchanter: the game sends it to the next
+        /// stage it picks (the level's boss once its normal stages are played).</summary>
+        public static void Hall(GameStage stage)
+        {
+            stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 0f, 0f)));
         }
 
         /// <summary>A way between stages: a trigger at pos, across the whole depth of the stage unless
@@ -244,11 +258,13 @@ namespace Start
             });
         }
 
-        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf and the dog.</summary>
+        /// <summary>The forms a hero takes (the names PhotonNetwork.Instantiate makes them by): the werewolf, the dog, the demon and the cocoon.</summary>
         public static void InNetwork(PrefabsInNetwork inNet)
         {
             inNet.character_werewolf_prefab_name = "Character_Werewolf";
             inNet.character_dog_prefab_name = "Character_Dog";
+            inNet.character_demon_prefab_name = "Character_Demon";
+            inNet.character_cocoon_prefab_name = "Character_Cocoon";
         }
 
         /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
@@ -300,6 +316,95 @@ namespace Start
             CharacterAnimal dog = go.AddComponent<CharacterAnimal>();
             dog.animType = CharaAnimType.CharaDog;
             dog.pickUpDialog = Build.Text("Woof?");
+            return go;
+        }
+
+        /// <summary>The demonic pact lying in the stage, a treasure picked up by key: when its owner dies,
+        /// the owner rises again as a demon (at full life).</summary>
+        static GameObject DemonicPact()
+        {
+            GameObject go = Obj("DemonicPact", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            Props props = go.AddComponent<Props>();
+            props.itemName = "DemonicPact";
+            props.index_str = "DemonicPact";
+            props.props_type = Props.PropsType.Passive;
+            props.passive_type = Props.PassiveType.Treasure;
+            props.treasure_category = Props.TreasureCategory.DemonicPact;
+            props.icon = Resources.Load<Sprite>("Props/DemonicPact");
+            props.itemNameForShow = Build.Text("Demonic Pact");
+            props.intro = Build.Text("Die, and rise again as a demon.");
+            props.pickupDialog = Build.Text("A pact signed in blood.");
+            go.AddComponent<DemonicPact>();
+            return go;
+        }
+
+        /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
+        static GameObject Demon()
+        {
+            GameObject go = Beast("Character_Demon", "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
+            BoxCollider2D claws = Obj("damageObject", go.transform.Find("noumenon"), typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            claws.isTrigger = true;
+            claws.enabled = false;
+            claws.gameObject.tag = "mDamage_collider";
+            go.AddComponent<CharacterDemon>().duration = 15f;
+            return go;
+        }
+
+        /// <summary>The cocoon a tumour spider's blast wraps a hero in: turning left and right, more than
+        /// ten times, breaks it; the tip over it shows the keys.</summary>
+        static GameObject Cocoon()
+        {
+            GameObject go = Beast("Character_Cocoon", "idle", "turn_left:0.3>idle", "turn_right:0.3>idle", "break:0.5");
+            go.AddComponent<CharacterCocoon>().tips_prefab = Engine.BuildAsset(() => Obj("CocoonTips", null, typeof(SpriteRenderer)));
+            return go;
+        }
+
+        /// <summary>The spider cave's stage: a tumour spider right of where the heroes come in.</summary>
+        public static void CaveStage(GameStage stage)
+        {
+            GameObject spider = PhotonNetwork.Instantiate("spider_tumour_grume", new Vector3(8f, 0f, 0f), Quaternion.identity, 0);
+            spider.name = "spider_tumour_grume";
+            spider.transform.SetParent(stage.transform.Find("entity/monster"), true);
+            spider.GetComponent<Animator>().Play("idle");
+        }
+
+        /// <summary>A tumour spider: it runs at the nearest hero, swells for two seconds and bursts
+        /// (attack0), its blast wide around it.</summary>
+        static GameObject TumourSpider()
+        {
+            GameObject go = Obj("spider_tumour_grume", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
+            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
+            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
+            hitBox.isTrigger = true;
+            hitBox.enabled = false;
+            hitBox.size = new Vector2(3f, 3f);
+            hitBox.gameObject.tag = "eDamage_collider";
+            // A burst, not a slash: no slash effect on the hero it hits.
+            hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
+            Obj("body", noumenon, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D));
+            Monster monster = go.AddComponent<Monster>();
+            monster.unLockPropsList = new List<Props>();
+            monster.unLockEquipList = new List<Equipment>();
+            MonsterData data = go.AddComponent<MonsterData>();
+            data.Name = "Spider_TumourGrume";
+            data.Manual_Name = "Spider_TumourGrume";
+            data.hp = 60;
+            data.attack = 5;
+            data.Speed = 150;
+            data.Attack_Dis = 100;
+            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
+                if (clip.name == "attack0")
+                    clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+            go.AddComponent<MonsterAnim>();
+            go.AddComponent<AI_Spider_TumourGrume>();
             return go;
         }
 

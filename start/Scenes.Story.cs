@@ -59,6 +59,7 @@ namespace Start
             SpearTrap(stage, new Vector3(2f, -4f, 0f));
             HallEnchanter(stage);
             Stations.HallStage(stage);
+            Play.Hall(stage);
         }
     }
 }

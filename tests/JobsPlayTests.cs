@@ -277,6 +277,27 @@ namespace Start.Tests
             Assert.Contains(scene, GameDataPersistance.GetProfile());
         }
 
+        /// <summary>Job 5, onward: out of the start stage into the hall (the level's one normal stage, struck
+        /// off the run's list once entered), then right into the hall's way out: the normal stages used up,
+        /// the game sends that way to the level's boss stage, which loads with the hero in it and is saved.</summary>
+        [Fact]
+        public void WalkingOutOfTheHallLoadsTheBossStageAndSavesIt()
+        {
+            Hero hero = ToStartStage();
+            for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Assert.Equal(Scenes.GoblinKingStageName, DDSystem.Instance.stageCtrl.cur_stage.exit_ways[0].to_scene_name);
+            for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "level1_hall_1"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal(Scenes.GoblinKingStageName, SceneManager.GetActiveScene().name);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.hero_layer, hero.transform.parent);
+            Assert.Equal(Scenes.GoblinKingStageName, DDSystem.Instance.profileMgr.StageName);
+            Assert.Contains(Scenes.GoblinKingStageName, GameDataPersistance.GetProfile());
+        }
+
         /// <summary>Job 5: a hero whose hand is empty (HeroBase.EmptyHand, as the final chapter empties it)
         /// walks into the start stage's exit: the way takes no one, and the hero says why.</summary>
         [Fact]
@@ -358,6 +379,64 @@ namespace Start.Tests
             Component form = hero.ShowTransform.GetComponent<CharacterWereWolf>() ?? (Component)hero.ShowTransform.GetComponent<CharacterAnimal>();
             Assert.NotNull(form);
             Assert.NotSame(potion, bag.GetCurrentItem());
+        }
+
+        /// <summary>Job 3: the hero picks up the demonic pact lying in the first room with the key; it goes
+        /// among its treasures. The hero falls: three seconds later it rises at full life as a demon, whose
+        /// body is the one shown, and no game over comes.</summary>
+        [Fact]
+        public void HeroHoldingTheDemonicPactDiesAndRisesAsADemon()
+        {
+            Hero hero = ToStartStage();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Props pact = GameObject.Find("DemonicPact").GetComponent<Props>();
+            for (int i = 0; i < 100 && hero.FocusItemOnGround != pact; i++)
+            {
+                Vector3 d = pact.transform.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.True(pact.isPickup);
+            Assert.Same(pact, bag.GetTreasureByType(Props.TreasureCategory.DemonicPact));
+
+            hero.die();
+            Program.Run("frames 60");
+            Assert.False(hero.IsAlive);
+            Assert.False(hero.IsDemon);
+            Program.Run("frames 240");
+            Assert.True(hero.IsDemon);
+            Assert.True(hero.IsAlive);
+            Assert.Equal(hero.propertiesInspector.maxHp, hero.propertiesInspector.CurrentHp);
+            Assert.NotNull(hero.ShowTransform.GetComponent<CharacterDemon>());
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>Job 3: a saved run continued in the spider cave: the tumour spider there runs at the hero,
+        /// swells and bursts on it, and the hero is wrapped in a cocoon, its own body hidden; the arrow keys
+        /// now turn the cocoon instead of walking the hero.</summary>
+        [Fact]
+        public void TumourSpidersBurstWrapsTheHeroInACocoon()
+        {
+            Launch.WithSave("cave");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<CharacterCocoon>() == null; i++)
+                Engine.Step();
+            Assert.Equal(Scenes.CaveStageName, SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            CharacterCocoon cocoon = UnityEngine.Object.FindObjectOfType<CharacterCocoon>();
+            Assert.NotNull(cocoon);
+            Program.Run("frames 10");
+            Assert.True(hero.IsAlive);
+            Assert.False(hero.transform.Find("noumenon/body").gameObject.activeSelf);
+            Assert.True((cocoon.transform.position - hero.transform.position).magnitude < 0.1f);
+            Vector3 at = hero.transform.position;
+            Input.Press(KeyCode.LeftArrow);
+            Engine.Step(5);
+            Assert.True(cocoon.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("turn_left"));
+            Engine.Step(25);
+            Input.Release(KeyCode.LeftArrow);
+            Assert.True((hero.transform.position - at).magnitude < 0.05f, "the hero did not walk");
         }
 
         /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
