@@ -377,28 +377,11 @@ namespace Start
         static GameObject TumourSpider()
         {
             GameObject go = Obj("spider_tumour_grume", null, typeof(PhotonView), typeof(Rigidbody2D));
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
-            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
-            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
-            hitBox.isTrigger = true;
-            hitBox.enabled = false;
+            MonsterBody(go, "Spider_TumourGrume", 60, 5, 150).Attack_Dis = 100;
+            BoxCollider2D hitBox = go.transform.Find("noumenon/damageObject").GetComponent<BoxCollider2D>();
             hitBox.size = new Vector2(3f, 3f);
-            hitBox.gameObject.tag = "eDamage_collider";
             // A burst, not a slash: no slash effect on the hero it hits.
             hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
-            Obj("body", noumenon, typeof(SpriteRenderer));
-            Obj("shadow", go.transform, typeof(BoxCollider2D));
-            Monster monster = go.AddComponent<Monster>();
-            monster.unLockPropsList = new List<Props>();
-            monster.unLockEquipList = new List<Equipment>();
-            MonsterData data = go.AddComponent<MonsterData>();
-            data.Name = "Spider_TumourGrume";
-            data.Manual_Name = "Spider_TumourGrume";
-            data.hp = 60;
-            data.attack = 5;
-            data.Speed = 150;
-            data.Attack_Dis = 100;
             Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
                 if (clip.name == "attack0")
@@ -481,11 +464,10 @@ namespace Start
             return go;
         }
 
-        /// <summary>A goblin of the king's army (his cart calls them in): its body, hit box, shadow, table
-        /// data, animator and AI.</summary>
-        static GameObject Goblin(string name, System.Type ai)
+        /// <summary>A monster's parts: the body that is hit, its hit box (off until a clip puts it on),
+        /// sprite and shadow, the Monster with nothing to unlock, and its table data.</summary>
+        internal static MonsterData MonsterBody(GameObject go, string name, int hp, int attack, int speed)
         {
-            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
             Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
             noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
@@ -501,10 +483,18 @@ namespace Start
             MonsterData data = go.AddComponent<MonsterData>();
             data.Name = name;
             data.Manual_Name = name;
-            data.hp = 200;
-            data.attack = 5;
-            data.Speed = 150;
-            data.Attack_Dis = 100;
+            data.hp = hp;
+            data.attack = attack;
+            data.Speed = speed;
+            return data;
+        }
+
+        /// <summary>A goblin of the king's army (his cart calls them in): its body, hit box, shadow, table
+        /// data, animator and AI.</summary>
+        static GameObject Goblin(string name, System.Type ai)
+        {
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
+            MonsterBody(go, name, 200, 5, 150).Attack_Dis = 100;
             Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();
             go.AddComponent(ai);
@@ -516,24 +506,7 @@ namespace Start
         static GameObject Slime()
         {
             GameObject go = Obj("Slime", null, typeof(PhotonView), typeof(Rigidbody2D));
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
-            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
-            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
-            hitBox.isTrigger = true;
-            hitBox.enabled = false;
-            hitBox.gameObject.tag = "eDamage_collider";
-            Obj("body", noumenon, typeof(SpriteRenderer));
-            Obj("shadow", go.transform, typeof(BoxCollider2D));
-            Monster monster = go.AddComponent<Monster>();
-            monster.unLockPropsList = new List<Props>();
-            monster.unLockEquipList = new List<Equipment>();
-            MonsterData data = go.AddComponent<MonsterData>();
-            data.Name = "Slime";
-            data.Manual_Name = "Slime";
-            data.hp = 300;
-            data.attack = 5;
-            data.Speed = 100;
+            MonsterData data = MonsterBody(go, "Slime", 300, 5, 100);
             data.Attack_Dis = 100;
             data.coinDropNum = 1;
             data.coinDropProp = 100;

@@ -63,28 +63,13 @@ namespace Start
         {
             GameObject go = View(Obj("GoblinKing", null, typeof(Rigidbody2D)), 50);
             go.transform.position = new Vector3(16f, -1.5f, 0f);
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Transform noumenon = Obj("noumenon", go.transform, typeof(BoxCollider2D), typeof(BodyCollideDetector)).transform;
-            noumenon.GetComponent<BoxCollider2D>().size = new Vector2(3f, 2f);
-            noumenon.GetComponent<BodyCollideDetector>().special_beAtkEffect = string.Empty;
-            BoxCollider2D hitBox = Obj("damageObject", noumenon, typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
-            hitBox.isTrigger = true;
-            hitBox.enabled = false;
-            hitBox.gameObject.tag = "eDamage_collider";
-            Obj("body", noumenon, typeof(SpriteRenderer));
-            Obj("shadow", go.transform, typeof(BoxCollider2D));
-            Monster monster = go.AddComponent<Monster>();
+            MonsterData data = Play.MonsterBody(go, "Goblin_King", 600, 10, 100);
+            data.Attack_Dis = 100;
+            go.transform.Find("noumenon").GetComponent<BoxCollider2D>().size = new Vector2(3f, 2f);
+            Monster monster = go.GetComponent<Monster>();
             monster.m_isBoss = true;
             monster.m_isCanFellDown = false;
-            monster.unLockPropsList = new List<Props>();
-            monster.unLockEquipList = new List<Equipment> { Resources.Load<GameObject>("War_Axe").GetComponent<Equipment>() };
-            MonsterData data = go.AddComponent<MonsterData>();
-            data.Name = "Goblin_King";
-            data.Manual_Name = "Goblin_King";
-            data.hp = 600;
-            data.attack = 10;
-            data.Speed = 100;
-            data.Attack_Dis = 100;
+            monster.unLockEquipList.Add(Resources.Load<GameObject>("War_Axe").GetComponent<Equipment>());
             Anim(go, "idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();
 
