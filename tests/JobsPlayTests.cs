@@ -33,6 +33,16 @@ namespace Start.Tests
             return hero;
         }
 
+        /// <summary>Walks the hero by small steps towards the target until done() holds (at most 100 steps).</summary>
+        static void StepTowards(Hero hero, Transform target, Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+            {
+                Vector3 d = target.position - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+            }
+        }
+
         /// <summary>Walks the hero with the arrow keys until it stands beside the target (dx between
         /// 0.3 and reach, the same depth), facing it. False if it never got there.</summary>
         static bool Approach(Hero hero, Transform target, float reach)
@@ -250,14 +260,7 @@ namespace Start.Tests
             Coin[] coins = UnityEngine.Object.FindObjectsOfType<Coin>();
             int value = coins.Sum(c => c.value);
             foreach (Coin coin in coins)
-                for (int i = 0; i < 100 && coin != null && !coin.isWatingDestroySelf; i++)
-                {
-                    Vector3 d = coin.transform.position - hero.transform.position;
-                    if (Mathf.Abs(d.y) > 0.2f)
-                        Program.Run(d.y > 0 ? "press UpArrow 3" : "press DownArrow 3");
-                    else
-                        Program.Run(d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3");
-                }
+                StepTowards(hero, coin.transform, () => coin == null || coin.isWatingDestroySelf);
             Assert.Equal(money + value, bag.GetMoney());
         }
 
@@ -340,11 +343,7 @@ namespace Start.Tests
         static Potion PickUpThePotion(Hero hero, BagSystem bag)
         {
             Potion potion = GameObject.Find("Lesser_Healing_Potion").GetComponent<Potion>();
-            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
-            {
-                Vector3 d = potion.transform.position - hero.transform.position;
-                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
-            }
+            StepTowards(hero, potion.transform, () => hero.FocusItemOnGround == potion);
             Assert.Same(potion, hero.FocusItemOnGround);
             for (int i = 0; i < 10 && bag.GetCurrentItem() != potion; i++)
             {
@@ -364,11 +363,7 @@ namespace Start.Tests
             Hero hero = ToStartStage();
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
             Potion potion = GameObject.Find("Ferity_Potion").GetComponent<Potion>();
-            for (int i = 0; i < 100 && hero.FocusItemOnGround != potion; i++)
-            {
-                Vector3 d = potion.transform.position - hero.transform.position;
-                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
-            }
+            StepTowards(hero, potion.transform, () => hero.FocusItemOnGround == potion);
             Program.Run("press Return");
             Program.Run("frames 10");
             Assert.Same(potion, bag.GetCurrentItem());
@@ -390,11 +385,7 @@ namespace Start.Tests
             Hero hero = ToStartStage();
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
             Props pact = GameObject.Find("DemonicPact").GetComponent<Props>();
-            for (int i = 0; i < 100 && hero.FocusItemOnGround != pact; i++)
-            {
-                Vector3 d = pact.transform.position - hero.transform.position;
-                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
-            }
+            StepTowards(hero, pact.transform, () => hero.FocusItemOnGround == pact);
             Program.Run("press Return");
             Program.Run("frames 10");
             Assert.True(pact.isPickup);
@@ -456,11 +447,7 @@ namespace Start.Tests
         static Equipment PickUpTheBroadSword(Hero hero)
         {
             Equipment sword = GameObject.Find("Broad_Sword").GetComponent<Equipment>();
-            for (int i = 0; i < 100 && hero.FocusItemOnGround != sword; i++)
-            {
-                Vector3 d = sword.transform.position - hero.transform.position;
-                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
-            }
+            StepTowards(hero, sword.transform, () => hero.FocusItemOnGround == sword);
             Assert.Same(sword, hero.FocusItemOnGround);
             Program.Run("press Return");
             Program.Run("frames 60");
@@ -531,11 +518,7 @@ namespace Start.Tests
             second.die();
             Program.Run("frames 120");
             Assert.False(second.IsAlive);
-            for (int i = 0; i < 100 && first.AnotherDyingHero != second; i++)
-            {
-                Vector3 d = second.transform.position - first.transform.position;
-                Program.Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
-            }
+            StepTowards(first, second.transform, () => first.AnotherDyingHero == second);
             Assert.Same(second, first.AnotherDyingHero);
             Program.Run("frames 30");
             Program.Run("press Return");
