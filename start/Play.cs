@@ -267,15 +267,23 @@ namespace Start
             inNet.character_cocoon_prefab_name = "Character_Cocoon";
         }
 
-        /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
-        /// and says so in that form.</summary>
-        static GameObject FerityPotion()
+        /// <summary>An item lying in the stage: its view, body, sprite and the shadow a hero stands on to
+        /// pick it up with the key.</summary>
+        static GameObject LyingItem(string name)
         {
-            GameObject go = Obj("Ferity_Potion", null, typeof(PhotonView), typeof(Rigidbody2D));
+            GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
             Obj("noumenon", go.transform, typeof(SpriteRenderer));
             Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
             go.AddComponent<DropEntity>();
+            return go;
+        }
+
+        /// <summary>A ferity potion: drunk, the hero turns into a werewolf (85 in 100), else into a dog,
+        /// and says so in that form.</summary>
+        static GameObject FerityPotion()
+        {
+            GameObject go = LyingItem("Ferity_Potion");
             FerityPotion potion = go.AddComponent<FerityPotion>();
             potion.itemName = "Ferity_Potion";
             potion.icon = Resources.Load<Sprite>("Potions/Ferity_Potion");
@@ -323,11 +331,7 @@ namespace Start
         /// the owner rises again as a demon (at full life).</summary>
         static GameObject DemonicPact()
         {
-            GameObject go = Obj("DemonicPact", null, typeof(PhotonView), typeof(Rigidbody2D));
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Obj("noumenon", go.transform, typeof(SpriteRenderer));
-            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<DropEntity>();
+            GameObject go = LyingItem("DemonicPact");
             Props props = go.AddComponent<Props>();
             props.itemName = "DemonicPact";
             props.index_str = "DemonicPact";
@@ -395,12 +399,7 @@ namespace Start
         /// key; drunk, it gives back 30% of the hero's life at once.</summary>
         static GameObject HealingPotion()
         {
-            GameObject go = Obj("Lesser_Healing_Potion", null, typeof(PhotonView), typeof(Rigidbody2D));
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Obj("noumenon", go.transform, typeof(SpriteRenderer));
-            BoxCollider2D feet = Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>();
-            feet.isTrigger = true;
-            go.AddComponent<DropEntity>();
+            GameObject go = LyingItem("Lesser_Healing_Potion");
             AttributePotion potion = go.AddComponent<AttributePotion>();
             potion.itemName = "Lesser_Healing_Potion";
             potion.icon = Resources.Load<Sprite>("Potions/Lesser_Healing_Potion");
@@ -420,11 +419,7 @@ namespace Start
         /// <summary>Food lying in the stage: picked up by key, eaten from the bag for some life.</summary>
         static GameObject Food(Supply.SupplyType type)
         {
-            GameObject go = Obj(type.ToString(), null, typeof(PhotonView), typeof(Rigidbody2D));
-            go.GetComponent<Rigidbody2D>().gravityScale = 0;
-            Obj("noumenon", go.transform, typeof(SpriteRenderer));
-            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollideConfirmPickup)).GetComponent<BoxCollider2D>().isTrigger = true;
-            go.AddComponent<DropEntity>();
+            GameObject go = LyingItem(type.ToString());
             Supply food = go.AddComponent<Supply>();
             food.itemName = type.ToString();
             food.supplyType = type;
