@@ -239,9 +239,13 @@ namespace Start.Tests
             AnswerOffer(hero, true);
             Assert.Equal(50, Money(hero));
             Assert.Equal(weapons + 1, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
-            // A second talk goes straight to the offer; the hero stands by the smith clear of the
-            // weapon thrown out (it lands 1 to 3 steps away, where its roll sends it).
+            // A second talk goes straight to the offer; the weapon thrown out (it lands where its roll
+            // sends it, maybe under the hero) is carried off, so the key talks rather than picks it up.
             Solvenex.Npc smith = hero.FocusNpc;
+            Program.Run("frames 120");
+            foreach (Equipment lying in UnityEngine.Object.FindObjectsOfType<Equipment>())
+                if (lying != hero.Weapon && lying != hero.Armor && (lying.transform.position - smith.transform.position).magnitude < 4)
+                    lying.transform.position += new Vector3(0, -40, 0);
             StandClearOfItems(hero, smith);
             foreach (string c in new[] { "press Return", "frames 120", "press Return", "frames 30", "press UpArrow", "press Return", "frames 120", "press Return", "frames 60" })
                 Program.Run(c);
