@@ -20,6 +20,9 @@ namespace Start
             SceneManager.Register("chapterFinal_dukeSecretRoom_firstRound", SecretRoomFirstRound);
             SceneManager.Register("chapter3_scene1_imperialWar", ImperialWar);
             SceneManager.Register("chapterFinal_dukeSecretRoom_secondRound", SecretRoomSecondRound);
+            SceneManager.Register("chapterFinal_dukeSecretRoom_thirdRound", SecretRoomThirdRound);
+            // The end film: art only, no class of the game drives it, so a blank scene stands for it.
+            SceneManager.Register("chapterFinal_thirdRound_cgEnd", () => { });
             // What a round finished in a daily challenge unlocks, and the animation that shows it.
             foreach (string armor in ChallengeArmors)
                 Resources.Register(armor, () => Prefabs.Equip(armor, Equipment.EquipType.ARMOR, Equipment.EquipCategory.LIGHT));
@@ -98,11 +101,41 @@ namespace Start
         }
 
         /// <summary>The Duke's secret room of the second round: Death comes through a portal, talks with
-        /// the heroes and takes them over; the end film follows.</summary>
+        /// the heroes and takes them over; the statistics follow.</summary>
         static void SecretRoomSecondRound()
         {
+            ChapterFinal_DeathNpc death = DeathRoom("chapterFinal_dukeSecretRoom_secondRound", out GameObject portal, out GameObject tip);
+            ChapterFinal_DukeSecretRoom_SecondRound room = View(Obj("ChapterFinalCtrl"), 78).AddComponent<ChapterFinal_DukeSecretRoom_SecondRound>();
+            room.npc_death = death;
+            room.portal = portal;
+            room.astonish_tip_prefab = tip;
+            room.death_dialog = Lines("You came back.", "The Duke is dead, and so are you.", "Now you serve me.");
+            room.hero_dialog = Lines("Who are you?", "Never!");
+            room.becontrol_anim_clip = new AnimationClip { name = "beControlled", length = 1f };
+        }
+
+        /// <summary>The Duke's secret room of the third round: Death again, who talks, strikes and takes
+        /// the heroes over; then the end film.</summary>
+        static void SecretRoomThirdRound()
+        {
+            ChapterFinal_DeathNpc death = DeathRoom("chapterFinal_dukeSecretRoom_thirdRound", out GameObject portal, out GameObject tip);
+            ChapterFinal_DukeSecretRoom_ThirdRound room = View(Obj("ChapterFinalCtrl"), 78).AddComponent<ChapterFinal_DukeSecretRoom_ThirdRound>();
+            room.npc_death = death;
+            room.portal = portal;
+            room.astonish_tip_prefab = tip;
+            room.death_dialog = Lines("Again you come.", "Three times you have walked this road.", "Enough.", "Sleep now, and serve me.");
+            room.becontrol_anim_clip = new AnimationClip { name = "beControlled", length = 1f };
+            room.normal_anim_clip = new AnimationClip { name = "die", length = 1f };
+            room.wakeUp_death_dialog = Lines("What? You resist me?", "Then go, for now.");
+            room.wakeUp_hero_dialog = Lines("We are free!");
+        }
+
+        /// <summary>The Duke's secret room of the later rounds: the stage, Death (unseen until the portal
+        /// brings him) and his portal, and the surprise mark shown over each hero.</summary>
+        static ChapterFinal_DeathNpc DeathRoom(string sceneName, out GameObject portal, out GameObject astonishTip)
+        {
             StageCamera();
-            GameStage stage = Stage("chapterFinal_dukeSecretRoom_secondRound", "Secret Room");
+            GameStage stage = Stage(sceneName, "Secret Room");
             StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
             entry.inputToMove = DIR.LEFT;
             stage.entry_way = entry;
@@ -119,22 +152,18 @@ namespace Start
             Obj("shadow", death.transform, typeof(BoxCollider2D));
             Anim(death, "idle", "attack0").Play("idle");
             death.AddComponent<Entity>();
-            GameObject portal = Obj("portal", other);
+            portal = Obj("portal", other);
             portal.transform.position = new Vector3(7f, 0.3f, 0f);
             Anim(portal, "idle", "portalAppear", "portalDisappear");
-            ChapterFinal_DukeSecretRoom_SecondRound room = View(Obj("ChapterFinalCtrl"), 78).AddComponent<ChapterFinal_DukeSecretRoom_SecondRound>();
-            room.npc_death = death.AddComponent<ChapterFinal_DeathNpc>();
-            room.npc_death.Name = "Death";
-            room.portal = portal;
-            room.astonish_tip_prefab = Engine.BuildAsset(() =>
+            astonishTip = Engine.BuildAsset(() =>
             {
                 GameObject tip = Obj("astonish_tip", null, typeof(SpriteRenderer));
                 Anim(tip, "dialogBox_appear", "dialogBox_disappear");
                 return tip;
             });
-            room.death_dialog = Lines("You came back.", "The Duke is dead, and so are you.", "Now you serve me.");
-            room.hero_dialog = Lines("Who are you?", "Never!");
-            room.becontrol_anim_clip = new AnimationClip { name = "beControlled", length = 1f };
+            ChapterFinal_DeathNpc npc = death.AddComponent<ChapterFinal_DeathNpc>();
+            npc.Name = "Death";
+            return npc;
         }
 
         /// <summary>The first round's ending, the imperial war: the paladins charge the earl, his

@@ -116,6 +116,8 @@ namespace Start
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
             Data.Souls(Obj("SoulMgr", t, typeof(SoulMgr)).GetComponent<SoulMgr>());
             Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Resources.Load<GameObject>("BagSystem");
+            foreach (string layer in new[] { "temp_props_layer", "temp_teammate_layer" })   // found by BagMgr.Start
+                Obj(layer, t.Find("BagMgr"));
             ItemDropSys drop = Obj("ItemDropSys", t, typeof(ItemDropSys)).GetComponent<ItemDropSys>();
             drop.equip_dropSys = Obj("EquipmentDropSys", t, typeof(EquipmentDropSys)).GetComponent<EquipmentDropSys>();
             drop.potion_dropSys = Obj("PotionDropSys", t, typeof(PotionDropSys)).GetComponent<PotionDropSys>();

@@ -461,6 +461,19 @@ namespace Start.Tests
             FramesUntilScene("StatisticUI");
         }
 
+        /// <summary>A party in round 3 is taken to the third round's room, which ends round 3 (saved at once);
+        /// Death takes the heroes over, and the end film follows.</summary>
+        [Fact]
+        public void ARoundThreePartyEndsItsRoundInTheThirdRoundsRoomAndSeesTheEndFilm()
+        {
+            OutOfTheLastBossStage(round: 3);
+            Run("frames 300");
+            Assert.Equal("chapterFinal_dukeSecretRoom_thirdRound", SceneManager.GetActiveScene().name);
+            Assert.Equal(4, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
+            Assert.Equal(4L, SlotOf(PlayerPrefs.GetString("data"), 0)["gameRound"]);   // saved as the room begins
+            FramesUntilScene("chapterFinal_thirdRound_cgEnd");
+        }
+
         /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
         /// room unlocks the challenger's armours, kept in the record.</summary>
         [Fact]
