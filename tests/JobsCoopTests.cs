@@ -54,6 +54,18 @@ namespace Game.Tests
                 InputManager.DetachDevice(pad);
         }
 
+        /// <summary>From the records screen of a run of the keyboard and pad 1: each claims a record,
+        /// then the genius trees, and the run starts in the start stage with a hero each.</summary>
+        static void ToTheStartStage()
+        {
+            Run("press Return", "frames 30", "press Return", "frames 60",
+                "pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            Run("press Escape", "frames 30", "press Return", "frames 60", "pad 1 RightTrigger", "frames 30", "pad 1 LeftTrigger", "frames 900");
+            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Assert.Equal(2, DDSystem.Instance.heros.Count);
+        }
+
         /// <summary>
         /// The keyboard (attack: Space) and a pad (attack: LeftBumper) join, each rerolls its face,
         /// Start; each claims a record, the genius trees, the start stage: two heroes, the second
@@ -73,13 +85,7 @@ namespace Game.Tests
             Run("press Return", "frames 600");
             Assert.Equal("LoadData", SceneManager.GetActiveScene().name);
             Assert.Equal(new[] { ControllerType.KeyBoard, ControllerType.Controller_1 }, GameSettingMgr.singleton.type_list.ToArray());
-            Run("press Return", "frames 30", "press Return", "frames 60",
-                "pad 1 DPadDown", "frames 10", "pad 1 LeftTrigger", "frames 30", "pad 1 LeftTrigger", "frames 600");
-            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
-            Run("press Escape", "frames 30", "press Return", "frames 60", "pad 1 RightTrigger", "frames 30", "pad 1 LeftTrigger", "frames 900");
-            Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
-
-            Assert.Equal(2, DDSystem.Instance.heros.Count);
+            ToTheStartStage();
             Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
             float x = second.transform.position.x, firstX = first.transform.position.x;
             Run("pad 1 DPadRight 60");
@@ -100,6 +106,60 @@ namespace Game.Tests
             Assert.Equal(sword.GetItemName(), box.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal("index_2", box.Find("index_image").GetComponent<UnityEngine.UI.Image>().sprite.name);
         }
+
+        /// <summary>Holds the keyboard's key and pad 1's control together for that many frames: both heroes move.</summary>
+        static void Together(KeyCode key, InputControlType control, int frames)
+        {
+            Input.Press(key);
+            InputManager.Devices[0].Press(control);
+            Engine.Step(frames);
+            Input.Release(key);
+            InputManager.Devices[0].Release(control);
+            Engine.Step();
+        }
+
+        /// <summary>Walks the hero (0: the keyboard's, 1: pad 1's) onto the target and stands there
+        /// until it is dead.</summary>
+        static void StandOnUntilDead(Hero hero, Transform target, int pad)
+        {
+            for (int i = 0; i < 400 && hero.IsAlive; i++)
+            {
+                Vector3 d = target.position - hero.transform.position;
+                string step = Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "Up" : "Down") : Mathf.Abs(d.x) > 0.2f ? (d.x > 0 ? "Right" : "Left") : null;
+                Run(step == null ? "frames 10" : pad == 0 ? "press " + step + "Arrow 3" : "pad 1 DPad" + step + " 3");
+            }
+            Assert.True(hero.IsDie);
+        }
+
+        /// <summary>Job 33 with two heroes: both walk out of the start stage into the first level's
+        /// hall; the keyboard's hero stands over its spear trap until the strikes kill it, and the run
+        /// goes on for the other; when the pad's hero dies on it too, the game is over.</summary>
+        [Fact]
+        public void OneOfTwoHeroesDeadIsNoGameOverTheSecondDeathIs()
+        {
+            OpenSeats(0);
+            Run("press Space", "frames 10", "pad 1 LeftBumper", "frames 10", "press Return", "frames 600");
+            ToTheStartStage();
+            for (int i = 0; i < 60 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Together(KeyCode.RightArrow, InputControlType.DPadRight, 20);
+            Run("frames 300");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Hero first = DDSystem.Instance.heros[0], second = DDSystem.Instance.heros[1];
+            Transform trap = GameObject.Find("spear_trap").transform;
+
+            StandOnUntilDead(first, trap, 0);
+            Run("frames 600");
+            Assert.False(UIMgr.Instance.gameOverMenu.isGameOver);
+            Assert.True(second.IsAlive);
+            float x = second.transform.position.x;
+            Run("pad 1 DPadRight 30");
+            Assert.True(second.transform.position.x > x + 0.5f, "the other hero still plays");
+
+            StandOnUntilDead(second, trap, 1);
+            Run("frames 600");
+            Assert.True(UIMgr.Instance.gameOverMenu.isGameOver);
+        }
+
         /// <summary>The back key leaves: the other player moves down to the first seat; when the
         /// last one leaves, the screen closes back to the start-game menu.</summary>
         [Fact]
