@@ -94,6 +94,7 @@ namespace Start
             mgr.passive_elf_list = new List<PropsInfo> { elf };
             mgr.passive_treasure_list = new List<PropsInfo> { treasure };
             Stations.Treasures(mgr);
+            Scenes.SoulsGemInfo(mgr);
         }
 
         public static void Supplies(SuppliesMgr mgr)

@@ -32,6 +32,27 @@ namespace Start
                 Anim(anim, "idle", "unlock:2@AnimEnd");
                 return anim;
             });
+            Resources.Register("SoulsGem", () =>
+            {
+                GameObject gem = Stations.Treasure(Props.TreasureCategory.SoulsGem, typeof(SoulsGem));
+                gem.GetComponent<SoulsGem>().effect_prefab = Engine.BuildAsset(() => Obj("soulsGem_break", null, typeof(SpriteRenderer)));
+                return gem;
+            });
+        }
+
+        /// <summary>The souls gem, a treasure a hero may hold in the bag (the game never drops it; one
+        /// line in Data.Props). On Nightmare it wakes the heroes in the third round's room.</summary>
+        public static void SoulsGemInfo(PropsMgr mgr)
+        {
+            string name = Props.TreasureCategory.SoulsGem.ToString();
+            mgr.passive_treasure_list.Add(new PropsInfo
+            {
+                itemName = name, typeIndex = name, isCanDrop = true, icon_name = name,
+                itemNameForShow = Text("Souls Gem"), intro = Text("Souls Gem"),
+                dropConditions = new DropConditions { stageLevel = StageLevel.level_1, stageType = StageType.Normal },
+                props_type = Props.PropsType.Passive, passive_type = Props.PassiveType.Treasure, treasure_category = Props.TreasureCategory.SoulsGem,
+                drop_num = 1, drop_allow_player_num = 1,
+            });
         }
 
         static readonly string[] ChallengeArmors = { "Challenger Armor", "Challenger Golden Armor" };
@@ -115,7 +136,7 @@ namespace Start
         }
 
         /// <summary>The Duke's secret room of the third round: Death again, who talks, strikes and takes
-        /// the heroes over; then the end film.</summary>
+        /// the heroes over; then the end film (on Nightmare, a souls gem a hero holds wakes them instead).</summary>
         static void SecretRoomThirdRound()
         {
             ChapterFinal_DeathNpc death = DeathRoom("chapterFinal_dukeSecretRoom_thirdRound", out GameObject portal, out GameObject tip);
@@ -134,7 +155,7 @@ namespace Start
         /// brings him) and his portal, and the surprise mark shown over each hero.</summary>
         static ChapterFinal_DeathNpc DeathRoom(string sceneName, out GameObject portal, out GameObject astonishTip)
         {
-            StageCamera();
+            StageCamera().AddComponent<Chapter0_Camera>();   // shaken as Death comes and goes
             GameStage stage = Stage(sceneName, "Secret Room");
             StageWay entry = Obj("entry_way", stage.transform).AddComponent<StageWay>();
             entry.inputToMove = DIR.LEFT;
@@ -150,7 +171,7 @@ namespace Start
             Obj("dialogBox", noumenon, typeof(SpriteRenderer)).transform.localPosition = new Vector3(0, 1.5f, 0);
             Obj("damageObject", noumenon);
             Obj("shadow", death.transform, typeof(BoxCollider2D));
-            Anim(death, "idle", "attack0").Play("idle");
+            Anim(death, "idle", "attack0@BornBall").Play("idle");
             death.AddComponent<Entity>();
             portal = Obj("portal", other);
             portal.transform.position = new Vector3(7f, 0.3f, 0f);
@@ -163,6 +184,15 @@ namespace Start
             });
             ChapterFinal_DeathNpc npc = death.AddComponent<ChapterFinal_DeathNpc>();
             npc.Name = "Death";
+            // The ball his attack sends to each hero; it stays on the hero's body.
+            npc.energy_ball = Engine.BuildAsset(() =>
+            {
+                GameObject ball = Obj("energyBall", null, typeof(SpriteRenderer), typeof(Entity));
+                Anim(ball, "idle", "activate", "disappear");
+                ball.AddComponent<ChapterFinal_energyBall>();
+                return ball;
+            });
+            portal.AddComponent<ChapterFinal_portal>().monster = npc;
             return npc;
         }
 

@@ -42,7 +42,7 @@ namespace Start
         }
 
         /// <summary>A treasure lying in the stage: its body, shadow, pickup range and what it does.</summary>
-        static GameObject Treasure(Props.TreasureCategory category, System.Type effect)
+        public static GameObject Treasure(Props.TreasureCategory category, System.Type effect)
         {
             string name = category.ToString();
             GameObject go = Obj(name, null, typeof(PhotonView));

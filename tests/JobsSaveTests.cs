@@ -474,6 +474,26 @@ namespace Start.Tests
             FramesUntilScene("chapterFinal_thirdRound_cgEnd");
         }
 
+        /// <summary>The third round's room on Nightmare: a hero holding a souls gem breaks it as the heroes creep
+        /// on under Death's hold; Death lets them go, the gem is spent, input comes back and the run goes on
+        /// in the room (no end film).</summary>
+        [Fact]
+        public void OnNightmareASoulsGemWakesTheHeroesInTheThirdRoundsRoomAndTheRunGoesOn()
+        {
+            OutOfTheLastBossStage("lastbossnightmare");
+            Run("frames 300");
+            Assert.Equal("chapterFinal_dukeSecretRoom_thirdRound", SceneManager.GetActiveScene().name);
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(DDSystem.Instance.GetLocalPlayer().NetId);
+            Assert.NotNull(bag.GetTreasureByType(Props.TreasureCategory.SoulsGem));
+            for (int i = 0; i < 6000 && DDSystem.Instance.inputCtrl.inputLayer != InputController.InputLayer.GAME; i += 60)
+                Run("frames 60");
+            Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
+            Assert.NotNull(GameObject.Find("soulsGem_break(Clone)"));   // the gem broke
+            Assert.Null(bag.GetTreasureByType(Props.TreasureCategory.SoulsGem));
+            Run("frames 3000");
+            Assert.Equal("chapterFinal_dukeSecretRoom_thirdRound", SceneManager.GetActiveScene().name);
+        }
+
         /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
         /// room unlocks the challenger's armours, kept in the record.</summary>
         [Fact]
