@@ -429,7 +429,7 @@ namespace Start.Tests
 
         /// <summary>Job 35: the last level's way out leads to the first round's secret room, which ends the
         /// round (saved at once); its cutscene, the first round's ending, the statistics; the talents
-        /// of round 2 have their fourth tree.</summary>
+        /// of round 2 have their fourth tree; the record slot shows round 2.</summary>
         [Fact]
         public void TheLastBossStagesWayOutEndsRoundOneInTheSecretRoomAndTheRoundGoesUp()
         {
@@ -446,6 +446,9 @@ namespace Start.Tests
             Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
             Assert.True(Talents().transform.GetChild(3).gameObject.activeSelf);   // round 2: the fourth tree
             Assert.False(DDSystem.Instance.equipMgr.IsUnLock("Challenger Golden Armor"));   // no challenge, no challenger's armour
+            Launch();
+            ToRecordSlots();
+            Assert.Equal("2", UIMgr.Instance.recordUI.item_list[0].GetComponent<RecordUnitUI>().game_round_text.text);   // the slot shows the new round
         }
 
         /// <summary>The secret room is the round's: a party in round 2 is taken to the second round's room
