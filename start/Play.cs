@@ -283,21 +283,27 @@ namespace Start
         /// and says so in that form.</summary>
         static GameObject FerityPotion()
         {
-            GameObject go = LyingItem("Ferity_Potion");
-            FerityPotion potion = go.AddComponent<FerityPotion>();
-            potion.itemName = "Ferity_Potion";
-            potion.icon = Resources.Load<Sprite>("Potions/Ferity_Potion");
-            potion.type = Potion.PotionType.Ferity_Potion;
+            FerityPotion potion = LyingPotion<FerityPotion>(Potion.PotionType.Ferity_Potion, "Ferity Potion", "Wakes the beast within.",
+                "A strange potion.", "(wolf)Awooo!/(dog)Woof!", "Ferity");   // the wolf's line, then the dog's, each after its form's name
             potion.effectName = string.Empty;
+            return potion.gameObject;
+        }
+
+        /// <summary>A potion lying in the stage, picked up by key: its kind, icon and texts.</summary>
+        static T LyingPotion<T>(Potion.PotionType type, string shown, string intro, string pickup, string use, string tips) where T : Potion
+        {
+            T potion = LyingItem(type.ToString()).AddComponent<T>();
+            potion.itemName = type.ToString();
+            potion.icon = Resources.Load<Sprite>("Potions/" + type);
+            potion.type = type;
             potion.drink_audio = string.Empty;
-            potion.itemNameForShow = Build.Text("Ferity Potion");
-            potion.intro = Build.Text("Wakes the beast within.");
-            potion.pickupDialog = Build.Text("A strange potion.");
-            // The wolf's line, then the dog's, each after its form's name.
-            potion.useDialog = Build.Text("(wolf)Awooo!/(dog)Woof!");
-            potion.drink_tips = Build.Text("Ferity");
+            potion.itemNameForShow = Build.Text(shown);
+            potion.intro = Build.Text(intro);
+            potion.pickupDialog = Build.Text(pickup);
+            potion.useDialog = Build.Text(use);
+            potion.drink_tips = Build.Text(tips);
             potion.resist_drink_tips = Build.Text("Resisted");
-            return go;
+            return potion;
         }
 
         /// <summary>A beast form's body: its view, body (with its sprite) and shadow, and the animator
@@ -399,21 +405,11 @@ namespace Start
         /// key; drunk, it gives back 30% of the hero's life at once.</summary>
         static GameObject HealingPotion()
         {
-            GameObject go = LyingItem("Lesser_Healing_Potion");
-            AttributePotion potion = go.AddComponent<AttributePotion>();
-            potion.itemName = "Lesser_Healing_Potion";
-            potion.icon = Resources.Load<Sprite>("Potions/Lesser_Healing_Potion");
-            potion.type = Potion.PotionType.Lesser_Healing_Potion;
+            AttributePotion potion = LyingPotion<AttributePotion>(Potion.PotionType.Lesser_Healing_Potion, "Lesser Healing Potion",
+                "Gives back some life.", "A healing potion.", "I feel better.", "Healed");
             potion.powerValue = 30;
             potion.duration = 0;
-            potion.drink_audio = string.Empty;
-            potion.itemNameForShow = Build.Text("Lesser Healing Potion");
-            potion.intro = Build.Text("Gives back some life.");
-            potion.pickupDialog = Build.Text("A healing potion.");
-            potion.useDialog = Build.Text("I feel better.");
-            potion.drink_tips = Build.Text("Healed");
-            potion.resist_drink_tips = Build.Text("Resisted");
-            return go;
+            return potion.gameObject;
         }
 
         /// <summary>Food lying in the stage: picked up by key, eaten from the bag for some life.</summary>

@@ -339,10 +339,10 @@ namespace Start.Tests
             Assert.NotSame(potion, bag.GetCurrentItem());
         }
 
-        /// <summary>Walks the hero onto the potion in the first room and picks it up with the key.</summary>
-        static Potion PickUpThePotion(Hero hero, BagSystem bag)
+        /// <summary>Walks the hero onto a potion in the first room and picks it up with the key.</summary>
+        static Potion PickUpThePotion(Hero hero, BagSystem bag, string name = "Lesser_Healing_Potion")
         {
-            Potion potion = GameObject.Find("Lesser_Healing_Potion").GetComponent<Potion>();
+            Potion potion = GameObject.Find(name).GetComponent<Potion>();
             StepTowards(hero, potion.transform, () => hero.FocusItemOnGround == potion);
             Assert.Same(potion, hero.FocusItemOnGround);
             for (int i = 0; i < 10 && bag.GetCurrentItem() != potion; i++)
@@ -362,11 +362,7 @@ namespace Start.Tests
         {
             Hero hero = ToStartStage();
             BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
-            Potion potion = GameObject.Find("Ferity_Potion").GetComponent<Potion>();
-            StepTowards(hero, potion.transform, () => hero.FocusItemOnGround == potion);
-            Program.Run("press Return");
-            Program.Run("frames 10");
-            Assert.Same(potion, bag.GetCurrentItem());
+            Potion potion = PickUpThePotion(hero, bag, "Ferity_Potion");
             Assert.Same(hero.transform, hero.ShowTransform);
 
             Program.Run("press I");
