@@ -23,6 +23,7 @@ namespace Start
             Resources.Register("Ferity_Potion", FerityPotion);
             Resources.Register("Character_Dog", Dog);
             Resources.Register("DemonicPact", DemonicPact);
+            Resources.Register("Sapphire", Sapphire);
             Resources.Register("Character_Demon", Demon);
             Resources.Register("spider_tumour_grume", TumourSpider);
             Resources.Register("Character_Cocoon", Cocoon);
@@ -183,13 +184,9 @@ namespace Start
             StageWay dlcWay = Way("dlc_way", stage.transform, DIR.UP, new Vector3(16f, 16f, 0f), new Vector2(2f, 1f));
             dlcWay.isToDLCLayer = true;
             stage.exit_ways.Add(dlcWay);
-            GameObject gate = Obj("dlc_gate", stage.transform);
-            gate.transform.position = new Vector3(16f, 16f, 0f);
-            Anim(gate, "closed", "open", "opened", "close");
-            Gate dlcGate = gate.AddComponent<Gate>();
-            dlcGate.gateType = Gate.GateType.Closed;
+            Gate dlcGate = ClosedGate("dlc_gate", stage.transform, new Vector3(16f, 16f, 0f), new Vector2(2f, 1f));
             dlcGate.stageWay = dlcWay;
-            gate.AddComponent<GateOpenWhenEnemiesOver>();
+            dlcGate.gameObject.AddComponent<GateOpenWhenEnemiesOver>();
             // A potion on the floor of the first room, left of the spawn points.
             GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
@@ -216,6 +213,23 @@ namespace Start
         public static void Hall(GameStage stage)
         {
             stage.exit_ways.Add(Way("exit_way", stage.transform, DIR.RIGHT, new Vector3(24f, 0f, 0f)));
+        }
+
+        /// <summary>A shut gate at pos: its clips (the opening ends in HasOpened, which lets the heroes on) and the
+        /// collider it blocks them with while shut (`moveCollider`, a wall once the gate has stood two seconds), of
+        /// the given size; a trigger, as the movers' MoveCollideDetector stops them at the triggers it meets.</summary>
+        internal static Gate ClosedGate(string name, Transform parent, Vector3 pos, Vector2 size)
+        {
+            GameObject go = Obj(name, parent);
+            go.transform.position = pos;
+            Anim(go, "closed", "open>opened@HasOpened", "opened", "close>closed");
+            Gate gate = go.AddComponent<Gate>();
+            gate.gateType = Gate.GateType.Closed;
+            gate.move_collide = Obj("moveCollider", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            gate.move_collide.tag = "move_collider";
+            gate.move_collide.isTrigger = true;
+            gate.move_collide.size = size;
+            return gate;
         }
 
         /// <summary>A way between stages: a trigger at pos, across the whole depth of the stage unless
@@ -352,6 +366,22 @@ namespace Start
             return go;
         }
 
+        /// <summary>A sapphire, the common passive prop a slain monster may drop: picked up by key, it stays in the bag.</summary>
+        static GameObject Sapphire()
+        {
+            Props props = LyingItem("Sapphire").AddComponent<Props>();
+            props.itemName = "Sapphire";
+            props.index_str = "Sapphire";
+            props.props_type = Props.PropsType.Passive;
+            props.passive_type = Props.PassiveType.Common;
+            props.common_category = Props.CommonCategory.Sapphire;
+            props.icon = Resources.Load<Sprite>("Props/Sapphire");
+            props.itemNameForShow = Build.Text("Sapphire");
+            props.intro = Build.Text("A blue gem.");
+            props.pickupDialog = Build.Text("Shiny.");
+            return props.gameObject;
+        }
+
         /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
         static GameObject Demon()
         {
@@ -383,7 +413,7 @@ namespace Start
         }
 
         /// <summary>A tumour spider: it runs at the nearest hero, swells for two seconds and bursts
-        /// (attack0), its blast wide around it.</summary>
+        /// (attack0), its blast wide around it; the burst ends it (Monster.MonsterDie, with its drops).</summary>
         static GameObject TumourSpider()
         {
             GameObject go = Obj("spider_tumour_grume", null, typeof(PhotonView), typeof(Rigidbody2D));
@@ -392,10 +422,12 @@ namespace Start
             hitBox.size = new Vector2(3f, 3f);
             // A burst, not a slash: no slash effect on the hero it hits.
             hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
-            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6@MonsterDie", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
                 if (clip.name == "attack0")
                     clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+                else if (clip.name == "die")   // what is left goes at once (DestorySelf): the fuse its AI lights again during the burst would set it off again
+                    clip.AddEvent(new AnimationEvent { functionName = "DestorySelf", time = 0f });
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Spider_TumourGrume>();
             return go;

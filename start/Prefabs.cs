@@ -99,8 +99,8 @@ namespace Start
 
         /// <summary>The hero's animator states (idle the default): moving, falling and getting up, and the
         /// combo attacks of the "attack" state machine, each of which strikes with its action partway
-        /// through and switches the body's hit box on for the swing. Getting up, being hit and an attack
-        /// go back to idle when their clips end.</summary>
+        /// through and switches the body's hit box on for the swing. Getting up, being hit, an attack
+        /// and rising from a revive go back to idle when their clips end.</summary>
         public static RuntimeAnimatorController HeroController()
         {
             var clips = new List<AnimationClip>();
@@ -120,7 +120,7 @@ namespace Start
             }
             clips.AddRange(Play.HeroClips());
             var controller = new RuntimeAnimatorController("Character", clips.ToArray());
-            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped", "skill" })
+            foreach (string state in new[] { "fellDown", "beAttackedA", "beAttackedB", "attackA", "attackAA", "attackAAA", "attackAAAA", "drinkPotion", "activeItem", "trapped", "skill", "revive" })
                 controller.AddTransition(state, "idle");
             return controller;
         }

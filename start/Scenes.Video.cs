@@ -11,7 +11,7 @@ namespace Start
     /// </summary>
     public static partial class Scenes
     {
-        /// <summary>The trailer's clash: the main camera zooms in from far out, then three monsters (and the
+        /// <summary>The trailer's clash: the main camera zooms in from far out, then three slimes (and the
         /// stage's own) charge at the heroes (the middle one at the heroes' middle, the others at the topmost and
         /// the lowest hero).</summary>
         static void Trailer1()
@@ -34,9 +34,12 @@ namespace Start
             int[] focus = { 1, 0, -1 };
             for (int i = 0; i < focus.Length; i++)
             {
-                GameObject monster = Obj("trailer_monster_" + i, monsters, typeof(MonsterAI), typeof(Trailer.Trailer1Monster));
-                monster.transform.position = new Vector3(12, 2 - 2 * i, 0);
-                monster.GetComponent<Trailer.Trailer1Monster>().focus_target_pos = focus[i];
+                // A slime, as the stage makes its own: body, animator and its own AI, which charges at the target set.
+                GameObject monster = PhotonNetwork.Instantiate("Slime", new Vector3(12, 2 - 2 * i, 0), Quaternion.identity, 0);
+                monster.name = "trailer_monster_" + i;
+                monster.transform.SetParent(monsters, true);
+                monster.GetComponent<Animator>().Play("idle");
+                monster.AddComponent<Trailer.Trailer1Monster>().focus_target_pos = focus[i];
             }
         }
 

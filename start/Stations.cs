@@ -259,11 +259,8 @@ namespace Start
         public static void TutorStage(GameStage stage)
         {
             Transform other = stage.transform.Find("entity/other");
-            GameObject door = Obj("mystery_gate", other);
-            door.transform.position = new Vector3(46f, 0f, 0f);
-            Anim(door, "closed", "open", "opened", "close");
-            Gate gate = door.AddComponent<Gate>();
-            gate.gateType = Solvenex.Gate.GateType.Closed;
+            // Shut across the stage's depth.
+            Gate gate = Play.ClosedGate("mystery_gate", other, new Vector3(46f, 0f, 0f), new Vector2(1f, 100f));
 
             GameObject go = NpcBody("MysteryMan", other, new Vector3(40f, 0f, 0f), 941);
             go.GetComponent<Solvenex.Npc>().m_defaultDialog = Lines("Go on.");

@@ -599,7 +599,7 @@ namespace Start.Tests
         }
 
         /// <summary>Job 6: on a record's first run the mysterious man offers to open the gate; with a
-        /// weapon in every hero's hand, yes opens it, and he keeps to his plain line after.</summary>
+        /// weapon in every hero's hand, yes opens it, he keeps to his plain line after, and the hero walks on through.</summary>
         [Fact]
         public void MysteryManOpensTheGate()
         {
@@ -615,9 +615,13 @@ namespace Start.Tests
             Program.Run("press Return");
             Program.Run("frames 120");
             Assert.Equal("Go on.", Said(man.dialogBox));
+            Program.Run("press Return");
+            Program.Run("frames 30");
+            Program.Run("press RightArrow 240");
+            Assert.True(DDSystem.Instance.GetLocalPlayer().transform.position.x > 50f);
         }
 
-        /// <summary>Refused, he leaves the gate shut.</summary>
+        /// <summary>Refused, he leaves the gate shut, and it stops the hero.</summary>
         [Fact]
         public void MysteryManRefused()
         {
@@ -628,6 +632,8 @@ namespace Start.Tests
             Program.Run("press Return");
             Program.Run("frames 60");
             Assert.False(man.GetComponent<MisteryNpcFunction>().gate.isOpen);
+            Program.Run("press RightArrow 240");
+            Assert.InRange(DDSystem.Instance.GetLocalPlayer().transform.position.x, 44f, 46f);
         }
 
         /// <summary>Job 6: a caged prisoner can't be talked to; the hero strikes the cage with K, it

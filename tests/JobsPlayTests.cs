@@ -374,7 +374,7 @@ namespace Start.Tests
 
         /// <summary>Job 3: the hero picks up the demonic pact lying in the first room with the key; it goes
         /// among its treasures. The hero falls: three seconds later it rises at full life as a demon, whose
-        /// body is the one shown, and no game over comes.</summary>
+        /// body is the one shown, and no game over comes; when the demon leaves him, he walks again.</summary>
         [Fact]
         public void HeroHoldingTheDemonicPactDiesAndRisesAsADemon()
         {
@@ -397,6 +397,11 @@ namespace Start.Tests
             Assert.Equal(hero.propertiesInspector.maxHp, hero.propertiesInspector.CurrentHp);
             Assert.NotNull(hero.ShowTransform.GetComponent<CharacterDemon>());
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
+            Program.Run("frames 900");
+            Assert.False(hero.IsDemon);
+            float x = hero.transform.position.x;
+            Program.Run("press RightArrow 60");
+            Assert.True(hero.transform.position.x > x + 1f, "the hero walks again after the demon");
         }
 
         /// <summary>Job 3: a saved run continued in the spider cave: the tumour spider there runs at the hero,
@@ -424,6 +429,28 @@ namespace Start.Tests
             Engine.Step(25);
             Input.Release(KeyCode.LeftArrow);
             Assert.True((hero.transform.position - at).magnitude < 0.05f, "the hero did not walk");
+        }
+
+        /// <summary>Job 3: the tumour spider's burst ends it: it dies through Monster.die (the manual counts
+        /// the kill once) and bursts no more on the cocooned hero.</summary>
+        [Fact]
+        public void TumourSpiderDiesOfItsBurst()
+        {
+            Launch.WithSave("cave");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<CharacterCocoon>() == null; i++)
+                Engine.Step();
+            // The blast has caught the hero; the spider is still in its burst.
+            Monster spider = GameObject.Find("spider_tumour_grume").GetComponent<Monster>();
+            var killed = DDSystem.Instance.manualDataMgr.monster_list;
+            int kills = killed.TryGetValue("Spider_TumourGrume", out int k) ? k : 0;
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            Program.Run("frames 60");
+            Assert.False(spider.IsAlive);
+            Assert.Equal(kills + 1, killed["Spider_TumourGrume"]);
+            int hp = hero.propertiesInspector.CurrentHp;
+            Program.Run("frames 240");
+            Assert.Equal(hp, hero.propertiesInspector.CurrentHp);
         }
 
         /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
@@ -530,7 +557,7 @@ namespace Start.Tests
         }
 
         /// <summary>Job 7: the key pressed while the marker is in the zone gets the fallen hero up with
-        /// part of its life.</summary>
+        /// part of its life; once up he walks again.</summary>
         [Fact]
         public void FirstHeroRevivesTheFallenSecond()
         {
@@ -543,6 +570,9 @@ namespace Start.Tests
                 Program.Run("frames 120");
                 Assert.True(second.IsAlive);
                 Assert.InRange(second.propertiesInspector.CurrentHp, 1, second.propertiesInspector.maxHp - 1);
+                float x = second.transform.position.x;
+                Program.Run("pad 1 DPadRight 60");
+                Assert.True(second.transform.position.x > x + 1f, "the revived hero walks");
             }
             finally { DetachPads(); }
         }

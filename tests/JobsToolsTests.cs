@@ -250,7 +250,7 @@ namespace Game.Tests
         }
 
         /// <summary>The trailer: the camera zooms in from 12 and shakes once under 5; then the monsters charge,
-        /// the middle one at the heroes' middle, the others at the topmost and the lowest hero.</summary>
+        /// the middle one at the heroes' middle, the others at the topmost and the lowest hero, and come near them.</summary>
         [Fact]
         public void TrailerZoomsInThenTheMonstersCharge() => InStage("Trailer1", () =>
         {
@@ -264,6 +264,16 @@ namespace Game.Tests
             Assert.Equal(hero.position.x, middle.position.x, 3);
             Assert.Same(hero, GameObject.Find("stage/entity/monster/trailer_monster_0").GetComponent<MonsterAI>().getAttackTarget());
             Assert.Same(middle, GameObject.Find("stage/entity/monster/trailer_monster_1").GetComponent<MonsterAI>().getAttackTarget());
+            var monsters = new Transform[3];
+            var far = new float[3];
+            for (int i = 0; i < 3; i++)
+            {
+                monsters[i] = GameObject.Find("stage/entity/monster/trailer_monster_" + i).transform;
+                far[i] = Vector2.Distance(monsters[i].position, monsters[i].GetComponent<MonsterAI>().getAttackTarget().position);
+            }
+            Program.Run("frames 600");
+            for (int i = 0; i < 3; i++)
+                Assert.True(Vector2.Distance(monsters[i].position, hero.position) < far[i] - 3f, "trailer_monster_" + i + " charges");
         });
 
         /// <summary>The goblin tank fires, waits a second, then is pushed left at 3.5 a second by the pushing goblins.</summary>
