@@ -73,8 +73,8 @@ namespace Solvenex{
 			
 			this.moveElf();
 			
-			// The elf attacks only while input is ignored and pauses while input is active.
-			if(ddSystem.inputCtrl.inputLayer != InputController.InputLayer.IGNORE) return;
+			// The elf pauses while input is ignored (as the cure elf does).
+			if(ddSystem.inputCtrl.inputLayer == InputController.InputLayer.IGNORE) return;
 			this.attack();
 		}
 		

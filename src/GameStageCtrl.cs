@@ -547,6 +547,12 @@ namespace Solvenex
             stageIndex = stage_index;
             ResetEveryClientsLoadSceneOverTag();
             Debug.Log("Stage change to " + scene_name + " " + level + " " + stageIndex);
+            // The elves and ghost armour a hero owns, and the heroes, wait in the bag manager's temp
+            // layers for the new stage (GameSceneChange moves them in with ElfPropsToNextSceneAfter).
+            if (ddSystem.bagMgr != null)
+            {
+                ddSystem.bagMgr.ElfPropsToNextScenePre();
+            }
             PhotonNetwork.LoadLevel(scene_name);
         }
 

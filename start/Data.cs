@@ -140,7 +140,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "beScratch", "blood_spread_effect", "colorExplodeEffect", "beHit", "attackImpact" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "beScratch", "blood_spread_effect", "beHit", "attackImpact" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {
@@ -151,6 +151,7 @@ namespace Start
                 });
                 mgr.effect_prefab_list.Add(effect.GetComponent<Effect>());
             }
+            mgr.effect_prefab_list.Add(Engine.BuildAsset(Loot.ColorExplode).GetComponent<Effect>());
         }
 
         /// <summary>The monster and boss pages of the manual.</summary>

@@ -269,7 +269,7 @@ namespace Start
 
         /// <summary>An item lying in the stage: its view, body, sprite and the shadow a hero stands on to
         /// pick it up with the key.</summary>
-        static GameObject LyingItem(string name)
+        internal static GameObject LyingItem(string name)
         {
             GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             go.GetComponent<Rigidbody2D>().gravityScale = 0;
@@ -388,6 +388,7 @@ namespace Start
         {
             GameObject go = Obj("spider_tumour_grume", null, typeof(PhotonView), typeof(Rigidbody2D));
             MonsterBody(go, "Spider_TumourGrume", 60, 5, 150).Attack_Dis = 100;
+            go.GetComponent<Monster>().m_dropSoulNum = 2;
             BoxCollider2D hitBox = go.transform.Find("noumenon/damageObject").GetComponent<BoxCollider2D>();
             hitBox.size = new Vector2(3f, 3f);
             // A burst, not a slash: no slash effect on the hero it hits.
@@ -486,6 +487,7 @@ namespace Start
         {
             GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             MonsterBody(go, name, 200, 5, 150).Attack_Dis = 100;
+            go.GetComponent<Monster>().m_dropSoulNum = 1;
             Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();
             go.AddComponent(ai);
@@ -493,7 +495,7 @@ namespace Start
         }
 
         /// <summary>A slime: its body that is hit, its hit box, its shadow, its table data (300 HP,
-        /// sure to drop coins) and its AI; its animator's clips (waking, hurt, death).</summary>
+        /// sure to drop coins, and souls) and its AI; its animator's clips (waking, hurt, death).</summary>
         static GameObject Slime()
         {
             GameObject go = Obj("Slime", null, typeof(PhotonView), typeof(Rigidbody2D));
@@ -501,6 +503,9 @@ namespace Start
             data.Attack_Dis = 100;
             data.coinDropNum = 1;
             data.coinDropProp = 100;
+            // Its souls: two small ones and a big one.
+            go.GetComponent<Monster>().m_dropSoulNum = 2;
+            go.GetComponent<Monster>().m_dropBigSoulNum = 1;
             // "idle" first: the controller's entry state.
             Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();

@@ -38,6 +38,7 @@ namespace Start
             Resources.Register("Leather_Armor", () => Equip("Leather_Armor", Solvenex.Equipment.EquipType.ARMOR, Solvenex.Equipment.EquipCategory.LIGHT));
             Hud.Register();
             Play.Register();
+            Loot.Register();
             Stations.Register();
             Scenes.RegisterChallenge();
             for (int i = 0; i < (int)GameLanguage.None; i++)

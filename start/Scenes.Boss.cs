@@ -69,6 +69,8 @@ namespace Start
             Monster monster = go.GetComponent<Monster>();
             monster.m_isBoss = true;
             monster.m_isCanFellDown = false;
+            monster.m_dropSoulNum = 10;
+            monster.m_dropBigSoulNum = 2;
             monster.unLockEquipList.Add(Resources.Load<GameObject>("War_Axe").GetComponent<Equipment>());
             Anim(go, "idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "die:0.6");
             go.AddComponent<MonsterAnim>();

@@ -53,7 +53,7 @@ namespace Start
             Obj("GameSceneChange", null, typeof(GameSceneChange));
             SpawnPoints();
             Obj("ChallengeStageCtrl", null, typeof(ChallegenStageCtrl));
-            ChallengeNpc(stage, new Vector3(3f, 0f, 0f));
+            ChallengeNpc(stage, new Vector3(1f, 0f, 0f));
         }
 
         /// <summary>The choice screen: today's one to three tasks (icon and text) and agree / back.</summary>

@@ -264,6 +264,103 @@ namespace Start.Tests
             Assert.Equal(money + value, bag.GetMoney());
         }
 
+        /// <summary>Strikes the slime in the hall with K until it dies. The key its death may roll (one in
+        /// twenty) is not rolled here: its manager is another item of issue 25.</summary>
+        static void KillTheSlime(Hero hero)
+        {
+            DDSystem.Instance.itemDropSys.key_DropSys.key_drop_prob_forEnemy = 0;
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            for (int i = 0; i < 40 && slime.IsAlive; i++)
+            {
+                Approach(hero, slime.transform, 1.2f);
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.False(slime.IsAlive);
+            Program.Run("frames 60");
+        }
+
+        /// <summary>Issue 25: the slime's death draws a passive prop (its drop chance, inspector data, set
+        /// sure): the start's common prop, a sapphire, lands in the stage with no exception; picked up by
+        /// key, it adds its defence to the hero's.</summary>
+        [Fact]
+        public void PassivePropDroppedByTheSlimeLiesInTheStageAndIsPickedUp()
+        {
+            Hero hero = ToHall();
+            DDSystem.Instance.itemDropSys.props_dropSys.common_props_drop_prob = 100;
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
+            Application.logMessageReceived += log;
+            KillTheSlime(hero);
+            Application.logMessageReceived -= log;
+            Assert.Empty(exceptions);
+            Props gem = UnityEngine.Object.FindObjectsOfType<Props>().Single(p => p.itemName == "Sapphire");
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, gem.transform.parent);
+            int defence = hero.propertiesInspector.defence;
+            StepTowards(hero, gem.transform, () => hero.FocusItemOnGround == gem);
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.True(gem.isPickup);
+            Assert.Same(hero, gem.owner);
+            Assert.Equal(defence + 2, hero.propertiesInspector.defence);
+        }
+
+        /// <summary>Issue 25: an elf the drop code lets fall by the hero (as a chest's), picked up, follows
+        /// the hero; through the start stage's way out it goes with him into the next stage.</summary>
+        [Fact]
+        public void ElfHeldByTheHeroGoesWithHimIntoTheNextStage()
+        {
+            Hero hero = ToStartStage();
+            Props elf = DDSystem.Instance.itemDropSys.props_dropSys.GetElfProps(hero.transform.position + new Vector3(-2f, 0f, 0f));
+            Program.Run("frames 60");
+            StepTowards(hero, elf.transform, () => hero.FocusItemOnGround == elf);
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.Same(hero, elf.owner);
+            for (int i = 0; i < 20 && SceneManager.GetActiveScene().name == "StartStage"; i++)
+                Program.Run("press RightArrow 30");
+            Program.Run("frames 300");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Assert.True(elf != null, "the elf was not left with the old stage");
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.props_layer, elf.transform.parent);
+            Assert.Same(hero, elf.owner);
+            Program.Run("press RightArrow 60");
+            Program.Run("frames 120");
+            Assert.True((elf.transform.position - hero.transform.position).magnitude < 3f, "the elf follows the hero");
+        }
+
+        /// <summary>Issue 25: the slime's souls (two small ones and a big one), walked over, go to the
+        /// hero's souls; the hero falls, the run is over, and the talent screen spends them.</summary>
+        [Fact]
+        public void SoulsDroppedByTheSlimeArePickedUpAndSpentOnATalent()
+        {
+            Hero hero = ToHall();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            int souls = bag.GetSoul();
+            KillTheSlime(hero);
+            Soul[] dropped = UnityEngine.Object.FindObjectsOfType<Soul>();
+            Assert.Equal(new[] { 1, 1, 10 }, dropped.Select(s => s.value).OrderBy(v => v));
+            foreach (Soul soul in dropped)
+                StepTowards(hero, soul.transform, () => soul == null || soul.isWatingDestroySelf);
+            Assert.Equal(souls + 12, bag.GetSoul());
+
+            hero.die();
+            Program.Run("frames 600");
+            Program.Run("press Return");
+            Program.Run("frames 600");
+            Program.Run("press Return");
+            Program.Run("frames 600");
+            Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+            GeniusMgr talents = DDSystem.Instance.gameDataMgr.recordMgr_list[0].geniusMgr;
+            Assert.Equal(souls + 12, talents.SoulNum);
+            int level = talents.level;
+            Program.Run("press LeftArrow");
+            Program.Run("press Return");
+            Program.Run("frames 5");
+            Assert.Equal(level + 1, talents.level);
+            Assert.Equal(souls, talents.SoulNum);   // the first talent at level 1: 10 + 1 x 2, the slime's twelve
+        }
+
         /// <summary>Job 5: the hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
         /// stage the game picks among the level-1 scenes loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
         [Fact]
