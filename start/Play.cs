@@ -23,7 +23,6 @@ namespace Start
             Resources.Register("Ferity_Potion", FerityPotion);
             Resources.Register("Character_Dog", Dog);
             Resources.Register("DemonicPact", DemonicPact);
-            Resources.Register("Sapphire", Sapphire);
             Resources.Register("Character_Demon", Demon);
             Resources.Register("spider_tumour_grume", TumourSpider);
             Resources.Register("Character_Cocoon", Cocoon);
@@ -364,22 +363,6 @@ namespace Start
             props.pickupDialog = Build.Text("A pact signed in blood.");
             go.AddComponent<DemonicPact>();
             return go;
-        }
-
-        /// <summary>A sapphire, the common passive prop a slain monster may drop: picked up by key, it stays in the bag.</summary>
-        static GameObject Sapphire()
-        {
-            Props props = LyingItem("Sapphire").AddComponent<Props>();
-            props.itemName = "Sapphire";
-            props.index_str = "Sapphire";
-            props.props_type = Props.PropsType.Passive;
-            props.passive_type = Props.PassiveType.Common;
-            props.common_category = Props.CommonCategory.Sapphire;
-            props.icon = Resources.Load<Sprite>("Props/Sapphire");
-            props.itemNameForShow = Build.Text("Sapphire");
-            props.intro = Build.Text("A blue gem.");
-            props.pickupDialog = Build.Text("Shiny.");
-            return props.gameObject;
         }
 
         /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
