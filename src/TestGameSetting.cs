@@ -49,13 +49,14 @@ namespace Solvenex
 
         void Awake()
         {
-            // Clearing saved prefs happens only when both isTest and isClearData are set.
+            // A test start clears the saved prefs if isClearData is set, then applies its settings.
             if (isTest)
             {
                 if (isClearData)
                 {
                     PlayerPrefs.DeleteAll();
                 }
+                Test();
             }
             // Adds the logger component only if one is missing, so there is never a second one.
             MyDebugLogger logger = GetComponent<MyDebugLogger>();

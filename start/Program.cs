@@ -34,19 +34,19 @@ namespace Start
             }
             if (!Application.isQuitting)
                 Application.Quit();
-            Engine.Step();
+            Engine.Step();   // no frame runs any more: the quit goes out (OnApplicationQuit) if it has not yet
             Shutdown();
             Console.WriteLine("[start] quit");
             return 0;
         }
 
-        /// <summary>What the player does once the game has quit: every object goes (OnDisable, OnDestroy), kept ones too.</summary>
+        /// <summary>What the player does once the game has quit: every object goes (OnDisable, OnDestroy), kept ones too,
+        /// with no frame after (no Update runs on objects whose heroes or room are gone).</summary>
         public static void Shutdown()
         {
             foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
-                if (t.parent == null)
-                    UnityEngine.Object.Destroy(t.gameObject);
-            Engine.Step();
+                if (t != null && t.parent == null)
+                    UnityEngine.Object.DestroyImmediate(t.gameObject);
         }
 
         /// <summary>Runs one command; false for quit.</summary>

@@ -35,6 +35,7 @@ namespace Start
             // its file writer aimed at a folder of this run instead of the project's Assets.
             TestGameSetting setting = Obj("TestGameSetting", null, typeof(TestGameSetting)).GetComponent<TestGameSetting>();
             setting.isEnableLog = true;
+            setting.isTest = false;   // loaded over a run: its test settings are not applied
             setting.file_path = global::System.IO.Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test");
             global::System.IO.Directory.CreateDirectory(setting.file_path);   // the project's folder existed
 
@@ -74,7 +75,14 @@ namespace Start
         static void TestLoad()
         {
             PlayerPrefs.SetString("Test_SceneName", "StartStage");
-            Obj("TestGameSetting", null, typeof(TestGameSetting)).GetComponent<TestGameSetting>().file_path = global::System.IO.Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test");
+            TestGameSetting setting = Obj("TestGameSetting", null, typeof(TestGameSetting)).GetComponent<TestGameSetting>();
+            setting.file_path = global::System.IO.Path.Combine(Application.persistentDataPath, "Assets", "Sources", "test");
+            // The test run its Awake sets: one player on the keyboard, the first record, PVE.
+            setting.gameType = GameType.SingelPlayer;
+            setting.gameMode = GameMode.PVE;
+            setting.player_num = 1;
+            setting.type_list = new List<ControllerType> { ControllerType.Controller_1 };
+            setting.player_record_index = new List<int> { 0 };
             View(Obj("TestLoadScene"), 6).AddComponent<TestLoadScene>();
         }
 

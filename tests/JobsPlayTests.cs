@@ -134,6 +134,28 @@ namespace Start.Tests
             return (DDSystem.Instance.GetLocalPlayer(), GameObject.Find("GoblinKing").GetComponent<Monster>());
         }
 
+        /// <summary>The pause menu's exit during the boss fight: the game quits (Photon stopped first, as the
+        /// menu does); once it has quit no frame runs, and its end (the objects destroyed) throws nothing.</summary>
+        [Fact]
+        public void ExitDuringTheBossFightQuitsWithNoFrameAfter()
+        {
+            ToBossFight();
+            Program.Run("press Escape");
+            Program.Run("frames 30");
+            foreach (string key in new[] { "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return", "RightArrow", "Return" })
+                Program.Run("press " + key);                                  // exit, yes
+            Engine.RunUntilQuit(300);
+            Assert.True(Application.isQuitting);
+            int thrown = 0, frame = Time.frameCount;
+            Application.logMessageReceived += (text, stack, type) => thrown += type == LogType.Exception ? 1 : 0;
+            Program.Run("frames 60");
+            Assert.Equal(frame, Time.frameCount);
+            Engine.Step();
+            Program.Shutdown();
+            Assert.Equal(0, thrown);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<GoblinKing_AI>());
+        }
+
         /// <summary>Job 6: the boss's entrance, once its skip tip shows, is cut short by the exit key: the
         /// painting ends at once and the heroes have the keys again.</summary>
         [Fact]

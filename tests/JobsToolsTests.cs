@@ -292,16 +292,26 @@ namespace Game.Tests
             Assert.True(follow.enabled);
         });
 
-        /// <summary>The test start's loader: the master counts this client's report, loads the records and
-        /// then the scene stored under "Test_SceneName".</summary>
+        /// <summary>The test start's loader, at the record slots (the run reset): its settings make a test run,
+        /// the master counts this client's report, loads the first record and then the scene stored under
+        /// "Test_SceneName", whose hero walks with the camera after him.</summary>
         [Fact]
-        public void TestLoaderLoadsTheStoredScene() => InStage("TestLoad", () =>
+        public void TestLoaderStartsATestRunInTheStoredScene()
         {
-            Program.Run("frames 120");
+            Launch.WithSave("returning");
+            Launch.Run(Launch.ToStartStage.Take(5).ToArray());   // the main menu, then Single player: the slots
+            Program.Run("load TestLoad");
+            Program.Run("frames 1200");
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
-            Assert.Null(GameObject.Find("TestLoadScene"));   // the scene was loaded afresh
-            Assert.NotNull(System.GetLocalPlayer());
-        });
+            Assert.True(GameSettingMgr.singleton.isTest);
+            Assert.Single(System.gameDataMgr.recordMgr_list);
+            Transform hero = System.GetLocalPlayer().transform;
+            float x = hero.position.x;
+            Program.Run("press RightArrow 60");
+            Program.Run("frames 60");
+            Assert.True(hero.position.x > x + 2);
+            Assert.Equal(hero.position.x, Camera.main.transform.position.x, 0);
+        }
 
         /// <summary>The test settings turn the Debug output back on (the loading screen turns it off); the layer
         /// setter puts the hero's sprites on the entities' sorting layer; the file

@@ -119,6 +119,8 @@ namespace UnityEngine
 
         private static void RunFrame()
         {
+            // Once the game has quit no frame runs: the quit goes out (OnApplicationQuit), and that is all.
+            if (Application.isQuitting) { Quitting(); return; }
             float dt = Time.FrameStep;
             Time.frameCount++;
             Time.unscaledDeltaTime = dt;
@@ -162,12 +164,17 @@ namespace UnityEngine
             ResumeCoroutines(Coroutine.Wait.EndOfFrame);
 
             RunDestroys();
-            if (Application.isQuitting && !s_QuitSent)
-            {
-                s_QuitSent = true;
-                foreach (var mb in behaviours.ToArray())
-                    if (!mb.m_Destroyed) Messages.Call(mb, Messages.Of(mb.GetType()).OnApplicationQuit);
-            }
+            if (Application.isQuitting) Quitting();
+        }
+
+        /// <summary>The game quits at the end of the frame it asked in: OnApplicationQuit, once, then PlayerPrefs are written.</summary>
+        private static void Quitting()
+        {
+            if (s_QuitSent) return;
+            s_QuitSent = true;
+            foreach (var mb in behaviours.ToArray())
+                if (!mb.m_Destroyed) Messages.Call(mb, Messages.Of(mb.GetType()).OnApplicationQuit);
+            PlayerPrefs.SaveIfChanged();
         }
 
         private static void RunStarts()
