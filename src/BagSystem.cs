@@ -670,9 +670,9 @@ namespace Solvenex
 			string cur_name = string.Empty;
 			if (cur_item != null)
 				cur_name = cur_item.itemName;
-			// Only supplies and active props are stack-counted here; a stacked item with copies
+			// Supplies, potions and active props are stack-counted here; a stacked item with copies
 			// left only loses a count, yet its instance is still destroyed below.
-			if(item is Supply || (item is Props && ((Props)item).props_type == Props.PropsType.Active)){
+			if(item is Supply || item is Potion || (item is Props && ((Props)item).props_type == Props.PropsType.Active)){
 				if (item_stack.ContainsKey (item.itemName)) {
 					if (--item_stack [item.itemName] <= 0) {
 						item_stack.Remove (item.itemName);//叠加计数为0的清楚叠加信息

@@ -123,6 +123,12 @@ namespace Start
             mgr.soul_big_prefab_name = "Soul_Big";
         }
 
+        /// <summary>The gate key a monster's death may drop, made over the network by its prefab's name.</summary>
+        public static void Keys(KeyMgr mgr)
+        {
+            mgr.key_prefab_list = new List<GateKey> { Resources.Load<GameObject>("GateKey").GetComponent<GateKey>() };
+        }
+
         /// <summary>A blank clip for every sound name, so each sound the code plays is found.</summary>
         public static void Audio(AudioMgr mgr)
         {

@@ -33,6 +33,8 @@ namespace Start
             Resources.Register("UI/Game/BossStatus", BossStatus);
             foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
                 Resources.Register(type.ToString(), () => Food(type));
+            Resources.Register(Props.ActiveCategory.HunterTrap.ToString(), HunterTrap);
+            Resources.Register("GateKey", GateKey);
             // The coin a hero picks up rises over its head, then flies to its purse on the status panel.
             Resources.Register("UI/Game/money", () => Obj("money", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyAnim)));
             Resources.Register("UI/Game/money_fly", () => Obj("money_fly", null, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(GetMoneyFlyAnim)));
@@ -352,6 +354,41 @@ namespace Start
             return go;
         }
 
+        /// <summary>The hunter's trap, an active prop lying in the stage: picked up by key, set from the bag with
+        /// the hero's trap clip, and dropped back on the floor.</summary>
+        static GameObject HunterTrap()
+        {
+            string name = Props.ActiveCategory.HunterTrap.ToString();
+            GameObject go = LyingItem(name);
+            Props props = go.AddComponent<Props>();
+            props.itemName = name;
+            props.index_str = name;
+            props.props_type = Props.PropsType.Active;
+            props.active_category = Props.ActiveCategory.HunterTrap;
+            props.icon = Resources.Load<Sprite>("Props/" + name);
+            props.itemNameForShow = Build.Text("Hunter Trap");
+            props.intro = Build.Text("Hunter Trap");
+            props.pickupDialog = Build.Text("A hunter's trap.");
+            go.AddComponent<HunterTrap>().isNeedTrap = true;
+            return go;
+        }
+
+        /// <summary>A gate key, which a monster's death may drop (KeyMgr): a hero whose feet touch it picks it up.</summary>
+        static GameObject GateKey()
+        {
+            GameObject go = Obj("GateKey", null, typeof(PhotonView), typeof(Rigidbody2D));
+            go.GetComponent<Rigidbody2D>().gravityScale = 0;
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            Obj("shadow", go.transform, typeof(BoxCollider2D), typeof(ItemCollidePickup)).GetComponent<BoxCollider2D>().isTrigger = true;
+            go.AddComponent<DropEntity>();
+            GateKey key = go.AddComponent<GateKey>();
+            key.itemName = "GateKey";
+            key.icon = Resources.Load<Sprite>("Props/GateKey");
+            key.itemNameForShow = Build.Text("Gate Key");
+            key.intro = Build.Text("Gate Key");
+            return go;
+        }
+
         /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
         static GameObject Demon()
         {
@@ -424,8 +461,25 @@ namespace Start
             food.itemNameForShow = Build.Text(type.ToString());
             food.intro = Build.Text(type.ToString());
             food.pickupDialog = Build.Text(type.ToString());
+            food.remain_prefab = Remain(type);
             return go;
         }
+
+        /// <summary>The leftovers of the foods, which the fragment pool throws out by name where a food is eaten.</summary>
+        public static void Remains(FragmentMgr mgr)
+        {
+            mgr.fragment_prefab_list = new List<PhysicalSimulate>();
+            foreach (Supply.SupplyType type in new[] { Supply.SupplyType.Apple, Supply.SupplyType.Banana, Supply.SupplyType.Chicken, Supply.SupplyType.Dumpling })
+                mgr.fragment_prefab_list.Add(Remain(type).GetComponent<PhysicalSimulate>());
+        }
+
+        /// <summary>A food's leftover: a blank piece that flies off and lands.</summary>
+        static GameObject Remain(Supply.SupplyType type) => Engine.BuildAsset(() =>
+        {
+            GameObject go = Obj(type + "_remain", null, typeof(PhysicalSimulate));
+            Obj("noumenon", go.transform, typeof(SpriteRenderer));
+            return go;
+        });
 
         /// <summary>The glow over a hero being revived.</summary>
         public static GameObject SavingEffect() => Engine.BuildAsset(() =>

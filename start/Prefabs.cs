@@ -89,7 +89,7 @@ namespace Start
             Data.InputIcons(single.GetComponent<InputMapping>());
             Data.Manual(single.GetComponent<ManualDataMgr>());
             Obj("DebuffMgr", single.transform, typeof(DebuffMgr));
-            Obj("FragmentMgr", single.transform, typeof(FragmentMgr));
+            Play.Remains(Obj("FragmentMgr", single.transform, typeof(FragmentMgr)).GetComponent<FragmentMgr>());
             PrefabsInNetwork inNet = Obj("PrefabsInNetwork", single.transform, typeof(PrefabsInNetwork)).GetComponent<PrefabsInNetwork>();
             inNet.character_prefab_name = "Character";
             Play.InNetwork(inNet);

@@ -115,6 +115,7 @@ namespace Start
             Data.Coins(Obj("CoinMgr", t, typeof(CoinMgr)).GetComponent<CoinMgr>());
             Data.Supplies(Obj("SuppliesMgr", t, typeof(SuppliesMgr)).GetComponent<SuppliesMgr>());
             Data.Souls(Obj("SoulMgr", t, typeof(SoulMgr)).GetComponent<SoulMgr>());
+            Data.Keys(Obj("KeyMgr", t, typeof(KeyMgr)).GetComponent<KeyMgr>());
             Obj("BagMgr", t, typeof(BagMgr)).GetComponent<BagMgr>().bagSystem_prefab = Resources.Load<GameObject>("BagSystem");
             foreach (string layer in new[] { "temp_props_layer", "temp_teammate_layer" })   // found by BagMgr.Start
                 Obj(layer, t.Find("BagMgr"));

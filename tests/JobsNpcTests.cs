@@ -465,15 +465,15 @@ namespace Start.Tests
         /// <summary>Continue of the start's saved run (start/Saves/continue) into its first-level hall,
         /// where the save's stage NPC states hold the passer-by's request (PasserbyNpcFunction packs
         /// it: 1, the asked item's index, the kind of request, got it, gave back); then to him.</summary>
-        static Solvenex.Npc ContinueToPasserby(int request, bool potion = false)
+        static Solvenex.Npc ContinueToPasserby(int request, int potions = 0)
         {
             string dir = Path.Combine(Path.GetTempPath(), "npc-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             var prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Saves", "continue", "PlayerPrefs.json")));
             var profile = System.Text.Json.Nodes.JsonNode.Parse((string)prefs["string"]["profile"]);
             profile["profile"]["stageNPCState"]["Passerby_other_level_1_1"] = request;
-            if (potion)
-                profile["profile"]["hero_list"][0]["item_dict"]["Lesser_Healing_Potion"] = 1;
+            if (potions > 0)
+                profile["profile"]["hero_list"][0]["item_dict"]["Lesser_Healing_Potion"] = potions;
             prefs["string"]["profile"] = profile.ToJsonString();
             File.WriteAllText(Path.Combine(dir, "PlayerPrefs.json"), prefs.ToJsonString());
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
@@ -529,13 +529,24 @@ namespace Start.Tests
         [Fact]
         public void PasserbyTakesTheAskedItem()
         {
-            Solvenex.Npc passer = ContinueToPasserby(10000, potion: true);
+            Solvenex.Npc passer = ContinueToPasserby(10000, potions: 1);
             Assert.True(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
             int gear = Gear();
             AnswerPasserby(passer, true);
             Assert.False(Bag.isHasItemInBagByName("Lesser_Healing_Potion"));
             Assert.Equal(150, Money(Hero));
             Assert.Equal(gear + 1, Gear());
+        }
+
+        /// <summary>Issue 25: given one of the hero's two healing potions, the passer-by takes one: one is
+        /// left in the bag.</summary>
+        [Fact]
+        public void PasserbyGivenOneOfTwoPotionsLeavesOne()
+        {
+            Solvenex.Npc passer = ContinueToPasserby(10000, potions: 2);
+            AnswerPasserby(passer, true);
+            Assert.Equal("Thank you! Take this.", Said(passer.dialogBox));
+            Assert.Equal(1, Bag.GetAllItemList()["Lesser_Healing_Potion"]);
         }
 
         /// <summary>Without the asked item the hero can't give it: the passer-by says so and gives nothing.</summary>

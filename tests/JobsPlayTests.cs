@@ -493,6 +493,75 @@ namespace Start.Tests
             Assert.True((potion.transform.position - hero.transform.position).magnitude < 3f);
         }
 
+        /// <summary>Continue of the saved run whose bag holds a hunter's trap (the item chosen), two healing
+        /// potions and an apple (start/Saves/bag), into its first-level hall.</summary>
+        static (Hero, BagSystem) ContinueTheBagRun()
+        {
+            Launch.WithSave("bag");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return", "frames 1200");
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            return (hero, DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId));
+        }
+
+        /// <summary>Issue 25: the apple eaten from the bag heals, is gone from the bag, and leaves its
+        /// leftover flying off in the stage.</summary>
+        [Fact]
+        public void AppleEatenLeavesTheBagAndItsLeftover()
+        {
+            (Hero hero, BagSystem bag) = ContinueTheBagRun();
+            Program.Run("press U");
+            Assert.Equal("Apple", bag.GetCurrentItem().itemName);
+            int hp = hero.propertiesInspector.CurrentHp;
+            Program.Run("press I");
+            Program.Run("frames 60");
+            Assert.Equal(hp + 10, hero.propertiesInspector.CurrentHp);
+            Assert.False(bag.GetAllItemList().ContainsKey("Apple"));
+            Transform leftover = DDSystem.Instance.stageCtrl.cur_stage.temp_objs_layer.Find("Apple_remain");
+            Assert.True(leftover != null && leftover.gameObject.activeInHierarchy, "the apple's leftover lies in the stage");
+        }
+
+        /// <summary>Issue 25: the hunter's trap dropped from the bag lies on the floor, is picked up again
+        /// by key, and is set from the bag (the use key): it leaves the bag.</summary>
+        [Fact]
+        public void HunterTrapDroppedPickedUpAgainAndUsed()
+        {
+            (Hero hero, BagSystem bag) = ContinueTheBagRun();
+            Props trap = (Props)bag.GetCurrentItem();
+            Assert.NotNull(trap.GetComponent<HunterTrap>());
+            Program.Run("press R");
+            Program.Run("frames 60");
+            Assert.False(trap.isPickup);
+            Assert.Same(DDSystem.Instance.stageCtrl.cur_stage.item_layer, trap.transform.parent);
+            StepTowards(hero, trap.transform, () => hero.FocusItemOnGround == trap);
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.Same(trap, bag.GetCurrentItem());
+            Program.Run("press I");
+            Program.Run("frames 60");
+            Assert.True(trap.IsUsed);
+            Assert.False(bag.GetAllItemList().ContainsKey("HunterTrap"));
+        }
+
+        /// <summary>Issue 25: a monster's death rolls for a gate key (KeyDropSys, 5 in 100). Seeded just
+        /// before the Dev scene's F3 kills the slime, its drops draw no prop and a key: the key drops where
+        /// the slime died, with no exception, and the hero walking over it picks it up.</summary>
+        [Fact]
+        public void MonsterDeathThatRollsAKeyDropsIt()
+        {
+            Hero hero = ToHall();
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Program.Run("load Dev");
+            UnityEngine.Random.InitState(56);
+            Program.Run("press F3");
+            Program.Run("frames 60");
+            Assert.Empty(exceptions);
+            GateKey key = Assert.Single(UnityEngine.Object.FindObjectsOfType<GateKey>());
+            StepTowards(hero, key.transform, () => key.isPickup);
+            Assert.True(key.isPickup);
+        }
+
         /// <summary>Two local players (the keyboard and a pad) start a run; the second hero falls; the
         /// first walks up to it and starts praying with the pickup key: the revive bar's marker runs.</summary>
         static (Hero, Hero, ReviveUI) ToReviveBar()
