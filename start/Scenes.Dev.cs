@@ -100,14 +100,13 @@ namespace Start
         }
 
         /// <summary>The developers' prefabs the dev objects load (registered before the game's prefabs, which
-        /// take the place of the two item prefabs here once they are made there).</summary>
+        /// take the place of the item prefab here once it is made there).</summary>
         internal static void RegisterDev()
         {
             Resources.Register("UI/Game/CheatInput", () => Obj("CheatInput", null, typeof(RectTransform), typeof(InputField)));
             Resources.Register("UI/TestSceneUI", TestSceneUI);
-            // The treasure and the active prop the F7 and F10 keys spawn (the start's props data).
+            // The treasure the F7 key spawns (the start's props data; F10's active prop is Play's hunter trap).
             Resources.Register(Props.TreasureCategory.ShieldArmlet.ToString(), () => DevProp(Props.TreasureCategory.ShieldArmlet.ToString(), Props.PropsType.Passive));
-            Resources.Register(Props.ActiveCategory.HunterTrap.ToString(), () => DevProp(Props.ActiveCategory.HunterTrap.ToString(), Props.PropsType.Active));
         }
 
         static GameObject DevProp(string name, Props.PropsType type)
