@@ -286,11 +286,9 @@ namespace Start.Tests
             Assert.Equal(money + value, bag.GetMoney());
         }
 
-        /// <summary>Strikes the slime in the hall with K until it dies. The key its death may roll (one in
-        /// twenty) is not rolled here: its manager is another item of issue 25.</summary>
+        /// <summary>Strikes the slime in the hall with K until it dies.</summary>
         static void KillTheSlime(Hero hero)
         {
-            DDSystem.Instance.itemDropSys.key_DropSys.key_drop_prob_forEnemy = 0;
             Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
             for (int i = 0; i < 40 && slime.IsAlive; i++)
             {
