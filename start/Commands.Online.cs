@@ -22,11 +22,11 @@ namespace Start
             Console.WriteLine("[start] no input field has the focus");
         }
 
-        /// <summary>The connection is lost: the client did not ask for it, so the game's own
-        /// disconnect handling runs.</summary>
+        /// <summary>The connection is lost: the server drops this client, which did not ask for it, so
+        /// the game's own handling of a lost connection runs.</summary>
         public static void Drop()
         {
-            PhotonNetwork.Disconnect();
+            PhotonNetwork.DropConnection();
         }
 
         public static void Show(string path)

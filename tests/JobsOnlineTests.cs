@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
-    public class JobsOnlineTests : IDisposable
+    public partial class JobsOnlineTests : IDisposable
     {
         /// <summary>Pads plugged in stay plugged in across the engine's reset: the next test finds none.</summary>
         public void Dispose()
@@ -21,14 +21,19 @@ namespace Game.Tests
                 InControl.InputManager.DetachDevice(pad);
         }
 
-        /// <summary>From a fresh start to the online lobby with a record picked: main menu → start game →
-        /// online co-op; the regions are pinged, the best one joined, then the first record is played.</summary>
+        /// <summary>A fresh start's keys from the loading screen to the main menu.</summary>
+        static readonly string[] ToMainMenu = { "frames 300", "press Return", "frames 120" };
+
+        /// <summary>The keys from the main menu to the online lobby with a record picked: start game → online co-op;
+        /// the regions are pinged, the best one joined, then the first record is played.</summary>
+        static readonly string[] ToLobby = { "press DownArrow", "frames 10", "press Return", "frames 30",
+            "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
+            "press Return", "frames 5", "press Return", "frames 200" };
+
         static UIGameLobby OpenLobby(string recentPlayers = null)
         {
             StartGame(recentPlayers);
-            Run("press DownArrow", "frames 10", "press Return", "frames 30",
-                "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
-                "press Return", "frames 5", "press Return", "frames 200");
+            Run(ToLobby);
             return UIMgr.Instance.gameLobbyUI;
         }
 
@@ -47,7 +52,7 @@ namespace Game.Tests
                 PlayerPrefs.SetString("RecentPlayerList", recentPlayers);
             Start.Scenes.Register();
             SceneManager.LoadScene(Start.Scenes.First);
-            Run("frames 300", "press Return", "frames 120");
+            Run(ToMainMenu);
         }
 
         static void Run(params string[] commands)
@@ -57,13 +62,11 @@ namespace Game.Tests
         }
 
         /// <summary>Lobby menu entry 3, the create prompt: name row, type the name, down to back, right to create.</summary>
-        static void CreateRoom(string name)
-        {
-            Run("press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return");
-            if (name != null)
-                Run("type " + name);
-            Run("press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "press Return", "frames 120");
-        }
+        static string[] CreateRoomKeys(string name) => new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return" }
+            .Concat(name != null ? new[] { "type " + name } : new string[0])
+            .Concat(new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "press Return", "frames 120" }).ToArray();
+
+        static void CreateRoom(string name) => Run(CreateRoomKeys(name));
 
         static string Tips(UIGameLobby lobby) => lobby.transform.Find("tips/tips_text").GetComponent<TextMeshProUGUI>().text;
 
@@ -293,16 +296,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AConnectionLostInTheLobbyIsMadeAgainByTheNextJoin()
+        public void AConnectionLostInTheLobbySaysSoAndGoesBackToTheMainMenu()
         {
             OpenLobby();
 
             Run("drop", "frames 10");
             Assert.False(PhotonNetwork.connected);
+            Assert.Equal(UITextCtrl.Instance.connect_error_str[GameSettingMgr.singleton.language], CoverTips());
 
-            Run("press DownArrow", "press Return", "frames 120");
-            Assert.True(PhotonNetwork.inRoom);
-            Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
+            Run("frames 120");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]

@@ -20,6 +20,10 @@ namespace Game.Tests
             if (Environment.GetEnvironmentVariable("GAME_DATA_DIR") == null)
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "solvenex-tests-" + Environment.ProcessId));
         }
+
+        /// <summary>The online tests play on a Photon server of this run.</summary>
+        [ModuleInitializer]
+        internal static void StartPhotonServer() => TestServer.Start();
     }
 
     /// <summary>A test's run ends with the test, saving into that test's own folder, not into the

@@ -1,4 +1,4 @@
-// Stand-in for Photon (PUN classic, as this game modified it): PhotonHandler, the kept object that runs the local server's replies each frame and pings regions.
+// Stand-in for Photon (PUN classic, as this game modified it): PhotonHandler, the kept object that handles what the server sent each frame and pings regions.
 using UnityEngine;
 
 public partial class PhotonHandler : UnityEngine.MonoBehaviour
@@ -18,7 +18,8 @@ public partial class PhotonHandler : UnityEngine.MonoBehaviour
         set { bestRegionInPreferences = value; }
     }
 
-    /// <summary>Pings the regions the name server listed: the local server answers at once; the pass ends next frame.</summary>
+    /// <summary>Pings the regions the name server listed: the one server on this machine stands for each and answers at
+    /// once; the pass ends next frame.</summary>
     public static void PingAvailableRegions()
     {
         PhotonHandler handler = PhotonNetwork.photonMono;
@@ -43,10 +44,11 @@ public partial class PhotonHandler : UnityEngine.MonoBehaviour
     protected void Update()
     {
         PhotonNetwork.RunQueued();
+        PhotonNetwork.ReceiveFromServer();
     }
 
     /// <summary>The handler lives for the whole run; when the engine tears the world down it goes, and the
-    /// local server starts afresh with it.</summary>
+    /// client starts afresh with it (its connection closed).</summary>
     protected void OnDestroy()
     {
         if (SP == this)

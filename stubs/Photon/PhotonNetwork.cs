@@ -1,5 +1,6 @@
-// Stand-in for Photon (PUN classic, as this game modified it): PhotonNetwork against a Photon server on this
-// machine that holds just this program's player; offlineMode works as PUN's offline mode.
+// Stand-in for Photon (PUN classic, as this game modified it): PhotonNetwork against the Photon server stand-in on this
+// machine (stubs/PhotonServer; the connection is in PhotonNetwork.Server.cs); offlineMode works as PUN's offline mode,
+// all in this process.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using PhotonWire;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public static partial class PhotonNetwork
@@ -35,12 +37,11 @@ public static partial class PhotonNetwork
     private static Room currentRoom;
     private static string gameVersion;
     private static int lastUsedViewSubId;
-    private static int lastUsedInstantiationId;
     private static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, string.Empty);
-    private static readonly Dictionary<string, int> nextActorNr = new Dictionary<string, int>();
-
-    /// <summary>The rooms on the local server (all made by this program).</summary>
-    private static readonly List<Room> serverRooms = new List<Room>();
+    /// <summary>The lobby's room list, as the server last sent it.</summary>
+    private static List<RoomInfo> roomList = new List<RoomInfo>();
+    /// <summary>LeaveRoom was called: OnLeftRoom is due even if a disconnect comes first.</summary>
+    private static bool leavingRoom;
     private static readonly Queue<Action> queued = new Queue<Action>();
     private static HashSet<GameObject> SendMonoMessageTargets;
     private static Type SendMonoMessageTargetType = typeof(UnityEngine.MonoBehaviour);
@@ -136,14 +137,14 @@ public static partial class PhotonNetwork
 
     public static int countOfPlayersInRooms
     {
-        get { int n = 0; foreach (Room r in serverRooms) n += r.PlayerCount; return n; }
+        get { return currentRoom != null ? currentRoom.PlayerCount : roomList.Sum(r => r.PlayerCount); }
     }
 
     public static double time { get { return Time.time; } }
 
     public static int ServerTimestamp { get { return (int)(Time.time * 1000); } }
 
-    /// <summary>The round trip to the local server.</summary>
+    /// <summary>The round trip to the server on this machine.</summary>
     public static int GetPing() { return isOfflineMode ? 0 : 1; }
 
     public static PhotonHandler photonMono { get { return EnsureHandler(); } }
@@ -185,6 +186,13 @@ public static partial class PhotonNetwork
         Enqueue(() =>
         {
             peerConnecting = false;
+            if (!OpenConnection())
+            {
+                state = ClientState.Disconnected;
+                SendMonoMessage("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
+                SendMonoMessage("OnDisconnectedFromPhoton");
+                return;
+            }
             peerConnected = true;
             Server = ServerConnection.NameServer;
             state = ClientState.ConnectedToNameServer;
@@ -220,7 +228,9 @@ public static partial class PhotonNetwork
         Server = ServerConnection.MasterServer;
         state = ClientState.ConnectedToMaster;
         PhotonHandler.BestRegionCodeCurrently = region;
-        if (autoJoinLobby) { JoinLobbyNow(); }
+        // The server keeps one lobby for each game version and region.
+        Send(Op.Master, w => w.Write(gameVersion + "/" + region));
+        if (autoJoinLobby) Send(Op.JoinLobby, null, true);
         else SendMonoMessage("OnConnectedToMaster");
     }
 
@@ -254,7 +264,13 @@ public static partial class PhotonNetwork
         state = ClientState.Disconnecting;
         Enqueue(() =>
         {
-            LeaveServerRoom();
+            CloseConnection();
+            if (currentRoom != null)
+            {
+                LeaveLocalRoom();
+                if (leavingRoom) SendMonoMessage("OnLeftRoom");
+            }
+            leavingRoom = false;
             inLobby = false;
             peerConnected = false;
             peerConnecting = false;
@@ -272,21 +288,14 @@ public static partial class PhotonNetwork
     public static bool JoinLobby()
     {
         if (isOfflineMode || !peerConnected || Server != ServerConnection.MasterServer || currentRoom != null) return false;
-        Enqueue(JoinLobbyNow);
+        Send(Op.JoinLobby, null, true);
         return true;
-    }
-
-    private static void JoinLobbyNow()
-    {
-        inLobby = true;
-        state = ClientState.JoinedLobby;
-        SendMonoMessage("OnJoinedLobby");
-        SendMonoMessage("OnReceivedRoomListUpdate");
     }
 
     public static bool LeaveLobby()
     {
         if (!inLobby) return false;
+        Send(Op.LeaveLobby, null);
         Enqueue(() =>
         {
             inLobby = false;
@@ -299,7 +308,7 @@ public static partial class PhotonNetwork
     public static RoomInfo[] GetRoomList()
     {
         if (isOfflineMode || !inLobby) return new RoomInfo[0];
-        return serverRooms.Where(r => r.IsVisible).Cast<RoomInfo>().ToArray();
+        return roomList.ToArray();
     }
 
     public static bool CreateRoom(string roomName)
@@ -316,7 +325,7 @@ public static partial class PhotonNetwork
             return true;
         }
         if (!CanEnterRoom("CreateRoom")) return false;
-        Enqueue(() => CreateRoomNow(roomName, roomOptions));
+        Send(Op.CreateRoom, w => { w.Write(roomName ?? string.Empty); WriteRoomOptions(w, roomOptions); WriteLocalPlayer(w); }, true);
         return true;
     }
 
@@ -330,12 +339,7 @@ public static partial class PhotonNetwork
         }
         if (!CanEnterRoom("JoinRoom")) return false;
         if (string.IsNullOrEmpty(roomName)) { Debug.LogError("JoinRoom failed. A roomname is required. If you don't know one, how will you join?"); return false; }
-        Enqueue(() =>
-        {
-            Room r = serverRooms.FirstOrDefault(x => x.Name == roomName);
-            if (r == null) { RoomFailed("OnPhotonJoinRoomFailed", 32758, "Game does not exist"); return; }
-            JoinServerRoom(r, false);
-        });
+        Send(Op.JoinRoom, w => { w.Write(roomName); w.Write(false); WriteRoomOptions(w, null); WriteLocalPlayer(w); }, true);
         return true;
     }
 
@@ -349,12 +353,7 @@ public static partial class PhotonNetwork
         }
         if (!CanEnterRoom("JoinOrCreateRoom")) return false;
         if (string.IsNullOrEmpty(roomName)) { Debug.LogError("JoinOrCreateRoom failed. A roomname is required. If you don't know one, how will you join?"); return false; }
-        Enqueue(() =>
-        {
-            Room r = serverRooms.FirstOrDefault(x => x.Name == roomName);
-            if (r == null) CreateRoomNow(roomName, roomOptions);
-            else JoinServerRoom(r, false);
-        });
+        Send(Op.JoinRoom, w => { w.Write(roomName); w.Write(true); WriteRoomOptions(w, roomOptions); WriteLocalPlayer(w); }, true);
         return true;
     }
 
@@ -367,14 +366,7 @@ public static partial class PhotonNetwork
             return true;
         }
         if (!CanEnterRoom("JoinRandomRoom")) return false;
-        Enqueue(() =>
-        {
-            Room r = serverRooms.FirstOrDefault(x => x.IsOpen && x.IsVisible && x.PlayerCount < (x.MaxPlayers == 0 ? int.MaxValue : x.MaxPlayers)
-                && (expectedMaxPlayers == 0 || x.MaxPlayers == expectedMaxPlayers)
-                && (expectedCustomRoomProperties == null || expectedCustomRoomProperties.All(kv => Equals(x.CustomProperties[kv.Key], kv.Value))));
-            if (r == null) { RoomFailed("OnPhotonRandomJoinFailed", 32760, "No match found"); return; }
-            JoinServerRoom(r, false);
-        });
+        Send(Op.JoinRandom, w => { w.WriteProps(ToProps(expectedCustomRoomProperties)); w.Write(expectedMaxPlayers); WriteLocalPlayer(w); }, true);
         return true;
     }
 
@@ -388,24 +380,29 @@ public static partial class PhotonNetwork
         }
         if (currentRoom == null) { Debug.LogWarning("PhotonNetwork.room is null. You don't have to call LeaveRoom() when you're not in one. State: " + connectionStateDetailed); return false; }
         if (state != ClientState.Disconnecting) state = ClientState.Leaving;
-        Enqueue(() =>
-        {
-            if (!peerConnected) return;
-            LeaveServerRoom();
-            SendMonoMessage("OnLeftRoom");
-            if (state == ClientState.Disconnecting) return; // disconnecting: no way back to the master server
-            Server = ServerConnection.MasterServer;
-            state = ClientState.ConnectedToMaster;
-            if (autoJoinLobby) JoinLobbyNow();
-            else SendMonoMessage("OnConnectedToMaster");
-        });
+        leavingRoom = true;
+        Send(Op.LeaveRoom, null, true);
         return true;
+    }
+
+    /// <summary>The server has taken this player out of the room: back on the master server.</summary>
+    private static void LeftRoom()
+    {
+        leavingRoom = false;
+        LeaveLocalRoom();
+        SendMonoMessage("OnLeftRoom");
+        if (state == ClientState.Disconnecting) return; // disconnecting: no way back to the master server
+        Server = ServerConnection.MasterServer;
+        state = ClientState.ConnectedToMaster;
+        if (autoJoinLobby) Send(Op.JoinLobby, null, true);
+        else SendMonoMessage("OnConnectedToMaster");
     }
 
     public static bool SetMasterClient(PhotonPlayer masterClientPlayer)
     {
         if (!inRoom || !isMasterClient || masterClientPlayer == null) return false;
-        SwitchMasterClient(masterClientPlayer.ID);
+        if (isOfflineMode) SwitchMasterClient(masterClientPlayer.ID);
+        else Send(Op.SetMaster, w => w.Write(masterClientPlayer.ID));
         return true;
     }
 
@@ -438,50 +435,19 @@ public static partial class PhotonNetwork
         return true;
     }
 
-    private static void CreateRoomNow(string roomName, RoomOptions options)
-    {
-        if (!peerConnected) return;
-        if (string.IsNullOrEmpty(roomName)) roomName = Guid.NewGuid().ToString();
-        if (serverRooms.Any(x => x.Name == roomName)) { RoomFailed("OnPhotonCreateRoomFailed", 32766, "A game with the specified id already exist."); return; }
-        Room r = new Room(roomName, options);
-        serverRooms.Add(r);
-        JoinServerRoom(r, true);
-    }
-
-    private static void JoinServerRoom(Room r, bool created)
-    {
-        if (!r.IsOpen) { RoomFailed("OnPhotonJoinRoomFailed", 32764, "Game closed"); return; }
-        if (r.MaxPlayers > 0 && r.PlayerCount >= r.MaxPlayers) { RoomFailed("OnPhotonJoinRoomFailed", 32765, "Game full"); return; }
-        int nr;
-        nextActorNr.TryGetValue(r.Name, out nr);
-        nr++;
-        nextActorNr[r.Name] = nr;
-        ChangeLocalID(nr);
-        r.players.Add(localPlayer);
-        if (r.PlayerCount == 1) r.MasterClientId = nr;
-        currentRoom = r;
-        inLobby = false;
-        Server = ServerConnection.GameServer;
-        state = ClientState.Joined;
-        if (created) SendMonoMessage("OnCreatedRoom");
-        SendMonoMessage("OnJoinedRoom");
-    }
-
     private static void RoomFailed(string callback, short code, string message)
     {
         state = inLobby ? ClientState.JoinedLobby : ClientState.ConnectedToMaster;
         SendMonoMessage(callback, code, message);
     }
 
-    /// <summary>Takes the local player out of the server room (an empty room is closed) and cleans up what
-    /// the player instantiated, as PUN does when the room's AutoCleanUp is on.</summary>
-    private static void LeaveServerRoom()
+    /// <summary>Out of the room on this side: the other players go, and what was instantiated is cleaned up, as PUN
+    /// does when the room's AutoCleanUp is on.</summary>
+    private static void LeaveLocalRoom()
     {
         Room r = currentRoom;
         if (r == null) return;
         currentRoom = null;
-        r.players.Remove(localPlayer);
-        if (r.PlayerCount == 0) { serverRooms.Remove(r); nextActorNr.Remove(r.Name); }
         ChangeLocalID(-1);
         if (r.AutoCleanUp) LocalCleanupAnythingInstantiated();
     }
@@ -513,7 +479,8 @@ public static partial class PhotonNetwork
     }
 
     /// <summary>Loads the prefab with Resources.Load, gives its views new ids, and makes the copy as PUN does:
-    /// the copy's views are registered with the instantiationData, then it gets OnPhotonInstantiate.</summary>
+    /// the copy's views are registered with the instantiationData, then it gets OnPhotonInstantiate. The other
+    /// clients make the same copy (players who join later too, from the room's cache).</summary>
     public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group, object[] data)
     {
         if (!connected || !inRoom)
@@ -532,13 +499,20 @@ public static partial class PhotonNetwork
             Debug.LogError("Failed to Instantiate prefab:" + prefabName + ". Prefab must have a PhotonView component.");
             return null;
         }
+        int[] viewIds = prefabGo.GetComponentsInChildren<PhotonView>(true).Select(v => AllocateViewID(localPlayer.ID)).ToArray();
+        if (Online) Relay(Kind.Instantiate, Target.Others, 0, true, viewIds[0], new object[] { prefabName, position, rotation, group, viewIds, data });
+        return InstantiateWithIds(prefabGo, position, rotation, viewIds, localPlayer.ID, data);
+    }
+
+    /// <summary>The copy of the prefab whose views take these ids, owned by their creator.</summary>
+    private static GameObject InstantiateWithIds(GameObject prefabGo, Vector3 position, Quaternion rotation, int[] viewIds, int creator, object[] data)
+    {
         PhotonView[] views = prefabGo.GetComponentsInChildren<PhotonView>(true);
-        int instantiationId = ++lastUsedInstantiationId;
         for (int i = 0; i < views.Length; i++)
         {
-            views[i].viewIdField = AllocateViewID(localPlayer.ID);
-            views[i].ownerId = localPlayer.ID;
-            views[i].instantiationId = instantiationId;
+            views[i].viewIdField = viewIds[i];
+            views[i].ownerId = creator;
+            views[i].instantiationId = viewIds[0];
             views[i].isRuntimeInstantiated = true;
             views[i].instantiationDataField = data;
         }
@@ -551,7 +525,7 @@ public static partial class PhotonNetwork
             views[i].isRuntimeInstantiated = false;
             views[i].instantiationDataField = null;
         }
-        SendMessageTo(go, "OnPhotonInstantiate", new object[] { new PhotonMessageInfo(localPlayer, ServerTimestamp, null) }, false);
+        SendMessageTo(go, "OnPhotonInstantiate", new object[] { new PhotonMessageInfo(PhotonPlayer.Find(creator), ServerTimestamp, null) }, false);
         return go;
     }
 
@@ -587,12 +561,23 @@ public static partial class PhotonNetwork
             Debug.LogError("Failed to 'network-remove' GameObject because it is missing a valid InstantiationId on view: " + view + ". Not Destroying GameObject or PhotonViews!");
             return;
         }
+        if (Online)
+        {
+            // Out of the room's cache (its instantiation and buffered RPCs), then gone on the other clients.
+            CleanCache(Kind.Any, 0, targetGo.GetComponentsInChildren<PhotonView>(true).Select(v => v.viewID).ToArray());
+            Relay(Kind.Destroy, Target.Others, 0, false, view.viewID, null);
+        }
         networkingPeer.RemoveInstantiatedGO(targetGo, false);
     }
 
     public static void DestroyAll()
     {
         if (!isMasterClient) { Debug.LogError("Couldn't call DestroyAll() as only the master client is allowed to call this."); return; }
+        if (Online)
+        {
+            CleanCache(Kind.Any, 0, new int[0]);
+            Relay(Kind.DestroyAll, Target.Others, 0, false, 0, null);
+        }
         LocalCleanupAnythingInstantiated();
     }
 
@@ -607,9 +592,16 @@ public static partial class PhotonNetwork
         lastUsedViewSubId = 0;
     }
 
-    /// <summary>Nothing is buffered on the server for others: there are none.</summary>
-    public static void RemoveRPCs(PhotonView targetPhotonView) { }
-    public static void RemoveRPCs(PhotonPlayer targetPlayer) { }
+    /// <summary>Takes the buffered RPCs of the view (or those the player sent) out of the room's cache.</summary>
+    public static void RemoveRPCs(PhotonView targetPhotonView)
+    {
+        if (Online && targetPhotonView != null) CleanCache(Kind.Rpc, 0, new[] { targetPhotonView.viewID });
+    }
+
+    public static void RemoveRPCs(PhotonPlayer targetPlayer)
+    {
+        if (Online && targetPlayer != null) CleanCache(Kind.Rpc, targetPlayer.ID, new int[0]);
+    }
 
     public static void LoadLevel(string levelName)
     {
@@ -630,24 +622,42 @@ public static partial class PhotonNetwork
         if (!VerifyCanUseNetwork()) return;
         if (currentRoom == null) Debug.LogWarning("RPCs can only be sent in rooms. Call of \"" + methodName + "\" gets executed locally only, if at all.");
         if (view.viewID < 1) Debug.LogError("Illegal view ID:" + view.viewID + " method: " + methodName + " GO:" + view.gameObject.name);
+        bool buffered = target == PhotonTargets.AllBuffered || target == PhotonTargets.OthersBuffered || target == PhotonTargets.AllBufferedViaServer;
         switch (target)
         {
             case PhotonTargets.Others:
             case PhotonTargets.OthersBuffered:
-                return; // no other player is on the server
+                SendRpc(view, methodName, Target.Others, 0, buffered, parameters);
+                return;
             case PhotonTargets.MasterClient:
-                if (!isMasterClient) return;
+                if (isMasterClient) break;
+                SendRpc(view, methodName, Target.MasterClient, 0, false, parameters);
+                return;
+            case PhotonTargets.AllViaServer:
+            case PhotonTargets.AllBufferedViaServer:
+                // Sent back by the server to this client too; with no server (offline) it runs here.
+                if (!Online) break;
+                SendRpc(view, methodName, Target.All, 0, buffered, parameters);
+                return;
+            default:
+                SendRpc(view, methodName, Target.Others, 0, buffered, parameters);
                 break;
         }
-        ExecuteRpc(view, methodName, parameters);
+        ExecuteRpc(view, methodName, parameters, localPlayer);
     }
 
     internal static void RPC(PhotonView view, string methodName, PhotonPlayer targetPlayer, object[] parameters)
     {
         if (!VerifyCanUseNetwork()) return;
         if (targetPlayer == null) { Debug.LogError("RPC - targetPlayer is null"); return; }
-        if (targetPlayer != localPlayer) return;
-        ExecuteRpc(view, methodName, parameters);
+        if (targetPlayer == localPlayer) ExecuteRpc(view, methodName, parameters, localPlayer);
+        else SendRpc(view, methodName, Target.Actor, targetPlayer.ID, false, parameters);
+    }
+
+    /// <summary>The RPC goes to the server for the other clients (in a room online; else there are none).</summary>
+    private static void SendRpc(PhotonView view, string methodName, Target target, int actor, bool buffered, object[] parameters)
+    {
+        if (Online) Relay(Kind.Rpc, target, actor, buffered, view.viewID, new object[] { methodName, parameters ?? new object[0] });
     }
 
     private static bool VerifyCanUseNetwork()
@@ -658,11 +668,11 @@ public static partial class PhotonNetwork
     }
 
     /// <summary>Calls the [PunRPC] method of that name on each MonoBehaviour of the view's object, with the
-    /// arguments and, where the method asks for it as its last parameter, a PhotonMessageInfo.</summary>
-    private static void ExecuteRpc(PhotonView view, string methodName, object[] args)
+    /// arguments and, where the method asks for it as its last parameter, a PhotonMessageInfo naming the sender.</summary>
+    private static void ExecuteRpc(PhotonView view, string methodName, object[] args, PhotonPlayer sender)
     {
         if (args == null) args = new object[0];
-        var info = new PhotonMessageInfo(localPlayer, ServerTimestamp, view);
+        var info = new PhotonMessageInfo(sender, ServerTimestamp, view);
         int receivers = 0;
         foreach (UnityEngine.MonoBehaviour mb in view.GetComponents<UnityEngine.MonoBehaviour>())
         {
@@ -773,10 +783,10 @@ public static partial class PhotonNetwork
 
     #endregion
 
-    #region the local server's frame
+    #region the client's frame
 
     /// <summary>When the engine has torn the world down (tests), the handler object is gone without a message:
-    /// the local server starts afresh.</summary>
+    /// the client starts afresh.</summary>
     private static void Sync()
     {
         if (!ReferenceEquals(PhotonHandler.SP, null) && PhotonHandler.SP == null)
@@ -804,24 +814,25 @@ public static partial class PhotonNetwork
         queued.Enqueue(reply);
     }
 
-    /// <summary>Runs the server's replies that were due by this frame (replies made while running wait a frame).</summary>
+    /// <summary>Runs what this client queued for itself by this frame (what is queued while running waits a frame).</summary>
     internal static void RunQueued()
     {
         int n = queued.Count;
         for (int i = 0; i < n && queued.Count > 0; i++) queued.Dequeue()();
     }
 
-    /// <summary>Back to the state at program start (when the world is torn down).</summary>
+    /// <summary>Back to the state at program start (when the world is torn down): the connection is closed.</summary>
     internal static void ResetLocalServer()
     {
+        CloseConnection();
         queued.Clear();
         isOfflineMode = false;
         peerConnected = peerConnecting = false;
         state = ClientState.PeerCreated;
         inLobby = false;
         currentRoom = null;
-        serverRooms.Clear();
-        nextActorNr.Clear();
+        roomList.Clear();
+        leavingRoom = false;
         ChangeLocalID(-1);
         localPlayer.CustomProperties = new Hashtable();
         localPlayer.TagObject = null;
@@ -832,7 +843,6 @@ public static partial class PhotonNetwork
         networkingPeer.NameServerHost = networkingPeer.NameServerHost_abroad;
         SendMonoMessageTargets = null;
         lastUsedViewSubId = 0;
-        lastUsedInstantiationId = 0;
         isMessageQueueRunning = true;
         IsJustConnectToNameServer = false;
         PhotonHandler.BestRegionCodeCurrently = CloudRegionCode.none;

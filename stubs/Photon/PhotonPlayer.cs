@@ -1,10 +1,10 @@
-// Stand-in for Photon (PUN classic): PhotonPlayer, the players of the room (here only the local one).
+// Stand-in for Photon (PUN classic): PhotonPlayer, the players of the room (the local one's changes go to the server).
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 public partial class PhotonPlayer
 {
     internal int actorID = -1;
-    private string nickName = string.Empty;
+    internal string nickName = string.Empty;
 
     public readonly bool IsLocal;
     public object TagObject;
@@ -23,20 +23,24 @@ public partial class PhotonPlayer
     public string NickName
     {
         get { return nickName; }
-        set { if (IsLocal) nickName = value; }
+        set
+        {
+            if (!IsLocal || value == nickName) return;
+            nickName = value;
+            PhotonNetwork.SendNickName(this);
+        }
     }
 
     public bool IsMasterClient { get { return PhotonNetwork.masterClient == this; } }
     public bool isMasterClient { get { return IsMasterClient; } }
 
-    /// <summary>Merges the given properties and fires OnPhotonPlayerPropertiesChanged, as the server echoes them.</summary>
+    /// <summary>Merges the given properties (a null value removes its key), sends them to the server for the other
+    /// players and fires OnPhotonPlayerPropertiesChanged here.</summary>
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
         if (propertiesToSet == null) return;
-        if (!ReferenceEquals(propertiesToSet, CustomProperties))
-        {
-            foreach (var kv in propertiesToSet) CustomProperties[kv.Key] = kv.Value;
-        }
+        PhotonNetwork.Merge(CustomProperties, propertiesToSet);
+        PhotonNetwork.SendPlayerProperties(this, propertiesToSet);
         if (PhotonNetwork.inRoom)
         {
             PhotonNetwork.SendMonoMessage("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });

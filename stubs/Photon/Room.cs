@@ -1,4 +1,5 @@
-// Stand-in for Photon (PUN classic): RoomInfo, Room, RoomOptions, TypedLobby: the rooms this program made.
+// Stand-in for Photon (PUN classic): RoomInfo (a room of the lobby's list), Room (the room this client is in: its changes
+// go to the server), RoomOptions, TypedLobby.
 using System.Collections.Generic;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
@@ -11,9 +12,22 @@ public partial class RoomInfo
     protected Hashtable customPropertiesField = new Hashtable();
     internal List<PhotonPlayer> players = new List<PhotonPlayer>();
     internal string[] propertiesListedInLobby = new string[0];
+    /// <summary>A listed room's player count (the list holds no players); -1 for the room this client is in.</summary>
+    private readonly int listedPlayerCount = -1;
+
+    protected RoomInfo() { }
+
+    /// <summary>A room as the lobby's list shows it: only the properties listed in the lobby.</summary>
+    internal RoomInfo(string name, int playerCount, byte maxPlayers, Hashtable listedProperties)
+    {
+        nameField = name;
+        listedPlayerCount = playerCount;
+        maxPlayersField = maxPlayers;
+        customPropertiesField = listedProperties;
+    }
 
     public string Name { get { return nameField; } }
-    public int PlayerCount { get { return players.Count; } }
+    public int PlayerCount { get { return listedPlayerCount >= 0 ? listedPlayerCount : players.Count; } }
     public bool IsOpen { get { return openField; } set { openField = value; } }
     public bool IsVisible { get { return visibleField; } set { visibleField = value; } }
     public Hashtable CustomProperties { get { return customPropertiesField; } }
@@ -36,7 +50,7 @@ public partial class Room : RoomInfo
         maxPlayersField = options.MaxPlayers;
         visibleField = options.IsVisible;
         openField = options.IsOpen;
-        AutoCleanUp = options.CleanupCacheOnLeave;
+        autoCleanUp = options.CleanupCacheOnLeave;
         if (options.CustomRoomProperties != null)
         {
             foreach (var kv in options.CustomRoomProperties) customPropertiesField[kv.Key] = kv.Value;
@@ -45,16 +59,31 @@ public partial class Room : RoomInfo
     }
 
     public int MasterClientId { get; internal set; }
-    public bool AutoCleanUp { get; set; }
 
-    /// <summary>Merges the given properties into the room's and fires OnPhotonCustomRoomPropertiesChanged.</summary>
+    private bool autoCleanUp;
+
+    // Set on the room this client is in, these go to the server and to the other players (and the lobby's list).
+    public new bool IsOpen { get { return openField; } set { openField = value; PhotonNetwork.SendRoomFlags(this); } }
+    public new bool IsVisible { get { return visibleField; } set { visibleField = value; PhotonNetwork.SendRoomFlags(this); } }
+    public new int MaxPlayers { get { return maxPlayersField; } set { maxPlayersField = (byte)value; PhotonNetwork.SendRoomFlags(this); } }
+    public bool AutoCleanUp { get { return autoCleanUp; } set { autoCleanUp = value; PhotonNetwork.SendRoomFlags(this); } }
+
+    /// <summary>The room's flags as the server sent them.</summary>
+    internal void SetFlags(bool open, bool visible, byte maxPlayers, bool cleanUp)
+    {
+        openField = open;
+        visibleField = visible;
+        maxPlayersField = maxPlayers;
+        autoCleanUp = cleanUp;
+    }
+
+    /// <summary>Merges the given properties into the room's (a null value removes its key), fires
+    /// OnPhotonCustomRoomPropertiesChanged here and sends them to the server for the other players.</summary>
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
         if (propertiesToSet == null) return;
-        if (!ReferenceEquals(propertiesToSet, customPropertiesField))
-        {
-            foreach (var kv in propertiesToSet) customPropertiesField[kv.Key] = kv.Value;
-        }
+        PhotonNetwork.Merge(customPropertiesField, propertiesToSet);
+        PhotonNetwork.SendRoomProperties(this, propertiesToSet);
         PhotonNetwork.SendMonoMessage("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
     }
 }
