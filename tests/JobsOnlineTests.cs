@@ -14,6 +14,12 @@ namespace Game.Tests
     /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
     public partial class JobsOnlineTests : IDisposable
     {
+        /// <summary>Each test has Steam lobbies of its own (shared with the other start it runs, if any).</summary>
+        public JobsOnlineTests()
+        {
+            Environment.SetEnvironmentVariable("STEAM_LOBBY_DIR", Path.Combine(Path.GetTempPath(), "lobbies-" + Guid.NewGuid().ToString("N")));
+        }
+
         /// <summary>Pads plugged in stay plugged in across the engine's reset: the next test finds none.</summary>
         public void Dispose()
         {
@@ -48,6 +54,8 @@ namespace Game.Tests
             typeof(InputListeningSub).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // The settings too are a plain static: a new launch reads them from its own (empty) data folder.
             typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // And the room screens of the last tests are still listening for a master switch (they stop when hidden).
+            PunGameLobbyCtrl.PhotonRoomMasterSwitch = null;
             if (recentPlayers != null)
                 PlayerPrefs.SetString("RecentPlayerList", recentPlayers);
             Start.Scenes.Register();
@@ -61,10 +69,12 @@ namespace Game.Tests
                 Start.Program.Run(command);
         }
 
-        /// <summary>Lobby menu entry 3, the create prompt: name row, type the name, down to back, right to create.</summary>
-        static string[] CreateRoomKeys(string name) => new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return" }
+        /// <summary>Lobby menu entry 3, the create prompt: name row, type the name, down to back (a private room: on
+        /// the way, the private row ticked), right to create.</summary>
+        static string[] CreateRoomKeys(string name, bool isPrivate = false) => new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return" }
             .Concat(name != null ? new[] { "type " + name } : new string[0])
-            .Concat(new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "press Return", "frames 120" }).ToArray();
+            .Concat(isPrivate ? new[] { "press DownArrow", "press DownArrow", "press Return", "press DownArrow" } : new[] { "press DownArrow", "press DownArrow", "press DownArrow" })
+            .Concat(new[] { "press RightArrow", "press Return", "frames 120" }).ToArray();
 
         static void CreateRoom(string name) => Run(CreateRoomKeys(name));
 

@@ -19,6 +19,8 @@ namespace Game.Tests
         {
             if (Environment.GetEnvironmentVariable("GAME_DATA_DIR") == null)
                 Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "solvenex-tests-" + Environment.ProcessId));
+            // Steam's lobbies too: never the folder the starts on this machine share.
+            Environment.SetEnvironmentVariable("STEAM_LOBBY_DIR", Path.Combine(Path.GetTempPath(), "solvenex-tests-lobbies-" + Environment.ProcessId));
         }
 
         /// <summary>The online tests play on a Photon server of this run.</summary>

@@ -2,8 +2,8 @@
 // address the environment variable PHOTON_SERVER names (host:port; by default this machine on Photon's TCP port 4530).
 // What arrives is handled in the frame loop (PhotonHandler): the game's callbacks, RPCs, instantiations, destroys and
 // serialize streams of the other clients. A reply to this client's own request is waited for in the frame (a few
-// seconds at most), so the frame after a request sees its answer as it would in real time; what the other clients
-// send is handled in the first frame after it has arrived.
+// seconds at most), so the frame after a request sees its answer (for a change: that the server has made it) as it
+// would in real time; what the other clients send is handled in the first frame after it has arrived.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -408,22 +408,22 @@ public static partial class PhotonNetwork
 
     internal static void SendRoomFlags(Room room)
     {
-        if (Online && room == currentRoom) Send(Op.SetRoomFlags, w => { w.Write(room.IsOpen); w.Write(room.IsVisible); w.Write((byte)room.MaxPlayers); w.Write(room.AutoCleanUp); });
+        if (Online && room == currentRoom) Send(Op.SetRoomFlags, w => { w.Write(room.IsOpen); w.Write(room.IsVisible); w.Write((byte)room.MaxPlayers); w.Write(room.AutoCleanUp); }, true);
     }
 
     internal static void SendRoomProperties(Room room, Hashtable changes)
     {
-        if (Online && room == currentRoom) Send(Op.SetRoomProps, w => w.WriteProps(ToProps(changes)));
+        if (Online && room == currentRoom) Send(Op.SetRoomProps, w => w.WriteProps(ToProps(changes)), true);
     }
 
     internal static void SendPlayerProperties(PhotonPlayer player, Hashtable changes)
     {
-        if (Online && player == localPlayer) Send(Op.SetPlayerProps, w => w.WriteProps(ToProps(changes)));
+        if (Online && player == localPlayer) Send(Op.SetPlayerProps, w => w.WriteProps(ToProps(changes)), true);
     }
 
     internal static void SendNickName(PhotonPlayer player)
     {
-        if (Online && player == localPlayer) Send(Op.SetNick, w => w.Write(player.NickName));
+        if (Online && player == localPlayer) Send(Op.SetNick, w => w.Write(player.NickName), true);
     }
 
     #endregion

@@ -402,7 +402,7 @@ public static partial class PhotonNetwork
     {
         if (!inRoom || !isMasterClient || masterClientPlayer == null) return false;
         if (isOfflineMode) SwitchMasterClient(masterClientPlayer.ID);
-        else Send(Op.SetMaster, w => w.Write(masterClientPlayer.ID));
+        else Send(Op.SetMaster, w => w.Write(masterClientPlayer.ID), true);
         return true;
     }
 

@@ -10,11 +10,11 @@ namespace PhotonWire
     public enum Op : byte
     {
         // Client to server. Replied to: JoinLobby (LobbyJoined); CreateRoom, JoinRoom, JoinRandom (Joined or JoinFailed);
-        // LeaveRoom (Left); Drop (the server closes the connection).
+        // LeaveRoom (Left); the changes of a room or player (Done, once made); Drop (the server closes the connection).
         Master = 1, JoinLobby, LeaveLobby, CreateRoom, JoinRoom, JoinRandom, LeaveRoom,
         SetRoomProps, SetRoomFlags, SetPlayerProps, SetNick, SetMaster, Relay, CleanCache, Drop,
         // Server to client: the replies.
-        LobbyJoined = 64, Joined, JoinFailed, Left,
+        LobbyJoined = 64, Joined, JoinFailed, Left, Done,
         // Server to client: the events.
         RoomList = 96, PlayerJoined, PlayerLeft, RoomPropsChanged, RoomFlagsChanged, PlayerPropsChanged, NickChanged, MasterChanged, Relayed,
     }

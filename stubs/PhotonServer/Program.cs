@@ -122,7 +122,8 @@ class Server
     bool Handle(Conn c, BinaryReader r)
     {
         Room room = c.Room;
-        switch ((Op)r.ReadByte())
+        Op op = (Op)r.ReadByte();
+        switch (op)
         {
             case Op.Master:
                 c.Lobby = r.ReadString();
@@ -193,6 +194,7 @@ class Server
                 Log(c, "dropped");
                 return false;
         }
+        if (op >= Op.SetRoomProps && op <= Op.SetMaster) Send(c, Frame.Make(Op.Done, null));
         return true;
     }
 

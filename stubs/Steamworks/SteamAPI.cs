@@ -1,5 +1,5 @@
 // Stand-in for Steamworks.NET: the Steam client API on this machine, one local user (id and name from the
-// environment variables STEAM_USER_ID and STEAM_USER_NAME, its language from STEAM_LANGUAGE, "english" by default), lobbies kept here, stats and remote files kept under the data folder; DLC not owned.
+// environment variables STEAM_USER_ID and STEAM_USER_NAME, its language from STEAM_LANGUAGE, "english" by default), lobbies shared by the starts on this machine (SteamMatchmaking), stats and remote files kept under the data folder; DLC not owned.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,14 +21,16 @@ namespace Steamworks
             return true;
         }
 
-        /// <summary>Delivers the callbacks and call results due by now (ones raised while delivering wait a frame).</summary>
+        /// <summary>Delivers the callbacks and call results due by now, with what other starts changed in this user's
+        /// lobbies (ones raised while delivering wait a frame).</summary>
         public static void RunCallbacks()
         {
+            SteamMatchmaking.Poll();
             int n = queued.Count;
             for (int i = 0; i < n && queued.Count > 0; i++) queued.Dequeue()();
         }
 
-        /// <summary>Ends the session: the lobbies, stats, registered callbacks and pending replies of this run are gone.</summary>
+        /// <summary>Ends the session: this user leaves its lobbies; the stats, registered callbacks and pending replies of this run are gone.</summary>
         public static void Shutdown()
         {
             queued.Clear();
@@ -106,7 +108,8 @@ namespace Steamworks
     {
         public static string GetFriendPersonaName(CSteamID steamIDFriend)
         {
-            return steamIDFriend == SteamUser.GetSteamID() ? SteamUser.PersonaName : "[unknown]";
+            if (steamIDFriend == SteamUser.GetSteamID()) return SteamUser.PersonaName;
+            return SteamMatchmaking.NameOf(steamIDFriend) ?? "[unknown]"; // a member of a lobby this user is in
         }
 
         public static int GetLargeFriendAvatar(CSteamID steamIDFriend) { return 0; }
