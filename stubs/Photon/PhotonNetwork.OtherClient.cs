@@ -1,5 +1,5 @@
-// Stand-in for Photon (PUN classic): another client in the current room. No server runs here, so only a
-// test's own call brings one in (as the server would announce a joining player).
+// Stand-in for Photon (PUN classic): another client in the current room brought in by a test's own call, without
+// the server (offline rooms too), as the server would announce a joining player.
 using System.Linq;
 
 public static partial class PhotonNetwork

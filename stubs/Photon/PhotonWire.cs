@@ -7,7 +7,7 @@ using System.IO;
 
 namespace PhotonWire
 {
-    public enum Op : byte
+    internal enum Op : byte
     {
         // Client to server. Replied to: JoinLobby (LobbyJoined); CreateRoom, JoinRoom, JoinRandom (Joined or JoinFailed);
         // LeaveRoom (Left); the changes of a room or player (Done, once made); Drop (the server closes the connection).
@@ -20,13 +20,13 @@ namespace PhotonWire
     }
 
     /// <summary>Who gets a relayed message (Actor: the one player named).</summary>
-    public enum Target : byte { Others, All, MasterClient, Actor }
+    internal enum Target : byte { Others, All, MasterClient, Actor }
 
     /// <summary>What a relayed message is; the room's cache is cleaned by kind, sender and view.</summary>
-    public enum Kind : byte { Any = 0, Rpc, Instantiate, Destroy, DestroyAll, Serialize }
+    internal enum Kind : byte { Any = 0, Rpc, Instantiate, Destroy, DestroyAll, Serialize }
 
     /// <summary>Properties as (key, value) blobs; a value that is the encoded null removes the key.</summary>
-    public class Props : List<KeyValuePair<byte[], byte[]>>
+    internal class Props : List<KeyValuePair<byte[], byte[]>>
     {
         public static bool Same(byte[] a, byte[] b) { return a.AsSpan().SequenceEqual(b); }
 
@@ -47,7 +47,7 @@ namespace PhotonWire
         }
     }
 
-    public static class Frame
+    internal static class Frame
     {
         /// <summary>Photon's TCP port, where the server listens unless told another.</summary>
         public const int DefaultPort = 4530;
