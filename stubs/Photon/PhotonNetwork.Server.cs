@@ -37,7 +37,7 @@ public static partial class PhotonNetwork
     private static bool Online { get { return !isOfflineMode && connection != null && currentRoom != null; } }
 
     /// <summary>The server's address: PHOTON_SERVER (host:port), else this machine on Photon's TCP port.</summary>
-    public static string ServerAddress
+    private static string ServerAddress
     {
         get
         {

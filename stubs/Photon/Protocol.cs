@@ -11,7 +11,7 @@ using Hashtable = ExitGames.Client.Photon.Hashtable;
 
 namespace ExitGames.Client.Photon
 {
-    public static partial class Protocol
+    internal static partial class Protocol
     {
         enum Tag : byte { Null, Bool, Byte, Short, Int, Long, Float, Double, String, Vector2, Vector3, Quaternion, Color, ByteArray, Array, Hashtable, Player, Custom, SByte, UShort, UInt, ULong, Char }
 
