@@ -12,8 +12,14 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
-    public class JobsOnlineTests : IDisposable
+    public partial class JobsOnlineTests : IDisposable
     {
+        /// <summary>Each test has Steam lobbies of its own (shared with the other start it runs, if any).</summary>
+        public JobsOnlineTests()
+        {
+            Environment.SetEnvironmentVariable("STEAM_LOBBY_DIR", Path.Combine(Path.GetTempPath(), "lobbies-" + Guid.NewGuid().ToString("N")));
+        }
+
         /// <summary>Pads plugged in stay plugged in across the engine's reset: the next test finds none.</summary>
         public void Dispose()
         {
@@ -21,14 +27,19 @@ namespace Game.Tests
                 InControl.InputManager.DetachDevice(pad);
         }
 
-        /// <summary>From a fresh start to the online lobby with a record picked: main menu → start game →
-        /// online co-op; the regions are pinged, the best one joined, then the first record is played.</summary>
+        /// <summary>A fresh start's keys from the loading screen to the main menu.</summary>
+        static readonly string[] ToMainMenu = { "frames 300", "press Return", "frames 120" };
+
+        /// <summary>The keys from the main menu to the online lobby with a record picked: start game → online co-op;
+        /// the regions are pinged, the best one joined, then the first record is played.</summary>
+        static readonly string[] ToLobby = { "press DownArrow", "frames 10", "press Return", "frames 30",
+            "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
+            "press Return", "frames 5", "press Return", "frames 200" };
+
         static UIGameLobby OpenLobby(string recentPlayers = null)
         {
             StartGame(recentPlayers);
-            Run("press DownArrow", "frames 10", "press Return", "frames 30",
-                "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
-                "press Return", "frames 5", "press Return", "frames 200");
+            Run(ToLobby);
             return UIMgr.Instance.gameLobbyUI;
         }
 
@@ -43,11 +54,13 @@ namespace Game.Tests
             typeof(InputListeningSub).GetField("m_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             // The settings too are a plain static: a new launch reads them from its own (empty) data folder.
             typeof(GameSettingMgr).GetField("m_singleton", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+            // And the room screens of the last tests are still listening for a master switch (they stop when hidden).
+            PunGameLobbyCtrl.PhotonRoomMasterSwitch = null;
             if (recentPlayers != null)
                 PlayerPrefs.SetString("RecentPlayerList", recentPlayers);
             Start.Scenes.Register();
             SceneManager.LoadScene(Start.Scenes.First);
-            Run("frames 300", "press Return", "frames 120");
+            Run(ToMainMenu);
         }
 
         static void Run(params string[] commands)
@@ -56,14 +69,14 @@ namespace Game.Tests
                 Start.Program.Run(command);
         }
 
-        /// <summary>Lobby menu entry 3, the create prompt: name row, type the name, down to back, right to create.</summary>
-        static void CreateRoom(string name)
-        {
-            Run("press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return");
-            if (name != null)
-                Run("type " + name);
-            Run("press DownArrow", "press DownArrow", "press DownArrow", "press RightArrow", "press Return", "frames 120");
-        }
+        /// <summary>Lobby menu entry 3, the create prompt: name row, type the name, down to back (a private room: on
+        /// the way, the private row ticked), right to create.</summary>
+        static string[] CreateRoomKeys(string name, bool isPrivate = false) => new[] { "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return" }
+            .Concat(name != null ? new[] { "type " + name } : new string[0])
+            .Concat(isPrivate ? new[] { "press DownArrow", "press DownArrow", "press Return", "press DownArrow" } : new[] { "press DownArrow", "press DownArrow", "press DownArrow" })
+            .Concat(new[] { "press RightArrow", "press Return", "frames 120" }).ToArray();
+
+        static void CreateRoom(string name) => Run(CreateRoomKeys(name));
 
         static string Tips(UIGameLobby lobby) => lobby.transform.Find("tips/tips_text").GetComponent<TextMeshProUGUI>().text;
 
@@ -293,16 +306,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AConnectionLostInTheLobbyIsMadeAgainByTheNextJoin()
+        public void AConnectionLostInTheLobbySaysSoAndGoesBackToTheMainMenu()
         {
             OpenLobby();
 
             Run("drop", "frames 10");
             Assert.False(PhotonNetwork.connected);
+            Assert.Equal(UITextCtrl.Instance.connect_error_str[GameSettingMgr.singleton.language], CoverTips());
 
-            Run("press DownArrow", "press Return", "frames 120");
-            Assert.True(PhotonNetwork.inRoom);
-            Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
+            Run("frames 120");
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
