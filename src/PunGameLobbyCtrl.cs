@@ -506,6 +506,18 @@ namespace Solvenex
 			Invoke (PhotonRoomMerberEnterOrLeave, newPlayer);
 		}
 
+		// A joiner sets his name and face (InitPlayerData) only once in the room, after the others heard of
+		// his join: his card is drawn again when they arrive.
+		public override void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps)
+		{
+			base.OnPhotonPlayerPropertiesChanged(playerAndUpdatedProps);
+			if (PhotonNetwork.offlineMode)
+			{
+				return;
+			}
+			Invoke (PhotonRoomMerberEnterOrLeave, (PhotonPlayer)playerAndUpdatedProps[0]);
+		}
+
 		public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
 		{
            

@@ -444,13 +444,14 @@ namespace Start
         }
 
 
-        /// <summary>The version numbers the menus show and compare saves with.</summary>
+        /// <summary>The version numbers the menus show and compare saves with; the online one (rooms, invitations) from
+        /// PUN_VERSION if set, so that two starts can be of two versions.</summary>
         public static VersionData Version(GameObject go)
         {
             VersionData version = go.AddComponent<VersionData>();
             Set(version, "m_version", "1.0.0");
             Set(version, "m_profile_version", "1.0");
-            Set(version, "m_pun_version", "1.0");
+            Set(version, "m_pun_version", System.Environment.GetEnvironmentVariable("PUN_VERSION") ?? "1.0");
             return version;
         }
 

@@ -167,8 +167,7 @@ namespace Start
                 room.player_list.Add(card);
             }
             KeyTips("KeyTips_VoiceTips", t, InputController.KeyType.Voice_Chat);
-            room.kick_tips = Obj("kick_tips", t, typeof(SameKeyTips)).GetComponent<SameKeyTips>();
-            Text("tips_str", room.kick_tips.transform);
+            room.kick_tips = YesNo("kick_tips", t);
             DialogListCtrl dialogs = Obj("DialogList", t, typeof(DialogListCtrl)).GetComponent<DialogListCtrl>();
             dialogs.title_text = Text("title", dialogs.transform);
             dialogs.dialog_tips_text = Text("dialog_tips", dialogs.transform);

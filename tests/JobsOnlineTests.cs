@@ -43,10 +43,11 @@ namespace Game.Tests
             return UIMgr.Instance.gameLobbyUI;
         }
 
-        /// <summary>A fresh start up to the main menu (a last session's recent players saved, if given).</summary>
-        static void StartGame(string recentPlayers = null)
+        /// <summary>A fresh start up to the main menu (a last session's recent players saved, if given; on the data
+        /// folder of an earlier start, if given).</summary>
+        static void StartGame(string recentPlayers = null, string dir = null)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
+            dir ??= Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Engine.Reset();

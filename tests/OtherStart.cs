@@ -52,8 +52,12 @@ namespace Game.Tests
         readonly Process process;
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         public readonly List<string> Log = new List<string>();
+        /// <summary>Its data folder (GAME_DATA_DIR), which a later start may be given again.</summary>
+        public readonly string DataDir;
 
-        public OtherStart(uint steamId, string steamName)
+        /// <summary>With the command-line arguments given (e.g. "+connect_lobby", ID) and settings beside the run's (e.g.
+        /// PUN_VERSION, or GAME_DATA_DIR: an earlier start's folder).</summary>
+        public OtherStart(uint steamId, string steamName, string[] args = null, IDictionary<string, string> settings = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "other-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -69,6 +73,9 @@ namespace Game.Tests
             info.Environment["GAME_DATA_DIR"] = dir;
             info.Environment["STEAM_USER_ID"] = steamId.ToString();
             info.Environment["STEAM_USER_NAME"] = steamName;
+            foreach (string arg in args ?? new string[0]) info.ArgumentList.Add(arg);
+            foreach (var setting in settings ?? new Dictionary<string, string>()) info.Environment[setting.Key] = setting.Value;
+            DataDir = info.Environment["GAME_DATA_DIR"];
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); };
             process.ErrorDataReceived += (s, e) => { if (e.Data != null) lines.Add("[stderr] " + e.Data); };

@@ -242,7 +242,10 @@ public static partial class PhotonNetwork
             case Op.NickChanged:
                 PhotonPlayer named = PhotonPlayer.Find(r.ReadInt32());
                 string nick = r.ReadString();
-                if (named != null) named.nickName = nick;
+                if (named == null) break;
+                named.nickName = nick;
+                // The name is one of the player's properties in Photon (key 255): its change is heard as one.
+                SendMonoMessage("OnPhotonPlayerPropertiesChanged", named, new Hashtable { { (byte)255, nick } });
                 break;
             case Op.MasterChanged:
                 SwitchMasterClient(r.ReadInt32());

@@ -93,6 +93,7 @@ namespace Steamworks
                 lobby.members.Add(Me);
                 lobby.names[Me] = SteamUser.PersonaName;
                 Save(id, lobby);
+                Console.WriteLine("[Steam] lobby " + id.m_SteamID + " made (a friend's start joins it with +connect_lobby " + id.m_SteamID + ")");
                 return new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = id.m_SteamID };
             }));
         }
