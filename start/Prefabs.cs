@@ -18,6 +18,7 @@ namespace Start
         {
             RegisterTipBoxes();
             RegisterOptions();
+            RegisterOnline();
             Resources.Register("EquipmentMgr", () => Mgr<EquipmentMgr>(Data.Equipment));
             Resources.Register("EffectsMgr", () => Mgr<EffectsMgr>(Data.Effects));
             Resources.Register("PropsMgr", () => Mgr<PropsMgr>(Data.Props));
