@@ -1385,7 +1385,8 @@ namespace Solvenex
 
         public void addHero(Hero hero)
         {
-            heros.Add(hero);
+            if (!heros.Contains(hero))
+                heros.Add(hero);
 
             if (GameSettingMgr.singleton.gameType == GameType.OnlineMutilPlayer)
             {

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Solvenex;
 using TMPro;
 using UnityEngine;
 
@@ -7,7 +9,8 @@ namespace Start
     /// <summary>
     /// Commands the online jobs need: "type TEXT" types into the input field that has the focus
     /// (room names, phrases), "show PATH" prints the texts under an object (tips, lists), since
-    /// the game turns its own log off, and "drop" has the server drop this client's connection.
+    /// the game turns its own log off, "drop" has the server drop this client's connection, and "heroes" prints
+    /// the run's heroes as this start sees them.
     /// </summary>
     static class OnlineCommands
     {
@@ -45,6 +48,15 @@ namespace Start
             foreach (UnityEngine.UI.Dropdown list in target.GetComponentsInChildren<UnityEngine.UI.Dropdown>(true))
                 for (int i = 0; i < list.options.Count; i++)
                     Console.WriteLine("[show] " + Path(list.transform) + (i == list.value ? " [selected] " : " ") + i + ": " + list.options[i].text);
+        }
+
+        /// <summary>The heroes of the run as this start has them: its own or another's, where, their life, and a blow
+        /// being struck or a hero down.</summary>
+        public static void Heroes()
+        {
+            foreach (Hero hero in UnityEngine.Object.FindObjectsOfType<Hero>().OrderBy(h => h.name))
+                Console.WriteLine("[hero] " + hero.name + (hero.IsOwner ? " (own)" : " (other's)") + " at " + hero.transform.position + " hp " + hero.propertiesInspector.CurrentHp
+                    + (hero.GetComponent<HeroAnim>().isCommonAttack() ? " striking" : "") + (hero.IsAlive ? "" : " down"));
         }
 
         static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;

@@ -189,24 +189,32 @@ namespace Start
             dlcGate.stageWay = dlcWay;
             dlcGate.gameObject.AddComponent<GateOpenWhenEnemiesOver>();
             // A potion on the floor of the first room, left of the spawn points.
-            GameObject potion = PhotonNetwork.Instantiate("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), Quaternion.identity, 0);
+            GameObject potion = Placed("Lesser_Healing_Potion", new Vector3(-3f, 0f, 0f), 961);
             potion.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A ferity potion on the floor of the first room, below the healing potion.
-            GameObject ferity = PhotonNetwork.Instantiate("Ferity_Potion", new Vector3(-3f, -2f, 0f), Quaternion.identity, 0);
+            GameObject ferity = Placed("Ferity_Potion", new Vector3(-3f, -2f, 0f), 962);
             ferity.transform.SetParent(stage.transform.Find("entity/item"), true);
             // The demonic pact on the floor of the first room, above the healing potion.
-            GameObject pact = PhotonNetwork.Instantiate("DemonicPact", new Vector3(-3f, 2f, 0f), Quaternion.identity, 0);
+            GameObject pact = Placed("DemonicPact", new Vector3(-3f, 2f, 0f), 963);
             pact.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A sword on the floor of the first room, below the spawn points.
-            GameObject sword = PhotonNetwork.Instantiate("Broad_Sword", new Vector3(2f, -2f, 0f), Quaternion.identity, 0);
+            GameObject sword = Placed("Broad_Sword", new Vector3(2f, -2f, 0f), 964);
             sword.transform.SetParent(stage.transform.Find("entity/item"), true);
-
-            // The master makes the stage's monsters over the network, so that every client has them.
-            GameObject slime = PhotonNetwork.Instantiate("Slime", new Vector3(16f, 12f, 0f), Quaternion.identity, 0);
-            slime.name = "Slime";
+            // A slime in the hall.
+            GameObject slime = Placed("Slime", new Vector3(16f, 12f, 0f), 965);
             slime.transform.SetParent(stage.transform.Find("entity/monster"), true);
             // The controller's entry state.
             slime.GetComponent<Animator>().Play("idle");
+        }
+
+        /// <summary>A prefab placed in the stage as a scene object: every client of a room has it, with the same view id,
+        /// and the master drives it.</summary>
+        static GameObject Placed(string prefab, Vector3 pos, int viewID)
+        {
+            GameObject go = Object.Instantiate(Resources.Load<GameObject>(prefab), pos, Quaternion.identity);
+            go.name = prefab;
+            go.GetComponent<PhotonView>().viewID = viewID;
+            return go;
         }
 
         /// <summary>The hall's way out, at its right past the enchanter: the game sends it to the next

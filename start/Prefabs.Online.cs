@@ -8,8 +8,9 @@ using static Start.Build;
 namespace Start
 {
     /// <summary>
-    /// The prefabs an online run of two or more loads: each hero's quick-chat wheel (DialogMsgUI) and the
-    /// voice icons on the heroes' status panels (the own hero's microphone, the others' speaker).
+    /// The prefabs an online run of two or more loads: each hero's quick-chat wheel (DialogMsgUI), the
+    /// voice icons on the heroes' status panels (the own hero's microphone, the others' speaker) and the
+    /// player's mark over each hero.
     /// </summary>
     public static partial class Prefabs
     {
@@ -19,6 +20,18 @@ namespace Start
                 Resources.Register("UI/Game/DialogList_" + (GameLanguage)i, DialogList);
             Resources.Register("UI/Voice/MicUI", () => VoiceIcon("MicUI"));
             Resources.Register("UI/Voice/SoundUI", () => VoiceIcon("SoundUI"));
+            Resources.Register("UI/UI_head_tips", HeadTip);
+        }
+
+        /// <summary>The marker over each hero telling which player it is (1P to 4P).</summary>
+        static GameObject HeadTip()
+        {
+            HeadTips tips = Obj("UI_head_tips", null, typeof(SpriteRenderer), typeof(HeadTips)).GetComponent<HeadTips>();
+            tips.sprite_1p = Resources.Load<Sprite>("UI/head_tips_1p");
+            tips.sprite_2p = Resources.Load<Sprite>("UI/head_tips_2p");
+            tips.sprite_3p = Resources.Load<Sprite>("UI/head_tips_3p");
+            tips.sprite_4p = Resources.Load<Sprite>("UI/head_tips_4p");
+            return tips.gameObject;
         }
 
         /// <summary>The quick-chat wheel: the centre slot and seven phrases, each with its highlight; the keys of

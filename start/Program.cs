@@ -13,7 +13,8 @@ namespace Start
     /// show PATH (prints every text under an object) | drop (the connection is lost) | load SCENE (loads
     /// a scene on top, as the editor adds a dev scene) | send PATH METHOD (a message by name, as an
     /// inspector event) | enter PATH TEXT (an input field's text, ended with Enter) | gui (prints the
-    /// labels drawn last frame) | said NAME (prints what a hero or NPC says) | quit ("#" starts a comment).
+    /// labels drawn last frame) | said NAME (prints what a hero or NPC says) | heroes (prints the run's heroes) |
+    /// quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -125,6 +126,9 @@ namespace Start
                     return true;
                 case "pad":
                     PadCommands.Press(rest);
+                    return true;
+                case "heroes":
+                    OnlineCommands.Heroes();
                     return true;
                 case "quit":
                     return false;

@@ -275,12 +275,13 @@ namespace Start
             return stage;
         }
 
-        /// <summary>The eight points the heroes spawn at.</summary>
+        /// <summary>The eight points the heroes spawn at, in two rows of four left of the first room's gate (an
+        /// online party of two takes the first of each row).</summary>
         static void SpawnPoints()
         {
             Transform spawn = Obj("PlayerSpawnPosition", null, typeof(SpawnPlayer)).transform;
             for (int i = 0; i < 8; i++)
-                Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * i, 0, 0);
+                Obj("spawn_" + i, spawn).transform.position = new Vector3(2 * (i % 4), i < 4 ? 0 : 2, 0);
         }
 
         static Animator Gate(string name, Transform parent, Vector3 position)

@@ -36,18 +36,21 @@ namespace Game.Tests
             "press DownArrow", "frames 10", "press DownArrow", "frames 10", "press Return", "frames 300",
             "press Return", "frames 5", "press Return", "frames 200" };
 
-        static UIGameLobby OpenLobby(string recentPlayers = null)
+        static UIGameLobby OpenLobby(string recentPlayers = null, string save = null)
         {
-            StartGame(recentPlayers);
+            StartGame(recentPlayers, save);
             Run(ToLobby);
             return UIMgr.Instance.gameLobbyUI;
         }
 
-        /// <summary>A fresh start up to the main menu (a last session's recent players saved, if given).</summary>
-        static void StartGame(string recentPlayers = null)
+        /// <summary>A fresh start up to the main menu (start/Saves/SAVE in its data folder, a last session's recent players
+        /// saved, if given).</summary>
+        static void StartGame(string recentPlayers = null, string save = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "online-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            if (save != null)
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
             Engine.Reset();
             // The world goes without OnDestroy, so the input subject would still hold the last test's menus.

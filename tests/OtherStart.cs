@@ -53,10 +53,12 @@ namespace Game.Tests
         readonly BlockingCollection<string> lines = new BlockingCollection<string>();
         public readonly List<string> Log = new List<string>();
 
-        public OtherStart(uint steamId, string steamName)
+        public OtherStart(uint steamId, string steamName, string save = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "other-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            if (save != null)   // start/Saves/SAVE in its data folder
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
             var info = new ProcessStartInfo("dotnet")
             {
                 ArgumentList = { Path.Combine(AppContext.BaseDirectory, "Start.dll") },
