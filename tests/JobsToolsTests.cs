@@ -392,38 +392,35 @@ namespace Game.Tests
             }
         });
 
-        /// <summary>Online, with a second client's hero in the room: a local hero whose attack keeps being
-        /// raised past what its gear and talents give is counted once a second; the red tip shows after
-        /// the 100th mismatch, in Chinese only.</summary>
-        static string CheatTipAfter(int seconds, GameLanguage language, bool online = true)
+        /// <summary>Online, in a run of two starts (the other start's hero in the room): a local hero whose attack keeps
+        /// being raised past what its gear and talents give is counted once a second; the red tip shows after the
+        /// 100th mismatch, in Chinese only. Gives the tip shown after each number of seconds.</summary>
+        static string[] CheatTipsAfter(GameLanguage language, bool online, params int[] seconds)
         {
-            ToStartStage();
+            OtherStart other = online ? JobsOnlineTests.RunOfTwo() : null;
+            if (!online)
+                ToStartStage();
             try
             {
                 GameSettingMgr.singleton.SpecialSetLanguage(language);   // as set in the main menu before the run
-                if (online)
-                {
-                    // The other client's hero arrives as PUN makes it: owned by that player.
-                    PhotonPlayer other = PhotonNetwork.JoinOtherClient("Other");
-                    HeroToken token = new HeroToken { unique_id = "Steam_2", sync_seed = 2 };
-                    GameObject otherHero = PhotonNetwork.Instantiate(System.prefabsInNet.character_prefab_name, new Vector3(4, 0, 0), Quaternion.identity, 0, token.data);
-                    foreach (PhotonView view in otherHero.GetComponentsInChildren<PhotonView>())
-                        view.ownerId = other.ID;
-                    Program.Run("frames 60");
-                    Assert.Equal(2, System.heros.Count);
-                }
                 Hero hero = System.GetLocalPlayer();
-                for (int i = 0; i < seconds; i++)
+                var tips = new string[seconds.Length];
+                for (int i = 0, second = 0; i < seconds.Length; i++)
                 {
-                    hero.PickUpRectfyProper();
-                    hero.propertiesInspector.attack += 50;   // a memory editor raises the attack again
-                    Program.Run("frames 60");
+                    for (; second < seconds[i]; second++)
+                    {
+                        hero.PickUpRectfyProper();
+                        hero.propertiesInspector.attack += 50;   // a memory editor raises the attack again
+                        Program.Run("frames 60");
+                    }
+                    GameObject tip = UIMgr.Instance.sceneChange.transform.Find("TipsText").gameObject;
+                    tips[i] = tip.activeInHierarchy ? tip.GetComponent<TMPro.TextMeshProUGUI>().text : "";
                 }
-                GameObject tip = UIMgr.Instance.sceneChange.transform.Find("TipsText").gameObject;
-                return tip.activeInHierarchy ? tip.GetComponent<TMPro.TextMeshProUGUI>().text : "";
+                return tips;
             }
             finally
             {
+                other?.Dispose();
                 GameSettingMgr.singleton.SpecialSetLanguage(GameLanguage.English);
                 foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
                     UnityEngine.Object.Destroy(go);
@@ -432,17 +429,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CheatCheckerTipsAfterAHundredMismatches()
-        {
-            Assert.Equal("", CheatTipAfter(98, GameLanguage.SimplifiedChinese));
-            Assert.Equal("Cheating detected", CheatTipAfter(101, GameLanguage.SimplifiedChinese));
-        }
+        public void CheatCheckerTipsAfterAHundredMismatches() =>
+            Assert.Equal(new[] { "", "Cheating detected" }, CheatTipsAfter(GameLanguage.SimplifiedChinese, true, 98, 101));
 
         [Fact]
-        public void CheatCheckerShowsNoTipOutsideChinese() => Assert.Equal("", CheatTipAfter(101, GameLanguage.English));
+        public void CheatCheckerShowsNoTipOutsideChinese() => Assert.Equal(new[] { "" }, CheatTipsAfter(GameLanguage.English, true, 101));
 
         /// <summary>A hero alone (single player) is not checked.</summary>
         [Fact]
-        public void CheatCheckerLeavesSinglePlayerAlone() => Assert.Equal("", CheatTipAfter(101, GameLanguage.SimplifiedChinese, online: false));
+        public void CheatCheckerLeavesSinglePlayerAlone() => Assert.Equal(new[] { "" }, CheatTipsAfter(GameLanguage.SimplifiedChinese, false, 101));
     }
 }
