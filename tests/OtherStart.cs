@@ -55,12 +55,14 @@ namespace Game.Tests
         /// <summary>Its data folder (GAME_DATA_DIR), which a later start may be given again.</summary>
         public readonly string DataDir;
 
-        /// <summary>With the command-line arguments given (e.g. "+connect_lobby", ID) and settings beside the run's (e.g.
-        /// PUN_VERSION, or GAME_DATA_DIR: an earlier start's folder).</summary>
-        public OtherStart(uint steamId, string steamName, string[] args = null, IDictionary<string, string> settings = null)
+        /// <summary>With the command-line arguments given (e.g. "+connect_lobby", ID), settings beside the run's (e.g.
+        /// PUN_VERSION, or GAME_DATA_DIR: an earlier start's folder) and start/Saves/SAVE in its data folder.</summary>
+        public OtherStart(uint steamId, string steamName, string[] args = null, IDictionary<string, string> settings = null, string save = null)
         {
             string dir = Path.Combine(Path.GetTempPath(), "other-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            if (save != null)   // start/Saves/SAVE in its data folder
+                File.Copy(Path.Combine(AppContext.BaseDirectory, "Saves", save, "PlayerPrefs.json"), Path.Combine(dir, "PlayerPrefs.json"));
             var info = new ProcessStartInfo("dotnet")
             {
                 ArgumentList = { Path.Combine(AppContext.BaseDirectory, "Start.dll") },
