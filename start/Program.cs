@@ -13,7 +13,8 @@ namespace Start
     /// show PATH (prints every text under an object) | drop (the connection is lost) | load SCENE (loads
     /// a scene on top, as the editor adds a dev scene) | send PATH METHOD (a message by name, as an
     /// inspector event) | enter PATH TEXT (an input field's text, ended with Enter) | gui (prints the
-    /// labels drawn last frame) | said NAME (prints what a hero or NPC says) | quit ("#" starts a comment).
+    /// labels drawn last frame) | said NAME (prints what a hero or NPC says) | voice (what the voice
+    /// chat plays and shows) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -90,6 +91,9 @@ namespace Start
                     return true;
                 case "said":
                     Stations.Said(rest);
+                    return true;
+                case "voice":
+                    VoiceCommands.Print();
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));

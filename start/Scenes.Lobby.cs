@@ -38,11 +38,11 @@ namespace Start
         }
 
         /// <summary>The kept objects of online play, beside the system object: the frame-rate checker the
-        /// room ranks clients by, and the voice chat.</summary>
+        /// room ranks clients by, and the voice chat (its source's clip: a second of voice).</summary>
         static void OnlineObjects()
         {
             Obj("FPSChecker", null, typeof(FPSChecker));
-            Obj("VoiceChatMgr", null, typeof(VoiceChatMgr), typeof(AudioSource));
+            Obj("VoiceChatMgr", null, typeof(VoiceChatMgr), typeof(AudioSource)).GetComponent<AudioSource>().clip = AudioClip.Create("VoiceClip", 11025, 1, 11025, false);
         }
 
         /// <summary>The online lobby: its controller spawns the lobby's UI root and starts the region pings.</summary>

@@ -30,12 +30,13 @@ namespace Steamworks
             for (int i = 0; i < n && queued.Count > 0; i++) queued.Dequeue()();
         }
 
-        /// <summary>Ends the session: this user leaves its lobbies; the stats, registered callbacks and pending replies of this run are gone.</summary>
+        /// <summary>Ends the session: this user leaves its lobbies and stops recording; the stats, registered callbacks and pending replies of this run are gone.</summary>
         public static void Shutdown()
         {
             queued.Clear();
             foreach (Action clear in onShutdown) clear();
             SteamMatchmaking.Clear();
+            SteamUser.StopVoiceRecording();
             SteamUserStats.Clear();
             SteamFriends.OverlayPage = null;
         }
@@ -78,13 +79,6 @@ namespace Steamworks
             return new CSteamID(new AccountID_t(AccountId), 1, EUniverse.k_EUniversePublic, EAccountType.k_EAccountTypeIndividual);
         }
 
-        // No microphone here: recording gives no samples.
-        public static void StartVoiceRecording() { }
-        public static void StopVoiceRecording() { }
-        public static EVoiceResult GetAvailableVoice(out uint pcbCompressed) { pcbCompressed = 0; return EVoiceResult.k_EVoiceResultNoData; }
-        public static EVoiceResult GetVoice(bool bWantCompressed, byte[] pDestBuffer, uint cbDestBufferSize, out uint nBytesWritten) { nBytesWritten = 0; return EVoiceResult.k_EVoiceResultNoData; }
-        public static EVoiceResult DecompressVoice(byte[] pCompressed, uint cbCompressed, byte[] pDestBuffer, uint cbDestBufferSize, out uint nBytesWritten, uint nDesiredSampleRate) { nBytesWritten = 0; return EVoiceResult.k_EVoiceResultNoData; }
-        public static uint GetVoiceOptimalSampleRate() { return 11025; }
     }
 
     public static partial class SteamApps
