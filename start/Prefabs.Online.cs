@@ -61,6 +61,7 @@ namespace Start
         {
             VoiceUI icon = Obj(name, null, typeof(RectTransform), typeof(VoiceUI)).GetComponent<VoiceUI>();
             icon.logo_image = Obj("logo", icon.transform).AddComponent<Image>();
+            icon.logo_image.enabled = false;   // until a voice goes
             icon.close_image = Obj("close", icon.transform).AddComponent<Image>();
             Anim(icon.gameObject, "idle", "open>idle@SoundAnimEnd");
             return icon.gameObject;

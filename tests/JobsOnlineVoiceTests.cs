@@ -8,17 +8,18 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Voice (issue 24, job 3) between two starts: Alice's start hears a sound file as its microphone and
-    /// sends her voice through the Steam lobby's chat; this test's client receives and plays it.</summary>
+    /// <summary>Voice and quick chat (issue 24, jobs 3 and 7) between two starts: Alice's start hears a sound file as its
+    /// microphone and sends her voice through the Steam lobby's chat, or sends a phrase in the run; this test's client
+    /// receives, plays and shows them.</summary>
     public partial class JobsOnlineTests
     {
-        /// <summary>Alice in "Room One" with a microphone that hears two seconds of a tone (raw 16-bit samples at 11025 Hz).</summary>
-        static OtherStart AliceWithAMicInRoom()
+        /// <summary>Alice's start as made, with a microphone that hears two seconds of a tone (raw 16-bit samples at 11025 Hz).</summary>
+        static OtherStart WithAMic(Func<OtherStart> alice)
         {
             string mic = Path.Combine(Path.GetTempPath(), "mic-" + Guid.NewGuid().ToString("N") + ".raw");
             File.WriteAllBytes(mic, Enumerable.Range(0, 2 * 11025).SelectMany(i => BitConverter.GetBytes((short)(8000 * Math.Sin(i * 0.25)))).ToArray());
-            Environment.SetEnvironmentVariable("STEAM_MIC", mic);   // for her start only (it takes this process's settings)
-            try { return AliceInRoom("Room One"); }
+            Environment.SetEnvironmentVariable("STEAM_MIC", mic);   // for her start (it takes this process's settings; this one never records)
+            try { return alice(); }
             finally { Environment.SetEnvironmentVariable("STEAM_MIC", null); }
         }
 
@@ -47,26 +48,30 @@ namespace Game.Tests
             TestServer.Until(() => NetworkMgr.gameLobbyCtrl.IsInLobby, "her Steam lobby joined");
         }
 
+        /// <summary>Job 3: Alice's voice in the run of two is played here and lights her speaker on her status card.</summary>
         [Fact]
-        public void VoiceSpokenOnOneStartIsPlayedOnTheOther()
+        public void VoiceSpokenInTheRunIsPlayedAndLightsTheSpeakerOnTheOtherStart()
         {
-            using OtherStart alice = AliceWithAMicInRoom();
-            OpenLobby();
-            JoinAlicesRoom();
-            string from = null;
-            VoiceChatMgr.Instance.OnReceiveVoice += sender => from = sender;
+            using OtherStart alice = WithAMic(RunOfTwo);
+            // Her status card here holds her speaker, dark while she says nothing.
+            VoiceUI speaker = UnityEngine.Object.FindObjectsOfType<VoiceUI>().Single(icon => icon.GetComponentInParent<UICharacterStatus>().owner == Hers);
+            Assert.False(speaker.logo_image.enabled);
 
-            AliceSpeaks(alice);
-            UntilBoth(alice, () => VoicePlaying.Length > 0, "her voice played");
+            // In the run her keyboard is her first seat: T turns her mic on.
+            Assert.Contains(alice.Run("press T"), line => line.StartsWith("[Steam voice] recording, the microphone hears"));
+            UntilBoth(alice, () => VoicePlaying.Length > 0 && speaker.logo_image.enabled, "her voice played, her speaker lit");
 
-            Assert.Equal("Steam_2", from);
             Assert.Equal(0.5f, VoicePlaying[0].volume);   // at her mic's volume (50 of 100), sent with the voice
+            // Her two seconds said, her speaker goes dark again.
+            UntilBoth(alice, () => !speaker.logo_image.enabled, "her speaker dark again");
         }
 
+        /// <summary>The rule: with "Receive voice" off in the options, her voice comes (the code still tells the speaker
+        /// icons) but nothing plays.</summary>
         [Fact]
         public void WithVoiceReceivingTurnedOffNothingIsPlayed()
         {
-            using OtherStart alice = AliceWithAMicInRoom();
+            using OtherStart alice = WithAMic(() => AliceInRoom("Room One"));
             StartGame();
             // Options, game settings: the receive-voice row off (its mic row goes off with it), save; back to the menu.
             Run("press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10", "press Return", "frames 5");
@@ -84,5 +89,27 @@ namespace Game.Tests
             Assert.Equal("Steam_2", from);   // received, and told to whoever shows it,
             Assert.Empty(VoicePlaying);       // but not played
         }
+
+        /// <summary>Job 7: a phrase of Alice's quick-chat wheel (Left Alt opens it, 1 picks the first phrase) shows over
+        /// her hero on this start, and, her hero being off this start's camera (in the hall), on her status card too.</summary>
+        [Fact]
+        public void AQuickChatPhraseSentInTheRunShowsOnTheOtherStart()
+        {
+            using OtherStart alice = RunOfTwo();
+            alice.Until("said hero", "[said] hero: (nothing)");   // her hero's first words ("Where am I?") said
+            alice.Run("press RightArrow 200");                     // through the gate into the hall
+            UntilBoth(alice, () => !Hers.IsInCamera(), "her hero off this camera");
+
+            alice.Run("press LeftAlt", "frames 30", "press Alpha1");
+
+            string phrase = UITextCtrl.Instance.dialog_1_str[GameSettingMgr.singleton.language];
+            Transform card = UIMgr.Instance.gameUI.GetCharacterStatus(Hers.name).transform.Find("status/Dialog");
+            UntilBoth(alice, () => Hers.dialogBox != null && Said(Hers) == phrase, "her phrase over her hero");
+            Assert.Equal(phrase, card.Find("content").GetComponent<UnityEngine.UI.Text>().text);
+            Assert.Equal(new Vector3(150, -190, 0), card.localPosition);   // shown (hidden, it is moved far off)
+            Assert.Equal("[said] hero: " + phrase, alice.Run("said hero")[0]);   // and over hers on her own start
+        }
+
+        static string Said(Creature who) => who.dialogBox.gameObject.activeInHierarchy ? who.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text : null;
     }
 }
