@@ -17,7 +17,10 @@ namespace Start
         static void RegisterOnline()
         {
             for (int i = 0; i < (int)GameLanguage.None; i++)
-                Resources.Register("UI/Game/DialogList_" + (GameLanguage)i, DialogList);
+            {
+                string name = "DialogList_" + (GameLanguage)i;   // a language's wheel is known by its name
+                Resources.Register("UI/Game/" + name, () => DialogList(name));
+            }
             Resources.Register("UI/Voice/MicUI", () => VoiceIcon("MicUI"));
             Resources.Register("UI/Voice/SoundUI", () => VoiceIcon("SoundUI"));
             Resources.Register("UI/UI_head_tips", HeadTip);
@@ -36,9 +39,9 @@ namespace Start
 
         /// <summary>The quick-chat wheel: the centre slot and seven phrases, each with its highlight; the keys of
         /// the seven phrases and, last, the key that opens and closes it.</summary>
-        static GameObject DialogList()
+        static GameObject DialogList(string name)
         {
-            DialogMsgUI wheel = Obj("DialogList", null, typeof(RectTransform), typeof(DialogMsgUI)).GetComponent<DialogMsgUI>();
+            DialogMsgUI wheel = Obj(name, null, typeof(RectTransform), typeof(DialogMsgUI)).GetComponent<DialogMsgUI>();
             wheel.dialog_list = new List<DialogMsgUnit>();
             wheel.key_list = new List<KeySpriteUI>();
             for (int i = 0; i < 8; i++)
@@ -61,6 +64,7 @@ namespace Start
         {
             VoiceUI icon = Obj(name, null, typeof(RectTransform), typeof(VoiceUI)).GetComponent<VoiceUI>();
             icon.logo_image = Obj("logo", icon.transform).AddComponent<Image>();
+            icon.logo_image.enabled = false;   // until a voice goes
             icon.close_image = Obj("close", icon.transform).AddComponent<Image>();
             Anim(icon.gameObject, "idle", "open>idle@SoundAnimEnd");
             return icon.gameObject;

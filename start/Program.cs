@@ -14,7 +14,7 @@ namespace Start
     /// a scene on top, as the editor adds a dev scene) | send PATH METHOD (a message by name, as an
     /// inspector event) | enter PATH TEXT (an input field's text, ended with Enter) | gui (prints the
     /// labels drawn last frame) | said NAME (prints what a hero or NPC says) | heroes (prints the run's heroes) |
-    /// quit ("#" starts a comment).
+    /// voice (what the voice chat plays and shows) | quit ("#" starts a comment).
     /// </summary>
     public static class Program
     {
@@ -91,6 +91,9 @@ namespace Start
                     return true;
                 case "said":
                     Stations.Said(rest);
+                    return true;
+                case "voice":
+                    VoiceCommands.Print();
                     return true;
                 case "prefs":
                     Console.WriteLine("[prefs] " + rest + " = " + PlayerPrefs.GetString(rest, PlayerPrefs.GetInt(rest).ToString()));
