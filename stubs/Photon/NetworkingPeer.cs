@@ -34,6 +34,13 @@ public partial class NetworkingPeer
     public CloudRegionCode CloudRegion = CloudRegionCode.none;
     public List<Region> AvailableRegions;
 
+    /// <summary>The level LoadLevel asked for is loaded: what arrives is handled again.</summary>
+    internal void NewSceneLoaded()
+    {
+        loadingLevelAndPausedNetwork = false;
+        PhotonNetwork.isMessageQueueRunning = true;
+    }
+
     public bool IsInPhotonViewList(int viewID) { return photonViewList.ContainsKey(viewID); }
 
     public PhotonView GetPhotonView(int viewID)

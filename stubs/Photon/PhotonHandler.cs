@@ -43,6 +43,8 @@ public partial class PhotonHandler : UnityEngine.MonoBehaviour
 
     protected void Update()
     {
+        if (PhotonNetwork.networkingPeer.loadingLevelAndPausedNetwork && !UnityEngine.SceneManagement.SceneManager.IsLoading)
+            PhotonNetwork.networkingPeer.NewSceneLoaded();
         PhotonNetwork.RunQueued();
         PhotonNetwork.ReceiveFromServer();
     }

@@ -603,13 +603,19 @@ public static partial class PhotonNetwork
         if (Online && targetPlayer != null) CleanCache(Kind.Rpc, targetPlayer.ID, new int[0]);
     }
 
+    /// <summary>As PUN: what arrives waits until the level is loaded (PhotonHandler resumes it), so that it
+    /// finds the level's objects.</summary>
     public static void LoadLevel(string levelName)
     {
+        isMessageQueueRunning = false;
+        networkingPeer.loadingLevelAndPausedNetwork = true;
         SceneManager.LoadScene(levelName);
     }
 
     public static void LoadLevel(int levelNumber)
     {
+        isMessageQueueRunning = false;
+        networkingPeer.loadingLevelAndPausedNetwork = true;
         SceneManager.LoadScene(levelNumber);
     }
 

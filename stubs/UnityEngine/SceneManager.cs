@@ -27,6 +27,9 @@ namespace UnityEngine.SceneManagement
             builders[name] = build;
         }
 
+        /// <summary>Stand-in: a load asked for is not done yet.</summary>
+        internal static bool IsLoading => pending.Count > 0;
+
         internal static int BuildIndexOf(string name) => name == null ? -1 : order.IndexOf(name);
 
         /// <summary>Before any load the engine's first scene is unnamed (""), so a name is always there.</summary>
