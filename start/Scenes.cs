@@ -44,6 +44,7 @@ namespace Start
             SceneManager.Register("LocalPVPStatisticUI", ArenaStatistics);
             SceneManager.Register("ChallengeStage", ChallengeStage);
             RegisterLobby();
+            RegisterReconnect();
             RegisterDev();
             RegisterFinal();
             Prefabs.Register();

@@ -292,12 +292,14 @@ public static partial class PhotonNetwork
         SendMonoMessage("OnJoinedRoom");
     }
 
-    /// <summary>Another player has left: the game hears it first (its own PUN addition), then the player's objects go
-    /// if the room cleans up, then the player, and the master client if it was that player.</summary>
+    /// <summary>Another player has left: the new master client first (if it was that player), so that the game, which
+    /// hears of the leaver next (its own PUN addition), can hand the leaver's objects to it; then the objects the
+    /// leaver made go if the room cleans up, then the player.</summary>
     private static void PlayerLeft(int actor, int master)
     {
         PhotonPlayer player;
         if (!networkingPeer.mActors.TryGetValue(actor, out player)) return;
+        SwitchMasterClient(master);
         SendMonoMessage("OnPhotonPlayerDisconnectedBeforeDestroy", player);
         if (currentRoom.AutoCleanUp)
         {
@@ -306,10 +308,7 @@ public static partial class PhotonNetwork
         }
         networkingPeer.mActors.Remove(actor);
         currentRoom.players.Remove(player);
-        bool switched = currentRoom.MasterClientId != master;
-        currentRoom.MasterClientId = master;
         SendMonoMessage("OnPhotonPlayerDisconnected", player);
-        if (switched) SendMonoMessage("OnMasterClientSwitched", masterClient);
     }
 
     /// <summary>What another client of the room sent: an RPC, an instantiation, a destroy or a serialize stream.</summary>

@@ -18,6 +18,8 @@ public partial class PhotonView : Photon.MonoBehaviour
 
     internal bool didAwake;
     internal bool removedFromLocalViewList;
+    /// <summary>The creator given by TransferCreatorship (-1: the one the view id names).</summary>
+    internal int creatorActorNr = -1;
 
     /// <summary>This modified PUN's compress infos (Hunter.Pun.CompressInfo), one per value written on the
     /// stream; filled when the view is serialized to other clients, which never happens with one player.</summary>
@@ -36,7 +38,7 @@ public partial class PhotonView : Photon.MonoBehaviour
     }
 
     public bool isSceneView { get { return CreatorActorNr == 0; } }
-    public int CreatorActorNr { get { return viewIdField / MAX_VIEW_IDS; } }
+    public int CreatorActorNr { get { return creatorActorNr >= 0 ? creatorActorNr : viewIdField / MAX_VIEW_IDS; } }
 
     public PhotonPlayer owner { get { return PhotonPlayer.Find(ownerId); } }
 
@@ -83,17 +85,9 @@ public partial class PhotonView : Photon.MonoBehaviour
     public void TransferOwnership(PhotonPlayer newOwner) { TransferOwnership(newOwner.ID); }
     public void TransferOwnership(int newOwnerId) { ownerId = newOwnerId; }
 
-    /// <summary>This game's addition: the creator part of the view id follows the new owner.</summary>
-    public void TransferCreatorship(PhotonPlayer newCreator)
-    {
-        int newId = newCreator.ID * MAX_VIEW_IDS + viewIdField % MAX_VIEW_IDS;
-        if (newId == viewIdField) return;
-        PhotonNetwork.networkingPeer.UnRegisterPhotonView(this);
-        int owner = ownerId;
-        viewIdField = newId;
-        ownerId = owner;
-        PhotonNetwork.networkingPeer.RegisterPhotonView(this);
-    }
+    /// <summary>This game's addition: the view counts as made by the new creator, so the room's cleanup of what a
+    /// leaver made spares it. Its id stays: the game calls this while it walks the view list.</summary>
+    public void TransferCreatorship(PhotonPlayer newCreator) { creatorActorNr = newCreator.ID; }
 
     public void RPC(string methodName, PhotonTargets target, params object[] parameters)
     {
