@@ -609,6 +609,7 @@ namespace Solvenex
 
 			if (reconnectLoadDataOver >= GameSettingMgr.singleton.player_num) {
 				reconnectLoadDataOver = 0;
+				StopCoroutine ("ReconnectProcessTimeOutCheck");
 				PhotonNetwork.LoadLevel (load_scene_name);
 			}
 		}
