@@ -477,9 +477,9 @@ namespace Solvenex
 							return;
 						}
 						DDSystem ddSystem = system.GetComponent<DDSystem> ();
+						OffLineDataMgr.singleton.SaveData ();
 						ddSystem.EndGame ();
 
-						OffLineDataMgr.singleton.SaveData ();
 						UIMgr.Instance.sceneChange.SetTipsStrAndDisappear (UITextCtrl.Instance.connect_error_str [GameSettingMgr.singleton.language], Color.yellow, 2.0f);
                         StartCoroutine(DelayChangeScene(SceneChange.LoadScene.OffLine));
 					}

@@ -11,19 +11,42 @@ namespace Game.Tests
     {
         static GameObject DisconnectTip => GameObject.Find("UI_Root/Menu_Canvas/TipBox_Disconnect");
 
-        /// <summary>Both starts run in turn, the master eight frames (more than one of her 0.1 s polls) to this one's two,
-        /// until the condition holds here. A scene loads at once here: so that the master, as on real machines, loads
-        /// the stage (and clears what was made online, DestroyAll) before the other's hero is made in it, she gets the
-        /// frames his load would take.</summary>
+        /// <summary>Both starts run in turn, the room's master eight frames (more than one of the 0.1 s polls) to the
+        /// other's two, until the condition holds here. A scene loads at once here: so that the master, as on real
+        /// machines, has loaded a scene before the other's first messages for it come (his RPCs to her, his hero, her
+        /// DestroyAll before it), she gets the frames his load would take.</summary>
         static void MasterAhead(OtherStart alice, System.Func<bool> done, string what)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done())
             {
                 Assert.True(clock.Elapsed.TotalSeconds < 60, "timed out waiting for " + what + " (here " + Scene + ", Alice " + aliceScene + ")");
-                Alice(alice, "frames 8");
-                Run("frames 2");
+                bool master = PhotonNetwork.isMasterClient;
+                Run(master ? "frames 8" : "frames 2");
+                Alice(alice, master ? "frames 2" : "frames 8");
             }
+        }
+
+        /// <summary>In the run of two, this start drops: it goes offline and rejoins the room by its name, which stays
+        /// closed while her run goes on; on her tip Alice returns to the room, which opens again, this start gets in,
+        /// and she continues the run: both load the reconnect scene.</summary>
+        static void DropRejoinAndContinue(OtherStart alice)
+        {
+            Run("drop");
+            TestServer.Until(() => Scene == "OffLineScene", "the offline scene");
+            Assert.False(PhotonNetwork.inRoom);
+
+            // Her tip: she chooses (continue, or all back to the room); time stands still meanwhile.
+            alice.Until("show UI_Root/Menu_Canvas/TipBox_Disconnect", "/tips_str: " + UITextCtrl.Instance.disconnected_host_str[GameLanguage.English]);
+            Assert.Contains("[show] UI_Root/Menu_Canvas/TipBox_Disconnect/yes_text/Text: Return", Alice(alice, "show UI_Root/Menu_Canvas/TipBox_Disconnect"));
+            Alice(alice, "press RightArrow", "press Return");   // Return
+
+            Together(alice, () => PhotonNetwork.inRoom && PhotonNetwork.playerList.Length == 2, "back in her room");
+            Assert.Equal("Room One", PhotonNetwork.room.Name);
+            Assert.Equal(new[] { "Alice", "Player" }, UIMgr.Instance.gameRoomUI.player_list.Take(2).Select(card => card.nick_name_text.text));
+            Assert.Contains("[show] UI_Root/GameRoomUI/start: " + UITextCtrl.Instance.continues_str[GameLanguage.English], Alice(alice, "frames 5", "show UI_Root/GameRoomUI/start"));
+            Alice(alice, "press UpArrow", "press Return");
+            MasterAhead(alice, () => Scene == "ReconnectScene" && aliceScene == "ReconnectScene", "the reconnect scene on both");
         }
 
         [Fact]
@@ -31,23 +54,9 @@ namespace Game.Tests
         {
             using OtherStart alice = RunOfTwo();
 
-            Run("drop");
-            TestServer.Until(() => Scene == "OffLineScene", "the offline scene");
-            Assert.False(PhotonNetwork.inRoom);   // the room stays closed while her run goes on: the rejoin waits
+            DropRejoinAndContinue(alice);
 
-            // Her tip: she chooses (continue, or all back to the room); time stands still meanwhile.
-            alice.Until("show UI_Root/Menu_Canvas/TipBox_Disconnect", "/tips_str: " + UITextCtrl.Instance.disconnected_host_str[GameLanguage.English]);
-            Assert.Contains("[show] UI_Root/Menu_Canvas/TipBox_Disconnect/yes_text/Text: Return", Alice(alice, "show UI_Root/Menu_Canvas/TipBox_Disconnect"));
-            Alice(alice, "press RightArrow", "press Return");   // Return: she goes back to the room, which opens again
-
-            Together(alice, () => PhotonNetwork.inRoom && PhotonNetwork.playerList.Length == 2, "back in her room");
-            Assert.Equal("Room One", PhotonNetwork.room.Name);
-            Assert.Equal(new[] { "Alice", "Player" }, UIMgr.Instance.gameRoomUI.player_list.Take(2).Select(card => card.nick_name_text.text));
-            Assert.Contains("[show] UI_Root/GameRoomUI/start: " + UITextCtrl.Instance.continues_str[GameLanguage.English], Alice(alice, "frames 5", "show UI_Root/GameRoomUI/start"));
-
-            // She continues the run: both meet in the reconnect scene, which takes a run dropped in the start stage up
-            // again at the genius trees, and on into the start stage.
-            Alice(alice, "press UpArrow", "press Return");
+            // A run dropped in the start stage is taken up again at the genius trees, and on into the start stage.
             Together(alice, () => Scene == "GeniusUI" && aliceScene == "GeniusUI", "the genius trees on both");
             Assert.Equal("StartStage", OffLineDataMgr.singleton.cur_stage_name);
             Alice(alice, "press Escape", "frames 30", "press Return");
@@ -60,6 +69,32 @@ namespace Game.Tests
             Run("frames 6100");
             Assert.Equal("StartStage", Scene);
             Assert.Equal(2, PhotonNetwork.playerList.Length);
+        }
+
+        [Fact]
+        public void ADropInALevelStageTakesTheRunUpAgainInThatStage()
+        {
+            using OtherStart alice = RunOfTwo();
+            Input.Press(KeyCode.RightArrow);
+            for (int i = 0; i < 80 && Scene == "StartStage"; i++)
+            {
+                Run("frames 6");
+                Alice(alice, "press RightArrow 6");
+            }
+            Input.Release(KeyCode.RightArrow);
+            Together(alice, () => Scene == "level1_hall_1" && aliceScene == "level1_hall_1" && DDSystem.Instance.heros.Count == 2
+                && DDSystem.Instance.inputCtrl.inputLayer == InputController.InputLayer.GAME, "the next stage on both");
+
+            DropRejoinAndContinue(alice);
+
+            // The room's start made this start the master (its frame rate, measured in the stage, is the better), so
+            // the run is taken up from what it saved as it dropped: both heroes made again, with their weapon and
+            // armour, and the stage loaded again on both.
+            Assert.True(PhotonNetwork.isMasterClient);
+            Together(alice, () => Scene == "level1_hall_1" && aliceScene == "level1_hall_1" && DDSystem.Instance.heros.Count == 2
+                && DDSystem.Instance.inputCtrl.inputLayer == InputController.InputLayer.GAME, "the stage again on both");
+            Assert.All(DDSystem.Instance.heros, hero => Assert.True(hero.Weapon != null && hero.Armor != null && hero.IsAlive));
+            Assert.Equal(2, Alice(alice, "heroes").Count(line => line.StartsWith("[hero] ")));
         }
 
         [Fact]
