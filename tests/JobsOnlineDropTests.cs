@@ -20,7 +20,8 @@ namespace Game.Tests
             var clock = System.Diagnostics.Stopwatch.StartNew();
             while (!done())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < 60, "timed out waiting for " + what + " (here " + Scene + ", Alice " + aliceScene + ")");
+                Assert.True(clock.Elapsed.TotalSeconds < 60, "timed out waiting for " + what + " (here " + Scene + ", master " + PhotonNetwork.isMasterClient + ", players " + PhotonNetwork.playerList.Length + "; Alice " + aliceScene + "):\n"
+                    + string.Join("\n", alice.Log.Where(line => !line.StartsWith("[scene] ") && !line.StartsWith("> ")).TakeLast(30)));
                 bool master = PhotonNetwork.isMasterClient;
                 Run(master ? "frames 8" : "frames 2");
                 Alice(alice, master ? "frames 2" : "frames 8");
@@ -44,6 +45,9 @@ namespace Game.Tests
             Together(alice, () => PhotonNetwork.inRoom && PhotonNetwork.playerList.Length == 2, "back in her room");
             Assert.Equal("Room One", PhotonNetwork.room.Name);
             Assert.Equal(new[] { "Alice", "Player" }, UIMgr.Instance.gameRoomUI.player_list.Take(2).Select(card => card.nick_name_text.text));
+            // His player properties, set as he joined, reach her in real time; each sets her menu back (ChangeLanguage),
+            // and his frame rate picks the next master: she starts once they are in.
+            System.Threading.Thread.Sleep(200);
             Assert.Contains("[show] UI_Root/GameRoomUI/start: " + UITextCtrl.Instance.continues_str[GameLanguage.English], Alice(alice, "frames 5", "show UI_Root/GameRoomUI/start"));
             Alice(alice, "press UpArrow", "press Return");
             MasterAhead(alice, () => Scene == "ReconnectScene" && aliceScene == "ReconnectScene", "the reconnect scene on both");
@@ -75,15 +79,7 @@ namespace Game.Tests
         public void ADropInALevelStageTakesTheRunUpAgainInThatStage()
         {
             using OtherStart alice = RunOfTwo();
-            Input.Press(KeyCode.RightArrow);
-            for (int i = 0; i < 80 && Scene == "StartStage"; i++)
-            {
-                Run("frames 6");
-                Alice(alice, "press RightArrow 6");
-            }
-            Input.Release(KeyCode.RightArrow);
-            Together(alice, () => Scene == "level1_hall_1" && aliceScene == "level1_hall_1" && DDSystem.Instance.heros.Count == 2
-                && DDSystem.Instance.inputCtrl.inputLayer == InputController.InputLayer.GAME, "the next stage on both");
+            BothWalkIntoTheHall(alice);
 
             DropRejoinAndContinue(alice);
 

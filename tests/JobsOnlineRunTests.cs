@@ -65,6 +65,20 @@ namespace Game.Tests
             return alice;
         }
 
+        /// <summary>Both heroes walk right out of the start stage; its way out takes both starts to level1_hall_1.</summary>
+        static void BothWalkIntoTheHall(OtherStart alice)
+        {
+            Input.Press(KeyCode.RightArrow);
+            for (int i = 0; i < 80 && Scene == "StartStage"; i++)
+            {
+                Run("frames 6");
+                Alice(alice, "press RightArrow 6");
+            }
+            Input.Release(KeyCode.RightArrow);
+            Together(alice, () => Scene == "level1_hall_1" && aliceScene == "level1_hall_1" && DDSystem.Instance.heros.Count == 2
+                && DDSystem.Instance.inputCtrl.inputLayer == InputController.InputLayer.GAME, "the next stage on both");
+        }
+
         static Hero Mine => DDSystem.Instance.heros.Single(h => h.IsOwner);
         static Hero Hers => DDSystem.Instance.heros.Single(h => !h.IsOwner);
 
@@ -201,15 +215,7 @@ namespace Game.Tests
         public void TheWayOutTheReviveAndTheGameOverGoOnBothStarts()
         {
             using OtherStart alice = RunOfTwo();
-            Input.Press(KeyCode.RightArrow);
-            for (int i = 0; i < 80 && Scene == "StartStage"; i++)
-            {
-                Run("frames 6");
-                Alice(alice, "press RightArrow 6");
-            }
-            Input.Release(KeyCode.RightArrow);
-            Together(alice, () => Scene == "level1_hall_1" && aliceScene == "level1_hall_1" && DDSystem.Instance.heros.Count == 2
-                && DDSystem.Instance.inputCtrl.inputLayer == InputController.InputLayer.GAME, "the next stage on both");
+            BothWalkIntoTheHall(alice);
 
             Vector3 trap = GameObject.Find("spear_trap").transform.position;
             AliceWalksTo(alice, trap);

@@ -271,9 +271,16 @@ namespace Game.Tests
                 monsters[i] = GameObject.Find("stage/entity/monster/trailer_monster_" + i).transform;
                 far[i] = Vector2.Distance(monsters[i].position, monsters[i].GetComponent<MonsterAI>().getAttackTarget().position);
             }
-            Program.Run("frames 600");
+            // A slime jumps back and forth as it goes: its nearest approach in the next 10 s counts.
+            var near = (float[])far.Clone();
+            for (int step = 0; step < 20; step++)
+            {
+                Program.Run("frames 30");
+                for (int i = 0; i < 3; i++)
+                    near[i] = Math.Min(near[i], Vector2.Distance(monsters[i].position, monsters[i].GetComponent<MonsterAI>().getAttackTarget().position));
+            }
             for (int i = 0; i < 3; i++)
-                Assert.True(Vector2.Distance(monsters[i].position, hero.position) < far[i] - 3f, "trailer_monster_" + i + " charges");
+                Assert.True(near[i] < far[i] - 3f, "trailer_monster_" + i + " charges");
         });
 
         /// <summary>The goblin tank fires, waits a second, then is pushed left at 3.5 a second by the pushing goblins.</summary>
