@@ -59,6 +59,6 @@ namespace Start
                     + (hero.GetComponent<HeroAnim>().isCommonAttack() ? " striking" : "") + (hero.IsAlive ? "" : " down"));
         }
 
-        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+        internal static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
     }
 }

@@ -24,9 +24,7 @@ namespace Start
             if (playing == 0)
                 Console.WriteLine("[voice] nothing playing");
             foreach (VoiceUI icon in UnityEngine.Object.FindObjectsOfType<VoiceUI>())
-                Console.WriteLine("[voice] " + Path(icon.transform) + ": " + (icon.logo_image.enabled ? "speaker shown" : "speaker hidden") + (icon.close_image.enabled ? ", crossed out" : ""));
+                Console.WriteLine("[voice] " + OnlineCommands.Path(icon.transform) + ": " + (icon.logo_image.enabled ? "speaker shown" : "speaker hidden") + (icon.close_image.enabled ? ", crossed out" : ""));
         }
-
-        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
     }
 }
