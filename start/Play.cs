@@ -61,8 +61,10 @@ namespace Start
         }
 
         /// <summary>The weapons of the drop tables a run adds: the DLC stages' blade, which drops with the
-        /// level-2 weapons only where the DLC may be played; and the Goblin King's war axe, locked until
-        /// he is killed, then among the level-1 weapons.</summary>
+        /// level-2 weapons only where the DLC may be played; the Goblin King's war axe, locked until
+        /// he is killed, then among the level-1 weapons; and the start stage's broad sword, locked so
+        /// that it does not drop, which the game makes again by its name as a hero's saved weapon (a
+        /// continue, a reconnect).</summary>
         public static void Gear(EquipmentMgr mgr)
         {
             EquipmentInfo Weapon(string name, StageLevel level, StageType type, bool isCanDrop) => new EquipmentInfo
@@ -74,6 +76,7 @@ namespace Start
             };
             mgr.weapons.Add(Weapon("Frost_Blade", StageLevel.level_2, StageType.DLC, true));
             mgr.weapons.Add(Weapon("War_Axe", StageLevel.level_1, StageType.Normal, false));
+            mgr.weapons.Add(Weapon("Broad_Sword", StageLevel.level_1, StageType.Normal, false));
         }
 
         /// <summary>The boss parts of the game UI: the boss's intro and painting, whose clip ends the

@@ -79,17 +79,22 @@ namespace Game.Tests
         public void ADropInALevelStageTakesTheRunUpAgainInThatStage()
         {
             using OtherStart alice = RunOfTwo();
+            // Alice takes up the start stage's broad sword and carries it on.
+            AliceWalksTo(alice, GameObject.Find("Broad_Sword").transform.position);
+            Alice(alice, "press Return");
+            Together(alice, () => Hers.Weapon?.itemName == "Broad_Sword", "her broad sword");
             BothWalkIntoTheHall(alice);
 
             DropRejoinAndContinue(alice);
 
             // The room's start made this start the master (its frame rate, measured in the stage, is the better), so
-            // the run is taken up from what it saved as it dropped: both heroes made again, with their weapon and
-            // armour, and the stage loaded again on both.
+            // the run is taken up from what it saved as it dropped: both heroes made again, with their weapon (hers
+            // the broad sword) and armour, and the stage loaded again on both.
             Assert.True(PhotonNetwork.isMasterClient);
             Together(alice, () => Scene == "level1_hall_1" && aliceScene == "level1_hall_1" && DDSystem.Instance.heros.Count == 2
                 && DDSystem.Instance.inputCtrl.inputLayer == InputController.InputLayer.GAME, "the stage again on both");
             Assert.All(DDSystem.Instance.heros, hero => Assert.True(hero.Weapon != null && hero.Armor != null && hero.IsAlive));
+            Assert.Equal("Broad_Sword", Hers.Weapon.itemName);
             Assert.Equal(2, Alice(alice, "heroes").Count(line => line.StartsWith("[hero] ")));
         }
 

@@ -326,14 +326,15 @@ namespace Start.Tests
         // ---- job: game over and statistics ----
 
         /// <summary>A returning record's run: from the start stage's hall through its way out into the
-        /// next stage, a hall of the first level.</summary>
-        static Hero ToTheFirstLevelsHall()
+        /// next stage, a hall of the first level; what the hero does first in the start stage, if given.</summary>
+        static Hero ToTheFirstLevelsHall(Action<Hero> first = null)
         {
             Start.Tests.Launch.WithSave("returning");
             Run(Start.Tests.Launch.ToStartStage);
             Run("frames 900");
             Assert.Equal("StartStage", SceneManager.GetActiveScene().name);
             Hero hero = DDSystem.Instance.GetLocalPlayer();
+            first?.Invoke(hero);
             for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
                 Run("press RightArrow 20");     // through the first room's gate into the hall
             for (int i = 0; i < 40 && SceneManager.GetActiveScene().name == "StartStage"; i++)
@@ -391,6 +392,25 @@ namespace Start.Tests
             Assert.False(cards[1].gameObject.activeSelf);
             Run("press Return", "frames 600");
             Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
+        }
+
+        /// <summary>Issue 31: the broad sword the hero takes up in the start stage and carries into the next
+        /// stage is its weapon again when the saved run is continued from the title menu.</summary>
+        [Fact]
+        public void TheBroadSwordCarriedIntoTheNextStageIsTheHerosWeaponAfterAContinue()
+        {
+            ToTheFirstLevelsHall(hero =>
+            {
+                Transform sword = GameObject.Find("Broad_Sword").transform;
+                for (int i = 0; i < 100 && StepTowards(hero, sword); i++) { }
+                Run("press Return");
+            });
+            Assert.Equal("Broad_Sword", DDSystem.Instance.GetLocalPlayer().Weapon.itemName);
+            Quit();
+            Launch();
+            Run("press Return", "frames 30", "press Return", "frames 1200");   // Continue
+            Assert.Equal("level1_hall_1", SceneManager.GetActiveScene().name);
+            Assert.Equal("Broad_Sword", DDSystem.Instance.GetLocalPlayer().Weapon.itemName);
         }
 
         // ---- job: end of a round ----
