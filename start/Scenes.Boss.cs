@@ -57,7 +57,7 @@ namespace Start
         }
 
         /// <summary>The king's cart: the body the heroes strike (the cart), its table data (a boss that
-        /// does not fall over), the king and the slaves with their animators, and the fight's numbers.
+        /// does not fall over), its axe, the king and the slaves with their animators, and the fight's numbers.
         /// Killing it unlocks the war axe.</summary>
         static Monster GoblinKing()
         {
@@ -78,6 +78,20 @@ namespace Start
             GoblinKing_AI ai = go.AddComponent<GoblinKing_AI>();
             ai.tank = Obj("tank", go.transform).transform;
             Anim(ai.tank.gameObject, "idle", "move", "fire", "break");
+            // The axe at the cart's front: a hit box the heroes are hurt by (two below the boss, as
+            // BodyCollideDetector reads it), armed while the cart rolls; a hero's feet in it slow the cart.
+            GameObject axe = Obj("axe", ai.tank, typeof(BoxCollider2D), typeof(DamageInfo), typeof(GoblinKing_DamageObject));
+            axe.tag = "eDamage_collider";
+            axe.transform.localPosition = new Vector3(-2f, 0f, 0f);
+            axe.GetComponent<BoxCollider2D>().isTrigger = true;
+            axe.GetComponent<BoxCollider2D>().size = new Vector2(1f, 2f);
+            axe.GetComponent<DamageInfo>().attack_effect = string.Empty;   // the effects hold no slash
+            GoblinKing_DamageObject blade = axe.GetComponent<GoblinKing_DamageObject>();
+            blade.boss_ai = ai;
+            blade.boss_tank_animator = ai.tank.GetComponent<Animator>();
+            // The collider it puts on a hero it fells, for the first quarter of his fall.
+            blade.hero_collide_break_ent = Obj("hero_collide_break", go.transform, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
+            blade.hero_collide_break_ent.enabled = false;
             ai.king = Obj("Goblin_King_Rider", ai.tank).transform;
             Anim(ai.king.gameObject, "idle", "fire", "angry", "discover", "excited", "silence", "shocked", "die");
             Transform[] slaves = new Transform[3];

@@ -201,6 +201,21 @@ namespace Start.Tests
             Assert.True(gained);
         }
 
+        /// <summary>Issue 30.2: the cart's axe hurts a hero in its way: the hero at the cart's depth loses
+        /// life as the rolling cart reaches him, and the cart, having struck him, brakes and stands.</summary>
+        [Fact]
+        public void TheCartsAxeHurtsAHeroInItsWay()
+        {
+            (Hero hero, Monster boss) = ToBossFight();
+            int hp = hero.propertiesInspector.CurrentHp;
+            StepTowards(hero, boss.transform, () => hero.propertiesInspector.CurrentHp < hp);
+            Assert.True(hero.propertiesInspector.CurrentHp < hp, "the axe took the hero's life");
+            Program.Run("frames 60");
+            float x = boss.transform.position.x;
+            Program.Run("frames 60");
+            Assert.Equal(x, boss.transform.position.x);
+        }
+
         /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]
