@@ -410,10 +410,12 @@ namespace Start
             return go;
         }
 
-        /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws.</summary>
+        /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws,
+        /// which strike what is before it (a DamageInfo's own damage, as nothing sets another).</summary>
         static GameObject Demon()
         {
             GameObject go = Beast("Character_Demon", "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
+            Blows(go.GetComponent<Animator>(), "attack0");
             BoxCollider2D claws = Obj("damageObject", go.transform.Find("noumenon"), typeof(BoxCollider2D), typeof(DamageInfo)).GetComponent<BoxCollider2D>();
             claws.isTrigger = true;
             claws.enabled = false;
@@ -558,6 +560,15 @@ namespace Start
             return data;
         }
 
+        /// <summary>The blows of the attack clips named: each switches the hit box on midway through the
+        /// swing. The box holds the blow (Monster's data puts its attack there; a demon's box its own).</summary>
+        static void Blows(Animator animator, params string[] attacks)
+        {
+            foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
+                if (System.Array.IndexOf(attacks, clip.name) >= 0)
+                    clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+        }
+
         /// <summary>A goblin of the king's army (his cart calls them in): its body, hit box, shadow, table
         /// data, animator and AI.</summary>
         static GameObject Goblin(string name, System.Type ai)
@@ -565,7 +576,7 @@ namespace Start
             GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             MonsterBody(go, name, 200, 5, 150).Attack_Dis = 100;
             go.GetComponent<Monster>().m_dropSoulNum = 1;
-            Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            Blows(Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6"), "attack0", "dashAttack");
             go.AddComponent<MonsterAnim>();
             go.AddComponent(ai);
             return go;
@@ -584,7 +595,7 @@ namespace Start
             go.GetComponent<Monster>().m_dropSoulNum = 2;
             go.GetComponent<Monster>().m_dropBigSoulNum = 1;
             // "idle" first: the controller's entry state.
-            Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            Blows(Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6"), "attack0");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Slime>();
             return go;

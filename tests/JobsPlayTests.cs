@@ -87,6 +87,21 @@ namespace Start.Tests
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
         }
 
+        /// <summary>Issue 30: the slime strikes back: a hero that stands beside it loses life to its blows.</summary>
+        [Fact]
+        public void SlimesBlowHurtsTheHeroBesideIt()
+        {
+            Hero hero = ToHall();
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            int hp = hero.propertiesInspector.CurrentHp;
+            for (int i = 0; i < 40 && hero.propertiesInspector.CurrentHp == hp; i++)
+            {
+                Approach(hero, slime.transform, 0.8f);
+                Program.Run("frames 30");
+            }
+            Assert.True(hero.propertiesInspector.CurrentHp < hp, "the slime's blow took life");
+        }
+
         /// <summary>Job 1: Space jumps: the hero's body leaves the ground and lands again.</summary>
         [Fact]
         public void SpaceJumpsAndTheHeroLands()
@@ -496,13 +511,7 @@ namespace Start.Tests
         public void HeroHoldingTheDemonicPactDiesAndRisesAsADemon()
         {
             Hero hero = ToStartStage();
-            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
-            Props pact = GameObject.Find("DemonicPact").GetComponent<Props>();
-            StepTowards(hero, pact.transform, () => hero.FocusItemOnGround == pact);
-            Program.Run("press Return");
-            Program.Run("frames 10");
-            Assert.True(pact.isPickup);
-            Assert.Same(pact, bag.GetTreasureByType(Props.TreasureCategory.DemonicPact));
+            PickUpThePact(hero);
 
             hero.die();
             Program.Run("frames 60");
@@ -519,6 +528,42 @@ namespace Start.Tests
             float x = hero.transform.position.x;
             Program.Run("press RightArrow 60");
             Assert.True(hero.transform.position.x > x + 1f, "the hero walks again after the demon");
+        }
+
+        /// <summary>Issue 30: the demon's claws strike: the hero holding the pact falls beside the slime and
+        /// rises as a demon, whose blows (K) take the slime's life.</summary>
+        [Fact]
+        public void DemonsClawsHurtTheSlime()
+        {
+            Hero hero = ToStartStage();
+            PickUpThePact(hero);
+            for (int i = 0; i < 10 && hero.transform.position.y < 10f; i++)
+                Program.Run("press RightArrow 20");
+            Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
+            Assert.True(Approach(hero, slime.transform, 1.2f));
+            hero.die();
+            Program.Run("frames 300");
+            Assert.True(hero.IsDemon);
+            int hp = slime.propertiesInspector.CurrentHp;
+            for (int i = 0; i < 14 && hero.IsDemon; i++)
+            {
+                Approach(hero, slime.transform, 1.2f);
+                Program.Run("press K");
+                Program.Run("frames 30");
+            }
+            Assert.True(slime.propertiesInspector.CurrentHp < hp, "the claws took life");
+        }
+
+        /// <summary>Walks the hero onto the demonic pact in the first room and takes it up with the key.</summary>
+        static void PickUpThePact(Hero hero)
+        {
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            Props pact = GameObject.Find("DemonicPact").GetComponent<Props>();
+            StepTowards(hero, pact.transform, () => hero.FocusItemOnGround == pact);
+            Program.Run("press Return");
+            Program.Run("frames 10");
+            Assert.True(pact.isPickup);
+            Assert.Same(pact, bag.GetTreasureByType(Props.TreasureCategory.DemonicPact));
         }
 
         /// <summary>Job 3: a saved run continued in the spider cave: the tumour spider there runs at the hero,
