@@ -570,13 +570,16 @@ namespace Start
         }
 
         /// <summary>A goblin of the king's army (his cart calls them in): its body, hit box, shadow, table
-        /// data, animator and AI.</summary>
+        /// data, animator (its blows) and AI.</summary>
         static GameObject Goblin(string name, System.Type ai)
         {
             GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
             MonsterBody(go, name, 200, 5, 150).Attack_Dis = 100;
             go.GetComponent<Monster>().m_dropSoulNum = 1;
-            Blows(Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6"), "attack0", "dashAttack");
+            Animator animator = Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            // The shooter's attack0 shoots (no code here makes its shot); the others strike.
+            if (ai != typeof(AI_Goblin_Shooter))
+                Blows(animator, "attack0", "dashAttack");
             go.AddComponent<MonsterAnim>();
             go.AddComponent(ai);
             return go;
