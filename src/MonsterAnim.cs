@@ -246,8 +246,16 @@ namespace Solvenex
 
 		#region playing states
 
+		/// <summary>
+		/// Not over the death: a monster's die state is its last (a tumour spider's fuse, lit again
+		/// during its burst, still goes off once its burst has ended it).
+		/// </summary>
 		public void attack0()
 		{
+			if (IsInDeadAnim())
+			{
+				return;
+			}
 			play("attack0");
 		}
 

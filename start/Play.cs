@@ -201,10 +201,20 @@ namespace Start
             GameObject sword = Placed("Broad_Sword", new Vector3(2f, -2f, 0f), 964);
             sword.transform.SetParent(stage.transform.Find("entity/item"), true);
             // A slime in the hall.
-            GameObject slime = Placed("Slime", new Vector3(16f, 12f, 0f), 965);
-            slime.transform.SetParent(stage.transform.Find("entity/monster"), true);
-            // The controller's entry state.
-            slime.GetComponent<Animator>().Play("idle");
+            stage.StartCoroutine(Spawn("Slime", new Vector3(16f, 12f, 0f)));
+        }
+
+        /// <summary>A monster made as the game makes what a stage spawns (NormalSceneBornChest): by the master, with a network
+        /// instantiation, a second into the stage once every client has loaded it, so every client has it and its death
+        /// (DestorySelf: the owner's PhotonNetwork.Destroy) removes it on every client. It goes into the monster layer
+        /// itself (Monster.born).</summary>
+        static System.Collections.IEnumerator Spawn(string prefab, Vector3 pos)
+        {
+            yield return new WaitForSeconds(1f);
+            while (!DDSystem.Instance.stageCtrl.isEveryClientsLoadSceneOver)
+                yield return null;
+            if (PhotonNetwork.isMasterClient)
+                PhotonNetwork.Instantiate(prefab, pos, Quaternion.identity, 0);
         }
 
         /// <summary>A prefab placed in the stage as a scene object: every client of a room has it, with the same view id,
@@ -451,12 +461,10 @@ namespace Start
             hitBox.size = new Vector2(3f, 3f);
             // A burst, not a slash: no slash effect on the hero it hits.
             hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
-            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6@MonsterDie", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6@MonsterDie", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6@DestorySelf");
             foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
                 if (clip.name == "attack0")
                     clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
-                else if (clip.name == "die")   // what is left goes at once (DestorySelf): the fuse its AI lights again during the burst would set it off again
-                    clip.AddEvent(new AnimationEvent { functionName = "DestorySelf", time = 0f });
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Spider_TumourGrume>();
             return go;
@@ -584,7 +592,7 @@ namespace Start
             go.GetComponent<Monster>().m_dropSoulNum = 2;
             go.GetComponent<Monster>().m_dropBigSoulNum = 1;
             // "idle" first: the controller's entry state.
-            Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6");
+            Anim(go, "idle", "move", "run", "rest", "attack0>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6@DestorySelf");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Slime>();
             return go;

@@ -156,7 +156,7 @@ namespace Game.Tests
         }
 
         /// <summary>Job 2: each start moves its own hero by its own keys and the other start sees it move and strike;
-        /// the hall's slime, killed on the master (by her hero), drops its coins on both.</summary>
+        /// the hall's slime, killed on the master (by her hero), drops its coins on both and then goes on both.</summary>
         [Fact]
         public void EachStartsHeroMovesAndStrikesOnBothAndAKillDropsForBoth()
         {
@@ -205,6 +205,9 @@ namespace Game.Tests
             Coin[] coins = UnityEngine.Object.FindObjectsOfType<Coin>();
             Assert.NotEmpty(coins);
             Assert.All(coins, coin => Assert.Equal(PhotonNetwork.masterClient.ID, coin.photonView.ownerId));
+            // Its death played, the master removes it on both.
+            Together(alice, () => GameObject.Find("Slime") == null, "the dead slime gone here");
+            Assert.Contains("[text] Slime = (not shown)", Alice(alice, "text Slime"));
         }
 
         /// <summary>Job 2: the start stage's way out, taken by both heroes, changes the stage on both; there (level1_hall_1)

@@ -65,7 +65,8 @@ namespace Start.Tests
         }
 
         /// <summary>Job 1: the hero walks up to the start stage's slime and strikes it with K until it
-        /// dies: a blow that lands takes life, and it dies at zero; its death drops coins through the drop systems.</summary>
+        /// dies: a blow that lands takes life, and it dies at zero; its death drops coins through the drop systems,
+        /// and then it goes.</summary>
         [Fact]
         public void HeroStrikesSlimeUntilItDiesAndDropsCoins()
         {
@@ -85,6 +86,9 @@ namespace Start.Tests
             Assert.Equal(0, slime.propertiesInspector.CurrentHp);
             Program.Run("frames 60");
             Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<Coin>());
+            // Its death played, what is left of it goes.
+            Program.Run("frames 180");
+            Assert.Null(GameObject.Find("Slime"));
         }
 
         /// <summary>Job 1: Space jumps: the hero's body leaves the ground and lands again.</summary>
@@ -521,18 +525,30 @@ namespace Start.Tests
             Assert.True(hero.transform.position.x > x + 1f, "the hero walks again after the demon");
         }
 
-        /// <summary>Job 3: a saved run continued in the spider cave: the tumour spider there runs at the hero,
-        /// swells and bursts on it, and the hero is wrapped in a cocoon, its own body hidden; the arrow keys
+        /// <summary>A saved run continued in the spider cave: the tumour spider there runs at the hero and lights its
+        /// fuse (it reddens); the hero steps up to it, which sets it off at once, and its burst wraps him in a cocoon.</summary>
+        static (Hero, Monster) ToTheSpidersBurst()
+        {
+            Launch.WithSave("cave");
+            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
+            GameObject spider = null;
+            for (int i = 0; i < 1800 && (spider == null || spider.transform.Find("noumenon/body").GetComponent<SpriteRenderer>().color.g == 1f); i++)
+            {
+                Engine.Step();
+                spider = GameObject.Find("spider_tumour_grume");
+            }
+            Assert.Equal(Scenes.CaveStageName, SceneManager.GetActiveScene().name);
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            StepTowards(hero, spider.transform, () => UnityEngine.Object.FindObjectOfType<CharacterCocoon>() != null);
+            return (hero, spider.GetComponent<Monster>());
+        }
+
+        /// <summary>Job 3: the tumour spider's burst wraps the hero in a cocoon, its own body hidden; the arrow keys
         /// now turn the cocoon instead of walking the hero.</summary>
         [Fact]
         public void TumourSpidersBurstWrapsTheHeroInACocoon()
         {
-            Launch.WithSave("cave");
-            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
-            for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<CharacterCocoon>() == null; i++)
-                Engine.Step();
-            Assert.Equal(Scenes.CaveStageName, SceneManager.GetActiveScene().name);
-            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            (Hero hero, _) = ToTheSpidersBurst();
             CharacterCocoon cocoon = UnityEngine.Object.FindObjectOfType<CharacterCocoon>();
             Assert.NotNull(cocoon);
             Program.Run("frames 10");
@@ -548,25 +564,21 @@ namespace Start.Tests
             Assert.True((hero.transform.position - at).magnitude < 0.05f, "the hero did not walk");
         }
 
-        /// <summary>Job 3: the tumour spider's burst ends it: it dies through Monster.die (the manual counts
-        /// the kill once) and bursts no more on the cocooned hero.</summary>
+        /// <summary>Job 3: the tumour spider's burst ends it: it dies through Monster.die (the manual counts the kill once),
+        /// what is left of it goes, and it hits the cocooned hero once only (its fuse, lit again during the burst, does
+        /// not set it off again once it is dead).</summary>
         [Fact]
         public void TumourSpiderDiesOfItsBurst()
         {
-            Launch.WithSave("cave");
-            Launch.Run("frames 600", "press Return", "frames 30", "press Return");
-            for (int i = 0; i < 1800 && UnityEngine.Object.FindObjectOfType<CharacterCocoon>() == null; i++)
-                Engine.Step();
             // The blast has caught the hero; the spider is still in its burst.
-            Monster spider = GameObject.Find("spider_tumour_grume").GetComponent<Monster>();
+            (Hero hero, Monster spider) = ToTheSpidersBurst();
             var killed = DDSystem.Instance.manualDataMgr.monster_list;
             int kills = killed.TryGetValue("Spider_TumourGrume", out int k) ? k : 0;
-            Hero hero = DDSystem.Instance.GetLocalPlayer();
-            Program.Run("frames 60");
+            int hp = hero.propertiesInspector.CurrentHp;
+            Program.Run("frames 300");
             Assert.False(spider.IsAlive);
             Assert.Equal(kills + 1, killed["Spider_TumourGrume"]);
-            int hp = hero.propertiesInspector.CurrentHp;
-            Program.Run("frames 240");
+            Assert.True(spider == null, "what is left of the spider has gone");
             Assert.Equal(hp, hero.propertiesInspector.CurrentHp);
         }
 
