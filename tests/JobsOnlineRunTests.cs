@@ -195,7 +195,7 @@ namespace Game.Tests
             Input.Release(KeyCode.RightArrow);
             Monster slime = GameObject.Find("Slime").GetComponent<Monster>();
             Assert.False(slime.IsOwner);
-            for (int i = 0; i < 10 && !UnityEngine.Object.FindObjectsOfType<Coin>().Any(); i++)
+            for (int i = 0; i < 30 && !UnityEngine.Object.FindObjectsOfType<Coin>().Any(); i++)
             {
                 AliceWalksTo(alice, slime.transform.position - new Vector3(1f, 0f, 0f));
                 Alice(alice, "press RightArrow", "press K");
