@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using InControl;
 using Solvenex;
@@ -129,12 +130,14 @@ namespace Start
             mgr.key_prefab_list = new List<GateKey> { Resources.Load<GameObject>("GateKey").GetComponent<GateKey>() };
         }
 
-        /// <summary>A blank clip for every sound name, so each sound the code plays is found.</summary>
+        /// <summary>A blank clip for every sound name, so each sound the code plays is found: the names of
+        /// AudioCategory and those the code plays by a string of its own (the first level's boss music, the
+        /// heartbeat of a hero low on life, the final round's portal).</summary>
         public static void Audio(AudioMgr mgr)
         {
             mgr.clip_dict_keys = new List<string>();
             mgr.clip_dict_values = new List<AudioClip>();
-            foreach (string name in Enum.GetNames(typeof(AudioCategory)))
+            foreach (string name in Enum.GetNames(typeof(AudioCategory)).Concat(new[] { "bossBGM_level_1", "character_heartbeat", "portal_summon" }))
             {
                 mgr.clip_dict_keys.Add(name);
                 mgr.clip_dict_values.Add(Resources.Load<AudioClip>("Audio/" + name));
@@ -146,7 +149,7 @@ namespace Start
         public static void Effects(EffectsMgr mgr)
         {
             mgr.effect_prefab_list = new List<Effect>();
-            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "beScratch", "blood_spread_effect", "beHit", "attackImpact" })
+            foreach (string name in new[] { "movingEffect", "runningEffect", "JumpOnGroundEffect", "summon_effect", "dropMoney_effect", "SE_Ctital", "SE_Clank", "SE_Crack", "coinToSoulEffect", "getSupplyEffect", "beScratch", "blood_spread_effect", "beHit", "attackImpact", "getMoneyEffect", "getBagOfMoneyEffect", "beSlashed" })
             {
                 GameObject effect = Engine.BuildAsset(() =>
                 {
