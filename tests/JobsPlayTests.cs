@@ -284,6 +284,7 @@ namespace Start.Tests
             foreach (Coin coin in coins)
                 StepTowards(hero, coin.transform, () => coin == null || coin.isWatingDestroySelf);
             Assert.Equal(money + value, bag.GetMoney());
+            Assert.True(hero.transform.Find("getMoneyEffect") != null || hero.transform.Find("getBagOfMoneyEffect") != null);   // the pickup's sparkle on the hero
         }
 
         /// <summary>Strikes the slime in the hall with K until it dies.</summary>
