@@ -88,6 +88,11 @@ namespace Solvenex
 				case InputController.KeyType.Attack:
 					if (animator != null)
 					{
+						// The claws strike with the hero's attack, as the werewolf's do.
+						DamageInfo claws = transform.Find("noumenon/damageObject").GetComponent<DamageInfo>();
+						claws.damage = hero.propertiesInspector.attack;
+						claws.critical = hero.propertiesInspector.critical;
+						claws.attacker_team_type = hero.MyTeamType;
 						animator.CrossFade("attack0", 0.1f);
 					}
 					break;

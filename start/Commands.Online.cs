@@ -8,7 +8,7 @@ namespace Start
 {
     /// <summary>
     /// Commands the online jobs need: "type TEXT" types into the input field that has the focus
-    /// (room names, phrases), "show PATH" prints the texts under an object (tips, lists), since
+    /// (room names, phrases), "show PATH" prints the texts under an object (tips, lists; TextMeshPro and UI texts), since
     /// the game turns its own log off, "drop" has the server drop this client's connection, and "heroes" prints
     /// the run's heroes as this start sees them.
     /// </summary>
@@ -40,9 +40,12 @@ namespace Start
                 Console.WriteLine("[start] no object at " + path);
                 return;
             }
-            foreach (TMP_Text text in target.GetComponentsInChildren<TMP_Text>(true))
-                if (!string.IsNullOrEmpty(text.text))
-                    Console.WriteLine("[show] " + Path(text.transform) + (text.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + text.text);
+            foreach (UnityEngine.UI.MaskableGraphic text in target.GetComponentsInChildren<UnityEngine.UI.MaskableGraphic>(true))
+            {
+                string shown = (text as TMP_Text)?.text ?? (text as UnityEngine.UI.Text)?.text;
+                if (!string.IsNullOrEmpty(shown))
+                    Console.WriteLine("[show] " + Path(text.transform) + (text.gameObject.activeInHierarchy ? "" : " (hidden)") + ": " + shown);
+            }
             foreach (TMP_InputField field in target.GetComponentsInChildren<TMP_InputField>(true))
                 Console.WriteLine("[show] " + Path(field.transform) + (field.isFocused ? " (typing)" : "") + ": " + field.text);
             foreach (UnityEngine.UI.Dropdown list in target.GetComponentsInChildren<UnityEngine.UI.Dropdown>(true))

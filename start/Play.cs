@@ -424,7 +424,7 @@ namespace Start
         }
 
         /// <summary>The demon a hero rises as for 15 seconds: the hero's keys move it and swing its claws,
-        /// which strike what is before it (a DamageInfo's own damage, as nothing sets another).</summary>
+        /// which strike what is before it with the hero's attack.</summary>
         static GameObject Demon()
         {
             GameObject go = Beast("Character_Demon", "idle", "move", "attack0>idle", "beAttackedA:0.3>idle", "die");
