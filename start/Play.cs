@@ -547,6 +547,7 @@ namespace Start
             Obj("body", noumenon, typeof(SpriteRenderer));
             Obj("shadow", go.transform, typeof(BoxCollider2D));
             Monster monster = go.AddComponent<Monster>();
+            go.GetComponent<PhotonView>().ObservedComponents.Add(go.AddComponent<PhotonAnimatorView>());
             monster.unLockPropsList = new List<Props>();
             monster.unLockEquipList = new List<Equipment>();
             MonsterData data = go.AddComponent<MonsterData>();

@@ -8,10 +8,11 @@ namespace Start
     {
         /// <summary>A spear trap in the floor of a hall, below where the heroes walk in: every three
         /// seconds its spears shoot up (the activate clip switches its hit box on) and strike whoever
-        /// stands over it.</summary>
+        /// stands over it. Its loop runs on the master; its PhotonAnimatorView plays the strike on the
+        /// other clients, where it strikes their own heroes.</summary>
         static void SpearTrap(GameStage stage, Vector3 at)
         {
-            GameObject trap = Obj("spear_trap", stage.transform.Find("entity/other"));
+            GameObject trap = View(Obj("spear_trap", stage.transform.Find("entity/other")), 42);
             trap.transform.position = at;
             Transform noumenon = Obj("noumenon", trap.transform, typeof(SpriteRenderer)).transform;
             BoxCollider2D spears = Obj("damageObject", noumenon, typeof(BoxCollider2D)).GetComponent<BoxCollider2D>();
@@ -28,6 +29,7 @@ namespace Start
             var controller = new RuntimeAnimatorController("spear_trap", new[] { idle, activate });
             controller.AddTransition("activate", "idle");
             trap.AddComponent<Animator>().runtimeAnimatorController = controller;
+            trap.GetComponent<PhotonView>().ObservedComponents.Add(trap.AddComponent<PhotonAnimatorView>());
             trap.AddComponent<SpearTrap>().damage = 40;
         }
     }

@@ -135,6 +135,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>This start's hero, walked by its keys towards a point until the condition holds.</summary>
+        static void MineWalks(OtherStart alice, Func<Vector3> to, Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+            {
+                Vector3 d = to() - Mine.transform.position;
+                Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
+                Alice(alice, "frames 4");
+            }
+        }
+
         /// <summary>Job 1: the master starts the game; the records are exchanged (each client holds the party's two
         /// records) and both clients, on new records, load the prologue, then the tutorial with both heroes: each
         /// start's own hero is its own, the other's a copy.</summary>
@@ -208,9 +219,9 @@ namespace Game.Tests
         }
 
         /// <summary>Job 2: the start stage's way out, taken by both heroes, changes the stage on both; there (level1_hall_1)
-        /// Alice's hero falls on the spear trap (the master's) and this start's hero revives her; then both are down
-        /// (hers on the trap again, this one by its own death) and the run is over on both: her confirm takes both
-        /// to the statistics.</summary>
+        /// Alice's hero falls on the spear trap and this start's hero revives her; then both stand on the trap until both
+        /// are down (this one struck here, as the trap's strike reaches this start) and the run is over on both: her
+        /// confirm takes both to the statistics.</summary>
         [Fact]
         public void TheWayOutTheReviveAndTheGameOverGoOnBothStarts()
         {
@@ -221,12 +232,7 @@ namespace Game.Tests
             AliceWalksTo(alice, trap);
             Together(alice, () => !Hers.IsAlive, "her hero down");
             Assert.Contains(Alice(alice, "heroes"), line => line.Contains("(own)") && line.EndsWith(" down"));
-            for (int i = 0; i < 100 && Mine.AnotherDyingHero != Hers; i++)
-            {
-                Vector3 d = Hers.transform.position - Mine.transform.position;
-                Run(Mathf.Abs(d.y) > 0.2f ? (d.y > 0 ? "press UpArrow 3" : "press DownArrow 3") : (d.x > 0 ? "press RightArrow 3" : "press LeftArrow 3"));
-                Alice(alice, "frames 4");
-            }
+            MineWalks(alice, () => Hers.transform.position, () => Mine.AnotherDyingHero == Hers);
             Turns(alice, 2);
             Run("press Return");   // the prayer: the master grants it, the revive bar runs
             ReviveUI revive = UIMgr.Instance.reviveUIMgr.GetReviveUI(Hers.name);
@@ -234,11 +240,11 @@ namespace Game.Tests
             Run("press Return");
             Together(alice, () => Hers.IsAlive && Alice(alice, "heroes").Any(line => line.Contains("(own)") && !line.EndsWith(" down")), "her hero up on both");
 
-            // Only the master's spear trap strikes (SpearTrap's loop runs on the master), and a blow counts on the
-            // owner's side: this start's hero falls by its own death, as the local co-op tests' heroes do.
+            // SpearTrap's loop runs on the master; its strike, played here by the trap's PhotonAnimatorView, downs
+            // this start's hero here (a blow counts on the struck hero's owner's side).
             AliceWalksTo(alice, trap);
-            Mine.die();
-            Together(alice, () => !Hers.IsAlive && UIMgr.Instance.gameOverAnim.gameObject.activeInHierarchy, "the game over here");
+            MineWalks(alice, () => trap, () => Mathf.Abs(trap.x - Mine.transform.position.x) < 0.3f && Mathf.Abs(trap.y - Mine.transform.position.y) < 0.2f);
+            Together(alice, () => !Mine.IsAlive && !Hers.IsAlive && UIMgr.Instance.gameOverAnim.gameObject.activeInHierarchy, "the game over here");
             Assert.True(GameSettingMgr.singleton.isGameOver);
             Together(alice, () => Alice(alice, "heroes").Any(line => line.Contains("(other's)") && line.EndsWith(" down")), "this hero down on her start");
             // Her confirm on her game-over menu (pressed until her menu takes it) takes both to the statistics.

@@ -104,6 +104,3 @@ public partial class PhotonStream
 
     public object[] ToArray() { return writeData.ToArray(); }
 }
-
-/// <summary>Animator synchronisation component; with no other client there is nothing to send.</summary>
-public partial class PhotonAnimatorView : UnityEngine.MonoBehaviour { }

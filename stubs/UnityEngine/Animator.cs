@@ -118,6 +118,9 @@ namespace UnityEngine
         {
             LayerState s = Layer(layer);
             string full, shortName;
+            if (name == null && !hashNames.ContainsKey(hash) && runtimeAnimatorController != null)   // a hash not named in this process yet
+                foreach (AnimationClip c in runtimeAnimatorController.animationClips)
+                    if (c != null) StringToHash("Base Layer." + c.name);
             if (name == null && hashNames.TryGetValue(hash, out string known)) name = known;
             if (name != null)
             {
