@@ -466,10 +466,7 @@ namespace Start
             hitBox.size = new Vector2(3f, 3f);
             // A burst, not a slash: no slash effect on the hero it hits.
             hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
-            Animator animator = Anim(go, "idle", "move", "run", "rest", "attack0:0.6@MonsterDie", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6@DestorySelf");
-            foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
-                if (clip.name == "attack0")
-                    clip.SetCurve("noumenon/damageObject", typeof(BoxCollider2D), "m_Enabled", Switch(0.2f, 0.4f));
+            Blows(Anim(go, "idle", "move", "run", "rest", "attack0:0.6@MonsterDie", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6@DestorySelf"), "attack0");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Spider_TumourGrume>();
             return go;
@@ -573,7 +570,7 @@ namespace Start
         }
 
         /// <summary>The blows of the attack clips named: each switches the hit box on midway through the
-        /// swing. The box holds the blow (Monster's data puts its attack there; a demon's box its own).</summary>
+        /// swing. The box holds the blow (Monster's data puts its attack there; a demon's, the hero's attack).</summary>
         static void Blows(Animator animator, params string[] attacks)
         {
             foreach (AnimationClip clip in animator.runtimeAnimatorController.animationClips)
