@@ -464,8 +464,10 @@ namespace Start
             go.GetComponent<Monster>().m_dropSoulNum = 2;
             BoxCollider2D hitBox = go.transform.Find("noumenon/damageObject").GetComponent<BoxCollider2D>();
             hitBox.size = new Vector2(3f, 3f);
-            // A burst, not a slash: no slash effect on the hero it hits.
+            // A burst, not a slash: no slash effect on the hero it hits; its depth reaches a hero as near
+            // as sets it off (0.8) above or below it.
             hitBox.GetComponent<DamageInfo>().attack_effect = string.Empty;
+            hitBox.GetComponent<DamageInfo>().damage_width = 1.6f;
             Blows(Anim(go, "idle", "move", "run", "rest", "attack0:0.6@MonsterDie", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6@DestorySelf"), "attack0");
             go.AddComponent<MonsterAnim>();
             go.AddComponent<AI_Spider_TumourGrume>();
@@ -583,12 +585,19 @@ namespace Start
         static GameObject Goblin(string name, System.Type ai)
         {
             GameObject go = Obj(name, null, typeof(PhotonView), typeof(Rigidbody2D));
-            MonsterBody(go, name, 200, 5, 150).Attack_Dis = 100;
+            // It strikes from up to 2.5 away (a soldier's approach stops 2 from the hero, a berserker's 1.2).
+            MonsterBody(go, name, 200, 5, 150).Attack_Dis = 250;
             go.GetComponent<Monster>().m_dropSoulNum = 1;
             Animator animator = Anim(go, "idle", "move", "run", "rest", "talking", "attack0>idle", "dashAttack>idle", "beAttackedA:0.3>idle", "beAttackedB:0.3>idle", "beKnockedDown:0.6>idle", "die:0.6@DestorySelf");
-            // The shooter's attack0 shoots (no code here makes its shot); the others strike.
+            // The shooter's attack0 shoots (no code here makes its shot); the others strike, their
+            // hit box reaching forward as far as they strike from, as the hero's does.
             if (ai != typeof(AI_Goblin_Shooter))
+            {
                 Blows(animator, "attack0", "dashAttack");
+                BoxCollider2D hitBox = go.transform.Find("noumenon/damageObject").GetComponent<BoxCollider2D>();
+                hitBox.size = new Vector2(2.5f, 1f);
+                hitBox.offset = new Vector2(1.25f, 0f);
+            }
             go.AddComponent<MonsterAnim>();
             go.AddComponent(ai);
             return go;

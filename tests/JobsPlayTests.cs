@@ -235,6 +235,25 @@ namespace Start.Tests
             Assert.Equal(x, boss.transform.position.x);
         }
 
+        /// <summary>Issue 34.1: a goblin soldier the king calls in strikes a still hero again and again from where
+        /// its approach stops (2 from him on his row): each blow that takes life lands while a soldier's hit box is on.</summary>
+        [Fact]
+        public void GoblinSoldierBesideAStillHeroStrikesHimAgain()
+        {
+            (Hero hero, _) = ToBossFight();
+            Program.Run("press LeftArrow 150");
+            int hp = hero.propertiesInspector.CurrentHp, blows = 0;
+            for (int i = 0; i < 1500 && blows < 2; i++)
+            {
+                Engine.Step();
+                bool striking = UnityEngine.Object.FindObjectsOfType<AI_Goblin>().Any(g => g.transform.Find("noumenon/damageObject").GetComponent<BoxCollider2D>().enabled);
+                if (hero.propertiesInspector.CurrentHp < hp && striking)
+                    blows++;
+                hp = hero.propertiesInspector.CurrentHp;
+            }
+            Assert.Equal(2, blows);
+        }
+
         /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]
@@ -590,6 +609,14 @@ namespace Start.Tests
         /// fuse (it reddens); the hero steps up to it, which sets it off at once, and its burst wraps him in a cocoon.</summary>
         static (Hero, Monster) ToTheSpidersBurst()
         {
+            (Hero hero, GameObject spider) = ToTheSpidersFuse();
+            StepTowards(hero, spider.transform, () => UnityEngine.Object.FindObjectOfType<CharacterCocoon>() != null);
+            return (hero, spider.GetComponent<Monster>());
+        }
+
+        /// <summary>A saved run continued in the spider cave, until the tumour spider there has lit its fuse.</summary>
+        static (Hero, GameObject) ToTheSpidersFuse()
+        {
             Launch.WithSave("cave");
             Launch.Run("frames 600", "press Return", "frames 30", "press Return");
             GameObject spider = null;
@@ -599,9 +626,28 @@ namespace Start.Tests
                 spider = GameObject.Find("spider_tumour_grume");
             }
             Assert.Equal(Scenes.CaveStageName, SceneManager.GetActiveScene().name);
-            Hero hero = DDSystem.Instance.GetLocalPlayer();
-            StepTowards(hero, spider.transform, () => UnityEngine.Object.FindObjectOfType<CharacterCocoon>() != null);
-            return (hero, spider.GetComponent<Monster>());
+            return (DDSystem.Instance.GetLocalPlayer(), spider);
+        }
+
+        /// <summary>Issue 34.2: the tumour spider bursting on a hero 0.7 off in depth (within the 0.8 that sets it
+        /// off) hurts him.</summary>
+        [Fact]
+        public void TumourSpiderBurstingOnAHeroOffInDepthHurtsHim()
+        {
+            (Hero hero, GameObject spider) = ToTheSpidersFuse();
+            int hp = hero.propertiesInspector.CurrentHp;
+            Collider2D blast = spider.transform.Find("noumenon/damageObject").GetComponent<Collider2D>();
+            float depth = 0f;
+            for (int i = 0; i < 300 && !blast.enabled; i++)
+            {
+                Vector3 d = spider.transform.position + new Vector3(0f, 0.7f) - hero.transform.position;
+                Program.Run(Mathf.Abs(d.y) > 0.1f ? (d.y > 0 ? "press UpArrow" : "press DownArrow") : (d.x > 0 ? "press RightArrow" : "press LeftArrow"));
+                depth = hero.transform.position.y - spider.transform.position.y;
+            }
+            Assert.True(blast.enabled, "the spider burst");
+            Assert.InRange(depth, 0.6f, 0.8f);
+            Program.Run("frames 30");
+            Assert.True(hero.propertiesInspector.CurrentHp < hp, "the burst took life");
         }
 
         /// <summary>Job 3: the tumour spider's burst wraps the hero in a cocoon, its own body hidden; the arrow keys
