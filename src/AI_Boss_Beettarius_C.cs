@@ -216,6 +216,7 @@ namespace Solvenex
                     if (monster.propertiesInspector.CurrentHp < monster.propertiesInspector.maxHp)
                     {
                         m_state = BeettariusState.Rest;
+                        m_state_timer = Mathf.Min(m_state_timer, 1f);
                     }
                     else if (m_state_timer < 0)
                     {
