@@ -54,7 +54,7 @@ namespace Solvenex
             {
                 monster.propertiesInspector.maxHp = boss_monster.propertiesInspector.maxHp;
                 monster.propertiesInspector.CurrentHp = boss_monster.propertiesInspector.CurrentHp;
-                HP_lastFrame = monster.propertiesInspector.maxHp;
+                HP_lastFrame = monster.propertiesInspector.CurrentHp;
                 return;
             }
             // Only the owning client forwards damage, so one hit is subtracted from the boss a
