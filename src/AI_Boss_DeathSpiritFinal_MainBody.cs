@@ -434,7 +434,7 @@ namespace Solvenex
             for (int i = 0; i < ddSystem.heros.Count; i++)
             {
                 Hero hero = ddSystem.heros[i];
-                if (!hero.IsAlive)
+                if (hero != null && !hero.IsAlive)
                 {
                     // The revive UI exists only in multiplayer, so solo play skips it.
                     if (ddSystem.heros.Count > 1)
@@ -449,7 +449,7 @@ namespace Solvenex
             for (int i = 0; i < ddSystem.heros.Count; i++)
             {
                 Hero hero = ddSystem.heros[i];
-                if (!hero.IsAlive)
+                if (hero != null && !hero.IsAlive)
                 {
                     hero.ShowReviveEffect(false);
                     // Only the owner calls Reborn(1) for its own hero; RebornWithProps runs on
