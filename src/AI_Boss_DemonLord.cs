@@ -1666,14 +1666,14 @@ namespace Solvenex
             // Heroes that are alive can be hit again; OnEventHeroRunToP2 had made them immune.
             for (int i = 0; i < ddSystem.heros.Count; i++)
             {
-                if (ddSystem.heros[i].IsAlive)
+                if (ddSystem.heros[i] != null && ddSystem.heros[i].IsAlive)
                     ddSystem.heros[i].SetIsCanBeAttacked(true);
             }
 
             for (int i = 0; i < ddSystem.heros.Count; i++)
             {
                 // Dead heroes are moved to the origin and a summon effect is shown there.
-                if (ddSystem.heros[i].IsAlive == false)
+                if (ddSystem.heros[i] != null && ddSystem.heros[i].IsAlive == false)
                 {
                     ddSystem.heros[i].transform.position = new Vector3(0, 0, 0);
                     GameObject effct_obj = ddSystem.effectsMgr.getEffectByName("summon_effect");
@@ -1811,7 +1811,7 @@ namespace Solvenex
 
             for (int i = 0; i < ddSystem.heros.Count; i++)
             {
-                if (ddSystem.heros[i].IsAlive)
+                if (ddSystem.heros[i] != null && ddSystem.heros[i].IsAlive)
                 {
                     ddSystem.heros[i].changeDir(1);
                     ddSystem.heros[i].SetIsCanBeAttacked(false);
@@ -1822,7 +1822,7 @@ namespace Solvenex
             // master's count still reaches player_num.
             for (int i = 0; i < ddSystem.heros.Count; i++)
             {
-                if (ddSystem.heros[i].IsOwner)
+                if (ddSystem.heros[i] != null && ddSystem.heros[i].IsOwner)
                 {
                     if (ddSystem.heros[i].IsAlive)
                     {
