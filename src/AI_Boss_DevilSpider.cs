@@ -383,9 +383,9 @@ namespace Solvenex{
                     // After the waypoint the limit is looser: the aim point must stay within -15
                     // to 15.
                     if(target_p.x < -this.stage_width_half + 6f || target_p.x > this.stage_width_half - 6f){
-                        // Stays in Rampage but clears the target, so a new waypoint is chosen next
-                        // frame.
-                        m_state = DevilSpiderState.Rampage;
+                        // Ends the rampage and rests, clearing the target.
+                        m_state = DevilSpiderState.Rest;
+                        m_state_timer = Random.Range(1f, 4f);
                         move_target = null;
                         return;
                     }
