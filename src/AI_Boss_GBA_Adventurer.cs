@@ -695,6 +695,7 @@ namespace Solvenex
         }
         void RpcChangeToPhase2()
         {
+            _isPhase2 = true;
             StartCoroutine(ChangeToPhase2_Process());
         }
         IEnumerator ChangeToPhase2_Process()
