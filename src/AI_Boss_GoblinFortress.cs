@@ -572,9 +572,8 @@ namespace Solvenex
             {
                 if (attack_target_list.Count == 0) return;
                 refresh_atk_target_timer = 0.5f;
-                // GetComponentsInParent searches the layer and its ancestors, not the monsters
-                // under it.
-                MonsterAI[] mai_arr = ddSystem.stageCtrl.cur_stage.monster_layer.GetComponentsInParent<MonsterAI>();
+                // GetComponentsInChildren collects the monsters under the layer.
+                MonsterAI[] mai_arr = ddSystem.stageCtrl.cur_stage.monster_layer.GetComponentsInChildren<MonsterAI>();
                 for (int i = 0; i < mai_arr.Length; ++i)
                 {
                     if (mai_arr[i].getAttackTarget() == null)
