@@ -432,8 +432,11 @@ namespace Solvenex
         protected void OnEventMortarShootBomb(int seed)
         {
             Random.InitState(seed);
-            // If this client's target list is empty, indexing it throws; the Count check in the
-            // caller runs on the master only.
+            // Each client rebuilds its list now, so all draw from the current living heroes, and
+            // skips the shot if it sees none.
+            reset_target_list_timer = 0.0f;
+            UpdateAttackTargetList();
+            if (attack_target_list.Count == 0) return;
             int ranIndex = Random.Range(0, attack_target_list.Count);
             Creature target = attack_target_list[ranIndex];
             if (target != null && target.IsAlive)

@@ -485,8 +485,14 @@ namespace Solvenex
             // also resets the sequence for any other code using Random this frame.
             Random.InitState(seed);
 
-            // Assumes the list is not empty; it is only checked on the master before the RPC, and
-            // each client refreshes its own list on its own timer.
+            // Each client rebuilds its list now, so all draw from the current living heroes, and
+            // skips the shot if it sees none.
+            this.reset_target_list_timer = 0.0f;
+            this.UpdateAttackTargetList();
+            if (attack_target_list.Count == 0)
+            {
+                return;
+            }
             int tar_i = UnityEngine.Random.Range(0, attack_target_list.Count);
             Creature tar_e = attack_target_list[tar_i];
 
