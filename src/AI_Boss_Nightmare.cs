@@ -381,8 +381,8 @@ public class AI_Boss_Nightmare : BossAI
             _attack1_timer = _attack1_interval * Random.Range(0.8f, 1.2f);
             TurnToTransform(creature.transform); //转向方向
             _monsterAnim.attack1(); //攻击1
-            GetComponent<Extra_DamageObject>().MsgSetupAttackTarget(_attack1_target);
             _attack1_target = creature.transform;  //修改目标
+            GetComponent<Extra_DamageObject>().MsgSetupAttackTarget(_attack1_target);
         }
     }
 
@@ -407,6 +407,9 @@ public class AI_Boss_Nightmare : BossAI
         // attack. The last match wins the facing and the target.
         foreach(Creature _creatru in _attack_target_list)  //判断范围内的角色
         {
+            if (_creatru == null) {
+                continue;
+            }
             float dis_x = Mathf.Abs(_creatru.transform.position.x - transform.position.x);
             float dis_y = Mathf.Abs(_creatru.transform.position.y - transform.position.y);
             if (dis_x > 2f && dis_x < 7f && dis_y < 2f)
@@ -475,6 +478,9 @@ public class AI_Boss_Nightmare : BossAI
 
         foreach(Creature _creature in _attack_target_list)  //可以攻击的目标
         {
+            if (_creature == null) {
+                continue;
+            }
             float dis_x = Mathf.Abs(_creature.transform.position.x - transform.position.x);
             float dis_y = Mathf.Abs(_creature.transform.position.y - transform.position.y);
             // attack3 is the closest melee: 1 to 2.5 on x, within 0.4 on y.
@@ -503,6 +509,9 @@ public class AI_Boss_Nightmare : BossAI
 
         foreach(Creature _creature in _attack_target_list)  //遍历可攻击的目标
         {
+            if (_creature == null) {
+                continue;
+            }
             float dis_x = Mathf.Abs(_creature.transform.position.x - transform.position.x);
             float dis_y = Mathf.Abs(_creature.transform.position.y - transform.position.y);
 
@@ -537,6 +546,9 @@ public class AI_Boss_Nightmare : BossAI
 
         foreach(Creature _creature in _attack_target_list)
         {
+            if (_creature == null) {
+                continue;
+            }
             float dis_x = Mathf.Abs(_creature.transform.position.x - transform.position.x);
             float dis_y = Mathf.Abs(_creature.transform.position.y - transform.position.y);
 
@@ -615,6 +627,9 @@ public class AI_Boss_Nightmare : BossAI
 
         foreach(Creature _creature in _attack_target_list)
         {
+            if (_creature == null) {
+                continue;
+            }
             float dis_x = Mathf.Abs(_creature.transform.position.x - transform.position.x);
             float dis_y = Mathf.Abs(_creature.transform.position.y - transform.position.y);
 
