@@ -563,6 +563,7 @@ namespace Solvenex
                     Debuff.DebuffInfo debuffInfo = Debuff.DebuffInfo.GetDebuffInfoByType(Debuff.DebuffType.Poisoned, 6, 5f, 3f);
                     _damageInfo.debuff_obj = debuffInfo;
                     _attack2_target = item.transform;
+                    break;
                 }
             }
         }
@@ -612,6 +613,7 @@ namespace Solvenex
                     TurnToTransform(item.transform);
                     _monsterAnim.skill();
                     _skill_target = item.transform;
+                    _run_target = item.transform;
                 }
             }
         }
