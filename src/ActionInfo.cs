@@ -338,9 +338,9 @@ namespace Solvenex
             }
 
             Vector2 dis = new Vector2(System.Math.Abs(attackPos.x - otherPos.x), System.Math.Abs(attackPos.y - otherPos.y));
-            // Axis-aligned overlap test. The target's depth (otherSize.z) is compared with the
+            // Axis-aligned overlap test. The target's height (otherSize.y) is compared with the
             // skill's height (damage_size.y).
-            if (dis.x < (otherSize.x + damage_size.x) / 2 && dis.y < (otherSize.z + damage_size.y) / 2)
+            if (dis.x < (otherSize.x + damage_size.x) / 2 && dis.y < (otherSize.y + damage_size.y) / 2)
                 return true;
             else
                 return false;
