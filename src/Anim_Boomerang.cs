@@ -113,9 +113,9 @@ namespace Solvenex
         protected override void FollowingFlying()
         {
             // 飞镖改为获取朝向方向来检测是否在追踪范围内
-            float angle = Mathf.Atan2(speed_vec.y, speed_vec.x);
-            // Mathf.Atan2 returns radians, but the result is compared against 90 and
-            // follow_max_angle as if in degrees.
+            float angle = Mathf.Atan2(speed_vec.y, speed_vec.x) * Mathf.Rad2Deg;
+            // Mathf.Atan2 returns radians, so the result is converted to degrees before it is
+            // compared against 90 and follow_max_angle.
             angle = Mathf.Abs(angle);
             if (angle > 90)
             {
