@@ -91,7 +91,7 @@ namespace Solvenex
             if (!isBombed)
             {
                 Vector3 delta_p = target_pos - transform.localPosition;
-                delta_p = delta_p.normalized * move_speed * Time.deltaTime;
+                delta_p = Vector3.ClampMagnitude(delta_p.normalized * move_speed * Time.deltaTime, delta_p.magnitude);
                 transform.localPosition += delta_p;
 
                 float distance = MyMath.Distance(target_pos, transform.localPosition);
@@ -100,8 +100,8 @@ namespace Solvenex
                 t_pos.y = height_move;
                 noumenon.localPosition = t_pos;
 
-                // The 0.1 threshold assumes a frame step below it; a larger step can overshoot and
-                // jitter around the target.
+                // The frame step is clamped to the remaining distance, so the position lands on the
+                // target instead of overshooting it.
                 if (distance < 0.1f)
                 {
                     BornExplode(destroy_time);

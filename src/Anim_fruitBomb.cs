@@ -68,7 +68,7 @@ namespace Solvenex
             if (!isBombed)
             {
                 Vector3 temp = target_pos - transform.localPosition;
-                temp = temp.normalized * move_speed * Time.deltaTime;
+                temp = Vector3.ClampMagnitude(temp.normalized * move_speed * Time.deltaTime, temp.magnitude);
                 transform.localPosition = transform.localPosition + temp;
                 float dist = MyMath.Distance(target_pos, transform.localPosition);
                 // Height falls back to 0 as dist reaches 0, since the phase then equals PI.
@@ -76,8 +76,8 @@ namespace Solvenex
                 Vector3 pos = noumenon.localPosition;
                 pos.y = height;
                 noumenon.localPosition = pos;
-                // Explodes within 0.1 of the target; a larger frame step could overshoot this
-                // window.
+                // Explodes within 0.1 of the target; the frame step is clamped to the remaining
+                // distance, so it cannot overshoot this window.
                 if (dist < 0.1f)
                 {
                     animator.CrossFade("explode", 0.1f);

@@ -20,7 +20,7 @@ namespace Solvenex
 			// Only x and y are used, so the z distance does not slow the chase.
 			Vector2 diff = ( targetPos - transform.localPosition );
 			
-			diff = diff.normalized * speed * Time.deltaTime;
+			diff = Vector3.ClampMagnitude(diff.normalized * speed * Time.deltaTime, diff.magnitude);
 			transform.localPosition = transform.localPosition + (Vector3) diff ;
 
 			float distance = MyMath.Distance( targetPos , transform.localPosition );

@@ -65,7 +65,7 @@ namespace Solvenex
 				
 			if (!isBombed) {
 				Vector3 offset = target_pos - transform.localPosition;
-				offset = offset.normalized * move_speed * Time.deltaTime;
+				offset = Vector3.ClampMagnitude(offset.normalized * move_speed * Time.deltaTime, offset.magnitude);
 				transform.localPosition = transform.localPosition + offset;
 				
 				float dist = MyMath.Distance (target_pos, transform.localPosition);
@@ -76,8 +76,8 @@ namespace Solvenex
 				noumeonLocalPos.y = start_height_offest;
 				noumenon.localPosition = noumeonLocalPos;	
 
-				// The 0.1 threshold suits the 5 per second step; isBombed stops further movement
-				// and a second puddle.
+				// The step is clamped to the remaining distance, so the 0.1 threshold is reached;
+				// isBombed stops further movement and a second puddle.
 				if (dist < 0.1f) {
 					animator.CrossFade ("explode", 0.1f);
 					GameObject puddle = Instantiate (poison_puddle, transform);
