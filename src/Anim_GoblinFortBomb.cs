@@ -21,6 +21,7 @@ namespace Solvenex
         private float A;
         private float K;
         private bool isInit;
+        private bool pendingInit;
 
         private float move_speed = 5;
 
@@ -71,6 +72,12 @@ namespace Solvenex
         {
             base.Update();
 
+            if (pendingInit)
+            {
+                pendingInit = false;
+                Init();
+            }
+
             if (!isInit)
             {
                 if (attack_pos != Vector3.zero)
@@ -118,12 +125,13 @@ namespace Solvenex
         }
 
         /// <summary>
-        /// Setting isInit here means Start keeps this point over attack_pos, yet Init still runs
-        /// only from Update's first pass.
+        /// Setting isInit here means Start keeps this point over attack_pos; pendingInit makes
+        /// the next Update run Init for it.
         /// </summary>
         public void SetTargetPos(Vector3 t_p)
         {
             isInit = true;
+            pendingInit = true;
             target_pos = t_p;
         }
 
