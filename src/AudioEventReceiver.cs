@@ -118,7 +118,16 @@ namespace Solvenex {
 			if (dist > 30.0f) {
 				return;
 			}
-			// ddSystem is not looked up again here, so this needs Start to have found the system.
+			// The system object may not exist yet at Start, so it is looked up again on use.
+			if (ddSystem == null) {
+				GameObject system = GameObject.Find("system");
+				if (system != null) {
+					ddSystem = system.GetComponent<DDSystem>();
+				}
+			}
+			if (ddSystem == null) {
+				return;
+			}
 			int rand = UnityEngine.Random.Range(0, 3);
 			if (rand == 0) {
 				ddSystem.audioMgr.playSoundEffect(AudioCategory.character_damage1.ToString(), false, false, true);
