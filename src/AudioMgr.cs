@@ -31,6 +31,9 @@ namespace Solvenex
 
         private bool isLoseFocuseStopMusic;
 
+        private bool isBkgMusicMute;
+        private bool isSoundEffectMute;
+
         // Use this for initialization
         void Start()
         {
@@ -112,6 +115,7 @@ namespace Solvenex
                 bkgMusic_source = soundGo.GetComponent<AudioSource>();
                 bkgMusic_source.ignoreListenerPause = true;
                 bkgMusic_source.loop = true;
+                bkgMusic_source.mute = isBkgMusicMute;
                 if (bgm_mixer != null)
                 {
                     bkgMusic_source.outputAudioMixerGroup = bgm_mixer.FindMatchingGroups("Master")[0];
@@ -292,6 +296,7 @@ namespace Solvenex
                 soundGo.AddComponent<AudioSource>();
                 soundGo.transform.parent = transform;
                 source = soundGo.GetComponent<AudioSource>();
+                source.mute = isSoundEffectMute;
                 sources.Add(source);
             }
 
@@ -338,6 +343,7 @@ namespace Solvenex
 
         public void SetIsMute(bool mute)
         {
+            isBkgMusicMute = mute;
             SetAllSoundEffectIsMute(mute);
 
             if (bkgMusic_source != null)
@@ -348,6 +354,7 @@ namespace Solvenex
 
         public void SetAllSoundEffectIsMute(bool mute)
         {
+            isSoundEffectMute = mute;
             for (int i = 0; i < sources.Count; i++)
             {
                 AudioSource s = sources[i];
