@@ -296,7 +296,8 @@ namespace Solvenex
 
 				// The returned net id lets the caller replay the same use on other clients through
 				// UseItem(int, int); -1 means nothing was used.
-				use_net_id = item.NetId;
+				if (item != null)
+					use_net_id = item.NetId;
 			}else{
 				// Reached only when the current slot held a null item. The null is dropped and the
 				// first stack with a positive count that no longer has a list entry is re-inserted
@@ -801,6 +802,7 @@ namespace Solvenex
 								item.transform.localPosition = Vector3.zero;
 							}
 							AddItem(props, isSetToCur);
+							item = props;
 						}
 					} else {//非重复道具，创建待用数据，否则如果达到上限，则创建失败
 						// The count is created only after AddItem succeeds, so a full bag never
@@ -910,6 +912,7 @@ namespace Solvenex
 							item.transform.localPosition = Vector3.zero;
 						}
 						AddItem(potion, isSetToCur);
+						item = potion;
 					}
 				} else {//非重复道具，创建待用数据
 					if (AddItem(potion, isSetToCur)) {
@@ -1001,6 +1004,7 @@ namespace Solvenex
 							item.transform.localPosition = Vector3.zero;
 						}
 						AddItem(supply, isSetToCur);
+						item = supply;
 					}
 				} else {//非重复道具，创建待用数据
 					if (AddItem(supply, isSetToCur)) {
