@@ -370,7 +370,7 @@ namespace Solvenex
         {
             // Turns literal backslash-n sequences from the text data into real line breaks.
             intro = intro.Replace("\\n", "\n");
-            intro_text.text = name;
+            intro_text.text = name + "\n" + intro;
             isShowIntro = true;
             // Calling again during a fade restarts the full hold and makes the text opaque.
             showIntroTimer = showIntroTime;
