@@ -25,6 +25,7 @@ namespace Solvenex
 
         private List<SpriteRenderer> sr_list,sr_all_list;
         private bool isAnimalStart, isAnimalOver;
+        private bool isRecovered;
 
         private Vector3 lastFrame_pos;
         private Transform body;
@@ -194,9 +195,10 @@ namespace Solvenex
         //该函数供变身逻辑代码反射调用
         [DoNotRename]
         private void recoverCreature() {
-            // Sets isAnimalOver first, so LateUpdate stops hiding renderers and OnDestroy does not
-            // restore a second time.
+            // Sets isAnimalOver first, so LateUpdate stops hiding renderers, and isRecovered, so
+            // OnDestroy does not restore a second time.
             isAnimalOver = true;
+            isRecovered = true;
             if(sr_list != null) {
                 for (int i = 0; i < sr_list.Count; ++i) {
                     var sr = sr_list[i];
@@ -216,7 +218,7 @@ namespace Solvenex
         /// normal end.
         /// </summary>
         private void OnDestroy() {
-            if (!isAnimalOver) {
+            if (!isRecovered && (!isAnimalOver || origin_creature != null)) {
                 recoverCreature();
             }
         }
