@@ -140,21 +140,13 @@ namespace Solvenex
 
         void BerserkerOver(Collider2D other)
         {
-            // Only one delayed removal runs at a time; an exit during those 2 seconds is dropped
-            // and that hero keeps the buff.
-            if (delayOver_enumerator == null)
+            // Each exit gets its own delayed removal, so exits close together are all handled.
+            delayOver_enumerator = DelayOver(other);
+            // StartCoroutine cannot run on an inactive object, so the enumerator is stored and
+            // never started.
+            if (gameObject.activeInHierarchy)
             {
-                delayOver_enumerator = DelayOver(other);
-                // StartCoroutine cannot run on an inactive object, so the enumerator is stored and
-                // never started.
-                if (gameObject.activeInHierarchy)
-                {
-                    StartCoroutine(delayOver_enumerator);
-                }
-            }
-            else
-            {
-                return;
+                StartCoroutine(delayOver_enumerator);
             }
         }
 
@@ -163,7 +155,7 @@ namespace Solvenex
             Creature other_creature = other.transform.GetComponentInParent<Creature>();
             // The buff lasts 2 more seconds after the hero leaves.
             yield return new WaitForSeconds(2);
-            if (other_creature != null)
+            if (other_creature != null && creatureList.Contains(other_creature))
             {
                 if (inspire_halo_obj.ContainsKey(other_creature.NetId) &&
                     inspire_halo_obj[other_creature.NetId] != null)
