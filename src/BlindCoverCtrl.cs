@@ -58,7 +58,7 @@ namespace Solvenex
                 Destroy(gameObject);
                 return;
             }
-            if (isBegin)
+            if (isBegin && !toOver)
             {
                 var color = sr.color;
                 // At 1.5 alpha per second, a full fade in takes about 0.67 seconds. The fade out
@@ -129,8 +129,8 @@ namespace Solvenex
                 sr.material.SetVector("_4P_Pos", new Vector4(10f, 10f, 0, 0));
             }
 
-            // A fade out started during the fade in runs in the same frames as it; both change
-            // alpha in opposite directions.
+            // A fade out started during the fade in takes over from it; the fade in stops
+            // changing alpha.
             if (toOver)
             {
                 var color = sr.color;
