@@ -22,6 +22,7 @@ namespace Solvenex
 			// Kills are counted only after pickup; curValue restarts at zero for a new holder.
 			EnemyKilledSub.getSingleton().addObserver(this);
 			this.props.curValue = 0;
+			this.add_hp_current = 0;
 		}
 
 		private void ResetLevel()
