@@ -11,6 +11,7 @@ namespace Solvenex {
         AI_Boss_MadKing _madKing;
         [SerializeField]
         int skill_loop_times = 5;
+        int skill_loop_times_init;
 
         int SKILLA_HASH = Animator.StringToHash("Base Layer.skillA");
         int SKILLB_HASH = Animator.StringToHash("Base Layer.skillB");
@@ -25,6 +26,7 @@ namespace Solvenex {
             _monster = GetComponent<Monster>();
             m_Animator = GetComponent<Animator>();
             _madKing = GetComponent<AI_Boss_MadKing>();
+            skill_loop_times_init = skill_loop_times;
             // Null heroes and heroes without a bag are skipped rather than ending the scan.
             for (int i = 0; i < DDSystem.Instance.heros.Count; i++) {
                 var hero = DDSystem.Instance.heros[i];
@@ -61,6 +63,7 @@ namespace Solvenex {
                 m_Animator.Play(SKILLA_HASH, 0, 0);
                 skill_loop_times--;
             } else {
+                skill_loop_times = skill_loop_times_init;
                 // 大统领技能命中造成的总硬直
                 int total_hard_value = _monster.HardValueAddupFellDown;
                 Debug.LogWarning("total_hard_value  " + total_hard_value);
@@ -83,6 +86,7 @@ namespace Solvenex {
         }
         void InitLoopTimes(int num) {
             skill_loop_times = num;
+            skill_loop_times_init = num;
         }
     }
 }
