@@ -414,9 +414,9 @@ namespace Solvenex
 
 		IEnumerator bornGoldChest()
 		{
-            // If the chest was not created at start, it is created now. That call does not check
-            // for the master client.
-            if (chest_obj == null) {
+            // If the chest was not created at start, the master client creates it now. That call
+            // does not check for the master client itself.
+            if (chest_obj == null && PhotonNetwork.isMasterClient) {
 				BornChestOnStart ();
 			}
 
