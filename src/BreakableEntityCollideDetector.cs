@@ -397,7 +397,7 @@ namespace Solvenex
                 {
                     breakableEntity.GetComponent<BombBarrel>().Bomb();
 
-                    breakableEntity.Break(em.transform.localPosition.x > this.transform.localPosition.x ? -1 : 1, 100);
+                    breakableEntity.Break(em.transform.position.x > this.transform.position.x ? -1 : 1, 100);
                 }
                 else
                 {
@@ -405,7 +405,7 @@ namespace Solvenex
                     Vector3 bodyColliderCenter = GetComponent<BoxCollider2D>().bounds.center;
                     Vector3 lastPos = new Vector3((otherCenter.x + bodyColliderCenter.x) / 2, (otherCenter.y + bodyColliderCenter.y) / 2, 0);
                     lastPos -= breakableEntity.transform.position;
-                    int dir = em.transform.localPosition.x > this.transform.localPosition.x ? -1 : 1;
+                    int dir = em.transform.position.x > this.transform.position.x ? -1 : 1;
                     breakableEntity.BeAttackedByEntity(dir, lastPos);
                 }
             }
@@ -446,11 +446,11 @@ namespace Solvenex
                 {
                     breakableEntity.GetComponent<BombBarrel>().Bomb();
 
-                    breakableEntity.Break(em.transform.localPosition.x > this.transform.localPosition.x ? -1 : 1, 100);
+                    breakableEntity.Break(em.transform.position.x > this.transform.position.x ? -1 : 1, 100);
                 }
                 else
                 {
-                    int dir = em.transform.localPosition.x > this.transform.localPosition.x ? -1 : 1;
+                    int dir = em.transform.position.x > this.transform.position.x ? -1 : 1;
                     if (breakableEntity.m_isCanBreaken)
                     {
                         // Non-barrel items break with force 4 only if breakable; otherwise nothing
