@@ -246,7 +246,7 @@ namespace Solvenex
         {
             // The handler keeps running while sentences remain, or while the last one is still
             // typing, so that it can be completed.
-            if (!IsEndIntroDialog() || !npc.dialogBox.isTalkingEnd)
+            if (!IsEndIntroDialog() || null == npc.dialogBox || !npc.dialogBox.isTalkingEnd)
             {
                 if (null == npc.dialogBox)
                 {
