@@ -55,6 +55,14 @@ namespace Solvenex
                 {
                     hero_list.Add(hero);
                 }
+                if (hero_list.Count == ddSystem.heros.Count && !isBeginTranslate)
+                {
+                    isBeginTranslate = true;
+                    if (PhotonNetwork.isMasterClient)
+                    {
+                        photonView.RPC("RpcTranslateToHall", PhotonTargets.All);
+                    }
+                }
             }
         }
 

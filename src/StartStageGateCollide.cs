@@ -54,6 +54,11 @@ namespace Solvenex
 				{
 					hero_list.Add(component);
 				}
+				if (!isBeginTranslate && GameSettingMgr.singleton.gameType == GameType.LocalMutilPlayer && hero_list.Count == GameSettingMgr.singleton.player_num)
+				{
+					isBeginTranslate = true;
+					RpcTranslateToHall(true, component.NetId);
+				}
 			}
 		}
 
