@@ -199,7 +199,7 @@ namespace Solvenex
             h.MaxEstimatespeed = 20.0f;
 
             float timer = 0.0f;
-            // The walk gives up after 10 seconds; if the hero never reaches the spot, it never
+            // The walk gives up after 10 seconds; if the hero never reaches the spot, it still
             // sends the arrival RPC.
             while (timer < 10.0f)
             {
@@ -236,6 +236,11 @@ namespace Solvenex
 
                 timer += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
+            }
+            if (timer >= 10.0f)
+            {
+                h_anim.idle();
+                photonView.RPC("OnEventHeroArrived", PhotonTargets.All);
             }
         }
 

@@ -227,8 +227,8 @@ namespace Solvenex
 		
 				
 				float dist = MyMath.Distance( h_to_pos , h.transform.position );
-				// A hero that never gets within 0.1 stops after 10 seconds without reporting, so
-				// the master never reaches the full arrival count.
+				// A hero that never gets within 0.1 stops after 10 seconds and reports then, so
+				// the master still reaches the full arrival count.
 				if( dist < 0.1f )
 				{
 		
@@ -242,6 +242,14 @@ namespace Solvenex
 				}
 				timer += Time.deltaTime;
 				yield return new WaitForEndOfFrame();
+			}
+			if( timer >= 10 )
+			{
+				h_anim.animator.CrossFadeInFixedTime("idle", 0.1f);
+				if( h.IsOwner )
+				{
+					photonView.RPC("OnEventHeroArrived", PhotonTargets.MasterClient);
+				}
 			}
 
 		}

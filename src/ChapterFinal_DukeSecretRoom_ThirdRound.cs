@@ -273,6 +273,11 @@ namespace Solvenex
                 timer += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
             }
+            if (timer >= 10)
+            {
+                h.ToIdleState();
+                photonView.RPC("OnEventHeroArrived", PhotonTargets.MasterClient);
+            }
         }
 
         IEnumerator AnimTimer()
