@@ -163,6 +163,7 @@ namespace Solvenex
             StartCoroutine("AnimTimer");
         }
 
+        [PunRPC]
         protected void OnEventToNewLevel()
         {
             Debug.LogWarning("OnEventToNewLevel");
