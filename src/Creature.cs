@@ -221,8 +221,9 @@ namespace Solvenex
             if (m_NoumenonTransform == null)
                 return;
 
-            foreach (Transform child in m_NoumenonTransform)
+            for (int i = m_NoumenonTransform.childCount - 1; i >= 0; i--)
             {
+                Transform child = m_NoumenonTransform.GetChild(i);
                 if (child == null)
                 {
                     continue;
@@ -2277,8 +2278,8 @@ namespace Solvenex
             string[] values = speed_duration.Split('_');
             isDashFont = true;
             dashFront_timer = 0f;
-            dashFront_speed = float.Parse(values[0]);
-            dashFront_duration = float.Parse(values[1]);
+            dashFront_speed = float.Parse(values[0], System.Globalization.CultureInfo.InvariantCulture);
+            dashFront_duration = float.Parse(values[1], System.Globalization.CultureInfo.InvariantCulture);
             if (IsOwner)
             {
                 dash_dir = Vector2.zero;

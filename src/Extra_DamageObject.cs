@@ -126,8 +126,8 @@ namespace Solvenex
         {
             isFallDownObj = true;
             string[] extraDatas = angle_endHeight.Split('_');
-            float angle = float.Parse(extraDatas[0]);
-            float endHeight = float.Parse(extraDatas[1]);
+            float angle = float.Parse(extraDatas[0], System.Globalization.CultureInfo.InvariantCulture);
+            float endHeight = float.Parse(extraDatas[1], System.Globalization.CultureInfo.InvariantCulture);
             fallDown_angle = angle;
             fallDownEnd_height = endHeight;
         }
@@ -414,7 +414,7 @@ namespace Solvenex
         {
             string[] extraDatas = number_angle.Split('_');
             int born_number = int.Parse(extraDatas[0]);
-            float born_angle = float.Parse(extraDatas[1]);
+            float born_angle = float.Parse(extraDatas[1], System.Globalization.CultureInfo.InvariantCulture);
             //===
             born_extra_number = born_number;
             born_extra_angle = born_angle;
@@ -422,7 +422,7 @@ namespace Solvenex
             if (born_extra_angle < 0) born_extra_angle = 0;
             if (extraDatas.Length > 2)//可設置飛行物件的速度
             {
-                float born_speed = float.Parse(extraDatas[2]);
+                float born_speed = float.Parse(extraDatas[2], System.Globalization.CultureInfo.InvariantCulture);
                 born_extra_speed = born_speed;
             }
         }

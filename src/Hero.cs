@@ -3931,8 +3931,8 @@ namespace Solvenex
             if (IsOwner)
             {
                 string[] array = time_amount.Split('_');
-                float shakeTime = float.Parse(array[0]);
-                float shakeAmount = float.Parse(array[1]);
+                float shakeTime = float.Parse(array[0], System.Globalization.CultureInfo.InvariantCulture);
+                float shakeAmount = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
                 if (ddSystem.camCtrl == null)
                 {
                     ddSystem.camCtrl = Camera.main.GetComponent<CameraCtrl>();
