@@ -1424,6 +1424,7 @@ namespace Solvenex
                             if (net_id_1 > net_id_2)
                             {
                                 new_index = j;
+                                net_id_1 = net_id_2;
                             }
                         }                        
                         heros[new_index].SetHeadTips(i);                        
