@@ -137,6 +137,7 @@ namespace Solvenex
         }
 
         private Texture2D m_Texture;
+        private Sprite m_Sprite;
 
         //回调函数
         private CallResult<HTML_BrowserReady_t> OnHTML_BrowserReadyCallResult;
@@ -157,7 +158,7 @@ namespace Solvenex
             {
                 // Created once from the first paint's size; a later paint of another size would
                 // not match this texture.
-                m_Texture = new Texture2D((int)pCallback.unWide, (int)pCallback.unTall, TextureFormat.RGBA32, false, true);
+                m_Texture = new Texture2D((int)pCallback.unWide, (int)pCallback.unTall, TextureFormat.BGRA32, false, true);
 
             }
 
@@ -169,7 +170,12 @@ namespace Solvenex
             m_Texture.Apply();
             // A negative rect height flips the image, since the surface rows run top-down while
             // Unity textures run bottom-up.
-            _browserImg.sprite = Sprite.Create(m_Texture, new Rect(0, 0, pCallback.unWide, -(long)pCallback.unTall), new Vector2(0, 0));
+            if (m_Sprite != null)
+            {
+                Destroy(m_Sprite);
+            }
+            m_Sprite = Sprite.Create(m_Texture, new Rect(0, 0, pCallback.unWide, -(long)pCallback.unTall), new Vector2(0, 0));
+            _browserImg.sprite = m_Sprite;
         }
 
         private void Update()
@@ -202,7 +208,7 @@ namespace Solvenex
             // Two clicks within 0.15 seconds count as a double click.
             if (Time.realtimeSinceStartup - _lastClickTime < 0.15)
             {
-                SteamHTMLSurface.MouseDoubleClick(_browser, eventData.button);
+                SteamHTMLSurface.MouseDoubleClick(_browser, (EHTMLMouseButton)eventData.button);
             }
             _lastClickTime = Time.realtimeSinceStartup;
         }
@@ -212,14 +218,14 @@ namespace Solvenex
         {
             if (_browser == HHTMLBrowser.Invalid)
                 return;
-            SteamHTMLSurface.MouseUp(_browser, eventData.button);
+            SteamHTMLSurface.MouseUp(_browser, (EHTMLMouseButton)eventData.button);
         }
 
         void IPointerDownHandler.OnPointerDown(PointerEventData eventData)
         {
             if (_browser == HHTMLBrowser.Invalid)
                 return;
-            SteamHTMLSurface.MouseDown(_browser, eventData.button);
+            SteamHTMLSurface.MouseDown(_browser, (EHTMLMouseButton)eventData.button);
         }
         #endregion
     }

@@ -215,8 +215,8 @@ namespace Steamworks
         public static void LoadURL(HHTMLBrowser unBrowserHandle, string pchURL, string pchPostData) { }
         public static void MouseMove(HHTMLBrowser unBrowserHandle, int x, int y) { }
         public static void MouseWheel(HHTMLBrowser unBrowserHandle, int nDelta) { }
-        public static void MouseDown(HHTMLBrowser unBrowserHandle, Enum eMouseButton) { }
-        public static void MouseUp(HHTMLBrowser unBrowserHandle, Enum eMouseButton) { }
-        public static void MouseDoubleClick(HHTMLBrowser unBrowserHandle, Enum eMouseButton) { }
+        public static void MouseDown(HHTMLBrowser unBrowserHandle, EHTMLMouseButton eMouseButton) { }
+        public static void MouseUp(HHTMLBrowser unBrowserHandle, EHTMLMouseButton eMouseButton) { }
+        public static void MouseDoubleClick(HHTMLBrowser unBrowserHandle, EHTMLMouseButton eMouseButton) { }
     }
 }
