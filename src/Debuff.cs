@@ -151,12 +151,13 @@ namespace Solvenex
                 if (!isOver)
                 {
                     duration_timer += Time.deltaTime;
-                    // Strict comparison, so expiry deals one last takeEffect before ending; that
-                    // frame may also fire an interval tick, giving two effects.
+                    // Strict comparison, so expiry deals one last takeEffect before ending; no
+                    // interval tick follows on that frame.
                     if (duration_timer > debuffInfo.duration_time)
                     {
                         takeEffect();//最后一下伤害
                         debuffOver();
+                        return;
                     }
 
                     takeEffect_timer += Time.deltaTime;
