@@ -126,7 +126,10 @@ namespace Solvenex
                             _noumonentForShow = hero.ShowTransform;
                             TakeEffect_ANIM_0();
 
-                            hero.IgnoreInput(true);
+                            if (_isTrigger)
+                            {
+                                hero.IgnoreInput(true);
+                            }
                         }
                         else if (creature is Monster)
                         {
