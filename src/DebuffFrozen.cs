@@ -384,12 +384,11 @@ namespace Solvenex
                 // half. For example, r = 0.5 gives π/6, so the timer starts one sixth of the way
                 // through _jumpTime.
                 float powerAngle = Mathf.Asin((lowestBodyHeight - origin_body_height) / (maxBodyHight - origin_body_height));
-                // On the falling half the phase is shifted by π/2 so the arc continues downward.
-                // This is not the mirror angle π − asin(r), so the height right after the freeze
-                // can differ from the frozen pose.
+                // On the falling half the phase is mirrored to π − asin(r), so the arc continues
+                // downward from the frozen pose.
                 if (!isUpHill)
                 {
-                    powerAngle += Mathf.PI / 2;
+                    powerAngle = Mathf.PI - powerAngle;
                 }
                 _jumpTimer = (powerAngle / Mathf.PI) * _jumpTime;
 

@@ -444,11 +444,11 @@ namespace Solvenex
                 // unit jump lands in 0.4 s.
                 _jumpTime = Mathf.Clamp01(_jumpHeight / 1.0f);
                 // Maps the current height to a phase of the sine arc; e.g. halfway up gives
-                // asin(0.5) = PI/6, and a falling pose adds PI/2.
+                // asin(0.5) = PI/6, and a falling pose mirrors it to PI minus that phase.
                 float angle = Mathf.Asin((origin_y - body_y) / (max_y - body_y));
                 if (!is_grow_stage)
                 {
-                    angle += Mathf.PI / 2;
+                    angle = Mathf.PI - angle;
                 }
 
                 // Converts the phase to elapsed time so the stone body continues the jump from
