@@ -96,15 +96,15 @@ namespace Solvenex
 
                     timer = Time.time + interval_time;
 
-                    // Characters whose clean-text position lies in [list[k], list[k+1]) are
+                    // Characters whose clean-text position lies in [list[2k], list[2k+1]) are
                     // wrapped in colorList[k], one tag pair per character, so partly typed text
                     // never has an unclosed tag. For "a<color=red>bc</color>d" the list is [1,3]:
                     // b and c are red, and reaching d advances the colour index.
-                    if ((color_index < colorTextIndexList.Count) && (currentIndex >= colorTextIndexList[color_index]) && (color_index + 1 < colorTextIndexList.Count) && (currentIndex < colorTextIndexList[color_index + 1]))
+                    if ((color_index * 2 < colorTextIndexList.Count) && (currentIndex >= colorTextIndexList[color_index * 2]) && (color_index * 2 + 1 < colorTextIndexList.Count) && (currentIndex < colorTextIndexList[color_index * 2 + 1]))
                     {
                         contentText.text += ("<color=" + colorList[color_index] + ">" + content[currentIndex] + "</color>");
                     }
-                    else if ((color_index + 1 < colorTextIndexList.Count) && (currentIndex >= colorTextIndexList[color_index + 1]))
+                    else if ((color_index * 2 + 1 < colorTextIndexList.Count) && (currentIndex >= colorTextIndexList[color_index * 2 + 1]))
                     {
                         contentText.text += content[currentIndex];
                         color_index++;
