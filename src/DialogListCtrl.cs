@@ -107,7 +107,7 @@ namespace Solvenex
 
         /// <summary>
         /// Builds the saved list as the fixed first phrase followed by each field's text, and
-        /// writes it only when it differs from the language defaults.
+        /// writes it when it differs from the language defaults or a saved list already exists.
         /// </summary>
         public void SaveDialog()
         {
@@ -136,14 +136,14 @@ namespace Solvenex
                     break;
                 }
             }
-            if (diff_dialog)
+            if (diff_dialog || GameDataPersistance.IsHadSaveDialog())
             {
                 Debug.Log("DialogList Change");
                 for (int i = 0; i < dialog_list.Count; i++)
                 {
                     string re_str = dialog_list[i];
-                    // Filtering runs only on changed lists, so a list equal to the defaults is
-                    // never filtered or saved.
+                    // Filtering runs only on lists that are written, so a list equal to the defaults
+                    // with no earlier save is never filtered or saved.
                     re_str = NetworkMgr.sensitiveWordFilter.FilterSensitiveWord_Chat(re_str, NetworkMgr.gameLobbyCtrl.UniqueId);
                     dialog_list[i] = re_str;
                 }
