@@ -152,8 +152,8 @@ namespace Solvenex
         {
             if (current_index == 0)
             {
-                yes_text_obj.GetComponentInChildren<Image>().enabled = false;
-                no_text_obj.GetComponentInChildren<Image>().enabled = true;
+                yes_text_obj.GetComponentInChildren<Image>(true).enabled = false;
+                no_text_obj.GetComponentInChildren<Image>(true).enabled = true;
             }
             else
             {
