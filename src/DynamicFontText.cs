@@ -40,6 +40,11 @@ namespace Solvenex
                 case GameLanguage.SimplifiedChinese:
                 case GameLanguage.Japanese:
                     changedFont.characterInfo = null;
+                    if (chineseTxt == null)
+                    {
+                        TextAsset txt = Resources.Load("UI/chinese") as TextAsset;
+                        chineseTxt = txt.ToString();
+                    }
                     changedFont.RequestCharactersInTexture(chineseTxt);
                     isDirty = true;
                     dirtyFont = changedFont;
