@@ -93,7 +93,9 @@ namespace Solvenex
 			{
 				if (index / 100 > 0)
 				{
-					SetAttributeByIndex(index / 100, value, infos[i].GetValue(obj));
+					object child = infos[i].GetValue(obj);
+					SetAttributeByIndex(index / 100, value, child);
+					infos[i].SetValue(obj, child);
 				}
 				else
 				{
