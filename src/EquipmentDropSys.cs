@@ -32,7 +32,10 @@ namespace Solvenex
 			//取得掉落指定装备,并掉落
 			Equipment equip = loadFromEquipmentMgr(mv);
 
-			DropItem(equip, mv.position);
+			if (null != equip)
+			{
+				DropItem(equip, mv.position);
+			}
 			return equip;
 		}
 
