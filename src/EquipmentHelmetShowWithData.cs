@@ -54,7 +54,7 @@ namespace Solvenex
 				yield return new WaitForEndOfFrame();
 
 				//如果数据没有初始化就看不到有装备的
-				while (!ddSystem.photonView.isActived)
+				while (ddSystem != null && !ddSystem.photonView.isActived)
                 {
 					yield return new WaitForSeconds(0.1f);
 				}
