@@ -253,7 +253,7 @@ namespace Solvenex
                     }
                 }
 
-                if (!unLock_list.Contains(temp))
+                if (temp != null && !unLock_list.Contains(temp))
                 {
                     unLock_list.Add(temp);
                 }
@@ -324,7 +324,7 @@ namespace Solvenex
                     }
                 }
 
-                if (!unLock_list.Contains(tmpEquip))
+                if (tmpEquip != null && !unLock_list.Contains(tmpEquip))
                 {
                     unLock_list.Add(tmpEquip);
                 }
@@ -1141,8 +1141,12 @@ namespace Solvenex
             int index = UnityEngine.Random.Range(0, result_list.Count);
 
             // Rerolls until the picked name is not in except_list. If every entry in result_list
-            // is excluded, this loops forever. A null except_list throws here, because Count was
+            // is excluded, nothing is spawned. A null except_list throws here, because Count was
             // already checked above.
+            if (result_list.TrueForAll(e => except_list.Contains(e.itemName)))
+            {
+                return equip;
+            }
             while (except_list.Contains(result_list[index].itemName))
             {
                 index = UnityEngine.Random.Range(0, result_list.Count);
@@ -1295,8 +1299,11 @@ namespace Solvenex
                 }
             }
 
-            // If no Cthulhu weapon is droppable or unlocked, lst is empty and the indexing below
-            // throws.
+            // If no Cthulhu weapon is droppable or unlocked, lst is empty and nothing is spawned.
+            if (lst.Count == 0)
+            {
+                return equip;
+            }
             int itemIndex = UnityEngine.Random.Range(0, lst.Count);
 
             EntityToken token = new EntityToken();
@@ -1622,8 +1629,12 @@ namespace Solvenex
                 }
             }
 
-            // Nothing guards an empty result_list. Range(0, 0) returns 0, and indexing the empty
-            // list then throws. A rule not listed above keeps the LIGHT category.
+            // An empty result_list returns null without spawning. A rule not listed above keeps
+            // the LIGHT category.
+            if (result_list.Count == 0)
+            {
+                return null;
+            }
             int index = UnityEngine.Random.Range(0, result_list.Count);
 
             Equipment equip = null;
