@@ -272,7 +272,7 @@ namespace Solvenex
                     }
                     else
                     {
-                        m_random_seed = Random.Range(-2147483647, 2147483646);
+                        photonView.RPC("OnEventChangeExtraSeed", PhotonTargets.All, Random.Range(-2147483647, 2147483646));
                     }
                     var hero = GetComponent<HeroBase>();
                     if (hero != null)
