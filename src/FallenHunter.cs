@@ -11,6 +11,9 @@ namespace Solvenex
         [System.NonSerialized]
         public int back2defenceIdle_times = 0;
 
+        // Speed currently added to m_baseMoveSpeed by gear
+        private float m_gearSpeedBonus = 0.0f;
+
         [PunRPC]
         protected void RpcBornSmoke(Vector3 pos)
         {
@@ -226,7 +229,17 @@ namespace Solvenex
 
             // Speed bonuses are in tenths. A total of 15 from gear adds 1.5 to the base move
             // speed.
-            m_baseMoveSpeed += ((float)trans_speed / 10.0f);
+            m_baseMoveSpeed -= m_gearSpeedBonus;
+            m_gearSpeedBonus = ((float)trans_speed / 10.0f);
+            m_baseMoveSpeed += m_gearSpeedBonus;
+        }
+
+        public override Equipment ChangeArmor(Equipment newArmor)
+        {
+            // ChangeArmor's ResetHardValueByArmor sets a new base speed, which holds no gear bonus
+            // to take off.
+            m_gearSpeedBonus = 0.0f;
+            return base.ChangeArmor(newArmor);
         }
 
         /// <summary>
