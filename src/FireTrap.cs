@@ -48,8 +48,9 @@ namespace Solvenex
 				// their sequence.
 				Random.State old_state = Random.state;
 				Random.InitState (seed);
-				yield return new WaitForSeconds (Random.Range (0, 6f));
+				float delay = Random.Range (0, 6f);
 				Random.state = old_state;
+				yield return new WaitForSeconds (delay);
 			} else {
 				yield return new WaitForSeconds (start_delay);
 			}

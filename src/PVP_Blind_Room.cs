@@ -69,11 +69,13 @@ namespace Solvenex
             // The seed comes from the synced seed for scene name plus object name, so every client
             // rolls the same blind decision for this room.
             int random_seed = ddSystem.GetSyncSeed(SceneManager.GetActiveScene().name + "." + transform.name);
-            // The global Unity random state is saved here and restored at the end so the seeded
-            // roll does not change random streams used elsewhere.
+            // The global Unity random state is saved here and restored right after the roll so the
+            // seeded roll does not change random streams used elsewhere.
             UnityEngine.Random.State old_seed = UnityEngine.Random.state;
             UnityEngine.Random.InitState(random_seed);
-            if (UnityEngine.Random.Range(0,100) <= possible)
+            bool is_blind_roll = UnityEngine.Random.Range(0,100) <= possible;
+            UnityEngine.Random.state = old_seed;
+            if (is_blind_roll)
             {
                 isBlind = true;
                 // Waits until every expected hero is present, since the cover needs their
@@ -116,10 +118,6 @@ namespace Solvenex
                 isBlind = false;
                 isOver = true;
             }
-            // This runs after the waits, so the seeded state stays global across those frames and
-            // other random calls made meanwhile use it.
-            UnityEngine.Random.state = old_seed;
-
         }
 
         IEnumerator BlindOverProcess()
