@@ -178,10 +178,12 @@ namespace Solvenex
 			}
 			
 			// 清除已经不存在的角色状态
-			foreach (UICharacterStatus chara_status in chara_status_list.Values) {
+			foreach (string key in new List<string>(chara_status_list.Keys)) {
+				UICharacterStatus chara_status = chara_status_list[key];
 				Hero h = chara_status.owner;
 				if (h == null) {
 					GameObject.Destroy(chara_status.gameObject);
+					chara_status_list.Remove(key);
 				}
 			}
 		}
@@ -201,8 +203,8 @@ namespace Solvenex
 				GameObject.Destroy(chara_status.gameObject);
 			}
 			chara_status_list.Clear();
-			// The counter resets to 0 here, while the relayout above starts it at 1.
-			player_num = 0;
+			// The counter resets to 1 here, as the relayout above starts it at 1.
+			player_num = 1;
 		}
 
         public bool IsShowGameUI() {
