@@ -39,10 +39,13 @@ namespace Solvenex
             for (int i = 0; i < genius_list.Count; i++)
             {
                 Dictionary<string, object> ge = genius_list[i] as Dictionary<string, object>;
-                // The saved index is the talent's sibling position in this tree; here it is not
-                // bounds-checked, unlike in SetTreeInfo.
+                // The saved index is the talent's sibling position in this tree; indices outside
+                // the tree are skipped, as in SetTreeInfo.
                 int index = Convert.ToInt32(ge["index"]);
-                soul_num += transform.GetChild(index).GetComponent<Genius>().RecoverToSoul(genius_list[i]);
+                if (transform.childCount > index)
+                {
+                    soul_num += transform.GetChild(index).GetComponent<Genius>().RecoverToSoul(genius_list[i]);
+                }
             }
 
             return soul_num;
