@@ -32,7 +32,7 @@ namespace Solvenex
 
         void Update()
         {
-            if (Input.GetKeyDown(KeyCode.X))
+            if (PhotonNetwork.isMasterClient && props.isPickup && Input.GetKeyDown(KeyCode.X))
             {
                 StartEarthquake();
             }
