@@ -4339,7 +4339,7 @@ namespace Solvenex
             p.GetWithoutPickOnServer(NetId);
             if (!isUse)
             {
-                yield return null;
+                yield break;
             }
             while (!bagSystem.IsInItemList(p))
             {
