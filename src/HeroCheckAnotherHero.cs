@@ -59,9 +59,9 @@ namespace Solvenex
             if (!m_hero.IsAlive)
                 return;
 
-            // Keeps the first target until it is cleared, so a second shadow in range never
+            // Keeps the first target while it is still down, so a second shadow in range never
             // replaces it.
-            if (m_hero.AnotherDyingHero != null)
+            if (m_hero.AnotherDyingHero != null && !m_hero.AnotherDyingHero.IsAlive)
                 return;
 
             if (other.gameObject.CompareTag("hero_shadow"))
