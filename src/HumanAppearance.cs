@@ -424,10 +424,13 @@ namespace Solvenex
 
 		private void CmdChangeAppearance(int dna)
 		{
-			// Clearing the flag makes Update rebuild the look with the new DNA once a seed is
-			// present.
-			isSetupAppearance = false;
+			// Builds the look at once with the new DNA; setting the flag keeps Update from
+			// replacing it with the seed.
+			isSetupAppearance = true;
 			DNA = dna;
+			var rnd_seed = Random.state;
+			setupAppearance();
+			Random.state = rnd_seed;
 		}
 
 		public void ShowWeapon()
