@@ -124,7 +124,7 @@ namespace Game.Tests
             Assert.Equal(2, PhotonNetwork.playerList.Length);
             TestServer.Until(() => SteamMatchmaking.GetNumLobbyMembers(((SteamGameLobbyCtrl)NetworkMgr.gameLobbyCtrl).LobbyID) == 2, "her Steam lobby joined");
             List<string> his = bob.Run("show UI_Root/GameRoomUI");
-            Assert.Contains("[show] UI_Root/GameRoomUI/room_name: room name : room one", his);
+            Assert.Contains("[show] UI_Root/GameRoomUI/room_name: Room Name : Room One", his);
             Assert.Contains("[show] UI_Root/GameRoomUI/player_0/nick_name: Player", his);
             Assert.Contains("[show] UI_Root/GameRoomUI/player_1/nick_name: Bob", his);
         }

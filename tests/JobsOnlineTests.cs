@@ -122,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(0, PhotonNetwork.room.CustomProperties["m"]);
             Assert.True(PhotonNetwork.room.IsVisible);
             Assert.True(UIMgr.Instance.gameRoomUI.gameObject.activeSelf);
-            Assert.Equal("room name : room one", UIMgr.Instance.gameRoomUI.room_name_text.text);
+            Assert.Equal("Room Name : Room One", UIMgr.Instance.gameRoomUI.room_name_text.text);
         }
 
         [Fact]

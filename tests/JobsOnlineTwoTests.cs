@@ -29,7 +29,7 @@ namespace Game.Tests
         {
             OtherStart alice = AliceInLobby();
             alice.Run(CreateRoomKeys(room, isPrivate));
-            Assert.Contains("[show] UI_Root/GameRoomUI/room_name: room name : " + room.ToLower(), alice.Run("show UI_Root/GameRoomUI/room_name"));
+            Assert.Contains("[show] UI_Root/GameRoomUI/room_name: Room Name : " + room, alice.Run("show UI_Root/GameRoomUI/room_name"));
             return alice;
         }
 
@@ -45,7 +45,7 @@ namespace Game.Tests
             UIGameLobby lobby = OpenLobby();
 
             // The list fetched as the lobby opened shows her room: one player of four.
-            Assert.Equal("room one", FirstListedRoom(lobby));
+            Assert.Equal("Room One", FirstListedRoom(lobby));
             Assert.Equal("1 / 4", Text(lobby.GetComponentInChildren<UILobbyRoomUnit>(), "num"));
 
             Run("press RightArrow", "press Return", "press Return", "frames 60");   // into the list; its join prompt opens on Join
@@ -97,7 +97,7 @@ namespace Game.Tests
                 Assert.Single(PhotonNetwork.playerList);
                 Assert.False(UIMgr.Instance.gameRoomUI.player_list[1].IsHadPlayer());
                 // The room goes on: Alice, back in the lobby, finds it in the list.
-                Assert.Contains(alice.Run("show UI_Root"), line => line.EndsWith("/room_0/name: room one"));
+                Assert.Contains(alice.Run("show UI_Root"), line => line.EndsWith("/room_0/name: Room One"));
             }
             finally
             {

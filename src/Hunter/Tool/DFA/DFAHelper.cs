@@ -99,14 +99,13 @@ namespace Hunter.Tool.DFA
         public string Filter(string content)
         {
             if (content == string.Empty) return string.Empty;
-            content = ToDBC(content);
-            contentData = content;
+            contentData = ToDBC(content);
             char[] newContent = content.ToCharArray();
 
             for (int i = 0; i < newContent.Length; i++)
             {
                 m_content_index = i;
-                char c = content[i];
+                char c = contentData[i];
                 if (lexiconDict.ContainsKey((int)c))
                 {
                     InitialGroup checkGroup = lexiconDict[(int)c];
