@@ -8,6 +8,7 @@ namespace  Solvenex{
 		private float speedDownTimer;
 		private bool isStart;
 		private float old_percnet = 1f;
+		private float animSpeedTaken = 0f;	//实际减少的动画速度
         public GameObject sleep_prefab;
         private GameObject sleep_obj;
 
@@ -28,6 +29,7 @@ namespace  Solvenex{
 				isStart = true;
 				owner.IsCanRun = false;
 				old_percnet = 1f;
+				animSpeedTaken = 0f;
 				speedDownTimer = 0;
 			}
 		}
@@ -56,12 +58,14 @@ namespace  Solvenex{
 				// frame is applied, for example 1 to 0.707 at 1.5 s, so other modifiers are kept.
 				float p = Mathf.Cos(speedDownTimer/speedDownInterval * Mathf.PI * 0.5f);
 				owner.moveSpeed_factor += p - old_percnet;
+				float animBefore = owner.AnimatorSpeed;
 				owner.changeAnimSpeedFactor(owner.AnimatorSpeed + p - old_percnet);
 				// Animation speed is clamped at 0.5, so the hero never freezes visually even while
 				// movement reaches 0.
 				if(owner.AnimatorSpeed <= 0.5f){
 					owner.changeAnimSpeedFactor(0.5f);
 				}
+				animSpeedTaken += animBefore - owner.AnimatorSpeed;
 				old_percnet = p;
 			}
 			// Being knocked down wakes the hero. isStop keeps this from running more than once.
@@ -80,7 +84,7 @@ namespace  Solvenex{
 			if(isStart){
 				Debug.Log(old_percnet);
 				owner.moveSpeed_factor += 1 - old_percnet;
-				owner.changeAnimSpeedFactor(owner.AnimatorSpeed + 1 - old_percnet);
+				owner.changeAnimSpeedFactor(owner.AnimatorSpeed + animSpeedTaken);
 			}
             if(sleep_obj != null)
             {
@@ -112,7 +116,7 @@ namespace  Solvenex{
 			isStop = true;
 			base.StopEffect();
 				owner.moveSpeed_factor += 1 - old_percnet;
-				owner.changeAnimSpeedFactor(owner.AnimatorSpeed + 1 - old_percnet);
+				owner.changeAnimSpeedFactor(owner.AnimatorSpeed + animSpeedTaken);
 				owner.IsCanRun = true;
 				owner.IgnoreInput(false);
             if (sleep_obj != null)
