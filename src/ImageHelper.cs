@@ -1,5 +1,7 @@
 using System.Collections;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,10 +22,10 @@ public class ImageHelper
             path = "http://" + url;
         }
 
-        // The cache file is named after the last path segment of the URL, so two URLs that end
-        // alike share one cached file.
+        // The cache file is named after the last path segment of the URL plus a hash of the
+        // whole URL, so two URLs that end alike get separate cached files.
         string[] strings = url.Split('/');
-        string fileName = strings[strings.Length - 1];
+        string fileName = strings[strings.Length - 1] + "_" + UrlHash(url);
 
         //防止文件名太长，保存不了
         int lengthLimit = 100;
@@ -68,6 +70,18 @@ public class ImageHelper
         if (action != null)
         {
             action(m_sprite);
+        }
+    }
+
+    private static string UrlHash(string url)
+    {
+        using (MD5 md5 = MD5.Create())
+        {
+            byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(url));
+            StringBuilder sb = new StringBuilder();
+            foreach (byte b in hash)
+                sb.Append(b.ToString("x2"));
+            return sb.ToString();
         }
     }
 
