@@ -229,7 +229,7 @@ namespace Solvenex
 			menu_key_mapping.Add(default(BindingKey));
 			
 			if (key_mapping.Count > 60) {				
-				// Menu.Count is 45 here, so slot 45 copies key_mapping[45], the same slot
+				// Menu.Count is 46 here, so slot 46 copies key_mapping[46], the same slot
 				// SaveKeyMapping updates.
 				menu_key_mapping.Add(key_mapping[menu_key_mapping.Count]);
 			}
@@ -278,7 +278,7 @@ namespace Solvenex
 				key_mapping.Add(key);
 			}
 			menu_key_mapping[15] = key_mapping[15];
-			menu_key_mapping[45] = key_mapping[45];//非搓招按键
+			menu_key_mapping[46] = key_mapping[46];//非搓招按键
 			SaveBinding();
 		}
 		
