@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using InControl;
 
@@ -332,18 +333,18 @@ namespace Solvenex{
 
 		private void EndChangeKey(Sprite sprite) {
 			// A d-pad key chosen for any action clears bindings[1] on the matching direction
-			// action (0-3). This assumes those four entries carry a second binding slot.
+			// action (0-3), when that entry carries a second binding slot.
 			if(inputKey == InputControlType.DPadUp || inputKey == InputControlType.DPadDown || inputKey == InputControlType.DPadLeft || inputKey == InputControlType.DPadRight) {
-				if(inputKey == InputControlType.DPadUp) {
+				if(inputKey == InputControlType.DPadUp && key_mapping[0].bindings.Count() > 1) {
 					key_mapping[0].bindings[1] = 0;
 				}
-				if(inputKey == InputControlType.DPadDown) {
+				if(inputKey == InputControlType.DPadDown && key_mapping[1].bindings.Count() > 1) {
 					key_mapping[1].bindings[1] = 0;
 				}
-				if(inputKey == InputControlType.DPadLeft) {
+				if(inputKey == InputControlType.DPadLeft && key_mapping[2].bindings.Count() > 1) {
 					key_mapping[2].bindings[1] = 0;
 				}
-				if(inputKey == InputControlType.DPadRight) {
+				if(inputKey == InputControlType.DPadRight && key_mapping[3].bindings.Count() > 1) {
 					key_mapping[3].bindings[1] = 0;
 				}
 				key_mapping[current_index] = new BindingKey(new int[]{ (int)inputKey });
