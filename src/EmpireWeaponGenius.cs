@@ -12,7 +12,8 @@ namespace Solvenex
     public override void TakeEffect(Hero h)
     {
       base.TakeEffect(h);
-      // Level must be at least 1; the list holds one chance per level.
+      // The list holds one chance per level; level 0 gives none.
+      if (Level == 0) return;
       h.getImperialWeaponProb = getWeaponProb[Level - 1];
     }
   }

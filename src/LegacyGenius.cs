@@ -49,8 +49,8 @@ namespace Solvenex
             geniusMgr.recover_soul_percent = 100 - Level * soul_recover_percent;
 
             int new_level = Level <= MaxLevel ? Level : MaxLevel;
-            // At level 0 the index is -1.
-            geniusMgr.recover_mini_soul = recover_mini_soul[new_level - 1];
+            // At level 0 the floor comes from the first entry, as in Start.
+            geniusMgr.recover_mini_soul = recover_mini_soul[new_level > 0 ? new_level - 1 : 0];
 
         }
 

@@ -20,7 +20,8 @@ namespace Solvenex
         {
             base.TakeEffect(h);
 
-            // Levels past the list length reuse the last entry, but Level 0 would still index -1.
+            // Level 0 gives no bonus; levels past the list length reuse the last entry.
+            if (Level == 0) return;
             int use_level = Level > tool_damage_factor.Count ? tool_damage_factor.Count : Level;
             // An entry of 20 gives a factor of 1.2.
             h.actPropsDamageFactor = (tool_damage_factor[use_level - 1] / 100.0f) + 1;
