@@ -24,8 +24,13 @@ namespace Solvenex
 			{
 				avatar_image.sprite = sprite;
 			}
+			else
+			{
+				avatar_image.sprite = null;
+			}
 			// Avatar data may arrive after the slot is shown, so it is retried once after 3
 			// seconds if no sprite is set.
+			StopAllCoroutines();
 			StartCoroutine(DelayCheckAvatar(player_index));
 		}
 
