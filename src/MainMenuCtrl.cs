@@ -47,6 +47,7 @@ namespace Solvenex
                 {
                     GameDataPersistance.SavePlatformGameSettingLanguage(nowPlatformGameSettingLanguage);
                     GameSettingMgr.singleton.SpecialSetLanguage(nowPlatformGameSettingLanguage);
+                    GameSettingMgr.singleton.Save();
                 }
             }
         }
