@@ -47,7 +47,7 @@ namespace Solvenex
                 return;
             }
             this.transform.localPosition = this.props.owner.transform.localPosition;
-            // When the last charge is gone the factor is divided by 20 once, undoing the last
+            // When the last charge is gone the factor is divided by 20 once, undoing the single
             // multiply; m_isSetAttack keeps it from happening again.
             if (m_withStandTimes < 1)
             {
@@ -201,7 +201,11 @@ namespace Solvenex
             {
                 m_withStandTimes--;
                 this.props.curValue = m_withStandTimes;
-                props.owner.beAttacked_hardValue_factor *= 20;
+                if (m_isSetAttack)
+                {
+                    m_isSetAttack = false;
+                    props.owner.beAttacked_hardValue_factor *= 20;
+                }
                 props.owner.ResetHardValueByArmor();
                 props.owner.SetIsCanBeAttacked(false);
                 if (this.props.owner.IsOwner)
@@ -222,9 +226,8 @@ namespace Solvenex
 
         void AddWithStandTimes()
         {
-            // The cap is 3 here, not m_maxWithStandTimes, so a different max goes out of step with
-            // bone_list.
-            if (m_withStandTimes < 3)
+            // The cap is m_maxWithStandTimes, so charges stay in step with bone_list.
+            if (m_withStandTimes < m_maxWithStandTimes)
             {
                 m_withStandTimes++;
                 this.props.curValue = m_withStandTimes;
