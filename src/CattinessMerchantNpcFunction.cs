@@ -270,7 +270,7 @@ namespace Solvenex
             if (false == endChoiceDialog)
             {
                 isHadChoiceDialog = true;
-                if (npc.dialogBox.isTalkingEnd)
+                if (null == npc.dialogBox || npc.dialogBox.isTalkingEnd)
                 {
                     int price = GetPrice();
                     string priceStr = price.ToString();

@@ -253,9 +253,8 @@ namespace Solvenex
             if (!endChoiceDialog)
             {
                 isHadChoiceDialog = true;
-                // Here npc.dialogBox is assumed to exist, since an earlier line has normally
-                // opened it.
-                if (npc.dialogBox.isTalkingEnd)
+                // With no first-meet lines the first talk has no dialog box yet.
+                if (null == npc.dialogBox || npc.dialogBox.isTalkingEnd)
                 {
                     // The current price goes into placeholder {0}. For example, with PriceIndex 1
                     // and a list of [100, 200] it shows 200 before any discount.

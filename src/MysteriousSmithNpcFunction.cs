@@ -256,7 +256,7 @@ public class MysteriousSmithNpcFunction : NpcFunction
 		if (endChoiceDialog == false) 
 		{
 			isHadChoiceDialog = true;//已经进入过此对话
-			if(npc.dialogBox.isTalkingEnd)
+			if(null == npc.dialogBox || npc.dialogBox.isTalkingEnd)
 			{
 				int price = GetPrice();
 				string priceText = price.ToString();
