@@ -129,9 +129,12 @@ namespace Solvenex
                     AlchemistNpcFunction a = npc3.GetComponent<AlchemistNpcFunction>();
                     if (layer == GeniusLayer.Layer_1)
                     {
-                        // Layer 1 gives a potion even at level 0, because base does not check
+                        // Layer 1 gives a potion only once learned, because base does not check
                         // Level.
-                        a.AddGivePotion(h, 1);
+                        if (Level > 0)
+                        {
+                            a.AddGivePotion(h, 1);
+                        }
                     }
                     else if (layer == GeniusLayer.Layer_2)
                     {
