@@ -97,6 +97,9 @@ namespace Solvenex
                 taskList = temp;
             }
 
+            intro_2.gameObject.SetActive(true);
+            intro_3.gameObject.SetActive(true);
+
             // Counts of 1 and 2 hide the unused slots; any other count, including 0, reads three
             // entries.
             if (taskList.Count == 1)
