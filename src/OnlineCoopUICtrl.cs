@@ -133,16 +133,16 @@ namespace Solvenex
                 if (PhotonNetwork.PhotonServerSettings.HostType == ServerSettings.HostingOption.SelfHosted)
                 {
                     PunGameLobbyCtrl.StopPhoton();
-                }
 
-                while (PhotonNetwork.connected)
-                {
-                    yield return new WaitForEndOfFrame();
+                    while (PhotonNetwork.connected)
+                    {
+                        yield return new WaitForEndOfFrame();
+                    }
                 }
 
                 PhotonNetwork.PhotonServerSettings.HostType = ServerSettings.HostingOption.BestRegion;
 
-                // Once the wait above has finished, connected is false, so ConnectToRegion is
+                // After a self-hosted stop, connected is false, so ConnectToRegion is
                 // taken and OnPhoton_ConnectionMaster then joins the room.
                 if (PhotonNetwork.connected)
                 {
@@ -226,6 +226,7 @@ namespace Solvenex
         public void OfflineJoinRoom()
         {
             PunGameLobbyCtrl.isOtherExitGame = false;
+            RegisterCallBack();
             StartCoroutine("DelayStartOfflineJoinRoom");
             // Gives up after 15 seconds if no room has been joined.
             StartCoroutine("CheckReConnectedTimer");
