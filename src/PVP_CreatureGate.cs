@@ -101,7 +101,18 @@ namespace Solvenex
         // Update is called once per frame
         void LateUpdate()
         {
-            // First pass registers newly caught creatures so every entry has renderer and alpha
+            for (int i = creature_list.Count - 1; i >= 0; i--)
+            {
+                int gone_netID = creature_list[i];
+                if (PhotonView.Find(gone_netID) == null)
+                {
+                    creature_spriteRenderer_list.Remove(gone_netID);
+                    creature_spriteRenderer_alpha.Remove(gone_netID);
+                    creature_list.RemoveAt(i);
+                }
+            }
+
+            // The registration pass handles newly caught creatures so every entry has renderer and alpha
             // data before the move pass reads them.
             for (int i = 0; i < creature_list.Count; i++)
             {
