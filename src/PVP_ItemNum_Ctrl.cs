@@ -81,9 +81,9 @@ public class PVP_ItemNum_Ctrl : MonoBehaviour
     {
         for (int i = 0; i < itemList.Count; i++)
         {
-            // Keeps indices 0 to playerNum, one more item than players; with 2 players, indices 3
+            // Keeps indices 0 to playerNum - 2, one fewer item than players; with 2 players, indices 1
             // and up go.
-            if (itemList[i] != null && i >= playerNum + 1)
+            if (itemList[i] != null && i >= playerNum - 1)
             {
                 if (PhotonNetwork.isMasterClient)
                     PhotonNetwork.Destroy(itemList[i]);
