@@ -79,6 +79,13 @@ namespace Solvenex
 			born_min_count ++;
 			born_max_count += 2;
 			stone_damage += 10;
+			photonView.RPC("RpcSetStoneDamage", PhotonTargets.Others, stone_damage);
+		}
+
+		[PunRPC]
+		private void RpcSetStoneDamage(int damage)
+		{
+			stone_damage = damage;
 		}
 
 		IEnumerator BornTimer(int born_count)
