@@ -164,7 +164,8 @@ namespace Solvenex
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
             yield return new WaitForEndOfFrame();
-            ddSystem.inputCtrl.inputLayer = InputController.InputLayer.PauseMenu;
+            if (isShow)
+                ddSystem.inputCtrl.inputLayer = InputController.InputLayer.PauseMenu;
         }
 
 
