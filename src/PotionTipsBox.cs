@@ -57,6 +57,7 @@ namespace Solvenex
             tip_text.color = Color.white;
             isShowIntro = true;
             showIntroTimer = showIntroTime;
+            hideIntroTimer = 0;
         }
 
         public void Hide()
