@@ -829,10 +829,10 @@ namespace Solvenex
 						heroData.recordIndex = ddSystem.gameDataMgr.recordMgr_list [i].record_index;
 						// While the stage is not cleared, the bag goes back by the souls gained
 						// since the last save, so souls count only once the stage is cleared. With
-						// 12 in the bag and 10 saved, AddSoul gets 2.
+						// 12 in the bag and 10 saved, AddSoul gets -2.
 						if (!this.IsKillMonster) {
 							int cur_soul = bag.GetSoul ();
-							int delta_soul = cur_soul - heroData.soulNum;
+							int delta_soul = heroData.soulNum - cur_soul;
 							bag.AddSoul (delta_soul);
 						} else {
 							heroData.soulNum = bag.GetSoul ();
