@@ -1052,12 +1052,12 @@ namespace Solvenex
 		}
 
 		/// <summary>
-		/// Reads the local player's property table but writes it to the room, so every player entry
-		/// also lands in the room properties.
+		/// Writes only the ping entry to the room properties; the local player's table is left
+		/// untouched.
 		/// </summary>
 		public static void SetRoomInfo_Ping() {
 			// set room info for ping box
-			ExitGames.Client.Photon.Hashtable roomProp = PhotonNetwork.player.CustomProperties;
+			ExitGames.Client.Photon.Hashtable roomProp = new ExitGames.Client.Photon.Hashtable();
 			int ping = PhotonNetwork.GetPing ();
 			if (roomProp.ContainsKey (server_ping_str)) {
 				roomProp [server_ping_str] = ping;
@@ -1068,10 +1068,10 @@ namespace Solvenex
 		}
 
 		/// <summary>
-		/// Uses the same player-to-room copy as SetRoomInfo_Ping.
+		/// Writes only the room master entry to the room properties, like SetRoomInfo_Ping.
 		/// </summary>
 		public static void SetRoomInfo_RoomMaster(int master_id) {
-			ExitGames.Client.Photon.Hashtable roomProp = PhotonNetwork.player.CustomProperties;
+			ExitGames.Client.Photon.Hashtable roomProp = new ExitGames.Client.Photon.Hashtable();
 			if (roomProp.ContainsKey (roomMaster_id_str)) {
 				roomProp [roomMaster_id_str] = master_id;
 			} else {
