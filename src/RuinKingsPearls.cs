@@ -41,6 +41,7 @@ namespace Solvenex
         {
             base.PickUp();
             isTriggerEffect = false;
+            _buffCD = 20f;
         }
 
         private void OnTriggerEffect( bool trigger )
@@ -75,7 +76,9 @@ namespace Solvenex
                 Random.state = save_state;
                 DDSystem.FuncRpcInt createOption = new DDSystem.FuncRpcInt( this.CreateSomething );
                 // The roll is sent to all clients, so each one spawns the same effect locally.
-                DDSystem.Instance.CallRpcByViewID( PhotonTargets.All, createOption, photonView.viewID, random );
+                if( props.IsOwner ) {
+                    DDSystem.Instance.CallRpcByViewID( PhotonTargets.All, createOption, photonView.viewID, random );
+                }
             }
         }
 
