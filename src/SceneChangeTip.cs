@@ -161,9 +161,9 @@ namespace Solvenex
             bool temp = evet.bool_para;
             bool_list.Add(temp);
 
-            // This runs only once the count equals the room's player count. If a player leaves
-            // after voting, the count can pass the new total and the decision never fires.
-            if (ready_num == PhotonNetwork.room.PlayerCount)
+            // This runs once the count reaches the room's player count. If a player leaves
+            // after voting, the count can pass the new total, so any count at or above it decides.
+            if (ready_num >= PhotonNetwork.room.PlayerCount)
             {
                 DecideSceneChange();
             }
