@@ -79,8 +79,8 @@ namespace Solvenex
             }
 
             string[] temp = time_amount.Split('_');
-            float shake_time = float.Parse(temp[0]);
-            float shake_amount = float.Parse(temp[1]);
+            float shake_time = float.Parse(temp[0], System.Globalization.CultureInfo.InvariantCulture);
+            float shake_amount = float.Parse(temp[1], System.Globalization.CultureInfo.InvariantCulture);
 
             if (ddSystem == null) {
                 return;
@@ -135,8 +135,8 @@ namespace Solvenex
             }
 
             string[] temp = time_amount.Split('_');
-            float shake_time = float.Parse(temp[0]);
-            float shake_amount = float.Parse(temp[1]);
+            float shake_time = float.Parse(temp[0], System.Globalization.CultureInfo.InvariantCulture);
+            float shake_amount = float.Parse(temp[1], System.Globalization.CultureInfo.InvariantCulture);
 
             // The amount is passed as both of the last two arguments.
             ddSystem.joystickCtrl.ShakeJoystick(shake_time, shake_amount, shake_amount);
