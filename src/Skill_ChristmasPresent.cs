@@ -134,7 +134,10 @@ namespace Solvenex
             // The bomb uses a flat 35 damage rather than the attack-scaled value computed in
             // InitExtraObj.
             damageInfo.damage = 35;
-            damageInfo.attacker_team_type = OwnerHero.MyTeamType;
+            if (OwnerHero != null)
+            {
+                damageInfo.attacker_team_type = OwnerHero.MyTeamType;
+            }
         }
     }
 }
