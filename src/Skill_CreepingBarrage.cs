@@ -38,9 +38,9 @@ public class Skill_CreepingBarrage : ExtraObjInNet
         dir = OwnerHero.getDir();
         BornBarrage();
 
-        // With 4 waves 0.8 apart, the last wave lands about 3.2 seconds in, which is after this
-        // timer.
-        destroy_timer = 2f;
+        // With 4 waves 0.8 apart, the last wave lands about 3.2 seconds in; this timer runs one
+        // interval past the last wave.
+        destroy_timer = barrageInterval * (barrageWaves + 1);
     }
 
     protected override void InitExtraObj()
