@@ -66,11 +66,10 @@ namespace Solvenex
                             MonsterAnim monsterAnim = monster.GetComponent<MonsterAnim>();
 							Monster monsterInsepctor = monster.GetComponent<Monster>();
 
-							// This returns from the whole method rather than skipping one child,
-							// so the remaining children are left untouched and destroy_timer is
-							// never set.
+							// Same-team monsters are skipped; the remaining children are still
+							// processed and destroy_timer is still set.
 							if (monsterInsepctor != null && monsterInsepctor.MyTeamType == team_type)
-								return;
+								continue;
 
                             if (monsterAnim != null && monsterAnim.isNotInState("born") && monsterAnim.isNotInState("unactivated") &&
                                 !(monster is AI_Worm) &&
