@@ -35,11 +35,12 @@ public class Skill_EarthQuake : ExtraObjInNet {
     }
 
     protected override void OnDestroy () {
-        // Runs on every destroy and assumes the owner still has this child path; the base teardown
-        // is skipped whenever the DamageInfo is missing.
-        Transform damageOjb = OwnerHero.transform.Find ("noumenon/damageObject");
-        DamageInfo dmgInfo = damageOjb.GetComponent<DamageInfo> ();
+        // Runs on every destroy; the owner, its child path or the DamageInfo may be missing, and
+        // the base teardown still runs then.
+        Transform damageOjb = owner_net != null && OwnerHero != null ? OwnerHero.transform.Find ("noumenon/damageObject") : null;
+        DamageInfo dmgInfo = damageOjb != null ? damageOjb.GetComponent<DamageInfo> () : null;
         if (dmgInfo == null) {
+            base.OnDestroy ();
             return;
         }
         // Clears the forced-attack flag on the hero's own damage object before the base teardown
