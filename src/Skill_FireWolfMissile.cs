@@ -61,7 +61,13 @@ namespace Solvenex
                 }
 
                 // The prefab fired last shot was taken out of the list, so the same prefab never
-                // fires twice in a row. It is put back only after this pick.
+                // fires twice in a row unless it is the only one. It is put back only after this
+                // pick, or before it when the list would otherwise be empty.
+                if (missile_prefab.Count == 0)
+                {
+                    missile_prefab.Add(curPrefab);
+                    curPrefab = null;
+                }
                 GameObject prefab = missile_prefab[Random.Range(0, missile_prefab.Count)];
                 if (curPrefab != null)
                 {
