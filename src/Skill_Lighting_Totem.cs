@@ -36,6 +36,7 @@ namespace Solvenex
             // Expects the first child to hold a "damageObject" that carries a DamageInfo.
             _damageInfo = transform.GetChild(0).Find("damageObject").GetComponent<DamageInfo>();
             _damageInfo.damage = 10;
+            atk_damage = _damageInfo.damage;
             _animator.Play("Base Layer.born", 0, 0f);
         }
 
