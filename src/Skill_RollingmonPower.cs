@@ -23,6 +23,7 @@ namespace Solvenex
         private bool isOver;
         private float duration_timer;
         private string currentWeaponName;
+        private int swappedIndex = -1;
 
         protected override void Start()
         {
@@ -49,6 +50,7 @@ namespace Solvenex
             CharacterAttackSub.GetInstance().addObserver(this);
             currentWeaponName = hero.Weapon.transform.name;
             duration_timer = 0f;
+            swappedIndex = -1;
             // A multiplicative buff, reverted by dividing, so damageAdd_factor must not be zero;
             // stacked casts compound.
             hero.attack_damage_factor *= damageAdd_factor;
@@ -71,6 +73,7 @@ namespace Solvenex
                           .Find("THW_rollingmonSword")
                           .GetChild(0)
                           .GetComponent<SpriteRenderer>().sprite = changeSprites[0];
+                    swappedIndex = 0;
                 }
                 else if (hero.CheckWeaponCategory(Equipment.EquipCategory.SINGLE_HANDED_MELEE))
                 {
@@ -86,6 +89,7 @@ namespace Solvenex
                           .Find("SHW_rollingmonSword")
                           .GetChild(0)
                           .GetComponent<SpriteRenderer>().sprite = changeSprites[1];
+                    swappedIndex = 1;
                 }
                 else if (hero.CheckWeaponCategory(Equipment.EquipCategory.Bow))
                 {
@@ -101,6 +105,7 @@ namespace Solvenex
                           .Find("BOW_rollingmonBow")
                           .GetChild(0)
                           .GetComponent<SpriteRenderer>().sprite = changeSprites[2];
+                    swappedIndex = 2;
                 }
             }
         }
@@ -173,9 +178,9 @@ namespace Solvenex
             {
                 return;
             }
-            if (hero.Weapon.transform.name.Contains("Rollingmon"))
+            if (swappedIndex >= 0)
             {
-                if (hero.CheckWeaponCategory(Equipment.EquipCategory.TWO_HANDED_MELEE))
+                if (swappedIndex == 0)
                 {
                     hero.NoumenonTransform
                             .Find("Rhand")
@@ -184,7 +189,7 @@ namespace Solvenex
                             .GetChild(0)
                             .GetComponent<SpriteRenderer>().sprite = originSprites[0];
                 }
-                else if (hero.CheckWeaponCategory(Equipment.EquipCategory.SINGLE_HANDED_MELEE))
+                else if (swappedIndex == 1)
                 {
                     hero.NoumenonTransform
                             .Find("Lhand")
@@ -193,7 +198,7 @@ namespace Solvenex
                             .GetChild(0)
                             .GetComponent<SpriteRenderer>().sprite = originSprites[1];
                 }
-                else if (hero.CheckWeaponCategory(Equipment.EquipCategory.Bow))
+                else if (swappedIndex == 2)
                 {
                     hero.NoumenonTransform
                             .Find("Lhand")
