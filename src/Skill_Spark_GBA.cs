@@ -36,7 +36,10 @@ namespace Solvenex
 
             // Damage is the owner's attack times the factor, cut to an int. Attack 30 with factor
             // 0.5 gives 15.
-            damageInfo.damage = (int)(creature.propertiesInspector.attack * damage_factor);
+            if (creature != null)
+            {
+                damageInfo.damage = (int)(creature.propertiesInspector.attack * damage_factor);
+            }
         }
 
         protected override void Update()
