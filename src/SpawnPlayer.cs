@@ -116,7 +116,7 @@ public class SpawnPlayer : MonoBehaviour
                     //根据父节点的scale来修改
                     pScale.x = parent.GetChild(index).localScale.x;
                     spawn_player.transform.localScale = pScale;
-                    ddSystem.inputCtrl.SetInputDevice(type_list[0], true);
+                    ddSystem.inputCtrl.SetInputDevice(type_list[i], true);
 
                     // Extra local controllers take the following children, so slots from index
                     // onward must exist.
