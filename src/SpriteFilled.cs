@@ -98,6 +98,7 @@ public class SpriteFilled : MonoBehaviour
 		{
 			return;
 		}
+		sharedMaterial = spriteRenderer.material;
 		// Gives the sprite's own rectangle inside its texture, so the fill is measured within the
 		// sprite rather than the whole atlas.
 		Vector4 outerUV = DataUtility.GetOuterUV(spriteRenderer.sprite);
@@ -164,7 +165,7 @@ public class SpriteFilled : MonoBehaviour
 				Vector4 value7 = new Vector4(0f, 1f, 1f, 1f);
 				if (!clockwise)
 				{
-					value7 = new Vector4(1f, 0f, 0f, 0f);
+					value7 = new Vector4(0f, 1f, 0f, 0f);
 				}
 				sharedMaterial.SetVector("_CenterAndStartLine", value7);
 			}
