@@ -44,8 +44,8 @@ namespace Solvenex
             }
             else
             {
-                // Without an owner this falls back to a base attack of 30, but the coroutine still
-                // reads owner_net and needs it.
+                // Without an owner this falls back to a base attack of 30, and the coroutine uses
+                // the same fallback.
                 atk_damage = (int)(((float)30) * atk_damage_factor);
             }
 
@@ -72,12 +72,12 @@ namespace Solvenex
         {
             // Position and facing are taken once, so the later waves stay anchored to where the
             // cast began.
-            Vector3 playerPos = owner_net.transform.position;
-            int dir = OwnerHero.getDir();
+            Vector3 playerPos = owner_net != null ? owner_net.transform.position : transform.position;
+            int dir = owner_net != null && OwnerHero != null ? OwnerHero.getDir() : getDir();
 
-            // Needs a Hero component on the owner; damage is (int)(attack * atk_damage_factor),
-            // for example 20 * 1.5 = 30.
-            int damage = owner_net.GetComponent<Hero>().propertiesInspector.attack;
+            // Uses the owner's Hero component when there is an owner, else a base attack of 30;
+            // damage is (int)(attack * atk_damage_factor), for example 20 * 1.5 = 30.
+            int damage = owner_net != null ? owner_net.GetComponent<Hero>().propertiesInspector.attack : 30;
 
             GameObject output = Instantiate(bayonet_prefab);
             ExtraObjInNet newExtraObj = output.GetComponent<ExtraObjInNet>();
