@@ -19,6 +19,9 @@ namespace Solvenex
 
 		public Transform continues_btn;
 
+		// Set once the delayed restart input has opened; cleared when a restart is sent.
+		private bool input_opened = false;
+
 		/// <summary>
 		/// Scene path of this object. It is sent as the RPC receiver name, so it must match the
 		/// hierarchy on every client.
@@ -91,6 +94,7 @@ namespace Solvenex
 			// 设置操作
 			ddSystem.inputCtrl.inputLayer = InputController.InputLayer.Listener;
 			InputListeningSub.GetInstance().addObserver(this);
+			input_opened = true;
 		}
 
 		// 隐藏
@@ -144,6 +148,7 @@ namespace Solvenex
 				// The input layer goes to IGNORE and the observer is removed before and after the
 				// restart, so a second press cannot send the restart RPC twice.
 				ddSystem.inputCtrl.inputLayer = InputController.InputLayer.IGNORE;
+				input_opened = false;
 				ReStartGame();
 				InputListeningSub.GetInstance().removeObserver(this);
 				
@@ -155,9 +160,9 @@ namespace Solvenex
 		// 鼠标点击
 		public void MouseClick() {
 			Debug.Log("MouseClick");
-			// A click is ignored once a restart is in progress, because HandleInput set the layer
-			// to IGNORE.
-			if (ddSystem.inputCtrl.inputLayer != InputController.InputLayer.IGNORE) {
+			// A click is ignored before the delayed input opens, and once a restart is in progress,
+			// because HandleInput set the layer to IGNORE.
+			if (input_opened && ddSystem.inputCtrl.inputLayer != InputController.InputLayer.IGNORE) {
 				HandleInput(InputController.KeyType.PickUp);
 			}
 		}
