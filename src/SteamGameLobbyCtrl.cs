@@ -162,9 +162,9 @@ namespace Solvenex
                 }
 
                 unCompressed_voice_data = temp;
+                is_succeed = true;
             }
-            // is_succeed is never set to true here, so callers always get false even when data was
-            // filled in.
+            // is_succeed is true only when data was filled in.
             return is_succeed;
         }
 
@@ -578,9 +578,9 @@ namespace Solvenex
                 return base.GetNickNameByUniqueId(id);
             }
             string name = "";
-            // The int is widened straight to a 64-bit Steam ID, so only values that fit in an int
-            // can be looked up.
-            CSteamID steamid = new CSteamID((ulong)id);
+            // The int is the account number; a full individual Steam ID in the public universe,
+            // desktop instance 1, is built from it.
+            CSteamID steamid = new CSteamID(new AccountID_t((uint)id), 1, EUniverse.k_EUniversePublic, EAccountType.k_EAccountTypeIndividual);
             name = SteamFriends.GetFriendPersonaName(steamid);
             return name;
         }
@@ -588,7 +588,7 @@ namespace Solvenex
         public override Sprite GetAvatarByUniqueId(int id, int width, int height)
         {
             //default to an 184x184 image, in RGBA format(The csteamid is assume there is steamid not photon id.)
-            CSteamID steamid = new CSteamID((ulong)id);
+            CSteamID steamid = new CSteamID(new AccountID_t((uint)id), 1, EUniverse.k_EUniversePublic, EAccountType.k_EAccountTypeIndividual);
             Sprite avatar = null;
             if (SteamManager.Initialized)
             {
@@ -609,7 +609,7 @@ namespace Solvenex
                         Texture2D tempTexture = new Texture2D((int)width_bk, (int)height_bk, TextureFormat.RGBA32, false, true);
                         tempTexture.LoadRawTextureData(Image);
                         tempTexture.Apply();
-                        avatar = Sprite.Create(tempTexture, new Rect(0, 0, width, height), new Vector2(width, height));
+                        avatar = Sprite.Create(tempTexture, new Rect(0, 0, width_bk, height_bk), new Vector2(0.5f, 0.5f));
                     }
                 }
             }
@@ -759,7 +759,15 @@ namespace Solvenex
                 else
                 {
                     UpdateSteamLobbyData();
-                    Invoke(OnLobbyEnterFailed, EnterRoomFailed.RoomFulled);
+                    if (isBeInvitedToPlay)
+                    {
+                        isBeInvitedToPlay = false;
+                        Invoke(InvitedToPlayJoinRoomFailedEventCallback, EnterRoomFailed.RoomFulled);
+                    }
+                    else
+                    {
+                        Invoke(OnLobbyEnterFailed, EnterRoomFailed.RoomFulled);
+                    }
                 }
             }
             else
