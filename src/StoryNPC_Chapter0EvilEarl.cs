@@ -73,6 +73,10 @@ namespace Solvenex
 				// The talk only closes once every line has been shown and the box has finished its
 				// current line.
 				if (IsEndDialog() && dialogBox.isTalkingEnd) {
+					if (DelayCheckTalkingIEnumerator != null) {
+						StopCoroutine (DelayCheckTalkingIEnumerator);
+						DelayCheckTalkingIEnumerator = null;
+					}
 					EndTalking ();
 					chapter0_EvilEarl.EndTalking ();
 				} else {
