@@ -306,7 +306,7 @@ namespace Solvenex
                         || m_anim.fullPathHash == Animator.StringToHash("Base Layer.move")
                         || m_anim.fullPathHash == Animator.StringToHash("Base Layer.run"))
                     {
-                        photonView.RPC("RpcRecoverHero",PhotonTargets.All);
+                        photonView.RPC("recoverHero",PhotonTargets.All);
                     }
                 }
             }
