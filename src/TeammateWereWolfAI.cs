@@ -129,7 +129,7 @@ namespace Solvenex
             {
                 if (anim.SP_Attack())
                 {
-                    doSpAttack = true;
+                    doSpAttack = false;
                     doSpAttackPreparedTimer = 1f;
                     TurnToTarget();
 
