@@ -72,7 +72,10 @@ namespace Solvenex
             }
 
             string scene_name = PlayerPrefs.GetString("Test_SceneName");
-            photonView.RPC("LoadScene", PhotonTargets.All, scene_name);
+            if (PhotonNetwork.isMasterClient)
+            {
+                photonView.RPC("LoadScene", PhotonTargets.All, scene_name);
+            }
         }
 
         [PunRPC]
