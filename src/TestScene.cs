@@ -35,9 +35,9 @@ public class TestScene : Photon.MonoBehaviour {
 	}
   
 	void Update () {
-		// GetKey fires every frame the key is held, so holding F8 starts one delayed stage change
-		// per frame.
-		if (Input.GetKey (KeyCode.F8)) {
+		// GetKeyDown fires only on the frame the key is pressed, so each F8 press starts one delayed
+		// stage change.
+		if (Input.GetKeyDown (KeyCode.F8)) {
 			TurnToScene ();
 		}
 
