@@ -24,6 +24,9 @@ public class TestSceneBatch : MonoBehaviour {
 	}
 
     public void startTestBatch() {
+        isStartTest = true;
+        isTesting = true;
+        StartCoroutine(startTestBatchProcess());
         GameObject system_obj = GameObject.Find("system");
         DDSystem ddSystem = system_obj.GetComponent<DDSystem>();
         // Gives the ball on the "socker" object to the first hero; needs at least one hero.
