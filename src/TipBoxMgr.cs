@@ -23,9 +23,12 @@ namespace Solvenex{
 			
 		/// <summary>
 		/// When a player joins, the box lists are rebuilt for the new player count. Boxes already
-		/// created are not destroyed here.
+		/// created are destroyed here.
 		/// </summary>
 		public void AddTipsBoxOnJoin(){
+			foreach (var item in tipBox_list) {
+				Destroy (item.gameObject);
+			}
 			tipBox_list.Clear ();
 			pos_list.Clear ();
 			StartCoroutine (DelayInstanceTipBox());		
