@@ -35,7 +35,7 @@ namespace Solvenex
                 // Icons over 70 px are scaled down to fit while keeping their aspect ratio; for
                 // example, 140×70 becomes 70×35.
                 Rect iconSize = icon.rect;
-                if (iconSize.width > iconMaxSize)
+                if (iconSize.width > iconMaxSize && iconSize.width >= iconSize.height)
                 {
                     icon_sprite.rectTransform.sizeDelta = new Vector2(iconMaxSize, iconMaxSize * iconSize.height / iconSize.width);
                 }

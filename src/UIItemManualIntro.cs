@@ -50,10 +50,10 @@ namespace Solvenex
                 icon_image.enabled = true;
                 icon_image.sprite = item.icon;
 
-                // Fits the icon within 150, checking width first: 300×200 becomes 150×100. Smaller
+                // Fits the icon within 150 by its longer side: 300×200 becomes 150×100. Smaller
                 // icons keep their native size.
                 Rect rect = item.icon.rect;
-                if (rect.width > iconMaxSize)
+                if (rect.width > iconMaxSize && rect.width >= rect.height)
                 {
                     icon_image.rectTransform.sizeDelta = new Vector2(iconMaxSize, rect.height * iconMaxSize / rect.width);
                 }

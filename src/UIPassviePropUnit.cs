@@ -44,8 +44,8 @@ namespace Solvenex
             {
                 icon_sprite.sprite = props.icon;
                 Rect rect = props.icon.rect;
-                // Checks width first and only shrinks the larger side, keeping the aspect ratio.
-                if (rect.width > iconMaxSize)
+                // Shrinks the larger side to the limit, keeping the aspect ratio.
+                if (rect.width > iconMaxSize && rect.width >= rect.height)
                 {
                     icon_sprite.rectTransform.sizeDelta = new Vector2(iconMaxSize, rect.height * iconMaxSize / rect.width);
                 }
