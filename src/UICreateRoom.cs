@@ -322,7 +322,7 @@ namespace Solvenex
             //播放 音效
             ddSystem.audioMgr.playSoundEffect(AudioCategory.click_button.ToString(), false, false, true);
 
-            current_index = 0;
+            current_index = 1;
             ShowSelected();
 
 
