@@ -143,6 +143,7 @@ namespace Solvenex
                     }
                     else
                     {
+                        icon_image.sprite = equip.icon;
                         icon_image.SetNativeSize();
                     }
                     icon_image.sprite = equip.icon;
