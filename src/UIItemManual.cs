@@ -128,8 +128,8 @@ namespace Solvenex
         }
 
         /// <summary>
-        /// Runs only on the first Show. It fills pooled child i with item i, so item_list needs at
-        /// least grid.childCount entries.
+        /// Runs only on the first Show. It fills pooled child i with item i; children past the end
+        /// of item_list are left unfilled.
         /// </summary>
         void Init()
         {
@@ -137,7 +137,7 @@ namespace Solvenex
 
             gridAndLoop.maxIndex = max_item_num;
 
-            for (int i = 0; i < grid.childCount; i++)
+            for (int i = 0; i < grid.childCount && i < item_list.Count; i++)
             {
                 var item = grid.GetChild(i).GetComponent<UIItemManualUnit>();
                 item.broadcast_obj = gameObject;
@@ -155,6 +155,8 @@ namespace Solvenex
             for (int i = 0; i < grid.childCount; i++)
             {
                 var item = grid.GetChild(i).GetComponent<UIItemManualUnit>();
+                if (item.cur_item == null)
+                    continue;
                 string name = item.cur_item.itemName.Trim();
                 item.ResetItem(itemPickup_list.Contains(name));
             }
@@ -174,7 +176,7 @@ namespace Solvenex
 
             int cur_row = current_index / col_num + 1;
 
-            if (total_row > row_num - 1)
+            if (total_row > row_num)
             {
                 scrollBar.gameObject.SetActive(true);
                 if (cur_row < top_row || cur_row > last_row)
@@ -218,7 +220,7 @@ namespace Solvenex
 
             int cur_row = current_index / col_num + 1;
 
-            if (total_row > row_num - 1)
+            if (total_row > row_num)
             {
                 scrollBar.gameObject.SetActive(true);
                 if (cur_row < top_row || cur_row > last_row)
