@@ -120,6 +120,8 @@ namespace Solvenex
 			HideSelectedItem();
 			
 			current_index = 0;
+			top_row = 0;
+			last_row = page_row_num - 1;
 			if(total_row > 0)
 				ShowSelectedItem();
 			
@@ -147,10 +149,14 @@ namespace Solvenex
 
 		private void ShowSelectedItem()
 		{
-			// Clamps to the last room after the list shrinks. With an empty list this becomes -1
-			// and the indexing below fails, so callers check total_row first.
+			// Clamps to the last room after the list shrinks. With an empty list there is nothing
+			// to select, so the index goes back to 0 and nothing is shown.
 			if(current_index >= room_list.Count)
 				current_index = room_list.Count - 1;
+			if(current_index < 0){
+				current_index = 0;
+				return;
+			}
 
 			int index = current_index % total_unit_num;
 			grid.GetChild(index).GetComponent<UILobbyRoomUnit>().Selected();
@@ -179,7 +185,7 @@ namespace Solvenex
 				float cur_y = -current_index * item_size + grid.anchoredPosition.y;
 				
 				// 计算当前top_row和last_row在滚动条的位置
-				scrollBar.value = 1 - (last_row + 1 - page_row_num)/(float)(total_row - page_row_num);
+				scrollBar.value = 1 - (last_row + 1 - page_row_num)/(float)Mathf.Max(1, total_row - page_row_num);
 				
 				ResetScroll(cur_y);
 				
@@ -210,17 +216,25 @@ namespace Solvenex
 					if(row < top_row){
 						top_row -= page_row_num;
 						last_row -= page_row_num;
+						if(top_row < 0){
+							top_row = 0;
+							last_row = page_row_num - 1;
+						}
 					}
 					else{
 						top_row += page_row_num;
 						last_row += page_row_num;
+						if(last_row > total_row - 1){
+							last_row = total_row - 1;
+							top_row = last_row - page_row_num + 1;
+						}
 					}
 				}
 				
 				float cur_y = -current_index * item_size + grid.anchoredPosition.y;
 				
 				// 计算当前top_row和last_row在滚动条的位置
-				scrollBar.value = 1 - (last_row + 1 - page_row_num)/(float)(total_row - page_row_num);
+				scrollBar.value = 1 - (last_row + 1 - page_row_num)/(float)Mathf.Max(1, total_row - page_row_num);
 				
 				ResetScroll(cur_y);
 				
