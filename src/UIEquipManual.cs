@@ -147,9 +147,8 @@ namespace Solvenex
 
             gridAndLoop.maxIndex = max_item_num;
 
-            // Assumes equip_list has at least as many entries as the grid has child units; fewer
-            // entries throw an index error here.
-            for (int i = 0; i < grid.childCount; i++)
+            // Child units past the end of equip_list are left unfilled.
+            for (int i = 0; i < grid.childCount && i < equip_list.Count; i++)
             {
                 UIEquipManualUnit ems = grid.GetChild(i).GetComponent<UIEquipManualUnit>();
                 ems.broadcast_obj = gameObject;
@@ -171,6 +170,8 @@ namespace Solvenex
             for (int i = 0; i < grid.childCount; i++)
             {
                 UIEquipManualUnit ems = grid.GetChild(i).GetComponent<UIEquipManualUnit>();
+                if (ems.cur_item == null)
+                    continue;
                 var itemName = ems.cur_item.itemName.Trim();
                 ems.ResetEquip(itemPickup_list.Contains(itemName));
             }
@@ -188,7 +189,7 @@ namespace Solvenex
 
             // Scrolling only applies once the list is longer than one window; shorter lists hide
             // the scrollbar.
-            if (total_row > row_num - 1)
+            if (total_row > row_num)
             {
                 scrollBar.gameObject.SetActive(true);
                 // Single steps move the visible window by one row, which is enough because Up and
@@ -234,7 +235,7 @@ namespace Solvenex
 
             int selected_row = (current_index / col_num) + 1;
 
-            if (total_row > row_num - 1)
+            if (total_row > row_num)
             {
                 scrollBar.gameObject.SetActive(true);
                 if (selected_row < top_row || selected_row > last_row)

@@ -151,15 +151,15 @@ namespace Solvenex
 		}
 		
 		/// <summary>
-		/// Fills each pooled cell with the creature at the same index. This assumes the list has at
-		/// least as many entries as there are cells.
+		/// Fills each pooled cell with the creature at the same index. Cells past the end of the
+		/// list are left unfilled.
 		/// </summary>
 		void Init()
 		{
 			isInit = true;
 			
 			gridAndLoop.maxIndex = max_item_num;
-			for(int i = 0; i < grid.childCount; i++)
+			for(int i = 0; i < grid.childCount && i < monster_list.Count; i++)
 			{
 				string monster_name = monster_list[i].monster_name.Trim();
 				UIMonsteManualUnit unit = grid.GetChild(i).GetComponent<UIMonsteManualUnit>();
@@ -183,13 +183,15 @@ namespace Solvenex
 
 		/// <summary>
 		/// On later Shows, only the kill counts are refreshed on the creatures the cells already
-		/// hold.
+		/// hold; cells left unfilled by Init are skipped.
 		/// </summary>
 		void ReInit()
 		{
 			for(int i = 0; i < grid.childCount; i++)
 			{
 				UIMonsteManualUnit unit = grid.GetChild(i).GetComponent<UIMonsteManualUnit>();
+				if(unit.cur_monster == null)
+					continue;
 				string monster_name = unit.cur_monster.monster_name.Trim();
 				if(monsterHadKilled_list.ContainsKey(monster_name))
 				{
@@ -221,7 +223,7 @@ namespace Solvenex
 			// next_row is 1-based. The top_row/last_row window moves by one row when the selection
 			// leaves it.
 			int next_row = current_index / col_num + 1;
-			if(total_row > row_num - 1)
+			if(total_row > row_num)
 			{
 				scrollBar.gameObject.SetActive(true);
 				if(next_row < top_row || next_row > last_row)
@@ -268,7 +270,7 @@ namespace Solvenex
 			selected_sprite.gameObject.SetActive(true);
 			
 			int next_row = current_index / col_num + 1;
-			if(total_row > row_num - 1)
+			if(total_row > row_num)
 			{
 				scrollBar.gameObject.SetActive(true);
 				if(next_row < top_row || next_row > last_row)
