@@ -24,8 +24,10 @@ namespace Solvenex
 		{
 			uiGameLobby = transform.parent.GetComponent<UIGameLobby>();
 			
-			// The list is rebuilt on every Show, but units from earlier Shows are not destroyed
-			// here.
+			// The list is rebuilt on every Show; units from earlier Shows are destroyed first.
+			if(recentPlayer_list != null)
+				foreach(RecentPlayerUnit old_unit in recentPlayer_list)
+					Destroy(old_unit.gameObject);
 			recentPlayer_list = new List<RecentPlayerUnit>();
 			
 			gameObject.SetActive(true);
