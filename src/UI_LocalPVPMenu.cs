@@ -220,8 +220,8 @@ namespace Solvenex
         }
 
         /// <summary>
-        /// Only index 0 (PVE) does anything here. Other entries, including the last "back" entry,
-        /// do nothing on confirm.
+        /// Index 0 (PVE) starts a mode and the last "back" entry returns to the main menu. Other
+        /// entries do nothing on confirm.
         /// </summary>
         void Confirm()
         {
@@ -233,6 +233,10 @@ namespace Solvenex
                 ddSystem.inputCtrl.inputLayer = InputController.InputLayer.IGNORE;
                 ddSystem.audioMgr.playSoundEffect(AudioCategory.click_button.ToString(), false, false, true);
                 StartLocalPVE();
+            }
+            else if (current_index == menu_count - 1)
+            {
+                BackToMainMenu();
             }
         }
 
