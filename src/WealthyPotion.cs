@@ -65,7 +65,11 @@ namespace Solvenex
             UnityEngine.Random.InitState(Sync_Seed);
 
             OnEventGetMoneyEffect();
+            var seeded_state = UnityEngine.Random.state;
+            UnityEngine.Random.state = old_state;
             yield return new WaitForSeconds(0.2f);
+            old_state = UnityEngine.Random.state;
+            UnityEngine.Random.state = seeded_state;
             // The integer overload excludes the maximum, so this gives 1 or 2 coins.
             var count = UnityEngine.Random.Range(1, 3);
             for (int i = 0; i < count; i++)
