@@ -219,6 +219,7 @@ namespace Solvenex
             var emission = imbue_effect_go.GetComponent<ParticleSystem>();
             if (emission != null)
             {
+                ps_wait_to_unactive.RemoveAll(ps => ps == emission);
                 emission.Play();
                 // Reads startLifetime and writes it back unchanged.
                 var cur_start_lifetime = emission.startLifetime;
@@ -273,10 +274,16 @@ namespace Solvenex
             isToOpenImbueSr = false;
 
             ParticleSystem particleSys = imbue_effect_go.GetComponent<ParticleSystem>();
-            // Assumes the effect object has a ParticleSystem. Unlike WeaponImbueOn, there is no
-            // null check here.
-            particleSys.Stop();
-            ps_wait_to_unactive.Add(particleSys);
+            // An effect object without a ParticleSystem has nothing to drain and is switched off at once.
+            if (particleSys != null)
+            {
+                particleSys.Stop();
+                ps_wait_to_unactive.Add(particleSys);
+            }
+            else
+            {
+                imbue_effect_go.SetActive(false);
+            }
             return;
         }
 
