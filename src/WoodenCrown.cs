@@ -82,7 +82,7 @@ namespace Solvenex
                     Vector3 born_pos = ddSystem.stageCtrl.cur_stage.entry_way.transform.position;
                     // The slime spawns offset from the entry way against the direction of entry.
                     // NONE uses the same offset as LEFT would, +2.5 on x.
-                    if (ddSystem.stageCtrl.cur_stage.entry_way.inputToMove == DIR.NONE)
+                    if (ddSystem.stageCtrl.cur_stage.entry_way.inputToMove == DIR.NONE || ddSystem.stageCtrl.cur_stage.entry_way.inputToMove == DIR.LEFT)
                     {
                         born_pos.x += 2.5f;
                     }
