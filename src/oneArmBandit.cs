@@ -189,7 +189,7 @@ namespace Solvenex
 
                 // The 2 second timer keeps blocking Interaction even after isRollling is cleared.
                 // The coroutine also sets isRollling back to true every frame while it counts
-                // down.
+                // down and the reels have not all stopped.
                 base.StartCoroutine(RollingStartProcess());
 
                 // 成功花钱的时候
@@ -211,10 +211,10 @@ namespace Solvenex
                 yield return new WaitForEndOfFrame();
 
                 rollingStartProcess_timer -= Time.deltaTime;
-                isRollling = true;
+                if (rollindEndNum < 3) isRollling = true;
             }
 
-            isRollling = true;
+            if (rollindEndNum < 3) isRollling = true;
         }
 
         /// <summary>
@@ -431,6 +431,7 @@ namespace Solvenex
         protected void RpcRolling(string rolling_str)
         {
             string[] rolling_strs = rolling_str.Split('_');
+            rollindEndNum = 0;
             rollingBarList[0].Roll(Int32.Parse(rolling_strs[0]));
             rollingBarList[1].Roll(Int32.Parse(rolling_strs[1]));
             rollingBarList[2].Roll(Int32.Parse(rolling_strs[2]));
