@@ -107,6 +107,27 @@ namespace Start.Tests
             Assert.False(DailyTaskMgr.Instance.CheckDailyTask(DailyTaskMgr.DailyTaskType.IamVampair));
         }
 
+        /// <summary>The player hears the challenge NPC's intro, jumps out of the talk at its question,
+        /// picks the next language in the pause menu's settings (the game UI, speech boxes too, is built
+        /// again) and talks to the NPC again: it starts over with the intro's first line.</summary>
+        [Fact]
+        public void ChallengeTalkCutAtTheQuestionStartsOverAfterALanguageChange()
+        {
+            Launch.WithSave("returning");
+            Launch.Run(Launch.ToStartStage);
+            Launch.Run("frames 900", "press RightArrow 150", "frames 180", "press RightArrow 60",
+                "frames 10", "press Return", "frames 120", "press Return", "frames 120", "press Return", "frames 120");
+            Solvenex.Npc npc = DDSystem.Instance.GetLocalPlayer().FocusNpc;
+            Assert.Equal("Will you take today's challenge?", npc.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text);
+            Launch.Run("press Space", "frames 120",                                          // the jump cuts the talk
+                "press Escape", "frames 10", "press DownArrow", "press DownArrow", "press DownArrow", "press Return", "frames 10",
+                "press Return", "press UpArrow", "press UpArrow", "press UpArrow", "press RightArrow", "press Return", "press Return",
+                "frames 90", "press Escape", "frames 10", "press Escape", "frames 10",           // next language, saved; back to the game
+                "press Return", "frames 120");
+            Assert.True(npc.dialogBox != null, "the NPC talks again");
+            Assert.Equal("Every day brings its own trial.", npc.dialogBox.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
         static string Shown(Component ui, string path) => ui.transform.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
     }
 }

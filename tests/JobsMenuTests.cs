@@ -225,6 +225,40 @@ namespace Game.Tests
             Assert.False(pad.Find("tips").gameObject.activeSelf);
         }
 
+        /// <summary>
+        /// With a pad in, up is bound to the left stick alone, then attack to the d-pad's up: the
+        /// second choice is taken too, and save keeps both.
+        /// </summary>
+        [Fact]
+        public void GamepadDPadBoundAfterADirectionRebindIsSaved()
+        {
+            try
+            {
+                Launch();
+                Program.Run("pad 1");
+                Keys("DownArrow", "DownArrow", "DownArrow", "Return");
+                Program.Run("frames 10");
+                Keys("DownArrow", "DownArrow", "Return");                    // gamepad
+                Keys("DownArrow", "Return");                                 // up
+                Program.Run("frames 10");
+                Program.Run("pad 1 LeftStickUp");                            // up: the stick alone
+                Program.Run("frames 5");
+                Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "Return"); // attack
+                Program.Run("frames 10");
+                Program.Run("pad 1 DPadUp");
+                Program.Run("frames 5");
+                Keys("DownArrow", "DownArrow", "DownArrow", "DownArrow", "RightArrow", "Return"); // save
+                Program.Run("frames 5");
+                Assert.Equal(new[] { (int)InputControlType.DPadUp }, DDSystem.Instance.inputMapping.key_mapping[(int)InputController.KeyType.Attack].bindings);
+                Assert.Equal(new[] { (int)InputControlType.LeftStickUp }, DDSystem.Instance.inputMapping.key_mapping[0].bindings);
+            }
+            finally
+            {
+                foreach (InputDevice pad in InputManager.Devices.ToArray())
+                    InputManager.DetachDevice(pad);
+            }
+        }
+
         /// <summary>The manual shows what was found or killed, and "???" for the rest.</summary>
         [Fact]
         public void ManualShowsWhatWasMetAndHidesTheRest()

@@ -413,6 +413,38 @@ namespace Start.Tests
             Assert.Equal("Broad_Sword", DDSystem.Instance.GetLocalPlayer().Weapon.itemName);
         }
 
+        /// <summary>A saved run continued in the spider cave: the tumour spider bursts on the hero, who turns
+        /// out of the cocoon, walks over the two souls it drops and quits from the pause menu, which saves
+        /// the run; the game saves it again as it ends. The cave is not cleared, so the souls go back to the
+        /// count saved with the run; those of the stage are not put in the bag again.</summary>
+        [Fact]
+        public void SoulsPickedUpInAStageNotClearedGoBackToTheSavedCountAtEachSave()
+        {
+            Start.Tests.Launch.WithSave("cave");
+            Run("frames 600", "press Return", "frames 30", "press Return");   // Continue
+            for (int i = 0; i < 1200 && !DDSystem.Instance.profileMgr.IsLoadEnd; i++)
+                Engine.Step();
+            Hero hero = DDSystem.Instance.GetLocalPlayer();
+            BagSystem bag = DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId);
+            int saved = bag.GetSoul();
+            Monster spider = GameObject.Find("spider_tumour_grume").GetComponent<Monster>();
+            for (int i = 0; i < 60 && spider.IsAlive; i++)
+                Run("press RightArrow 3", "frames 10");                 // up to the spider: its burst cocoons the hero
+            for (int i = 0; i < 30 && UnityEngine.Object.FindObjectOfType<CharacterCocoon>() != null; i++)
+                Run("press LeftArrow 20", "press RightArrow 20");       // turning the cocoon breaks it
+            foreach (Soul soul in UnityEngine.Object.FindObjectsOfType<Soul>())
+                for (int i = 0; i < 100 && soul != null && !soul.isWatingDestroySelf; i++)
+                    if (!StepTowards(hero, soul.transform))
+                        Run("frames 10");
+            Assert.Equal(saved + 2, bag.GetSoul());
+
+            Run("press Escape", "frames 10", "press DownArrow", "press DownArrow", "press DownArrow", "press DownArrow",
+                "press Return", "press RightArrow", "press Return");  // pause, quit, yes: saved
+            Engine.RunUntilQuit(300);
+            Engine.Step();                                              // the game ends: saved again
+            Assert.Equal(saved, bag.GetSoul());
+        }
+
         // ---- job: end of a round ----
 
         /// <summary>Continue, on a saved run in the last level's boss stage with the boss dead; then the
