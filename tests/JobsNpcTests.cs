@@ -152,11 +152,11 @@ namespace Start.Tests
             Program.Run("press Return");
             Program.Run("frames 120");
             Assert.False(chest.IsCanInteraction());
-            int dropped = UnityEngine.Object.FindObjectsOfType<Coin>().Length;
-            Assert.True(dropped > 10);
+            System.Collections.Generic.HashSet<Coin> dropped = new System.Collections.Generic.HashSet<Coin>(UnityEngine.Object.FindObjectsOfType<Coin>());
+            Assert.True(dropped.Count > 10);
             chest.Interaction(hero.NetId);
             Program.Run("frames 120");
-            Assert.Equal(dropped, UnityEngine.Object.FindObjectsOfType<Coin>().Length);
+            Assert.Subset(dropped, new System.Collections.Generic.HashSet<Coin>(UnityEngine.Object.FindObjectsOfType<Coin>())); // no new coin; one under the hero may be picked up
         }
 
         /// <summary>Job 7: on a record that has finished a round, the evil mage asks; choosing nightmare
