@@ -432,8 +432,11 @@ namespace Solvenex
         protected void OnEventMortarShootBomb(int seed)
         {
             Random.InitState(seed);
-            // If this client's target list is empty, indexing it throws; the Count check in the
-            // caller runs on the master only.
+            // Each client rebuilds its list now, so all draw from the current living heroes, and
+            // skips the shot if it sees none.
+            reset_target_list_timer = 0.0f;
+            UpdateAttackTargetList();
+            if (attack_target_list.Count == 0) return;
             int ranIndex = Random.Range(0, attack_target_list.Count);
             Creature target = attack_target_list[ranIndex];
             if (target != null && target.IsAlive)
@@ -572,9 +575,8 @@ namespace Solvenex
             {
                 if (attack_target_list.Count == 0) return;
                 refresh_atk_target_timer = 0.5f;
-                // GetComponentsInParent searches the layer and its ancestors, not the monsters
-                // under it.
-                MonsterAI[] mai_arr = ddSystem.stageCtrl.cur_stage.monster_layer.GetComponentsInParent<MonsterAI>();
+                // GetComponentsInChildren collects the monsters under the layer.
+                MonsterAI[] mai_arr = ddSystem.stageCtrl.cur_stage.monster_layer.GetComponentsInChildren<MonsterAI>();
                 for (int i = 0; i < mai_arr.Length; ++i)
                 {
                     if (mai_arr[i].getAttackTarget() == null)

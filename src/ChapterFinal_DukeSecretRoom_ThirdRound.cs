@@ -163,6 +163,7 @@ namespace Solvenex
             StartCoroutine("AnimTimer");
         }
 
+        [PunRPC]
         protected void OnEventToNewLevel()
         {
             Debug.LogWarning("OnEventToNewLevel");
@@ -272,6 +273,11 @@ namespace Solvenex
 
                 timer += Time.deltaTime;
                 yield return new WaitForEndOfFrame();
+            }
+            if (timer >= 10)
+            {
+                h.ToIdleState();
+                photonView.RPC("OnEventHeroArrived", PhotonTargets.MasterClient);
             }
         }
 
