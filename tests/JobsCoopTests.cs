@@ -131,7 +131,7 @@ namespace Game.Tests
             Assert.True(hero.IsDie);
         }
 
-        /// <summary>Job 33 with two heroes: both walk out of the start stage into the first level's
+        /// <summary>The spear trap with two heroes: both walk out of the start stage into the first level's
         /// hall; the keyboard's hero stands over its spear trap until the strikes kill it, and the run
         /// goes on for the other; when the pad's hero dies on it too, the game is over.</summary>
         [Fact]

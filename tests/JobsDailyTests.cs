@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Start.Tests
 {
-    /// <summary>Job 5 of issue 15, the daily challenge: from the start to the challenge NPC in the
+    /// <summary>The daily challenge: from the start to the challenge NPC in the
     /// start stage's hall, its choice screen, the challenge stage and the day's tasks in force there.</summary>
     public class JobsDailyTests
     {
@@ -33,7 +33,7 @@ namespace Start.Tests
             return ui;
         }
 
-        /// <summary>Job 5: the choice screen lists the day's tasks; agreeing takes the party through the
+        /// <summary>The choice screen lists the day's tasks; agreeing takes the party through the
         /// hall's way to the challenge stage, where the tasks come into force and their icons show.</summary>
         [Fact]
         public void AgreedChallengeStartsTheDaysTasks()

@@ -287,7 +287,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Issue 16, job 4, through play: a record with nine talent levels (start/Saves/talents) buys
+        /// Through play: a record with nine talent levels (start/Saves/talents) buys
         /// its tenth in the talent trees on the way to a run. Rookie Treasure Hunter (ten levels) is
         /// reached: its progress is kept locally and sent to the platform's stats; Senior Treasure
         /// Hunter (thirty) keeps its progress locally only, until a stage change sends it.
@@ -386,7 +386,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Issue 12, job 2: Continue on a saved run whose bag holds a hunter's trap, two healing potions
+        /// Continue on a saved run whose bag holds a hunter's trap, two healing potions
         /// and an apple, and whose hall's enchanter had reached his third price (start/Saves/bag): the
         /// load puts the items back in the hero's bag, and the enchanter asks his third price again.
         /// </summary>
@@ -410,7 +410,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Issue 12, job 5, with two local players: the skip counts the clients of an online room
+        /// With two local players: the skip counts the clients of an online room
         /// (DDSystem.RpcSkipChapter0_Anim), and local players share one client, so in local co-op one
         /// player's skip is everyone's. The keyboard and a pad take seats on fresh records, the
         /// prologue plays for both, and the pad player's back key alone goes on to the tutorial.

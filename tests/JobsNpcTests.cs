@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Start.Tests
 {
-    /// <summary>Jobs of issue 14 (shops, NPCs, chests and scene machines), from the start to the start
+    /// <summary>Shops, NPCs, chests and scene machines, from the start to the start
     /// stage, where the start places NPCs, a chest, the shop, machines and pedestals in the hall.</summary>
     public class JobsNpcTests
     {
@@ -75,7 +75,7 @@ namespace Start.Tests
             return goods;
         }
 
-        /// <summary>Job 1: the goods on a shop stand are bought with the confirm key; the price is paid
+        /// <summary>The goods on a shop stand are bought with the confirm key; the price is paid
         /// from the hero's money and the goods go to the hero.</summary>
         [Fact]
         public void BuyFromShopStand()
@@ -120,7 +120,7 @@ namespace Start.Tests
 
         static string Said(DialogBox box) => box.transform.Find("content").GetComponent<UnityEngine.UI.Text>().text;
 
-        /// <summary>Job 2: the confirm key next to an NPC starts the talk; each press shows its next line
+        /// <summary>The confirm key next to an NPC starts the talk; each press shows its next line
         /// in its dialog box, and the press after the last ends the talk.</summary>
         [Fact]
         public void TalkToNpc()
@@ -141,7 +141,7 @@ namespace Start.Tests
             Assert.False(npc.m_isTalking);
         }
 
-        /// <summary>Job 8: the confirm key at a chest opens it and it drops its coins; it opens only once.</summary>
+        /// <summary>The confirm key at a chest opens it and it drops its coins; it opens only once.</summary>
         [Fact]
         public void ChestOpensOnce()
         {
@@ -159,7 +159,7 @@ namespace Start.Tests
             Assert.Subset(dropped, new System.Collections.Generic.HashSet<Coin>(UnityEngine.Object.FindObjectsOfType<Coin>())); // no new coin; one under the hero may be picked up
         }
 
-        /// <summary>Job 7: on a record that has finished a round, the evil mage asks; choosing nightmare
+        /// <summary>On a record that has finished a round, the evil mage asks; choosing nightmare
         /// switches the run's difficulty and the record keeps it.</summary>
         [Fact]
         public void EvilMageSwitchesToNightmare()
@@ -194,7 +194,7 @@ namespace Start.Tests
                 Program.Run(c);
         }
 
-        /// <summary>Job 3: the cat merchant sells for the first price of his list; the price goes up
+        /// <summary>The cat merchant sells for the first price of his list; the price goes up
         /// and the gear he throws out lies by him.</summary>
         [Fact]
         public void BuyFromCatMerchant()
@@ -226,7 +226,7 @@ namespace Start.Tests
             Assert.Equal(gear, UnityEngine.Object.FindObjectsOfType<Equipment>().Length);
         }
 
-        /// <summary>Job 3: the mysterious smith sells a weapon; on the first level (level index 0) his
+        /// <summary>The mysterious smith sells a weapon; on the first level (level index 0) his
         /// price stays at its base, 10, purchase after purchase.</summary>
         [Fact]
         public void BuyWeaponsFromSmith()
@@ -252,7 +252,7 @@ namespace Start.Tests
             Assert.Equal(40, Money(hero));
         }
 
-        /// <summary>Job 4: the enchanter puts an enchantment on the hero's weapon for the first price of
+        /// <summary>The enchanter puts an enchantment on the hero's weapon for the first price of
         /// his list; the next one costs the second.</summary>
         [Fact]
         public void EnchantWeapon()
@@ -269,7 +269,7 @@ namespace Start.Tests
             Assert.Equal(1, enchanter.GetComponent<NpcFunction>().PriceIndex);
         }
 
-        /// <summary>Job 8: the blood altar takes 50 HP for 2 attack, once.</summary>
+        /// <summary>The blood altar takes 50 HP for 2 attack, once.</summary>
         [Fact]
         public void AltarTradesHpForAttack()
         {
@@ -300,7 +300,7 @@ namespace Start.Tests
             Assert.Equal("I would die.", Said(hero.dialogBox));
         }
 
-        /// <summary>Job 8: the face-change machine takes its price and gives the hero a new look.</summary>
+        /// <summary>The face-change machine takes its price and gives the hero a new look.</summary>
         [Fact]
         public void FacialMachineChangesLookForMoney()
         {
@@ -319,7 +319,7 @@ namespace Start.Tests
 
         static int Supplies() => UnityEngine.Object.FindObjectsOfType<Supply>().Length;
 
-        /// <summary>Job 6: in the second round, meeting the guard heals a hero up to half his HP, once,
+        /// <summary>In the second round, meeting the guard heals a hero up to half his HP, once,
         /// and he throws out his supplies.</summary>
         [Fact]
         public void GuardHealsOnFirstMeeting()
@@ -352,7 +352,7 @@ namespace Start.Tests
             Assert.Null(hero.FocusNpc);
         }
 
-        /// <summary>Job 8: the boss pedestal holds one of its list (the iron sword); the hero takes it
+        /// <summary>The boss pedestal holds one of its list (the iron sword); the hero takes it
         /// for nothing and wields it.</summary>
         [Fact]
         public void TakeWeaponFromBossPedestal()
@@ -428,7 +428,7 @@ namespace Start.Tests
             Assert.Equal(hp - (int)(hero.propertiesInspector.maxHp * 0.1f), hero.propertiesInspector.CurrentHp);
         }
 
-        /// <summary>Job 8: a spin of the one-armed bandit costs 4; the reels turn and stop, and this
+        /// <summary>A spin of the one-armed bandit costs 4; the reels turn and stop, and this
         /// bandit pays back twice that in coins; the spin is counted.</summary>
         [Fact]
         public void OneArmBanditSpinsForMoney()
@@ -507,7 +507,7 @@ namespace Start.Tests
 
         static Hero Hero => DDSystem.Instance.GetLocalPlayer();
 
-        /// <summary>Job 5: the passer-by who asks for 10 gold takes it when given and throws out gear
+        /// <summary>The passer-by who asks for 10 gold takes it when given and throws out gear
         /// for the hero; the stage's NPC state keeps that he got it and gave back.</summary>
         [Fact]
         public void TradeWithPasserby()
@@ -538,7 +538,7 @@ namespace Start.Tests
             Assert.Equal(gear + 1, Gear());
         }
 
-        /// <summary>Issue 25: given one of the hero's two healing potions, the passer-by takes one: one is
+        /// <summary>Given one of the hero's two healing potions, the passer-by takes one: one is
         /// left in the bag.</summary>
         [Fact]
         public void PasserbyGivenOneOfTwoPotionsLeavesOne()
@@ -609,7 +609,7 @@ namespace Start.Tests
             return hero.FocusNpc;
         }
 
-        /// <summary>Job 6: on a record's first run the mysterious man offers to open the gate; with a
+        /// <summary>On a record's first run the mysterious man offers to open the gate; with a
         /// weapon in every hero's hand, yes opens it, he keeps to his plain line after, and the hero walks on through.</summary>
         [Fact]
         public void MysteryManOpensTheGate()
@@ -647,7 +647,7 @@ namespace Start.Tests
             Assert.InRange(DDSystem.Instance.GetLocalPlayer().transform.position.x, 44f, 46f);
         }
 
-        /// <summary>Job 6: a caged prisoner can't be talked to; the hero strikes the cage with K, it
+        /// <summary>A caged prisoner can't be talked to; the hero strikes the cage with K, it
         /// breaks and frees him, and then he talks.</summary>
         [Fact]
         public void BreakingTheCageFreesThePrisoner()
@@ -672,7 +672,7 @@ namespace Start.Tests
             Assert.Equal("Thank you for freeing me!", Said(prisoner.dialogBox));
         }
 
-        /// <summary>Job 6: with his talent learned (level 1), the weapon keeper is in the hall and the
+        /// <summary>With his talent learned (level 1), the weapon keeper is in the hall and the
         /// first of his pedestals holds a weapon; the others are put away.</summary>
         [Fact]
         public void WeaponKeeperPutsOutAWeaponForHisTalent()
@@ -699,7 +699,7 @@ namespace Start.Tests
         static void Talent(System.Text.Json.Nodes.JsonNode record, int index) =>
             record["genius"]["tree_list"][1]["genius_list"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"index\":" + index + ",\"level\":1}]");
 
-        /// <summary>Job 6: with his talent learned (level 1), the thief keeps one of his two chests in
+        /// <summary>With his talent learned (level 1), the thief keeps one of his two chests in
         /// the hall; the other is put away.</summary>
         [Fact]
         public void ThiefKeepsAChestForHisTalent()
@@ -711,7 +711,7 @@ namespace Start.Tests
             Assert.Equal(new Vector3(300, 300, 0), thief.m_chestList[1].transform.localPosition);
         }
 
-        /// <summary>Job 6: with her talent learned, meeting the alchemist the first time makes her
+        /// <summary>With her talent learned, meeting the alchemist the first time makes her
         /// crucible throw out a potion, once.</summary>
         [Fact]
         public void AlchemistGivesAPotionOnFirstMeeting()
@@ -727,7 +727,7 @@ namespace Start.Tests
             Assert.True(alchemist.GetComponent<AlchemistNpcFunction>().m_isMeet);
         }
 
-        /// <summary>Job 6: in the second round the defeated paladin is in the hall and tells his tale;
+        /// <summary>In the second round the defeated paladin is in the hall and tells his tale;
         /// in the first he is not.</summary>
         [Fact]
         public void DefeatedPaladinOnlyInSecondRound()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>A lost connection in the online run of two (issue 24, job 6): this test is one client, Alice's start
+    /// <summary>A lost connection in the online run of two: this test is one client, Alice's start
     /// (the room's master) the other; the two step in turns.</summary>
     public partial class JobsOnlineTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The room of two, recent players and invitations (issue 24, jobs 1, 4 and 5): this test is one client, as
+    /// <summary>The room of two, recent players and invitations: this test is one client, as
     /// the start runs it (its Steam name "Player", id 1); the other is a start of its own (OtherStart).</summary>
     public partial class JobsOnlineTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The online run of two (issue 24): this test is one client, as the start runs it; Alice, the room's
+    /// <summary>The online run of two: this test is one client, as the start runs it; Alice, the room's
     /// master, is a start of its own (OtherStart). The two step in turns, a few frames each.</summary>
     public partial class JobsOnlineTests
     {
@@ -146,7 +146,7 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>Job 1: the master starts the game; the records are exchanged (each client holds the party's two
+        /// <summary>The master starts the game; the records are exchanged (each client holds the party's two
         /// records) and both clients, on new records, load the prologue, then the tutorial with both heroes: each
         /// start's own hero is its own, the other's a copy.</summary>
         [Fact]
@@ -166,7 +166,7 @@ namespace Game.Tests
             Assert.InRange(Vector2.Distance(other, Mine.transform.position), 0f, 0.3f);
         }
 
-        /// <summary>Job 2: each start moves its own hero by its own keys and the other start sees it move and strike;
+        /// <summary>Each start moves its own hero by its own keys and the other start sees it move and strike;
         /// the hall's slime, killed on the master (by her hero), drops its coins on both and then goes on both.</summary>
         [Fact]
         public void EachStartsHeroMovesAndStrikesOnBothAndAKillDropsForBoth()
@@ -221,7 +221,7 @@ namespace Game.Tests
             Assert.Contains("[text] Slime = (not shown)", Alice(alice, "text Slime"));
         }
 
-        /// <summary>Job 2: the start stage's way out, taken by both heroes, changes the stage on both; there (level1_hall_1)
+        /// <summary>The start stage's way out, taken by both heroes, changes the stage on both; there (level1_hall_1)
         /// Alice's hero falls on the spear trap and this start's hero revives her; then both stand on the trap until both
         /// are down (this one struck here, as the trap's strike reaches this start) and the run is over on both: her
         /// confirm takes both to the statistics.</summary>

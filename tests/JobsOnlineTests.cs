@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>The online jobs (issue 18), driven from the start with its own commands.</summary>
+    /// <summary>The online jobs, driven from the start with its own commands.</summary>
     public partial class JobsOnlineTests : IDisposable
     {
         /// <summary>Each test has Steam lobbies of its own (shared with the other start it runs, if any).</summary>

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The online jobs of two starts in one room (issue 23): this test is one client, as the start runs it;
+    /// <summary>The online jobs of two starts in one room: this test is one client, as the start runs it;
     /// the other is a start of its own (OtherStart), both on the run's Photon server and the test's Steam lobbies.</summary>
     public partial class JobsOnlineTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Voice and quick chat (issue 24, jobs 3 and 7) between two starts: Alice's start hears a sound file as its
+    /// <summary>Voice and quick chat between two starts: Alice's start hears a sound file as its
     /// microphone and sends her voice through the Steam lobby's chat, or sends a phrase in the run; this test's client
     /// receives, plays and shows them.</summary>
     public partial class JobsOnlineTests
@@ -48,7 +48,7 @@ namespace Game.Tests
             TestServer.Until(() => NetworkMgr.gameLobbyCtrl.IsInLobby, "her Steam lobby joined");
         }
 
-        /// <summary>Job 3: Alice's voice in the run of two is played here and lights her speaker on her status card.</summary>
+        /// <summary>Alice's voice in the run of two is played here and lights her speaker on her status card.</summary>
         [Fact]
         public void VoiceSpokenInTheRunIsPlayedAndLightsTheSpeakerOnTheOtherStart()
         {
@@ -90,7 +90,7 @@ namespace Game.Tests
             Assert.Empty(VoicePlaying);       // but not played
         }
 
-        /// <summary>Job 7: a phrase of Alice's quick-chat wheel (Left Alt opens it, 1 picks the first phrase) shows over
+        /// <summary>A phrase of Alice's quick-chat wheel (Left Alt opens it, 1 picks the first phrase) shows over
         /// her hero on this start, and, her hero being off this start's camera (in the hall), on her status card too.</summary>
         [Fact]
         public void AQuickChatPhraseSentInTheRunShowsOnTheOtherStart()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Start.Tests
 {
-    /// <summary>Playing a run (issue 13), from the start as it joins the game: a returning record's
+    /// <summary>Playing a run, from the start as it joins the game: a returning record's
     /// run in the start stage, driven with the keys.</summary>
     public class JobsPlayTests
     {
@@ -64,7 +64,7 @@ namespace Start.Tests
             return false;
         }
 
-        /// <summary>Job 1: the hero walks up to the start stage's slime and strikes it with K until it
+        /// <summary>The hero walks up to the start stage's slime and strikes it with K until it
         /// dies: a blow that lands takes life, and it dies at zero; its death drops coins through the drop systems,
         /// and then it goes.</summary>
         [Fact]
@@ -91,7 +91,7 @@ namespace Start.Tests
             Assert.Null(GameObject.Find("Slime"));
         }
 
-        /// <summary>Issue 30: the slime strikes back: a hero that stands beside it loses life to its blows.</summary>
+        /// <summary>The slime strikes back: a hero that stands beside it loses life to its blows.</summary>
         [Fact]
         public void SlimesBlowHurtsTheHeroBesideIt()
         {
@@ -106,7 +106,7 @@ namespace Start.Tests
             Assert.True(hero.propertiesInspector.CurrentHp < hp, "the slime's blow took life");
         }
 
-        /// <summary>Job 1: Space jumps: the hero's body leaves the ground and lands again.</summary>
+        /// <summary>Space jumps: the hero's body leaves the ground and lands again.</summary>
         [Fact]
         public void SpaceJumpsAndTheHeroLands()
         {
@@ -123,7 +123,7 @@ namespace Start.Tests
             Assert.Equal(ground, body.localPosition.y, 2);
         }
 
-        /// <summary>Job 1: the special attack of a one-handed sword: J held raises the shield, which
+        /// <summary>The special attack of a one-handed sword: J held raises the shield, which
         /// stays up while the key is held and goes down when it is let go.</summary>
         [Fact]
         public void HoldingJRaisesTheShieldUntilLetGo()
@@ -175,7 +175,7 @@ namespace Start.Tests
             Assert.Null(UnityEngine.Object.FindObjectOfType<GoblinKing_AI>());
         }
 
-        /// <summary>Job 6: the boss's entrance, once its skip tip shows, is cut short by the exit key: the
+        /// <summary>The boss's entrance, once its skip tip shows, is cut short by the exit key: the
         /// painting ends at once and the heroes have the keys again.</summary>
         [Fact]
         public void ExitKeySkipsTheBossEntrance()
@@ -193,7 +193,7 @@ namespace Start.Tests
             Assert.Equal(InputController.InputLayer.GAME, DDSystem.Instance.inputCtrl.inputLayer);
         }
 
-        /// <summary>Job 6: the hero strikes the Goblin King's cart until it breaks: the boss stage sees
+        /// <summary>The hero strikes the Goblin King's cart until it breaks: the boss stage sees
         /// the boss fall; the war axe it held locked joins the level's drop table and is saved in the
         /// record as unlocked; the king goes into the manual; the achievement King Slayer is given.</summary>
         [Fact]
@@ -220,7 +220,7 @@ namespace Start.Tests
             Assert.True(gained);
         }
 
-        /// <summary>Issue 30.2: the cart's axe hurts a hero in its way: the hero at the cart's depth loses
+        /// <summary>The cart's axe hurts a hero in its way: the hero at the cart's depth loses
         /// life as the rolling cart reaches him, and the cart, having struck him, brakes and stands.</summary>
         [Fact]
         public void TheCartsAxeHurtsAHeroInItsWay()
@@ -235,7 +235,7 @@ namespace Start.Tests
             Assert.Equal(x, boss.transform.position.x);
         }
 
-        /// <summary>Issue 34.1: a goblin soldier the king calls in strikes a still hero again and again from where
+        /// <summary>A goblin soldier the king calls in strikes a still hero again and again from where
         /// its approach stops (2 from him on his row): each blow that takes life lands while a soldier's hit box is on.</summary>
         [Fact]
         public void GoblinSoldierBesideAStillHeroStrikesHimAgain()
@@ -254,7 +254,7 @@ namespace Start.Tests
             Assert.Equal(2, blows);
         }
 
-        /// <summary>Job 5: the hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
+        /// <summary>The hall's monsters dead, its gate to the DLC layer stays shut: the DLC is not
         /// owned here, so its way takes no one.</summary>
         [Fact]
         public void DlcGateStaysShutWhenTheDlcIsNotOwned()
@@ -264,7 +264,7 @@ namespace Start.Tests
             Assert.False(gate.stageWay.GetComponent<Collider2D>().enabled);
         }
 
-        /// <summary>Job 5: the same gate opens its way once the DLC may be played (set by the test,
+        /// <summary>The same gate opens its way once the DLC may be played (set by the test,
         /// as a purchase would).</summary>
         [Fact]
         public void DlcGateOpensWhenTheDlcMayBePlayed()
@@ -297,7 +297,7 @@ namespace Start.Tests
             return GameObject.Find("dlc_gate").GetComponent<Gate>();
         }
 
-        /// <summary>Job 2: the DLC-stage drop filter: the DLC not owned, the level-2 weapons a drop in the
+        /// <summary>The DLC-stage drop filter: the DLC not owned, the level-2 weapons a drop in the
         /// first level draws from hold the normal sword but not the DLC's blade, and none of the gear the
         /// drop system lets fall is the blade.</summary>
         [Fact]
@@ -314,7 +314,7 @@ namespace Start.Tests
             }
         }
 
-        /// <summary>Job 2: a dropped coin is picked up when the hero's feet touch it: it goes into the
+        /// <summary>A dropped coin is picked up when the hero's feet touch it: it goes into the
         /// hero's purse.</summary>
         [Fact]
         public void HeroWalksOverDroppedCoinAndItsMoneyGoesUp()
@@ -354,7 +354,7 @@ namespace Start.Tests
             Program.Run("frames 60");
         }
 
-        /// <summary>Issue 25: the slime's death draws a passive prop (its drop chance, inspector data, set
+        /// <summary>The slime's death draws a passive prop (its drop chance, inspector data, set
         /// sure): the start's common prop, a sapphire, lands in the stage with no exception; picked up by
         /// key, it adds its defence to the hero's.</summary>
         [Fact]
@@ -379,7 +379,7 @@ namespace Start.Tests
             Assert.Equal(defence + 2, hero.propertiesInspector.defence);
         }
 
-        /// <summary>Issue 25: an elf the drop code lets fall by the hero (as a chest's), picked up, follows
+        /// <summary>An elf the drop code lets fall by the hero (as a chest's), picked up, follows
         /// the hero; through the start stage's way out it goes with him into the next stage.</summary>
         [Fact]
         public void ElfHeldByTheHeroGoesWithHimIntoTheNextStage()
@@ -403,7 +403,7 @@ namespace Start.Tests
             Assert.True((elf.transform.position - hero.transform.position).magnitude < 3f, "the elf follows the hero");
         }
 
-        /// <summary>Issue 25: the slime's souls (two small ones and a big one), walked over, go to the
+        /// <summary>The slime's souls (two small ones and a big one), walked over, go to the
         /// hero's souls; the hero falls, the run is over, and the talent screen spends them.</summary>
         [Fact]
         public void SoulsDroppedByTheSlimeArePickedUpAndSpentOnATalent()
@@ -435,7 +435,7 @@ namespace Start.Tests
             Assert.Equal(souls, talents.SoulNum);   // the first talent at level 1: 10 + 1 x 2, the slime's twelve
         }
 
-        /// <summary>Job 5: the hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
+        /// <summary>The hero holding its weapon walks right through the gate and the hall into the start stage's exit: the next
         /// stage the game picks among the level-1 scenes loads, the hero is moved into it, and the checkpoint is saved with the new stage.</summary>
         [Fact]
         public void HeroWithWeaponWalksIntoTheExitAndTheNextStageLoadsAndIsSaved()
@@ -451,7 +451,7 @@ namespace Start.Tests
             Assert.Contains(scene, GameDataPersistance.GetProfile());
         }
 
-        /// <summary>Job 5, onward: out of the start stage into the hall (the level's one normal stage, struck
+        /// <summary>Onward: out of the start stage into the hall (the level's one normal stage, struck
         /// off the run's list once entered), then right into the hall's way out: the normal stages used up,
         /// the game sends that way to the level's boss stage, which loads with the hero in it and is saved.</summary>
         [Fact]
@@ -472,7 +472,7 @@ namespace Start.Tests
             Assert.Contains(Scenes.GoblinKingStageName, GameDataPersistance.GetProfile());
         }
 
-        /// <summary>Job 5: a hero whose hand is empty (HeroBase.EmptyHand, as the final chapter empties it)
+        /// <summary>A hero whose hand is empty (HeroBase.EmptyHand, as the final chapter empties it)
         /// walks into the start stage's exit: the way takes no one, and the hero says why.</summary>
         [Fact]
         public void HeroWithoutWeaponIsRefusedAtTheExit()
@@ -491,7 +491,7 @@ namespace Start.Tests
             Assert.Null(hero.focusStageWay);
         }
 
-        /// <summary>Job 3 (with job 2's pickup by key): the hero picks up the potion lying left of the
+        /// <summary>The hero picks up the potion lying left of the
         /// spawn with the pickup key; in the bag it goes by an unknown name until drunk; the use key
         /// drinks it: its kind is known from then on and it leaves the bag.</summary>
         [Fact]
@@ -525,7 +525,7 @@ namespace Start.Tests
             return potion;
         }
 
-        /// <summary>Job 3: a potion that transforms: the hero picks up the ferity potion in the first room
+        /// <summary>A potion that transforms: the hero picks up the ferity potion in the first room
         /// and drinks it from the bag (the use key): it takes a beast's form, a werewolf or, less often,
         /// a dog, and the potion leaves the bag.</summary>
         [Fact]
@@ -543,7 +543,7 @@ namespace Start.Tests
             Assert.NotSame(potion, bag.GetCurrentItem());
         }
 
-        /// <summary>Job 3: the hero picks up the demonic pact lying in the first room with the key; it goes
+        /// <summary>The hero picks up the demonic pact lying in the first room with the key; it goes
         /// among its treasures. The hero falls: three seconds later it rises at full life as a demon, whose
         /// body is the one shown, and no game over comes; when the demon leaves him, he walks again.</summary>
         [Fact]
@@ -569,7 +569,7 @@ namespace Start.Tests
             Assert.True(hero.transform.position.x > x + 1f, "the hero walks again after the demon");
         }
 
-        /// <summary>Issue 30: the demon's claws strike: the hero holding the pact falls beside the slime and
+        /// <summary>The demon's claws strike: the hero holding the pact falls beside the slime and
         /// rises as a demon, whose blows (K) take the slime's life.</summary>
         [Fact]
         public void DemonsClawsHurtTheSlime()
@@ -629,7 +629,7 @@ namespace Start.Tests
             return (DDSystem.Instance.GetLocalPlayer(), spider);
         }
 
-        /// <summary>Issue 34.2: the tumour spider bursting on a hero 0.7 off in depth (within the 0.8 that sets it
+        /// <summary>The tumour spider bursting on a hero 0.7 off in depth (within the 0.8 that sets it
         /// off) hurts him.</summary>
         [Fact]
         public void TumourSpiderBurstingOnAHeroOffInDepthHurtsHim()
@@ -650,7 +650,7 @@ namespace Start.Tests
             Assert.True(hero.propertiesInspector.CurrentHp < hp, "the burst took life");
         }
 
-        /// <summary>Job 3: the tumour spider's burst wraps the hero in a cocoon, its own body hidden; the arrow keys
+        /// <summary>The tumour spider's burst wraps the hero in a cocoon, its own body hidden; the arrow keys
         /// now turn the cocoon instead of walking the hero.</summary>
         [Fact]
         public void TumourSpidersBurstWrapsTheHeroInACocoon()
@@ -671,7 +671,7 @@ namespace Start.Tests
             Assert.True((hero.transform.position - at).magnitude < 0.05f, "the hero did not walk");
         }
 
-        /// <summary>Job 3: the tumour spider's burst ends it: it dies through Monster.die (the manual counts the kill once),
+        /// <summary>The tumour spider's burst ends it: it dies through Monster.die (the manual counts the kill once),
         /// what is left of it goes, and it hits the cocooned hero once only (its fuse, lit again during the burst, does
         /// not set it off again once it is dead).</summary>
         [Fact]
@@ -689,7 +689,7 @@ namespace Start.Tests
             Assert.Equal(hp, hero.propertiesInspector.CurrentHp);
         }
 
-        /// <summary>Job 2: the hero stands by the sword in the first room and picks it up with the key:
+        /// <summary>The hero stands by the sword in the first room and picks it up with the key:
         /// it wields it, and the short sword it held lies on the floor.</summary>
         [Fact]
         public void HeroSwapsItsSwordForTheOneOnTheFloor()
@@ -714,7 +714,7 @@ namespace Start.Tests
             return sword;
         }
 
-        /// <summary>Job 1: the weapon's skill: with the broad sword in hand the skill key (L) by the
+        /// <summary>The weapon's skill: with the broad sword in hand the skill key (L) by the
         /// slime strikes it with the sword's whirling cut; the skill is then spent, and the key again
         /// does nothing until it has come back.</summary>
         [Fact]
@@ -739,7 +739,7 @@ namespace Start.Tests
             Assert.Equal(hp, slime.propertiesInspector.CurrentHp);
         }
 
-        /// <summary>Job 3: the drop key puts the bag's item back on the floor by the hero, where it can
+        /// <summary>The drop key puts the bag's item back on the floor by the hero, where it can
         /// be picked up again.</summary>
         [Fact]
         public void BagItemDroppedLiesOnTheFloorAgain()
@@ -767,7 +767,7 @@ namespace Start.Tests
             return (hero, DDSystem.Instance.bagMgr.GetBagSystem(hero.NetId));
         }
 
-        /// <summary>Issue 25: the apple eaten from the bag heals, is gone from the bag, and leaves its
+        /// <summary>The apple eaten from the bag heals, is gone from the bag, and leaves its
         /// leftover flying off in the stage.</summary>
         [Fact]
         public void AppleEatenLeavesTheBagAndItsLeftover()
@@ -784,7 +784,7 @@ namespace Start.Tests
             Assert.True(leftover != null && leftover.gameObject.activeInHierarchy, "the apple's leftover lies in the stage");
         }
 
-        /// <summary>Issue 25: the hunter's trap dropped from the bag lies on the floor, is picked up again
+        /// <summary>The hunter's trap dropped from the bag lies on the floor, is picked up again
         /// by key, and is set from the bag (the use key): it leaves the bag.</summary>
         [Fact]
         public void HunterTrapDroppedPickedUpAgainAndUsed()
@@ -806,7 +806,7 @@ namespace Start.Tests
             Assert.False(bag.GetAllItemList().ContainsKey("HunterTrap"));
         }
 
-        /// <summary>Issue 25: a monster's death rolls for a gate key (KeyDropSys, 5 in 100). Seeded just
+        /// <summary>A monster's death rolls for a gate key (KeyDropSys, 5 in 100). Seeded just
         /// before the Dev scene's F3 kills the slime, its drops draw no prop and a key: the key drops where
         /// the slime died, with no exception, and the hero walking over it picks it up.</summary>
         [Fact]
@@ -861,7 +861,7 @@ namespace Start.Tests
                 InControl.InputManager.DetachDevice(pad);
         }
 
-        /// <summary>Job 7: the key pressed while the marker is in the zone gets the fallen hero up with
+        /// <summary>The key pressed while the marker is in the zone gets the fallen hero up with
         /// part of its life; once up he walks again.</summary>
         [Fact]
         public void FirstHeroRevivesTheFallenSecond()
@@ -882,7 +882,7 @@ namespace Start.Tests
             finally { DetachPads(); }
         }
 
-        /// <summary>Job 7: the key pressed before the marker reaches the zone fails: the fallen hero
+        /// <summary>The key pressed before the marker reaches the zone fails: the fallen hero
         /// stays down.</summary>
         [Fact]
         public void ReviveMissedLeavesTheHeroDown()
@@ -899,7 +899,7 @@ namespace Start.Tests
             finally { DetachPads(); }
         }
 
-        /// <summary>Job 4: Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
+        /// <summary>Tab shows the hero's sheet with its attack, defence and weapon, and Tab again
         /// hides it.</summary>
         [Fact]
         public void TabShowsTheHerosStatsAndHidesThem()
@@ -917,7 +917,7 @@ namespace Start.Tests
             Assert.False(hero.IsShowProperties);
         }
 
-        /// <summary>Job 8: Escape pauses a run offline: time stops (the slime stands still, the hero
+        /// <summary>Escape pauses a run offline: time stops (the slime stands still, the hero
         /// doesn't walk); resume (the first entry) lets it go on.</summary>
         [Fact]
         public void PauseStopsTimeOfflineAndResumeGoesOn()
@@ -942,7 +942,7 @@ namespace Start.Tests
             Assert.NotEqual(heroAt, hero.transform.position);
         }
 
-        /// <summary>Job 8: back to the main menu is asked first; no keeps the run paused, yes goes
+        /// <summary>Back to the main menu is asked first; no keeps the run paused, yes goes
         /// to the main menu.</summary>
         [Fact]
         public void PauseBackToMainMenuAsksThenGoes()

@@ -360,7 +360,7 @@ namespace Start.Tests
             return true;
         }
 
-        /// <summary>Job 33: the hero stands over the first level hall's spear trap until its strikes take
+        /// <summary>The hero stands over the first level hall's spear trap until its strikes take
         /// all its life; the run goes on while life is left; at zero the game is over: the statistics
         /// card of the one player, then the talents.</summary>
         [Fact]
@@ -394,7 +394,7 @@ namespace Start.Tests
             Assert.Equal("GeniusUI", SceneManager.GetActiveScene().name);
         }
 
-        /// <summary>Issue 31: the broad sword the hero takes up in the start stage and carries into the next
+        /// <summary>The broad sword the hero takes up in the start stage and carries into the next
         /// stage is its weapon again when the saved run is continued from the title menu.</summary>
         [Fact]
         public void TheBroadSwordCarriedIntoTheNextStageIsTheHerosWeaponAfterAContinue()
@@ -479,7 +479,7 @@ namespace Start.Tests
             Assert.Equal(scene, SceneManager.GetActiveScene().name);
         }
 
-        /// <summary>Job 35: the last level's way out leads to the first round's secret room, which ends the
+        /// <summary>The last level's way out leads to the first round's secret room, which ends the
         /// round (saved at once); its cutscene, the first round's ending, the statistics; the talents
         /// of round 2 have their fourth tree; the record slot shows round 2.</summary>
         [Fact]
@@ -549,7 +549,7 @@ namespace Start.Tests
             Assert.Equal("chapterFinal_dukeSecretRoom_thirdRound", SceneManager.GetActiveScene().name);
         }
 
-        /// <summary>Job 31's reward: a run continued in a daily challenge that ends the round in the secret
+        /// <summary>A run continued in a daily challenge that ends the round in the secret
         /// room unlocks the challenger's armours, kept in the record.</summary>
         [Fact]
         public void ARoundFinishedInADailyChallengeUnlocksTheChallengersArmours()

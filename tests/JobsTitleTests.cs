@@ -55,7 +55,7 @@ namespace Game.Tests
 
         static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
-        /// <summary>Job 1: the first launch takes the platform's language; the title shows the version
+        /// <summary>The first launch takes the platform's language; the title shows the version
         /// and the wishlist banner in that language; any key opens the menu, on Single player when
         /// there is no run to continue.</summary>
         [Fact]
@@ -171,7 +171,7 @@ namespace Game.Tests
             Program.Run("press Return");
         }
 
-        /// <summary>Job 2: Continue loads the saved run: the party is rebuilt from the profile (health,
+        /// <summary>Continue loads the saved run: the party is rebuilt from the profile (health,
         /// weapon and armour, money) in the saved stage, whose chest the run had opened stands open;
         /// the stage's NPC states are back.</summary>
         [Fact]
@@ -228,7 +228,7 @@ namespace Game.Tests
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
         }
 
-        /// <summary>Job 3: Single player sets up a one-player PVE run and the record slots load
+        /// <summary>Single player sets up a one-player PVE run and the record slots load
         /// inside Photon's offline room.</summary>
         [Fact]
         public void SinglePlayerStartsInTheOfflineRoom()
@@ -264,7 +264,7 @@ namespace Game.Tests
             Assert.Equal("chapter0_scene1_dukeSecretRoom", SceneManager.GetActiveScene().name);
         }
 
-        /// <summary>Job 5: a fresh record plays the prologue to its end, then the tutorial: the hero
+        /// <summary>A fresh record plays the prologue to its end, then the tutorial: the hero
         /// comes in with its first weapon and armour, the pick-up key is shown, and walking into the
         /// gate takes the hero on to the hall.</summary>
         [Fact]
