@@ -563,8 +563,8 @@ namespace Solvenex{
             if(!PhotonNetwork.isMasterClient){
                 return;
             }
-            var ska = transform.Find("noumenon/damageObject");
-            Vector3 born_p = ska.position;
+            var damageObject = transform.Find("noumenon/damageObject");
+            Vector3 born_p = damageObject.position;
             GameObject monster = PhotonNetwork.Instantiate(spider_egg_prefab.name, born_p, Quaternion.identity, 0);
             monster.transform.position = born_p;
             monster.GetComponent<Animator>().Play("born", 0, 0);

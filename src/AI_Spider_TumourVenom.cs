@@ -111,16 +111,16 @@ namespace Solvenex
                 toExplode_timer += Time.deltaTime;
                 for (int i = 0; i < sr.Length; i++)
                 {
-                    SpriteRenderer otsr = sr[i];
+                    SpriteRenderer part = sr[i];
                     // Parts under a parent whose name contains "explode" keep their colour; the
                     // rest lose green and blue at 0.5 per second, so after the full 2 s countdown
                     // they have lost 1.0 and look red.
-                    if (!otsr.transform.parent.name.Contains("explode"))
+                    if (!part.transform.parent.name.Contains("explode"))
                     {
-                        Color per_color = otsr.color;
+                        Color per_color = part.color;
                         per_color.g -= 0.5f * Time.deltaTime;
                         per_color.b -= 0.5f * Time.deltaTime;
-                        otsr.color = per_color;
+                        part.color = per_color;
                     }
                 }
                 // Fires after 2 s, or earlier when the target is closer than 0.8.
@@ -142,8 +142,8 @@ namespace Solvenex
                 {
                     for (int i = 0; i < sr.Length; i++)
                     {
-                        SpriteRenderer otsr = sr[i];
-                        Color per_color = otsr.color;
+                        SpriteRenderer part = sr[i];
+                        Color per_color = part.color;
                         per_color.r -= 0.5f * Time.deltaTime;
                         if (per_color.r < 0)
                         {
@@ -155,7 +155,7 @@ namespace Solvenex
                             per_color.b = 0;
                         }
                         per_color.a -= 2f * Time.deltaTime;
-                        otsr.color = per_color;
+                        part.color = per_color;
                     }
                 }
             }
@@ -176,7 +176,7 @@ namespace Solvenex
                 {
                     for (int i = 0; i < sr.Length; i++)
                     {
-                        SpriteRenderer otsr = sr[i];
+                        SpriteRenderer part = sr[i];
                         Color per_color = Color.green;
                         // Alpha = 4 * (0.25 - t): t = 0 gives 1, t = 0.125 gives 0.5, t = 0.25
                         // gives 0; it is clamped at 0 until t reaches 0.3.
@@ -185,7 +185,7 @@ namespace Solvenex
                         {
                             per_color.a = 0;
                         }
-                        otsr.color = per_color;
+                        part.color = per_color;
                     }
                 }
             }

@@ -290,14 +290,14 @@ namespace Solvenex
             {
                 h.ToIdleState();
                 h.ResetMaxEstimatespeed();
-                GameObject assotn_tips = Instantiate(astonish_tip_prefab);
-                GameObjectProcessor.ChangeObjectSortingLayer(assotn_tips, "Effect");
+                GameObject astonish_tip = Instantiate(astonish_tip_prefab);
+                GameObjectProcessor.ChangeObjectSortingLayer(astonish_tip, "Effect");
                 // Dropping "(Clone)" lets later Find(astonish_tip_prefab.name) calls locate this
                 // tip under h.tip.
-                assotn_tips.transform.name = assotn_tips.transform.name.Replace("(Clone)", string.Empty);
-                assotn_tips.transform.parent = h.tip;
-                assotn_tips.transform.localPosition = Vector3.zero;
-                assotn_tips.GetComponent<Animator>().Play("dialogBox_appear");
+                astonish_tip.transform.name = astonish_tip.transform.name.Replace("(Clone)", string.Empty);
+                astonish_tip.transform.parent = h.tip;
+                astonish_tip.transform.localPosition = Vector3.zero;
+                astonish_tip.GetComponent<Animator>().Play("dialogBox_appear");
             }
             yield return new WaitForSeconds(0.5f);
             int turn_timer = 0;

@@ -132,15 +132,15 @@ namespace Solvenex
             {
                 // One visual buff per hero, attached to that hero's noumenon and kept in buffList
                 // for removal afterwards.
-                GameObject divneGBfISC = MonoBehaviour.Instantiate(divneGraceBuff);
+                GameObject graceBuff = MonoBehaviour.Instantiate(divneGraceBuff);
 
-                divneGBfISC.transform.name = divneGraceBuff.transform.name;
-                divneGBfISC.transform.parent = hero.NoumenonTransform.transform;
-                divneGBfISC.transform.localPosition = new Vector3(0, 0.16f, 0.1f);
-                divneGBfISC.transform.localScale = divneGraceBuff.transform.localScale;
-                divneGBfISC.transform.localRotation = divneGraceBuff.transform.localRotation;
+                graceBuff.transform.name = divneGraceBuff.transform.name;
+                graceBuff.transform.parent = hero.NoumenonTransform.transform;
+                graceBuff.transform.localPosition = new Vector3(0, 0.16f, 0.1f);
+                graceBuff.transform.localScale = divneGraceBuff.transform.localScale;
+                graceBuff.transform.localRotation = divneGraceBuff.transform.localRotation;
 
-                buffList.Add(divneGBfISC);
+                buffList.Add(graceBuff);
             }
 
             if(type == 0){

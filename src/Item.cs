@@ -508,10 +508,10 @@ namespace Solvenex
             isPickup = false;
             owner = null;
 
-            ItemCollideConfirmPickup ciolp = transform.GetComponentInChildren<ItemCollideConfirmPickup>();
-            if(null != ciolp)
+            ItemCollideConfirmPickup confirmPickup = transform.GetComponentInChildren<ItemCollideConfirmPickup>();
+            if(null != confirmPickup)
             {
-                ciolp.resetTimer();
+                confirmPickup.resetTimer();
             }
         }
         #endregion

@@ -27,16 +27,16 @@ public class WeaponNpcFunction : SpecialNpcFunction
         // PhotonView is active. Init then runs only once.
         if (isInit==false&&m_showPedestal_num!=-1)
         {
-            bool bol = true;
+            bool allViewsActive = true;
             for (int i = 0; i < m_pedestal.Count; i++)
             {
                 PhotonView view = m_pedestal[i].GetComponent<PhotonView>();
                 if (!view.isActived)
                 {
-                    bol = false;
+                    allViewsActive = false;
                 }
             }
-            if (bol)
+            if (allViewsActive)
             {
                 isInit = true;
                 Init();
@@ -142,16 +142,16 @@ public class WeaponNpcFunction : SpecialNpcFunction
             List<EquipmentInfo> thisRoundList = new List<EquipmentInfo>();
             for (int i = 0; i < tempList.Count; i++)
             {
-                bool tj = false;
+                bool alreadyChosen = false;
                 for (int k = 0; k < resultList.Count; k++)
                 {
                     if (tempList[i] == resultList[k])
                     {
-                        tj = true;
+                        alreadyChosen = true;
                         break;
                     }
                 }
-                if (tj == false)
+                if (alreadyChosen == false)
                 {
                     thisRoundList.Add(tempList[i]);
                 }
