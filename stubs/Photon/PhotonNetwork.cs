@@ -516,7 +516,7 @@ public static partial class PhotonNetwork
             views[i].isRuntimeInstantiated = true;
             views[i].instantiationDataField = data;
         }
-        GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefabGo, position, rotation);
+        GameObject go = UnityEngine.Object.Instantiate(prefabGo, position, rotation);
         for (int i = 0; i < views.Length; i++)
         {
             views[i].viewIdField = 0;
