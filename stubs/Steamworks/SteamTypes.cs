@@ -9,7 +9,7 @@ namespace Steamworks
     public enum EChatEntryType { k_EChatEntryTypeInvalid = 0, k_EChatEntryTypeChatMsg = 1 }
     public enum EVoiceResult { k_EVoiceResultOK = 0, k_EVoiceResultNotInitialized = 1, k_EVoiceResultNotRecording = 2, k_EVoiceResultNoData = 3, k_EVoiceResultBufferTooSmall = 4 }
     public enum EUniverse { k_EUniverseInvalid = 0, k_EUniversePublic = 1 }
-    public enum EHTMLMouseButton { eHTMLMouseButton_Left = 0, eHTMLMouseButton_Right = 1, eHTMLMouseButton_Middle = 2 }
+    public enum EHTMLMouseButton { }
     public enum EAccountType { k_EAccountTypeInvalid = 0, k_EAccountTypeIndividual = 1, k_EAccountTypeChat = 7 }
 
     public partial struct AccountID_t : IEquatable<AccountID_t>
