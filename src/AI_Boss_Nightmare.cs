@@ -326,6 +326,9 @@ public class AI_Boss_Nightmare : BossAI
             return;
         }
 
+        if (_attack_target_list.Count == 0) {
+            return;
+        }
         int num = Random.Range(0, _attack_target_list.Count);  //随机选取目标
         // Entries can be null or dead if a hero was removed since the last one-second refresh;
         // those frames simply skip the attack.
@@ -363,6 +366,9 @@ public class AI_Boss_Nightmare : BossAI
             return;
         }
 
+        if (_attack_target_list.Count == 0) {
+            return;
+        }
         int num = Random.Range(0, _attack_target_list.Count);  //随机选取目标
         Creature creature = _attack_target_list[num];
         if (creature == null) {  //没有获取到英雄 包含英雄脚本的物体

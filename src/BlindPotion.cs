@@ -24,9 +24,9 @@ namespace Solvenex
             int rand_1 = Random.Range(0, 100);
             Random.state = state;
 
-            // Resistance uses the field a rather than the owner's resist stat; at 100 every roll
-            // of 0–99 resists.
-            if (rand_1 < a)
+            // A roll below the owner's bad potion resistance, as for the other bad potions,
+            // resists it.
+            if (rand_1 < owner.badPotionResistPercent)
             {
                 ShowResistDrinkTips();
             }

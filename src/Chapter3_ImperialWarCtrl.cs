@@ -68,15 +68,13 @@ namespace Solvenex
                 npc_list[i].entity.IsChapterEntity = true;
                 npc_animator_list.Add(npc_list[i].GetComponent<Animator>());
             }
-            // StartAnim only polls isEveryClientsLoadSceneOver, so it is fine to start it before
-            // the load flag is reset below.
+            // The flag must be reset before StartAnim first checks it and before this client
+            // reports, or StartAnim could see a stale "all loaded" value.
+            ddSystem.stageCtrl.ResetEveryClientsLoadSceneOverTag();
             StartCoroutine(StartAnim());
             // Keeps the stage alive across the scene change; StartAnim renames and moves it away
             // before leaving.
             DontDestroyOnLoad(stage.gameObject);
-            // The flag must be reset before this client reports, or StartAnim could see a stale
-            // "all loaded" value.
-            ddSystem.stageCtrl.ResetEveryClientsLoadSceneOverTag();
             // Offline play has no other clients to report, so the all-loaded state is set after a
             // short delay instead.
             if (GameSettingMgr.singleton.gameType != GameType.OnlineMutilPlayer)

@@ -32,8 +32,7 @@ namespace Solvenex
             // Drops the present 0.2 below the owner's position.
             pos.y -= 0.2f;
 
-            GameObject present = Instantiate(present_prefab);
-            present.transform.position = pos;
+            PhotonNetwork.Instantiate(present_prefab.name, pos, Quaternion.identity, 0);
 
         }
     }

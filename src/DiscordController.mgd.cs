@@ -135,10 +135,6 @@ public class DiscordController : MonoBehaviour
 	public void DisconnectedCallback(int errorCode, string message)
 	{
 		Debug.Log(string.Format("Discord: disconnect {0}: {1}", errorCode, message));
-		// onDisconnect is called right away and again from the queued action, so subscribers are
-		// called twice for each disconnect.
-		if (onDisconnect != null)
-			onDisconnect();
 		Solvenex.Executor.EnqueueAction(() =>
 		{
 			if (onDisconnect != null)

@@ -38,11 +38,10 @@ namespace Solvenex
             {
                 // make child
                 GameObject clone = Instantiate(gameObject);
-                // The copy loses this component so it cannot tile again. It is also made before
-                // parenting, since its position is set before the parent is.
+                // The copy loses this component so it cannot tile again.
                 DestroyImmediate(clone.GetComponent<DistantView>());
-                clone.transform.localPosition = new Vector3((width - 0.01f) * (i-(tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
                 clone.transform.parent = transform.parent;
+                clone.transform.localPosition = new Vector3((width - 0.01f) * (i-(tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
 
                 distanV_list.Add(clone);
             }

@@ -32,13 +32,13 @@ namespace Solvenex
             Random.InitState(Sync_Seed);
             float oldVal = Random.Range(1.2f, 2.0f);
 
-            // Only the owner advances the seed; the interval and offset are still drawn from the
-            // same seed on every client.
-            if (IsOwner) Sync_Seed = Random.Range(int.MinValue + 1, int.MaxValue - 1);
-
             // The strike lands within a square of ±radio around the owner, e.g. ±2 units.
             float randomX = Random.Range(-radio, radio);
             float randomY = Random.Range(-radio, radio);
+
+            // Only the owner advances the seed, after the interval and offset are drawn from the
+            // same seed on every client.
+            if (IsOwner) Sync_Seed = Random.Range(int.MinValue + 1, int.MaxValue - 1);
 
             Random.state = state;
             takeEffect_interval = oldVal;

@@ -476,8 +476,10 @@ namespace Solvenex
             GameSettingMgr.singleton.resolution_index = current_resolution_index;
 
             GameSettingMgr.singleton.Save();
-            // Refresh the snapshot so Hide keeps the saved sound value instead of the old one.
+            // Refresh the snapshots so Hide keeps the saved sound and mic values instead of the old
+            // ones.
             old_sound_value = GameSettingMgr.singleton.sound_value;
+            mic_volume_old_value = GameSettingMgr.singleton.mic_volume;
            
             GameDataPersistance.SaveData();
         }
@@ -545,9 +547,10 @@ namespace Solvenex
             // Slider moves preview volume live on the audio manager; re-applying the stored values
             // drops any unsaved preview.
             ddSystem.audioMgr.SetBgMusicVolume(GameSettingMgr.singleton.bg_music_value);
-            ddSystem.audioMgr.SetSoundEffectVolume(GameSettingMgr.singleton.sound_value);
             ReturnContrlToParent();
             Hide();
+            // After Hide, which puts back the sound value that the slider moved.
+            ddSystem.audioMgr.SetSoundEffectVolume(GameSettingMgr.singleton.sound_value);
         }
 
         private float waitTimer;
@@ -728,8 +731,8 @@ namespace Solvenex
                 GameSettingMgr.singleton.sound_value = old_sound_value;
             }
 
-            // The mic snapshot is taken only in Show, so this restores the value seen when the
-            // menu was opened.
+            // The mic snapshot is taken in Show and refreshed by Save, so this restores the value
+            // last opened or saved with.
             if (mic_volume_old_value != -1)
             {
                 //reset mic volume;

@@ -365,7 +365,7 @@ namespace Solvenex
         /// </summary>
         private IEnumerator LoadResource()
         {
-            tips_obj.GetComponentInChildren<TextMeshProUGUI>().text = tips_string[GameSettingMgr.singleton.language];
+            tips_obj.GetComponentInChildren<TextMeshProUGUI>(true).text = tips_string[GameSettingMgr.singleton.language];
             tips_obj.gameObject.SetActive(true);
             yield return new WaitForSecondsRealtime(0.1f);
 

@@ -37,8 +37,8 @@ namespace Solvenex
                 GameObject clone = Instantiate(gameObject);
                 // Removing the component keeps the copy from tiling again in its own Start.
                 DestroyImmediate(clone.GetComponent<MiddleView>());
-                clone.transform.localPosition = new Vector3((width - 0.01f) * (i - (tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
                 clone.transform.parent = transform.parent;
+                clone.transform.localPosition = new Vector3((width - 0.01f) * (i - (tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
                 middleV_list.Add(clone);
             }
 

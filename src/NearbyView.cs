@@ -37,8 +37,8 @@ namespace Solvenex
                 DestroyImmediate(clone.GetComponent<NearbyView>());
                 // No 0.01 overlap here, unlike the other layers. Example: width 10, 3 tiles give
                 // -10, 0 and 10.
-                clone.transform.localPosition = new Vector3(width * (i - (tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
                 clone.transform.parent = transform.parent;
+                clone.transform.localPosition = new Vector3(width * (i - (tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
             }
 
             float total_width = width * tile_num;

@@ -243,11 +243,11 @@ namespace Solvenex
         [DoNotRename]
         public void ShowTips(Hero die_hero)
         {
+            Init();
             this.gameObject.SetActive(true);
             // The sibling index comes from ReviveUIMgr.GetChildIndex, which sets draw order among
             // fallen heroes by height.
             this.transform.SetSiblingIndex(UIMgr.Instance.reviveUIMgr.GetChildIndex(die_hero));
-            Init();
 
             HideRevive();
             beSaver = die_hero;

@@ -98,15 +98,15 @@ namespace Solvenex
                         return;
                     }
                     if( isCanUse && !isUsing && props.owner.IsAlive ) { //如果不冷却并且不在使用状态 且活着
-                        //RPC 触发状态
-                        if( this.photonView.isMine ) {
-                            // The hit that starts the shield is added to the total, but its damage
-                            // was not reduced.
-                            this.photonView.RPC( "OnEventTriggerShield", PhotonTargets.All, false );
-                        }
+                        // The hit that starts the shield is added to the total before the shield
+                        // halves the factor, as its damage was not reduced.
                         AttackInfo info = ( AttackInfo )obEvent.obj;
                         //计算攻击值
                         damage_total += ( int )( info.real_damage / props.owner.damage_factor );
+                        //RPC 触发状态
+                        if( this.photonView.isMine ) {
+                            this.photonView.RPC( "OnEventTriggerShield", PhotonTargets.All, false );
+                        }
                     }
                     break;
                 case ObEventType.CharacterBeAttacked:
@@ -146,7 +146,6 @@ namespace Solvenex
             // calls must stay paired or the holder's damage_factor drifts.
             props.owner.damage_factor *= beAttacked_damage_percent;
             this.isUsing = true;
-            damage_total = 0;
             protect_effect_obj = Instantiate( protect_effect_prefab );
             protect_effect_obj.transform.parent = props.owner.transform.Find( "noumenon" );
             protect_effect_obj.transform.localPosition = new Vector3( -0.3f, -0.3f, -0.02f );
@@ -167,6 +166,7 @@ namespace Solvenex
             explode_gao.transform.position = props.owner.transform.position;
             DamageInfo damage_info = explode_gao.transform.Find( "noumenon/damageObject" ).GetComponent<DamageInfo>();
             damage_info.damage = ( int )( damage_total * explode_damage_percent );
+            damage_total = 0;
             // Restores the factor that TriggerTimer changed.
             props.owner.damage_factor /= beAttacked_damage_percent;
             damage_info.attacker_team_type = props.owner.MyTeamType;

@@ -351,6 +351,7 @@ public class Skill_GodWeapons : ExtraObjInNet {
 		    tmpObj.transform.position = base.transform.position + posList[i];
 		    DamageInfo info = tmpObj.transform.Find("noumenon/damageObject").GetComponent<DamageInfo>();
 		    info.transform.tag = "mDamage_collider";
+		    info.attacker_team_type = this.team_type;
 		    // Each bolt deals the owner's raw attack and adds an electrical debuff of attack / 5 +
 		    // 1, e.g. 42 gives 9.
 		    info.damage = this.OwnerHero.propertiesInspector.attack;

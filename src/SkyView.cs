@@ -39,8 +39,8 @@ namespace Solvenex
                 GameObject clone = Instantiate(gameObject);
                 // This copy must not repeat the tiling.
                 DestroyImmediate(clone.GetComponent<SkyView>());
-                clone.transform.localPosition = new Vector3((width - 0.01f) * (i - (tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
                 clone.transform.parent = transform.parent;
+                clone.transform.localPosition = new Vector3((width - 0.01f) * (i - (tile_num - 1) / 2f), init_y, 0.5f + 0.002f * tile_num);
 
                 skyV_list.Add(clone);
             }

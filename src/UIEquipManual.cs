@@ -162,11 +162,15 @@ namespace Solvenex
         }
 
         /// <summary>
-        /// Called on later Show calls; keeps each unit's current entry and only refreshes the
-        /// collected state, which may have changed since the last visit.
+        /// Called on later Show calls; refills the units from the list InitData made and refreshes
+        /// the collected state, which may have changed since the last visit.
         /// </summary>
         private void ReInit()
         {
+            // InitData may have listed more entries since the last Show.
+            gridAndLoop.maxIndex = max_item_num;
+            grid.sizeDelta = new Vector2(625, total_row * item_size);
+            gridAndLoop.WrapContent();
             for (int i = 0; i < grid.childCount; i++)
             {
                 UIEquipManualUnit ems = grid.GetChild(i).GetComponent<UIEquipManualUnit>();

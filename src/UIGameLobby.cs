@@ -1140,8 +1140,8 @@ namespace Solvenex
         }
 
         /// <summary>
-        /// Changes made outside the open server list, including the programmatic value sets in
-        /// SetBestRegion, are reverted to the last confirmed index instead of switching servers.
+        /// Changes made outside the open server list are reverted to the last confirmed index
+        /// instead of switching servers; SetBestRegion confirms its index before it sets the value.
         /// </summary>
         public void OnServerChange(int index)
         {
@@ -1563,9 +1563,9 @@ namespace Solvenex
                 CloudRegionCode item_region = avliable_region_list[i];
                 if (item_region == region_code)
                 {
-                    server_dropdown.value = i;
                     cur_server_selected_index = i;
                     cur_server_selecting_index = i;
+                    server_dropdown.value = i;
                     break;
                 }
             }

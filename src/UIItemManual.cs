@@ -152,6 +152,10 @@ namespace Solvenex
         //对于重复进入的刷新也只需要检查数据，然后刷新
         void ReInit()
         {
+            // InitData may have listed more items since the last Show.
+            gridAndLoop.maxIndex = max_item_num;
+            grid.sizeDelta = new Vector2(625, total_row * item_size);
+            gridAndLoop.WrapContent();
             for (int i = 0; i < grid.childCount; i++)
             {
                 var item = grid.GetChild(i).GetComponent<UIItemManualUnit>();

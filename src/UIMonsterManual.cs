@@ -182,11 +182,15 @@ namespace Solvenex
 		}
 
 		/// <summary>
-		/// On later Shows, only the kill counts are refreshed on the creatures the cells already
-		/// hold; cells left unfilled by Init are skipped.
+		/// On later Shows, the cells are refilled from the list InitData made and their kill counts
+		/// refreshed; cells left unfilled are skipped.
 		/// </summary>
 		void ReInit()
 		{
+			// InitData may have listed more creatures since the last Show.
+			gridAndLoop.maxIndex = max_item_num;
+			grid.sizeDelta = new Vector2(625, total_row * item_size);
+			gridAndLoop.WrapContent();
 			for(int i = 0; i < grid.childCount; i++)
 			{
 				UIMonsteManualUnit unit = grid.GetChild(i).GetComponent<UIMonsteManualUnit>();

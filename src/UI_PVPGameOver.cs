@@ -198,9 +198,9 @@ namespace Solvenex
             yield return new WaitForSeconds(0.5f);
             AudioListener.volume = 1;
             ddSystem.audioMgr.SetAllSoundEffectIsMute(false);
-            // Only the master client asks for the scene change; other clients wait to be moved
-            // with it.
-            if (PhotonNetwork.isMasterClient)
+            // Only the master client asks for the next match; other clients wait to be moved with
+            // it. Going back to the menu is each client's own.
+            if (PhotonNetwork.isMasterClient || scene == SceneChange.LoadScene.MainMenu)
             {
                 UIMgr.Instance.sceneChange.ChangeSceneOnServer(scene);
             }

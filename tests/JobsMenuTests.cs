@@ -90,32 +90,45 @@ namespace Game.Tests
             Assert.True(GameSettings.music_slider.value > 0.55f);
         }
 
-        /// <summary>Leaving the game settings without saving puts the volume back as it was.</summary>
+        /// <summary>Leaving the game settings without saving puts the volumes back as they were,
+        /// the sound effects heard too.</summary>
         [Fact]
         public void SettingsLeftWithoutSavingAreDropped()
         {
             Launch();
             OpenGameSettings();
-            float music = GameSettingMgr.singleton.bg_music_value;
+            float music = GameSettingMgr.singleton.bg_music_value, sound = GameSettingMgr.singleton.sound_value;
             Program.Run("press RightArrow 30");
+            Keys("DownArrow");
+            Program.Run("press RightArrow 30");                          // sound slider up, heard at once
             Keys("Escape");
             Program.Run("frames 5");
             Assert.Equal(music, GameSettingMgr.singleton.bg_music_value);
+            Assert.Equal(sound, GameSettingMgr.singleton.sound_value);
+            var sources = (System.Collections.Generic.List<AudioSource>)typeof(AudioMgr).GetField("sources", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(DDSystem.Instance.audioMgr);
+            Assert.NotEmpty(sources);
+            Assert.All(sources, s => Assert.Equal(sound * 0.9f, s.volume, 3));
             Assert.False(GameSettings.gameObject.activeSelf);
             Assert.False(UIMgr.Instance.settingUI.isOtherCtrl);
         }
 
-        /// <summary>Full screen (resolution 0) is asked of the screen when saved; vsync off caps the frame rate.</summary>
+        /// <summary>Full screen (resolution 0) is asked of the screen when saved; vsync off caps the frame rate;
+        /// the mic volume saved stays once the menu has closed.</summary>
         [Fact]
         public void ResolutionAndVsyncAreApplied()
         {
             Launch();
             OpenGameSettings();
-            Keys("UpArrow", "LeftArrow", "LeftArrow", "Return");        // to save, save
+            Keys("DownArrow", "DownArrow");
+            Program.Run("press RightArrow 30");                          // mic volume up
+            Keys("UpArrow", "UpArrow", "UpArrow", "LeftArrow", "LeftArrow", "Return");   // to save, save
             Program.Run("frames 10");
             Assert.True(Screen.fullScreen);
             Assert.Equal(0, QualitySettings.vSyncCount);
             Assert.Equal(58, Application.targetFrameRate);
+            Program.Run("frames 90");
+            Assert.False(GameSettings.gameObject.activeSelf);                 // closed
+            Assert.True(GameSettingMgr.singleton.mic_volume > 0.55f);
         }
 
         /// <summary>Credits open from the settings menu with their texts and close with the back key.</summary>
@@ -284,6 +297,17 @@ namespace Game.Tests
             Keys("Escape", "Escape");
             Assert.False(manual.gameObject.activeSelf);
             Assert.Equal(InputController.InputLayer.MainMenu, DDSystem.Instance.inputCtrl.inputLayer);
+
+            // A hidden treasure found since: the manual, opened again, lists it, and its items'
+            // page scrolls over the longer list.
+            DDSystem.Instance.manualDataMgr.AddPickupItem("GoldTooth");
+            Keys("Return");
+            Program.Run("frames 60");
+            Keys("UpArrow");                                                 // the items' page
+            UIItemManual items = manual.Find("Item_Manual").GetComponent<UIItemManual>();
+            Assert.Contains(items.item_list, i => i.itemName == "GoldTooth");
+            Assert.Equal(items.item_list.Count * 110f, manual.Find("Item_Manual/Scroll View/Grid").GetComponent<RectTransform>().sizeDelta.y);
+            Assert.Equal(items.item_list.Count, manual.Find("Item_Manual/Scroll View/Grid").GetComponent<GridAndLoop>().maxIndex);
         }
 
         /// <summary>

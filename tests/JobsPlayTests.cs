@@ -895,6 +895,7 @@ namespace Start.Tests
                 Program.Run("frames 120");
                 Assert.False(second.IsAlive);
                 Assert.False(revive.IsSaving);
+                Assert.True(revive.gameObject.activeSelf);   // the arrow over him shows again
             }
             finally { DetachPads(); }
         }

@@ -491,7 +491,10 @@ namespace Start.Tests
             Assert.Equal(2, DDSystem.Instance.gameDataMgr.recordMgr_list[0].gameRound);
             Assert.Equal(2L, SlotOf(PlayerPrefs.GetString("data"), 0)["gameRound"]);   // saved as the room begins
             Hero hero = DDSystem.Instance.GetLocalPlayer();
-            FramesUntilScene("chapter3_scene1_imperialWar");   // the daggers, the earl's words, then the first round's ending
+            for (int i = 0; i < 6000 && SceneManager.GetActiveScene().name != "chapter3_scene1_imperialWar"; i++)
+                Engine.Step();   // the daggers, the earl's words, then the first round's ending
+            Run("frames 10");    // its words wait until the scene is loaded, not for a load left from the room
+            Assert.NotEqual(UITextCtrl.Instance.first_round_over_str[GameLanguage.English], UIMgr.Instance.sceneChange.transform.Find("TipsText").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.False(hero.IsAlive);
             FramesUntilScene("StatisticUI");
             Run("frames 120", "press Return", "frames 600");

@@ -182,9 +182,9 @@ namespace Hunter.Pun
 
         private void Write(string data, CompressInfo info)
         {
-            // The length prefix is 8 bits, so only the low byte of a length above 255 is kept. The
-            // reader uses this prefix to know how many bytes follow.
-            bitWriter.Write(data.Length, 8);
+            // The length prefix is the encoded byte count, in 8 bits, so only the low byte of a
+            // length above 255 is kept. The reader uses this prefix to know how many bytes follow.
+            bitWriter.Write(System.Text.Encoding.Default.GetByteCount(data), 8);
             bitWriter.Write(data, info);
         }
 
