@@ -493,6 +493,7 @@ namespace Start.Tests
             Hero hero = DDSystem.Instance.GetLocalPlayer();
             for (int i = 0; i < 6000 && SceneManager.GetActiveScene().name != "chapter3_scene1_imperialWar"; i++)
                 Engine.Step();   // the daggers, the earl's words, then the first round's ending
+            Assert.Equal("chapter3_scene1_imperialWar", SceneManager.GetActiveScene().name);
             Run("frames 10");    // its words wait until the scene is loaded, not for a load left from the room
             Assert.NotEqual(UITextCtrl.Instance.first_round_over_str[GameLanguage.English], UIMgr.Instance.sceneChange.transform.Find("TipsText").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.False(hero.IsAlive);
